@@ -1,0 +1,9 @@
+using Wallet.Droid.Fragments;
+
+namespace Wallet.Droid.Interfaces
+{
+	public interface IDelayRepayHost
+	{
+		TicketListFragment GetPreviousTickets ();
+	}
+}

@@ -1,0 +1,10 @@
+namespace Wallet
+{
+	public interface ISearchAction
+	{
+		/// <summary>
+		/// Receives the search keyword as entered.
+		/// </summary>
+		void OnSearchCompleted(string keyword);
+	}
+}

@@ -1,0 +1,16 @@
+using Newtonsoft.Json;
+using Wallet.Helpers.SecurityManager;
+
+namespace Wallet.Models.Network.Requests
+{
+	/// <summary>
+	/// Mixes a camelCase "profileToken" key with a PascalCase "AccountNumber" key.
+	/// </summary>
+	public class StoredValueAccountBody
+	{
+		[JsonProperty("profileToken")]
+		public string ProfileToken { get; set; }
+		[JsonProperty("AccountNumber")]
+		public string AccountNumber { get; set; }
+	}
+}

@@ -1,0 +1,46 @@
+using Wallet.Views;
+using System;
+using Wallet.Datasources;
+using Wallet.Models.Network;
+using Wallet.Models.Network.Requests;
+using Wallet.Models.Network.Responses;
+using Wallet.Helpers;
+using Wallet.Views.ListViews;
+using Xamarin.Forms;
+using Wallet.Views.Custom;
+using Wallet.Datasources.ListViewData;
+using Wallet.Controls;
+using XLabs;
+using XLabs.Forms.Services;
+using Wallet.Models;
+using Wallet.Styles;
+using Wallet.Renderers;
+using Xamarin.Essentials;
+using Wallet.Common;
+
+namespace Wallet.ViewModels
+{
+    public class ReceiptUploadViewModel : HeaderBasePageViewModel<IReceiptUploadView>
+{
+		/// <summary>
+		/// async void, so callers cannot await the upload. When it throws,
+		/// UploadReceiptFinishedHandler is never called and only the loading indicator is cleared.
+		/// </summary>
+		public async void UploadReceiptAsync(string imageData)
+		{ 
+			View.ShowLoading(true, "Uploading receipt...");
+			try
+			{ 
+				UploadReceiptResponse response = await WalletService.UploadReceipt(imageData);
+				View.UploadReceiptFinishedHandler(response);
+			}
+			catch(Exception ex)
+			{
+				App.Instance.ExceptionReportModel.StackTrace = ex.StackTrace;
+				App.Instance.ExceptionReportModel.ExceptionMessage = ex.Message;
+				App.Instance.SendExceptionReport();
+			}
+			View.ShowLoading(false);
+		}
+	}
+}
