@@ -5,7 +5,7 @@ using Wallet.Core.Interfaces;
 
 namespace Wallet.Droid.Utilities
 {
-	public class AESCipherBc : ICipher
+	public class AESCipherBc : Wallet.Core.Interfaces.ICipher
 	{
 	    IBufferedCipher _cipher;
 
