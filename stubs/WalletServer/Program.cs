@@ -1,0 +1,102 @@
+// The stand-in for the loyalty backend of 002_Wallet: the IWalletAPI routes the app calls, in memory, seeded from seed.json.
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Logging;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace WalletServer
+{
+    public static partial class Program
+    {
+        // The app's own JSON settings, with 24-hour time on the way out; dates are UTC.
+        public static readonly JsonSerializerSettings JsonSettings = new JsonSerializerSettings
+        {
+            DateFormatString = "yyyy-MM-ddTHH:mm:ssZ",
+            DateTimeZoneHandling = DateTimeZoneHandling.Utc,
+            NullValueHandling = NullValueHandling.Ignore
+        };
+
+        public static void Main(string[] args)
+        {
+            Build(args).Run();
+        }
+
+        /// <summary>
+        /// Builds the server on the address of --urls (default http://127.0.0.1:5080), with the
+        /// state seeded from the JSON file beside the program (or the file of --seed).
+        /// </summary>
+        public static WebApplication Build(string[] args)
+        {
+            var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
+            if (string.IsNullOrEmpty(builder.Configuration["urls"]))
+            {
+                builder.WebHost.UseUrls("http://127.0.0.1:5080");
+            }
+            builder.Logging.SetMinimumLevel(LogLevel.Warning);
+            builder.Logging.AddFilter("WalletServer", LogLevel.Information);
+
+            var app = builder.Build();
+            var state = State.Load(builder.Configuration["seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            state.Log = app.Services.GetService(typeof(ILoggerFactory)) is ILoggerFactory f ? f.CreateLogger("WalletServer") : null;
+
+            // The app's LoggingHandler sends the SvcAuth header of its config; a seed with svcAuth set requires it.
+            app.Use(async (context, next) =>
+            {
+                if (!string.IsNullOrEmpty(state.SvcAuth) && context.Request.Headers["SvcAuth"] != state.SvcAuth)
+                {
+                    await Fail(401, 401, "Unauthorized").ExecuteAsync(context);
+                    return;
+                }
+                await next();
+            });
+
+            MapPublic(app, state);
+            MapAccount(app, state);
+            MapVouchers(app, state);
+            return app;
+        }
+
+        static partial void MapAccount(WebApplication app, State state);
+
+        static partial void MapVouchers(WebApplication app, State state);
+
+        public static async Task<T> Body<T>(HttpRequest request)
+        {
+            using (var reader = new StreamReader(request.Body))
+            {
+                var text = await reader.ReadToEndAsync();
+                return string.IsNullOrWhiteSpace(text) ? default(T) : JsonConvert.DeserializeObject<T>(text, JsonSettings);
+            }
+        }
+
+        public static IResult Json(object value)
+        {
+            return Results.Content(JsonConvert.SerializeObject(value, JsonSettings), "application/json");
+        }
+
+        /// <summary>
+        /// The error body the app reads with GetErrorCode: 9 is an expired token, 1000 an unknown
+        /// account, 1001 a wrong password.
+        /// </summary>
+        public static IResult Fail(int status, int errorCode, string message)
+        {
+            var error = new JObject { ["errorCode"] = errorCode, ["message"] = message };
+            return Results.Content(error.ToString(Formatting.None), "application/json", null, status);
+        }
+
+        public static IResult TokenExpired()
+        {
+            return Fail(401, 9, "Your session has expired. Please log in again.");
+        }
+
+        public static string BaseUrl(HttpRequest request)
+        {
+            return request.Scheme + "://" + request.Host;
+        }
+    }
+}
