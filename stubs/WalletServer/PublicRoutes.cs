@@ -24,26 +24,12 @@ namespace WalletServer
             app.MapGet("/setting/mobile-url", (HttpRequest request) =>
                 Json(new UrlConfig { Url = BaseUrl(request), RequestTimeOut = (int?)state.Seed["requestTimeOut"] ?? 30 }));
 
-            // Reads the e-mail claim of the Apple identity token; the signature is Apple's to check.
+            // The e-mail claim of the Apple identity token.
             app.MapPost("/apple/payload", async (HttpRequest request) =>
             {
                 var body = await Body<ApplePayloadBody>(request);
-                var parts = (body?.ID_Token ?? "").Split('.');
-                if (parts.Length < 2)
-                {
-                    return Fail(400, 1000, "Invalid identity token");
-                }
-                try
-                {
-                    var payload = parts[1].Replace('-', '+').Replace('_', '/');
-                    payload = payload.PadRight(payload.Length + (4 - payload.Length % 4) % 4, '=');
-                    var claims = JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(payload)));
-                    return Json(new ApplePayloadResponse { Email = (string)claims["email"] });
-                }
-                catch (Exception)
-                {
-                    return Fail(400, 1000, "Invalid identity token");
-                }
+                var claims = Claims(body?.ID_Token);
+                return claims == null ? Fail(400, 1000, "Invalid identity token") : Json(new ApplePayloadResponse { Email = (string)claims["email"] });
             });
 
             app.MapPost("/forgotPassword", async (HttpRequest request) =>
@@ -454,6 +440,28 @@ namespace WalletServer
                 var receipt = state.ByMemberNumber(body?.MemberNumber)?.Receipts.FirstOrDefault(r => r.ImageName == body.ImageName);
                 return receipt == null ? Fail(404, 1000, "Receipt not found") : Results.Text(receipt.ImageData ?? "");
             });
+        }
+
+        /// <summary>
+        /// The claims of an identity token (a JWT); the signature is the identity provider's to check.
+        /// </summary>
+        static JObject Claims(string token)
+        {
+            var parts = (token ?? "").Split('.');
+            if (parts.Length < 2)
+            {
+                return null;
+            }
+            try
+            {
+                var payload = parts[1].Replace('-', '+').Replace('_', '/');
+                payload = payload.PadRight(payload.Length + (4 - payload.Length % 4) % 4, '=');
+                return JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(payload)));
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
 
         static bool IssueCode(State state, Member member, string channel)
