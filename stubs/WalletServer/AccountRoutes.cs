@@ -133,7 +133,7 @@ namespace WalletServer
                 }
                 lock (state.Lock)
                 {
-                    foreach (var preference in body.ContactPreferences ?? new List<SubmitContactPrefBody.CodeVal>())
+                    foreach (var preference in body.ContactPreferences ?? new List<CodeVal>())
                     {
                         member.ContactPreferences[preference.Code] = preference.Value;
                     }
