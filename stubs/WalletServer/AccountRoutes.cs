@@ -12,7 +12,6 @@ using Wallet.Models;
 using Wallet.Models.JsonModels;
 using Wallet.Models.Network.Requests;
 using Wallet.Models.Network.Responses;
-using Wallet.Models.Settings;
 using Wallet.Scenes.MyBenifits;
 
 namespace WalletServer
@@ -140,24 +139,6 @@ namespace WalletServer
                 }
                 return Results.Ok();
             });
-
-            app.MapGet("/getSettings", () => Json(state.Section<MobileSetting>("settings") ?? new MobileSetting()));
-
-            // The menu of the config is the menu of /access-menu-items.
-            app.MapGet("/setting/mobile-config", () =>
-            {
-                var config = (JObject)(state.Seed["mobileConfig"]?.DeepClone() ?? new JObject());
-                var appConfig = config["AppConfig"] as JObject ?? new JObject();
-                appConfig["MenuItems"] = state.Seed["menuItems"]?.DeepClone();
-                config["AppConfig"] = appConfig;
-                return Json(config.ToObject<InitialData>(JsonSerializer.Create(JsonSettings)));
-            });
-
-            app.MapGet("/getSignUpFormContent", () => Json(state.Section<SignUpContentResponse>("signUpContent") ?? new SignUpContentResponse()));
-
-            app.MapGet("/customize/signup-content", () => Json(state.Section<CYLEBEXSignUpContentResponse>("cylebexSignUpContent") ?? new CYLEBEXSignUpContentResponse()));
-
-            app.MapGet("/setting/feedbacks", () => Json(state.Section<List<DynamicForm>>("feedbackForm") ?? new List<DynamicForm>()));
 
             app.MapPost("/news-listing/{newsID}", (string newsID) =>
                 Json(state.Seed["newsListing"]?[newsID]?.ToObject<List<CarouselImage>>() ?? new List<CarouselImage>()));

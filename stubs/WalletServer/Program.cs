@@ -1,6 +1,8 @@
 // The stand-in for the loyalty backend of 002_Wallet: the IWalletAPI routes the app calls, in memory, seeded from seed.json.
 using System;
 using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
@@ -8,6 +10,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
 
 namespace WalletServer
 {
@@ -18,8 +21,39 @@ namespace WalletServer
         {
             DateFormatString = "yyyy-MM-ddTHH:mm:ssZ",
             DateTimeZoneHandling = DateTimeZoneHandling.Utc,
-            NullValueHandling = NullValueHandling.Ignore
+            NullValueHandling = NullValueHandling.Ignore,
+            ContractResolver = new AppModelResolver()
         };
+
+        /// <summary>
+        /// The app's classes fill device and session data in their constructors (LoginBody makes a
+        /// PushTokenBody from App.Instance), and some getters read the app's settings. There is no
+        /// phone here: their objects are made without running a constructor, and only properties
+        /// that can be set go on the wire.
+        /// </summary>
+        class AppModelResolver : DefaultContractResolver
+        {
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                var contract = base.CreateObjectContract(objectType);
+                if (objectType.Assembly == typeof(Wallet.Models.UrlConfig).Assembly && !objectType.IsValueType && !objectType.IsAbstract)
+                {
+                    contract.DefaultCreator = () => RuntimeHelpers.GetUninitializedObject(objectType);
+                    contract.DefaultCreatorNonPublic = false;
+                }
+                return contract;
+            }
+
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var property = base.CreateProperty(member, memberSerialization);
+                if (!property.Writable)
+                {
+                    property.ShouldSerialize = instance => false;
+                }
+                return property;
+            }
+        }
 
         public static void Main(string[] args)
         {

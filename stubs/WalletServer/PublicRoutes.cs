@@ -358,6 +358,27 @@ namespace WalletServer
                 return theme == null ? Fail(404, 1000, "Unknown theme") : Json(theme.ToObject<ThemeResponse>());
             });
 
+            // The settings, config, sign-up content and feedback form are served as the seed
+            // writes them in the shape of MobileSetting, InitialData, SignUpContentResponse,
+            // CYLEBEXSignUpContentResponse and DynamicForm: their getters read the phone's settings.
+            app.MapGet("/getSettings", () => Json(state.Seed["settings"] ?? new JObject()));
+
+            // The menu of the config is the menu of /access-menu-items.
+            app.MapGet("/setting/mobile-config", () =>
+            {
+                var config = (JObject)(state.Seed["mobileConfig"]?.DeepClone() ?? new JObject());
+                var appConfig = config["AppConfig"] as JObject ?? new JObject();
+                appConfig["MenuItems"] = state.Seed["menuItems"]?.DeepClone();
+                config["AppConfig"] = appConfig;
+                return Json(config);
+            });
+
+            app.MapGet("/getSignUpFormContent", () => Json(state.Seed["signUpContent"] ?? new JObject()));
+
+            app.MapGet("/customize/signup-content", () => Json(state.Seed["cylebexSignUpContent"] ?? new JObject()));
+
+            app.MapGet("/setting/feedbacks", () => Json(state.Seed["feedbackForm"] ?? new JArray()));
+
             app.MapPost("/feedback/submit", async (HttpRequest request) =>
             {
                 var fields = await Body<List<SubmitFeedbackField>>(request);
