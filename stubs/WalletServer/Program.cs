@@ -36,7 +36,8 @@ namespace WalletServer
             protected override JsonObjectContract CreateObjectContract(Type objectType)
             {
                 var contract = base.CreateObjectContract(objectType);
-                if (objectType.Assembly == typeof(Wallet.Models.UrlConfig).Assembly && !objectType.IsValueType && !objectType.IsAbstract)
+                var ns = objectType.Namespace ?? "";
+                if ((ns == "Wallet" || ns.StartsWith("Wallet.")) && !objectType.IsValueType && !objectType.IsAbstract)
                 {
                     contract.DefaultCreator = () => RuntimeHelpers.GetUninitializedObject(objectType);
                     contract.DefaultCreatorNonPublic = false;
