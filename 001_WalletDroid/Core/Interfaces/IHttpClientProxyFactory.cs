@@ -1,0 +1,9 @@
+using System.Net.Http;
+
+namespace Wallet.Core.Interfaces
+{
+	public interface IHttpClientProxyFactory
+	{
+		HttpClient Create();
+	}
+}

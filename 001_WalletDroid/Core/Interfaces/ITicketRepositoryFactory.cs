@@ -1,0 +1,7 @@
+namespace Wallet.Core.Interfaces
+{
+	public interface ITicketRepositoryFactory
+	{
+		ITicketRepository Create();
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Wallet.Core.Interfaces
+{
+	public interface ITimeService
+	{
+		DateTime Now { get; }
+	}
+}
