@@ -26,6 +26,21 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
+        public async Task Login_WithoutTheServerIsAnUnknownError()
+        {
+            var url = System.Environment.GetEnvironmentVariable(Wallet.Core.LiveConfiguration.ApiUrlSetting);
+            System.Environment.SetEnvironmentVariable(Wallet.Core.LiveConfiguration.ApiUrlSetting, "http://127.0.0.1:9");
+            try
+            {
+                Assert.Equal(LoginResult.UnknownError, await _fixture.Container.Resolve<IUserService>().Login(CoreFixture.Email, CoreFixture.Password));
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable(Wallet.Core.LiveConfiguration.ApiUrlSetting, url);
+            }
+        }
+
+        [Fact]
         public void Pin_AddedLoggedInWithAndRemoved()
         {
             var users = _fixture.Container.Resolve<IUserService>();
