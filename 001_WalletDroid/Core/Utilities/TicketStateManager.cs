@@ -75,7 +75,8 @@ namespace Wallet.Core.Utilities
 					{
 						continue;
 					}
-					if (!ticket.IsActivated && !ticket.HasScheduledLocalNotificationForDepartureMessageNotification)
+					// A reminder is set once, for a departure that is today or later.
+					if (!ticket.IsActivated && !ticket.HasScheduledLocalNotificationForDepartureMessageNotification && ticket.TravelDateFrom.Date >= now.Date)
 					{
 						ticket.HasScheduledLocalNotificationForDepartureMessageNotification = true;
 						Container.Resolve<IDatabaseService>().Save(ticket);
