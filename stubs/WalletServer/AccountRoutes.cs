@@ -330,7 +330,7 @@ namespace WalletServer
 
         static MembershipSummary Membership(State state, Member member)
         {
-            var active = member.Vouchers.Where(v => (string)v["Status"] == "COLLECTED" && !Expired(v)).ToList();
+            var active = member.Vouchers.Where(v => (string)v["Status"] == "ACTIVE" && !Expired(v)).ToList();
             var summary = new JObject
             {
                 ["accountSummary"] = new JObject { ["name"] = "Points", ["balance"] = member.Points },
@@ -372,7 +372,7 @@ namespace WalletServer
             var json = JObject.FromObject(info, JsonSerializer.Create(JsonSettings));
             lock (state.Lock)
             {
-                json["MemberVouchers"] = new JArray(member.Vouchers.Where(v => (string)v["Status"] == "COLLECTED" && !Expired(v)).Select(v => v.DeepClone()));
+                json["MemberVouchers"] = new JArray(member.Vouchers.Where(v => (string)v["Status"] == "ACTIVE" && !Expired(v)).Select(v => v.DeepClone()));
             }
             return json;
         }

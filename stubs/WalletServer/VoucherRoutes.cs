@@ -20,7 +20,7 @@ namespace WalletServer
     {
         static partial void MapVouchers(WebApplication app, State state)
         {
-            // ACTIVE is the member's collected vouchers that still run; USED and EXPIRED match the status.
+            // ACTIVE vouchers that have run out turn EXPIRED; USED lists the used and collected ones.
             app.MapPost("/MemberVouchers/{status}", async (string status, HttpRequest request) =>
             {
                 var member = state.ByToken((await Body<GetUserInfoBody>(request))?.ProfileToken);
@@ -30,12 +30,12 @@ namespace WalletServer
                 }
                 lock (state.Lock)
                 {
-                    foreach (var voucher in member.Vouchers.Where(v => (string)v["Status"] == "COLLECTED" && Expired(v)))
+                    foreach (var voucher in member.Vouchers.Where(v => (string)v["Status"] == "ACTIVE" && Expired(v)))
                     {
                         voucher["Status"] = "EXPIRED";
                     }
-                    var wanted = status.ToUpperInvariant();
-                    return Json(member.Vouchers.Where(v => ((string)v["Status"] == "COLLECTED" ? "ACTIVE" : (string)v["Status"]) == wanted).ToList());
+                    var wanted = status.ToUpperInvariant() == "USED" ? new[] { "USED", "COLLECTED", "FULLYUTILIZED" } : new[] { status.ToUpperInvariant() };
+                    return Json(member.Vouchers.Where(v => wanted.Contains((string)v["Status"])).ToList());
                 }
             });
 
@@ -71,7 +71,7 @@ namespace WalletServer
                         issued = (JObject)reward.DeepClone();
                         issued["VoucherNumber"] = "V" + DateTime.UtcNow.ToString("yyMMddHHmmss", CultureInfo.InvariantCulture) + state.NewCode(4);
                         issued["RefNumber"] = "REF" + state.NewCode(8);
-                        issued["Status"] = "COLLECTED";
+                        issued["Status"] = "ACTIVE";
                         issued["RemainingUtilizedQuantity"] = 1;
                         member.Vouchers.Add(issued);
                     }
@@ -92,7 +92,7 @@ namespace WalletServer
                 lock (state.Lock)
                 {
                     var voucher = member.Vouchers.FirstOrDefault(v => (string)v["VoucherNumber"] == body.VoucherNumber);
-                    if (voucher == null || (string)voucher["Status"] != "COLLECTED" || Expired(voucher))
+                    if (voucher == null || (string)voucher["Status"] != "ACTIVE" || Expired(voucher))
                     {
                         return Json(new UseVoucherResponse { IsSuccessfull = false });
                     }
@@ -117,7 +117,7 @@ namespace WalletServer
                 lock (state.Lock)
                 {
                     voucher = member?.Vouchers.FirstOrDefault(v => (string)v["VoucherNumber"] == voucherCode)
-                        ?? member?.Vouchers.FirstOrDefault(v => (string)v["VoucherCode"] == voucherCode && (string)v["Status"] == "COLLECTED")
+                        ?? member?.Vouchers.FirstOrDefault(v => (string)v["VoucherCode"] == voucherCode && (string)v["Status"] == "ACTIVE")
                         ?? (state.Seed["rewards"] as JArray ?? new JArray()).FirstOrDefault(r => (string)r["VoucherCode"] == voucherCode);
                 }
                 return voucher == null ? Fail(404, 1000, "Voucher not found") : Json(voucher);
