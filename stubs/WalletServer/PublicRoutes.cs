@@ -363,12 +363,13 @@ namespace WalletServer
             // CYLEBEXSignUpContentResponse and DynamicForm: their getters read the phone's settings.
             app.MapGet("/getSettings", () => Json(state.Seed["settings"] ?? new JObject()));
 
-            // The menu of the config is the menu of /access-menu-items.
+            // The config's menus ("menuItems" before login, "MenuItemAfterLogin") are those of /access-menu-items.
             app.MapGet("/setting/mobile-config", () =>
             {
                 var config = (JObject)(state.Seed["mobileConfig"]?.DeepClone() ?? new JObject());
                 var appConfig = config["AppConfig"] as JObject ?? new JObject();
-                appConfig["MenuItems"] = state.Seed["menuItems"]?.DeepClone();
+                appConfig["menuItems"] = new JArray(Menu(state, false));
+                appConfig["MenuItemAfterLogin"] = new JArray(Menu(state, true));
                 config["AppConfig"] = appConfig;
                 return Json(config);
             });
@@ -529,6 +530,17 @@ namespace WalletServer
                 member.Receipts.Add(receipt);
             }
             return receipt;
+        }
+
+        /// <summary>
+        /// A guest gets the public entries; a member gets all but the login entry.
+        /// </summary>
+        static List<JToken> Menu(State state, bool member)
+        {
+            return (state.Seed["menuItems"] as JArray ?? new JArray())
+                .Where(m => member ? (string)m["Id"] != "menu_login" : (bool?)m["IsPublic"] == true)
+                .Select(m => m.DeepClone())
+                .ToList();
         }
 
         class StoreRecord

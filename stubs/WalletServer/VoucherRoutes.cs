@@ -123,15 +123,8 @@ namespace WalletServer
                 return voucher == null ? Fail(404, 1000, "Voucher not found") : Json(voucher);
             });
 
-            // A guest gets the public entries; a member gets all but the login entry.
             app.MapPost("/access-menu-items", async (HttpRequest request) =>
-            {
-                var member = state.ByToken((await Body<GetUserInfoBody>(request))?.ProfileToken);
-                var items = (state.Seed["menuItems"] as JArray ?? new JArray())
-                    .Where(m => member != null ? (string)m["Id"] != "menu_login" : (bool?)m["IsPublic"] == true)
-                    .ToList();
-                return Json(items);
-            });
+                Json(Menu(state, state.ByToken((await Body<GetUserInfoBody>(request))?.ProfileToken) != null)));
         }
 
         static bool Expired(JToken voucher)
