@@ -10,7 +10,6 @@ namespace Wallet.Droid
     using Android.Views;
     using Android.Views.InputMethods;
     using Android.Widget;
-    using Common.Droid.Webtrends;
     using TinyIoC;
     using Wallet.Core;
     using Wallet.Core.Interfaces;

@@ -95,7 +95,7 @@ namespace Wallet.Droid
             };
 
             f.OnConfirmPinValid += OnNewPinConfirmed;
-            f.OnChallengePinInvalid += OnNewPinConfirmFailed;
+            f.OnConfirmPinInvalid += OnNewPinConfirmFailed;
 
             SupportFragmentManager.BeginTransaction()
                 .Remove(frag)

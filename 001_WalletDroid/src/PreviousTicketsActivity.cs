@@ -1,6 +1,5 @@
 namespace Wallet.Droid
 {
-    using Common.Droid.Webtrends;
 
     using Wallet.Core.Interfaces;
     using Wallet.Core.Models;

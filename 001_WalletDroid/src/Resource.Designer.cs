@@ -5,7 +5,7 @@ namespace Wallet.Droid {
 	
 	public partial class Resource {
 		
-		public class Drawable {
+		public partial class Drawable {
 			
 			public const int abc_ab_share_pack_mtrl_alpha = 2131165190;
 			

@@ -53,7 +53,7 @@ namespace Wallet.Droid
             {
                 var newPinEntryFragment = new PinEntryFragment();
                 var fragmentArgs = new Bundle();
-                fragmentArgs.PutInt("fragmentType", (int)PinEntryFragment.FragmentType.CreateNewPin);
+                fragmentArgs.PutInt("fragmentType", (int)PinEntryType.Set);
                 newPinEntryFragment.Arguments = fragmentArgs;
                 newPinEntryFragment.OnSetPinEntered += OnNewPinEntered; // This is handled further down
 
@@ -65,12 +65,12 @@ namespace Wallet.Droid
         {
             PinEntryFragment holdingFrag = o as PinEntryFragment;
             var fragmentArgs = new Bundle();
-            fragmentArgs.PutInt("fragmentType", (int)PinEntryFragment.FragmentType.AddNewPinConfirm);
+            fragmentArgs.PutInt("fragmentType", (int)PinEntryType.Confirm);
             var newPinConfirmFrag = new PinEntryFragment();
             newPinConfirmFrag.Pin = a.Pin;
             newPinConfirmFrag.Arguments = fragmentArgs;
             newPinConfirmFrag.OnConfirmPinValid += OnNewPinConfirmed; // This is handled further down
-            newPinConfirmFrag.OnChallengePinInvalid += OnNewPinConfirmFailed; // This is handled further down
+            newPinConfirmFrag.OnConfirmPinInvalid += OnNewPinConfirmFailed; // This is handled further down
             
             SupportFragmentManager.BeginTransaction().Remove(holdingFrag).Add(Android.Resource.Id.Content, newPinConfirmFrag, "Confirm").Commit();
         }

@@ -2,7 +2,6 @@ using Android.App;
 using Android.OS;
 using Android.Support.V4.App;
 using Android.Support.V4.View;
-using Common.SlideMenu;
 using TinyIoC;
 using Wallet.Core;
 using Wallet.Core.Activation;

@@ -9,7 +9,6 @@ using Android.Support.V4.View;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
-using Common.SlideMenu;
 using Wallet.Core;
 using Wallet.Core.Models;
 using Wallet.Droid.Fragments;
