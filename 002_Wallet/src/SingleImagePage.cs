@@ -5,7 +5,6 @@ using Wallet.Helpers;
 using Wallet.Models.Network;
 using Wallet.Views.Custom;
 using Xamarin.Forms;
-using XLabs.Ioc;
 
 namespace Wallet
 {

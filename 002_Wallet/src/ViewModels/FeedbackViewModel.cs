@@ -25,7 +25,6 @@ using Wallet.Helpers;
 using Xamarin.Forms.Xaml;
 using Refit;
 using XLabs;
-using XLabs.Forms.Services;
 using XLabs.Forms.Controls;
 
 

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Wallet.Utils;
 using Plugin.SimpleLogger;
 using Plugin.Geolocator.Abstractions;
+using Position = Plugin.Geolocator.Abstractions.Position;
 using System.Net.Http;
 using Wallet.Helpers;
 using Wallet.Models.Network.Base;

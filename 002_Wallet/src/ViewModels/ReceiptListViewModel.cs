@@ -11,7 +11,6 @@ using Xamarin.Forms;
 using Wallet.Views.Custom;
 using Wallet.Controls;
 using XLabs;
-using XLabs.Forms.Services;
 using Wallet.Models;
 using Wallet.Styles;
 using Wallet.Renderers;

@@ -11,7 +11,6 @@ using Wallet.Views.Custom;
 using Wallet.Datasources.ListViewData;
 using Wallet.Controls;
 using XLabs;
-using XLabs.Forms.Services;
 using Wallet.Models;
 using Wallet.Styles;
 using Wallet.Renderers;

@@ -4,7 +4,6 @@ using Plugin.SimpleLogger;
 using Xamarin.Forms;
 using Wallet.Models.Network.Responses;
 using Wallet.Models;
-using Xamarin.CustomControls.ProgressBarView;
 using Wallet.ViewModels;
 using Wallet.Controls;
 using FFImageLoading.Forms;

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using CocosSharp.Forms;
 using Wallet.Controls;
 using Wallet.Helpers;
 using Wallet.Models;

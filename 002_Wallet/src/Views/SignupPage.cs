@@ -14,6 +14,7 @@ using Wallet.Views.CustomPopup;
 using Wallet.Views.Customize;
 using Wallet.Views.ViewCells;
 using XLabs.Forms.Controls;
+using CheckBox = XLabs.Forms.Controls.CheckBox;
 using Xamarin.Forms;
 using ZXing;
 using ZXing.Net.Mobile.Forms;

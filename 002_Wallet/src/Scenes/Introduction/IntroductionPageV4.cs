@@ -23,7 +23,7 @@ namespace Wallet.Scenes.Introduction
         private int currentIndex = -1;
         public IntroductionPageV4() : base() { }
 
-        CarouselView carousel;
+        PanCardView.CarouselView carousel;
         IList<PreLoadIntroductionInfo> listRes;
         int CarouselMarginLeft;
         int CarouselMarginRight;
@@ -339,7 +339,7 @@ namespace Wallet.Scenes.Introduction
                 listControls.Add(layout);
             }
 
-            carousel = new CarouselView()
+            carousel = new PanCardView.CarouselView()
             {
                 ItemsSource = listControls,
                 IsCyclical = false

@@ -1,5 +1,4 @@
 using Wallet.ViewModels;
-using XLabs.Ioc;
 using Wallet.Services;
 using Wallet.Models.Network.Response;
 using Wallet.Models;

@@ -15,6 +15,8 @@ using Wallet.Views.CustomControl;
 using Wallet.Views.CustomLayout;
 using Wallet.Views.ViewCells;
 using XLabs.Forms.Controls;
+using Refractored.XamForms.PullToRefresh;
+using CheckBox = XLabs.Forms.Controls.CheckBox;
 using Xamarin.Forms;
 using Color = Xamarin.Forms.Color;
 using Image = FFImageLoading.Forms.CachedImage;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using XLabs.Forms.Mvvm;
 using Xamarin.Forms;
 using Wallet.Views;
 using Wallet.Views.CustomControl;

@@ -15,7 +15,6 @@ using Wallet.Scenes.Placeholders;
 
 using Wallet.Utils.Helpers;
 using Xamarin.Forms;
-using XLabs.Platform.Device;
 using Plugin.Messaging;
 
 using Wallet.Scenes.KYC.Forms;

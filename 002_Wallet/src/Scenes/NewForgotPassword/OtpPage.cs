@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TraceLogObject;
 using Wallet.Helpers;
 using Wallet.Scenes.Login;
 using Wallet.Utils;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TraceLogObject;
 using Wallet.Helpers;
 using Wallet.Models;
 using Wallet.Models.Network.Json;

@@ -17,7 +17,6 @@ using Wallet.Utils;
 using Wallet.Views.Custom;
 using Wallet.Views.CustomControl;
 using Xamarin.Forms;
-using XLabs.Ioc;
 
 namespace Wallet.Scenes.NewSignUp
 {

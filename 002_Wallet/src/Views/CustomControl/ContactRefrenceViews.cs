@@ -10,6 +10,7 @@ using Wallet.Views.Custom;
 using Wallet.Views.CustomLayout;
 using Wallet.Views.ViewCells;
 using XLabs.Forms.Controls;
+using CheckBox = XLabs.Forms.Controls.CheckBox;
 using Xamarin.Forms;
 using XLabs;
 using static Wallet.Helpers.WalletExtension;

@@ -4,6 +4,7 @@ using System.Linq;
 
 using Xamarin.Forms;
 using XLabs.Forms.Controls;
+using CheckBox = XLabs.Forms.Controls.CheckBox;
 using Wallet.Views.Custom;
 
 namespace Wallet.Views.CustomLayout

@@ -15,6 +15,7 @@ using Wallet.Views.Settings;
 using Wallet.Views.ViewCells;
 using Xamarin.Forms;
 using XLabs.Forms.Controls;
+using CheckBox = XLabs.Forms.Controls.CheckBox;
 
 namespace Wallet.Views.Customize
 {

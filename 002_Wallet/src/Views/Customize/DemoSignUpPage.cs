@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Wallet.Scenes.Teldalor;
 using Xamarin.Forms;
 using XLabs.Forms.Controls;
-using XLabs.Forms.Validation;
+using CheckBox = XLabs.Forms.Controls.CheckBox;
 using Wallet.Models.Network.Responses;
 using Wallet.Models.Network.Requests;
 using Wallet.Helpers;

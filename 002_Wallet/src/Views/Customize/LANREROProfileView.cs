@@ -20,6 +20,7 @@ using Wallet.Views.CustomLayout;
 using Wallet.Views.ViewCells;
 using Xamarin.Forms;
 using XLabs.Forms.Controls;
+using CheckBox = XLabs.Forms.Controls.CheckBox;
 
 namespace Wallet.Views.Customize
 {

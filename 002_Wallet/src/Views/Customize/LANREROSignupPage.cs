@@ -15,7 +15,6 @@ using Wallet.ViewModels;
 using Wallet.ViewModels.Customize;
 using System.Collections.Generic;
 using Wallet.Scenes.Login;
-using XLabs.Enums;
 using Xamarin.Forms;
 
 

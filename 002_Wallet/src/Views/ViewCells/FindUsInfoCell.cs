@@ -6,7 +6,6 @@ using Wallet.ViewModels;
 using Wallet.Helpers;
 using Wallet.Views.Custom;
 using Xamarin.Forms;
-using PubSub;
 using Wallet.Utils;
 
 namespace Wallet.Views.ViewCells

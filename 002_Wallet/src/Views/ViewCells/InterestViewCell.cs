@@ -2,6 +2,7 @@ using System;
 using Wallet.Models.Network.Requests;
 using Wallet.Views.CustomLayout;
 using XLabs.Forms.Controls;
+using CheckBox = XLabs.Forms.Controls.CheckBox;
 using Xamarin.Forms;
 
 namespace Wallet.Views.ViewCells

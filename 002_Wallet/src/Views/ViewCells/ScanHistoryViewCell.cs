@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using CarouselView.FormsPlugin.Abstractions;
 using FFImageLoading.Forms;
-using PubSub;
 using Wallet.Entities;
 using Wallet.Helpers;
 using Wallet.Resx;

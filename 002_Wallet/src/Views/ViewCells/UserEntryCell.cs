@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using ZXing.Net.Mobile.Forms;
 using XLabs.Forms.Controls;
+using CheckBox = XLabs.Forms.Controls.CheckBox;
 using Wallet.Views.Custom;
 using Wallet.Helpers;
 using Wallet.Models.Network.Responses;
