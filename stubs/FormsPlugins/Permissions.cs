@@ -1,5 +1,7 @@
 // Stand-in for Plugin.Permissions: the phone stand-in grants every permission.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Plugin.Permissions.Abstractions;
 
@@ -28,6 +30,8 @@ namespace Plugin.Permissions.Abstractions
     {
         Task<PermissionStatus> CheckPermissionStatusAsync(Permission permission);
 
+        Task<Dictionary<Permission, PermissionStatus>> RequestPermissionsAsync(params Permission[] permissions);
+
         bool OpenAppSettings();
     }
 }
@@ -41,6 +45,9 @@ namespace Plugin.Permissions
         class GrantedPermissions : IPermissions
         {
             public Task<PermissionStatus> CheckPermissionStatusAsync(Permission permission) => Task.FromResult(PermissionStatus.Granted);
+
+            public Task<Dictionary<Permission, PermissionStatus>> RequestPermissionsAsync(params Permission[] permissions)
+                => Task.FromResult(permissions.Distinct().ToDictionary(permission => permission, permission => PermissionStatus.Granted));
 
             public bool OpenAppSettings()
             {

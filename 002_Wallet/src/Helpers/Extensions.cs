@@ -1,5 +1,6 @@
 using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
+using Position = Plugin.Geolocator.Abstractions.Position;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Plugin.Messaging;

@@ -11,6 +11,7 @@ using Wallet.Models;
 using Wallet.Models.Network.Base;
 using Wallet.Helpers;
 using Plugin.Geolocator.Abstractions;
+using Position = Plugin.Geolocator.Abstractions.Position;
 using Plugin.SimpleLogger;
 using Wallet.Common;
 

@@ -12,6 +12,7 @@ using Wallet.ViewModels;
 using Wallet.Views.Custom;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
+using Position = Xamarin.Forms.Maps.Position;
 
 namespace Wallet.Views
 {

@@ -16,6 +16,7 @@ using Wallet.Views.ViewCells;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
+using Position = Xamarin.Forms.Maps.Position;
 
 namespace Wallet.Views
 {

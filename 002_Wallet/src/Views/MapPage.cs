@@ -10,6 +10,7 @@ using Wallet.Views.Custom;
 using XLabs.Forms.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
+using Position = Xamarin.Forms.Maps.Position;
 using Wallet.Resx;
 using Plugin.SimpleLogger;
 using System.Collections.Generic;

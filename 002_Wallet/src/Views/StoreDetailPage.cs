@@ -10,6 +10,7 @@ using Wallet.Views.Custom;
 using Wallet.Views.ViewCells;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
+using Position = Xamarin.Forms.Maps.Position;
 using Wallet.Models;
 using Wallet.Views.ListViewAdapter;
 

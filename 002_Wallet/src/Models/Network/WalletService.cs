@@ -725,7 +725,7 @@ namespace Wallet.Models.Network
             return await proxy.Execute<IList<BrandInfo>>(nameof(GetBrands), body);
         }
 
-        public static async Task<IList<StoreItemModel>> GetSearchLocator(string searchValue, string brandCode, Position curPosition)
+        public static async Task<IList<StoreItemModel>> GetSearchLocator(string searchValue, string brandCode, Plugin.Geolocator.Abstractions.Position curPosition)
         {
             // A missing position is sent as -100 for both coordinates. That lies outside the valid
             // latitude range of -90 to 90.

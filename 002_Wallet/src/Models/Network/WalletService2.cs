@@ -582,7 +582,7 @@ namespace Wallet.Models.Network
 			return await proxy.Execute<IList<BrandInfo>>(nameof(GetBrands), new object[] { body });
 		}
 
-		public static async Task<IList<StoreItemModel>> GetSearchLocator(string searchValue, string brandCode, Position curPosition)
+		public static async Task<IList<StoreItemModel>> GetSearchLocator(string searchValue, string brandCode, Plugin.Geolocator.Abstractions.Position curPosition)
 		{
 			// -100 lies outside the valid latitude and longitude ranges, so it marks a missing
 			// position without being mistaken for a real one.
