@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using FFImageLoading.Forms;
 using PanCardView;
 using PanCardView.Controls;
+using Styles = PanCardView.Controls.Styles;
 using Wallet.ActionsHandler;
 using Wallet.Models;
 using Wallet.Models.Network;
