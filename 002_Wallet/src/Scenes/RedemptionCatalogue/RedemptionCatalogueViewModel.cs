@@ -11,7 +11,7 @@ using Wallet.Models.Network.Responses;
 using Wallet.Models.Network.Base;
 using Wallet.Utils;
 using Xamarin.Forms;
-using static App;
+using static Wallet.App;
 
 namespace Wallet.Scenes.RedemptionCatalogue
 {
