@@ -1,0 +1,239 @@
+// Stand-in for the phone's screen: starts Wallet.App, shows the current page as text, runs taps.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Wallet;
+using Wallet.Helpers;
+using Wallet.Models;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace FormsHost
+{
+    public static class Phone
+    {
+        public const double Width = 360, Height = 640;
+
+        public static MainLoop Loop { get; private set; }
+        public static App App { get; private set; }
+
+        static readonly List<Action<string>> actions = new List<Action<string>>();
+        static AlertArguments alert;
+        static Page shownPage;
+
+        /// <summary>
+        /// Sets up the platform on a new main loop: services, device, screen metrics.
+        /// </summary>
+        public static void Setup()
+        {
+            Loop = new MainLoop();
+            Device.PlatformServices = new PhonePlatformServices(Loop);
+            Device.Info = new PhoneDeviceInfo();
+            Device.SetIdiom(TargetIdiom.Phone);
+            DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
+            DependencyService.Register<IDevice, PhoneDevice>();
+
+            App.ScreenWidth = (int)Width;
+            App.ScreenHeight = Height;
+            App.ContentWidth = Width;
+            App.ContentHeight = Height - 24;
+            App.SafeAreaTop = 24;
+            App.SafeAreaBottom = 0;
+            App.ScaleFactor = 2;
+
+            MessagingCenter.Subscribe<Page, AlertArguments>(typeof(Phone), Page.AlertSignalName, (page, args) => alert = args);
+        }
+
+        /// <summary>
+        /// Creates the app with its base URL taken from WALLET_API_URL, then starts it.
+        /// </summary>
+        public static App Start()
+        {
+            App = new App();
+            App.ConfigModel.BASE_URL = Environment.GetEnvironmentVariable("WALLET_API_URL") ?? "http://127.0.0.1:5080";
+            App.SendStart();
+            Refresh();
+            return App;
+        }
+
+        /// <summary>
+        /// The page on screen: the top of the navigation stack, a flyout's detail (or its menu when
+        /// open), a tab's current page.
+        /// </summary>
+        public static Page CurrentPage
+        {
+            get
+            {
+                Page page = Application.Current?.MainPage;
+                while (true)
+                {
+                    if (page is NavigationPage nav)
+                        page = nav.CurrentPage;
+                    else if (page is FlyoutPage flyout)
+                        page = flyout.IsPresented ? flyout.Flyout : flyout.Detail;
+                    else if (page is TabbedPage tabs)
+                        page = tabs.CurrentPage;
+                    else
+                        return page;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Tells pages they appear or disappear, as a phone's renderer does when the screen changes;
+        /// true when the page on screen changed.
+        /// </summary>
+        public static bool Refresh()
+        {
+            var page = CurrentPage;
+            // A phone's renderer enables each page it puts on screen; alerts wait for that.
+            for (Element e = page; e != null; e = e.Parent)
+                if (e is Page shown)
+                    shown.IsPlatformEnabled = true;
+            if (page == shownPage)
+                return false;
+            var old = shownPage;
+            shownPage = page;
+            old?.SendDisappearing();
+            Application.Current?.MainPage?.SendAppearing();
+            page?.SendAppearing();
+            return true;
+        }
+
+        /// <summary>
+        /// The screen as text: the title, then each label, entry, button and list row numbered.
+        /// </summary>
+        public static string Show()
+        {
+            actions.Clear();
+            var text = new StringBuilder();
+            var page = CurrentPage;
+            if (page == null)
+                return "(no page)\n";
+            text.AppendLine("== " + (string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title) + " ==");
+            Walk(page, text);
+            if (alert != null)
+            {
+                var shown = alert;
+                text.AppendLine("!! " + shown.Title + ": " + shown.Message);
+                if (shown.Accept != null)
+                    Item(text, "[button] " + shown.Accept, _ => Answer(shown, true));
+                if (shown.Cancel != null)
+                    Item(text, "[button] " + shown.Cancel, _ => Answer(shown, false));
+            }
+            return text.ToString();
+        }
+
+        static void Answer(AlertArguments args, bool result)
+        {
+            alert = null;
+            args.SetResult(result);
+        }
+
+        static void Item(StringBuilder text, string line, Action<string> action)
+        {
+            actions.Add(action);
+            text.AppendLine(actions.Count + ". " + line);
+        }
+
+        static void Walk(Element element, StringBuilder text)
+        {
+            if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity == 0))
+                return;
+            var view = element as View;
+            var taps = view?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
+            if (taps != null && taps.Count > 0 && !(element is Button))
+            {
+                Item(text, "[tap] " + Texts(element), _ => taps.ForEach(t => t.SendTapped(view)));
+                return;
+            }
+
+            switch (element)
+            {
+                case Label label:
+                    var labelText = label.FormattedText?.ToString() ?? label.Text;
+                    if (!string.IsNullOrWhiteSpace(labelText))
+                        Item(text, labelText.Trim(), null);
+                    return;
+                case Button button:
+                    Item(text, "[button] " + button.Text, _ => button.SendClicked());
+                    return;
+                case Entry entry:
+                    Item(text, "[entry] " + entry.Placeholder + ": " + (entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text), value => entry.Text = value);
+                    return;
+                case Editor editor:
+                    Item(text, "[entry] " + editor.Placeholder + ": " + editor.Text, value => editor.Text = value);
+                    return;
+                case Switch toggle:
+                    Item(text, "[switch] " + (toggle.IsToggled ? "on" : "off"), _ => toggle.IsToggled = !toggle.IsToggled);
+                    return;
+                case Picker picker:
+                    Item(text, "[picker] " + picker.Title + ": " + picker.SelectedItem, value => picker.SelectedIndex = int.TryParse(value, out var i) ? i : picker.SelectedIndex);
+                    return;
+                case WebView web:
+                    Item(text, "[web] " + (web.Source as UrlWebViewSource)?.Url, null);
+                    return;
+                case ListView list:
+                    var cells = list.TemplatedItems;
+                    for (int i = 0; i < cells.Count; i++)
+                    {
+                        int index = i;
+                        var cell = cells[i];
+                        Item(text, "[row] " + Texts(cell), _ => list.NotifyRowTapped(index, cell));
+                    }
+                    return;
+            }
+
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                Walk(child, text);
+        }
+
+        static string Texts(Element element)
+        {
+            if (element is VisualElement visual && !visual.IsVisible)
+                return "";
+            var own = (element as Label)?.Text ?? (element as Button)?.Text ?? (element as TextCell)?.Text;
+            var parts = new List<string>();
+            if (!string.IsNullOrWhiteSpace(own))
+                parts.Add(own.Trim());
+            if (element is ViewCell cell && cell.View != null)
+                parts.Add(Texts(cell.View));
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                parts.Add(Texts(child));
+            return string.Join(" ", parts.Where(p => !string.IsNullOrWhiteSpace(p)));
+        }
+
+        /// <summary>
+        /// Runs one command: tap N, type N text, back, show, quit. Gives the reply to print.
+        /// </summary>
+        public static string Command(string line)
+        {
+            var words = (line ?? "").Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+                return "";
+            switch (words[0])
+            {
+                case "show":
+                    return Show();
+                case "quit":
+                    Loop.Stop();
+                    return "";
+                case "back":
+                    if (alert != null)
+                        Answer(alert, false);
+                    else if (!Application.Current.MainPage.SendBackButtonPressed())
+                        return "(nothing to go back to)\n";
+                    return "";
+                case "tap":
+                case "type":
+                    if (words.Length < 2 || !int.TryParse(words[1], out int n) || n < 1 || n > actions.Count || actions[n - 1] == null)
+                        return "(no such item)\n";
+                    actions[n - 1](words.Length > 2 ? words[2] : "");
+                    return "";
+                default:
+                    return "(commands: tap N, type N text, back, show, quit)\n";
+            }
+        }
+    }
+}
