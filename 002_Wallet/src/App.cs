@@ -46,7 +46,7 @@ namespace Wallet
         public static App Instance { get; private set; }
 
         // Screen metrics, set by the platform before the app is created.
-        public static double ScreenWidth { get; set; }
+        public static int ScreenWidth { get; set; }
         public static double ScreenHeight { get; set; }
         public static double SafeAreaTop { get; set; }
         public static double SafeAreaBottom { get; set; }
@@ -527,7 +527,21 @@ namespace Wallet
         {
             IsLoginSuccess = true;
             listSignUpPages.Clear();
-            Device.BeginInvokeOnMainThread(ShowMainPage);
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                await LoadMemberConfigAsync();
+                ShowMainPage();
+            });
+        }
+
+        /// <summary>
+        /// After a login: the member's config and menus replace the public ones.
+        /// </summary>
+        async Task LoadMemberConfigAsync()
+        {
+            await GetAppConfigAsync(CurrentTheme);
+            await LoadMenuItems();
+            LocalCache.GetInstance().CacheMobileConfigAfterLogin();
         }
 
         /// <summary>
@@ -541,6 +555,7 @@ namespace Wallet
             menuItemPrev = null;
             Device.BeginInvokeOnMainThread(async () =>
             {
+                await LoadMemberConfigAsync();
                 await MainPage.Navigation.PopToRootAsync();
                 MainContentPage.ReloadMenuPage();
                 if (previous != null)
