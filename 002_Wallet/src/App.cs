@@ -171,7 +171,6 @@ namespace Wallet
 
         void ShowStartupPage()
         {
-            MainContentPage = null;
             pendingStartupLoads = 2;
             MainPage = new NavigationPage(new StartupPage());
         }
