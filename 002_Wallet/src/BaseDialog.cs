@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Wallet.Views.Custom;
 using Wallet.Models;
 using Wallet.Helpers;
-using Wallet.ConnectedServices;
 
 namespace Wallet
 {

@@ -5,10 +5,8 @@ using Newtonsoft.Json;
 using Xamarin.Essentials;
 using XLabs;
 
-using Wallet.ConnectedServices;
 using Wallet.Models;
 using Wallet.Helpers;
-using Wallet.Services;
 
 namespace Wallet
 {

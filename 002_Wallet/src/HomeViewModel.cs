@@ -6,10 +6,8 @@ using Wallet.Models;
 using Wallet.Models.Network;
 using Wallet.Helpers;
 using Plugin.SimpleLogger;
-using Wallet.Helpers.Logger;
 using System.Diagnostics;
 using Wallet.ViewModels;
-using Wallet.ViewModels.ListItems;
 using System.Net.Http;
 using Xamarin.Forms;
 using Wallet.Models.Network.Base;
@@ -17,7 +15,6 @@ using Wallet.Models.Network.Responses;
 using Wallet.Models.Network.Requests;
 using FFImageLoading;
 using Refit;
-using Wallet.Models.Enums;
 using Wallet.Views.Custom;
 
 namespace Wallet

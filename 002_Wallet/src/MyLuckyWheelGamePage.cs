@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CocosSharp;
-using Wallet.Lib;
 using Xamarin.Forms;
 using AbsoluteLayout = Xamarin.Forms.AbsoluteLayout;
 

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Wallet.Lib;
 using Wallet.Models.Network;
 using Wallet.ViewModels;
-using Wallet.ViewModels.MyTransactionsDetail;
 
 namespace Wallet
 {

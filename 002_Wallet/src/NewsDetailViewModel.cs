@@ -1,7 +1,5 @@
 using Wallet.Models.Network;
-using Wallet.Resx;
 using Wallet.ViewModels;
-using Wallet.ViewModels.NewsDetail;
 using Xamarin.Forms;
 
 namespace Wallet

@@ -7,7 +7,6 @@ using Wallet.Models.Network;
 using Wallet.Models.Network.Responses;
 using Wallet.Views;
 using Wallet.Views.Custom;
-using Wallet.Constants;
 using Wallet.CustomWebView;
 
 namespace Wallet.ActionsHandler {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Wallet.Constants;
 using Xamarin.Forms;
 
 namespace Wallet.ActionsHandler {

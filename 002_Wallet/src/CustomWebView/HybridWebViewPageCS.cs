@@ -1,6 +1,5 @@
 using System;
 using Xamarin.Forms;
-using Wallet.Constants;
 using Wallet.Views.Custom;
 
 namespace Wallet.CustomWebView

@@ -14,7 +14,7 @@ using Wallet.Models;
 using Wallet.Models.Network.Requests;
 using Wallet.Views;
 using Wallet.Views.Custom;
-using Wallet.Views.Custom.HeaderLayout;
+using static Wallet.Views.Custom.HeaderLayout;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

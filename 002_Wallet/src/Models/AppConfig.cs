@@ -5,7 +5,6 @@ namespace Wallet.Models
     using System.Linq;
     using Newtonsoft.Json;
     using Wallet.Models.Network.Responses;
-    using Wallet.Resx;
     using Wallet.Scenes.MyAccount;
     using Xamarin.Forms;
 

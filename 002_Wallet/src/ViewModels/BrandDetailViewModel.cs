@@ -2,13 +2,10 @@ using System;
 using System.Threading.Tasks;
 using Wallet.Helpers;
 using Wallet.Models;
-using Wallet.Datasources;
 using Wallet.Models.Network;
 using Wallet.Models.Network.Base;
 using Wallet.Models.Network.Responses;
 using Wallet.Views;
-using Wallet.Controls;
-using Wallet.Common;
 
 namespace Wallet.ViewModels
 {

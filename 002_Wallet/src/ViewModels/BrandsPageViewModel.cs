@@ -1,15 +1,12 @@
 using System;
 
 using Wallet.Helpers;
-using Wallet.Datasources;
-using Wallet.Datasources.ListViewData;
 using Wallet.Models.Network;
 using Wallet.Models.Network.Responses;
 using Xamarin.Forms;
 using Wallet.Models;
 using System.Collections.Generic;
 using Xamarin.CustomControls;
-using Wallet.Common;
 using Wallet.Utils;
 using Wallet.Views;
 

@@ -9,14 +9,11 @@ using System.Linq;
 using Plugin.Geolocator.Abstractions;
 
 using Wallet.Utils;
-using Wallet.Datasources;
 using Wallet.Models;
 using Wallet.Models.Network;
 using Wallet.Models.Network.Requests;
 using Wallet.Models.Network.Responses;
 using Wallet.Views;
-using Wallet.Events;
-using Wallet.Controls;
 using Wallet.Helpers;
 
 
@@ -29,7 +26,6 @@ using XLabs.Forms.Services;
 using XLabs.Forms.Controls;
 
 
-using Wallet.Common;
 
 namespace Wallet.ViewModels
 {

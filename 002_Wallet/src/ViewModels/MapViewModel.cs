@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Wallet.Models;
 
 using Wallet.Views;
-using Wallet.Controls;
 using Wallet.Helpers;
 using Plugin.Geolocator.Abstractions;
 using Wallet.Utils;

@@ -4,11 +4,8 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;
 
-using Wallet.Controls;
-using Wallet.Datasources;
 using Wallet.Views;
 using Wallet.Utils;
-using Wallet.Common;
 using Wallet.Models;
 using Wallet.Helpers;
 using Wallet.Models.Network;

@@ -2,21 +2,16 @@ using Wallet.Views;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Wallet.Datasources;
 using Wallet.Models.Network;
 using Wallet.Models.Network.Requests;
 using Wallet.Models.Network.Responses;
 using Wallet.Helpers;
 using Xamarin.Forms;
 using Wallet.Views.Custom;
-using Wallet.Controls;
 using XLabs;
 using XLabs.Forms.Services;
 using Wallet.Models;
-using Wallet.Styles;
-using Wallet.Renderers;
 using Xamarin.Essentials;
-using Wallet.Common;
 
 namespace Wallet.ViewModels
 {

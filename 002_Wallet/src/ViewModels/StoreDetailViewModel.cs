@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using Wallet.Views;
-using Wallet.Controls;
 using System.Globalization;
 using Wallet.Utils;
 using Wallet.Models;
@@ -12,7 +11,6 @@ using Wallet.Models.Network.Base;
 using Wallet.Helpers;
 using Plugin.Geolocator.Abstractions;
 using Plugin.SimpleLogger;
-using Wallet.Common;
 
 namespace Wallet.ViewModels
 {

@@ -1,14 +1,11 @@
 using System;
 using Xamarin.Forms;
-using Wallet.Views.Activity;
 using Wallet.Views;
-using Wallet.Controls;
 using Wallet.Models;
 using Wallet.Models.Network;
 using Wallet.Helpers;
 using Wallet.Utils;
 using Wallet.Models.Network.Base;
-using Wallet.Common;
 using Plugin.Geolocator.Abstractions;
 
 namespace Wallet.ViewModels

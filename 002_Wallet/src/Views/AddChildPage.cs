@@ -6,20 +6,15 @@ using Wallet.Models.Network.Responses;
 using Wallet.Models;
 using Xamarin.CustomControls.ProgressBarView;
 using Wallet.ViewModels;
-using Wallet.Controls;
 using FFImageLoading.Forms;
 using CarouselView.FormsPlugin.Abstractions;
 using Wallet.Models.Network;
 using Wallet.Helpers;
 using Wallet.Views.CustomLayout;
-using Wallet.ViewModels.ChangePassword;
 using Wallet.Utils;
 using Wallet.Models.Network.Requests;
-using Wallet.Views.CustomerManagement;
-using Wallet.Models.Network.Responses.TransactionDetail;
 using Plugin.CrossPlatformTintedImage.Abstractions;
 using Xamarin.Forms.Maps;
-using Wallet.Models.Network.Responses.MerchantDetail;
 using Wallet.Views.ViewCells;
 
 namespace Wallet.Views

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Plugin.CrossPlatformTintedImage.Abstractions;
 using Wallet.Helpers;
 using Wallet.Models;
-using Wallet.Models.Repositories;
 using Wallet.ViewModels;
 using Wallet.Views.Custom;
 using Xamarin.Essentials;

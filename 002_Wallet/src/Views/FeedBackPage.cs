@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Wallet.Helpers;
 using Wallet.Models;
 using Wallet.Models.Network.Requests;
-using Wallet.Resx;
 using Wallet.Utils;
 using Wallet.ViewModels;
 using Wallet.Views.Custom;

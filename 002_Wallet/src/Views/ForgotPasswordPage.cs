@@ -11,7 +11,6 @@ using System.Linq;
 using FFImageLoading.Forms;
 using Wallet.Scenes.Login;
 using Wallet.Helpers;
-using Wallet.Views.GestureRecognizers;
 using Wallet.Views.ViewCells;
 
 #endregion

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Linq;
 using CocosSharp.Forms;
-using Wallet.Controls;
 using Wallet.Helpers;
 using Wallet.Models;
 using Wallet.Models.Network.Responses;
@@ -11,7 +10,6 @@ using Wallet.Views.Custom;
 using XLabs.Forms.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
-using Wallet.Resx;
 using Plugin.SimpleLogger;
 using System.Collections.Generic;
 

@@ -1,13 +1,11 @@
 using Wallet.Helpers;
 using Wallet.Models.Network.Responses;
-using Wallet.Resx;
 using Wallet.ViewModels;
 using Wallet.Views.Custom;
 using CarouselView.FormsPlugin.Abstractions;
 using FFImageLoading.Forms;
 using XLabs.Forms.Controls;
 using Xamarin.Forms;
-using Wallet.Controls.CarouselView;
 
 namespace Wallet.Views
 {

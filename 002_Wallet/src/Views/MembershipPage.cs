@@ -1,6 +1,5 @@
 using Wallet.Helpers;
 using Wallet.Models.Network.Responses;
-using Wallet.Resx;
 using Wallet.ViewModels;
 using Wallet.Views.Custom;
 using XLabs.Forms.Controls;

@@ -1,5 +1,4 @@
 using Wallet.Helpers;
-using Wallet.Resx;
 using Wallet.Models;
 using Wallet.Models.Network.Responses;
 using Wallet.Utils;

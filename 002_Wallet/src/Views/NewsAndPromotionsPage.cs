@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using CarouselView.FormsPlugin.Abstractions;
 using FFImageLoading.Forms;
-using Wallet.Entities;
 using Wallet.Helpers;
 using Wallet.Utils;
 using Wallet.ViewModels;

@@ -9,7 +9,6 @@ using Wallet.Models.Network;
 using Wallet.Models.Network.Responses;
 using Wallet.Utils;
 using Wallet.Helpers;
-using Wallet.Presenters.Processor;
 
 
 

@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 using ZXing.Net.Mobile.Forms;
 using Wallet.Helpers;
-using Wallet.Services.Network;
 using Wallet.ViewModels;
 using Wallet.Views.Custom;
 using Wallet.Models.Network.Responses;

@@ -4,9 +4,7 @@ using System.Threading.Tasks;
 
 using Xamarin.Forms;
 
-using Wallet.Services.Network;
 using Wallet.ViewModels;
-using Wallet.ViewModels.Base;
 using Wallet.Views.Base;
 using Wallet.Views.Custom;
 using Wallet.Views.ViewCells;

@@ -10,7 +10,6 @@ using Wallet.ViewModels;
 using Wallet.Views.Custom;
 using Wallet.Views.CustomControl;
 using Wallet.Views.CustomLayout;
-using Wallet.Views.CustomPopup;
 using Wallet.Views.Customize;
 using Wallet.Views.ViewCells;
 using XLabs.Forms.Controls;

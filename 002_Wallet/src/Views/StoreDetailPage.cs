@@ -11,7 +11,6 @@ using Wallet.Views.ViewCells;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Wallet.Models;
-using Wallet.Views.ListViewAdapter;
 
 namespace Wallet.Views
 {

@@ -6,7 +6,6 @@ namespace Wallet.Views
     using System.Threading.Tasks;
     using Xamarin.Forms;
     using XLabs.Forms.Controls;
-    using Wallet.Behaviors;
     using Wallet.Models.Network;
     using Wallet.Utils;
     using Wallet.Views.Custom;

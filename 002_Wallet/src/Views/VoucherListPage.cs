@@ -5,7 +5,6 @@ using Wallet.Models;
 using Wallet.Views.ViewCells;
 using Wallet.Views.Custom;
 using System.Linq;
-using Wallet.Resources;
 using Wallet.Utils;
 using Wallet.Helpers;
 using Wallet.Models.Network;

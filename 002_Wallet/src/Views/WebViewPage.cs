@@ -14,10 +14,8 @@ using Wallet.Utils;
 using Refractored.XamForms.PullToRefresh;
 using Wallet.Models;
 using Wallet.ViewModels;
-using Wallet.Managers;
 using static Wallet.Models.MenuItem;
 using System.Linq;
-using Wallet.Resources.Localization;
 using Newtonsoft.Json;
 
 namespace Wallet.Views

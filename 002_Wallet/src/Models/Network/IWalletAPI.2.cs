@@ -6,13 +6,9 @@ using System.Collections;
 using Xamarin.Forms;
 using Wallet.Models;
 using Wallet.Scenes.MyBenifits;
-using Wallet.Scenes.MyPurchases;
-using Wallet.Scenes.SkuItemInfo;
 using Wallet.Models.Network.Responses;
 using Wallet.Models.Network.Requests;
-using Wallet.Scenes.ScanForSize;
 using Wallet.Models.Settings;
-using Wallet.Entities;
 #endregion
 
 namespace Wallet.Models.Network

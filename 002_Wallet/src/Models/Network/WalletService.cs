@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using Plugin.Geolocator.Abstractions;
 using Refit;
 using Wallet.Helpers;
-using Wallet.Helpers.Logger;
 using Wallet.Models.Network.Base;
 using Wallet.Models.Network.Requests;
 using Wallet.Models.Network.Responses;

@@ -13,7 +13,6 @@ using Wallet.Models.Network.Responses;
 using Wallet.Utils;
 using Wallet.Views;
 using Wallet.Views.Custom;
-using Wallet.Views.Main.Home;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

@@ -10,7 +10,6 @@ using Wallet.Models.Network;
 using Wallet.Models.Network.Base;
 using Wallet.Models.Network.Requests;
 using Wallet.Models.Network.Responses;
-using Wallet.Resx;
 using Wallet.Scenes.Login;
 using Wallet.Utils;
 using Wallet.ViewModels;

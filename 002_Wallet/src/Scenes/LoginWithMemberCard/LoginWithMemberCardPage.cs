@@ -3,12 +3,9 @@ using System;
 using System.Threading.Tasks;
 using Wallet.Helpers;
 using Wallet.Helpers.Analytics;
-using Wallet.Helpers.FollowMyVote;
 using Wallet.Models;
 using Wallet.Scenes.Login;
-using Wallet.Scenes.Option;
 using Wallet.Utils;
-using Wallet.ViewModels.FollowMyVote;
 using Wallet.Views.Custom;
 using Xamarin.Forms;
 

@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 using System.Collections.Generic;
 using Wallet.Views.Custom;
-using Wallet.Views.Controls;
 using Wallet.Utils;
 using Newtonsoft.Json;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Wallet.Models;
 using Wallet.Models.Settings;
-using Wallet.Scenes.LeftMenu;
 using Wallet.Scenes.MyBenifits;
 using Wallet.ViewModels;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using FFImageLoading.Forms;
-using Wallet.Entities;
 using Wallet.Helpers;
 using Wallet.Models.Network.Base;
 using Wallet.Models.Network.Requests;

@@ -11,7 +11,6 @@ using Xamarin.Forms;
 using Wallet.Views.Custom;
 using Wallet.Helpers;
 using Wallet.Utils;
-using Wallet.Views.Resources;
 using Refractored.XamForms.PullToRefresh;
 using Wallet.Models;
 using Wallet.Models.Network;

@@ -10,7 +10,6 @@ using Wallet.Scenes.MyProfile;
 using Wallet.Scenes.MyTransactions;
 using Wallet.Scenes.StoredValueAccountDetail;
 using Wallet.ViewModels;
-using Wallet.ViewModels.Base;
 using Wallet.Views;
 using Xamarin.Forms;
 using MenuItem = Wallet.Models.MenuItem;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Wallet.Cells;
 using Wallet.Helpers;
 using Wallet.Models;
 using Wallet.Models.Network;

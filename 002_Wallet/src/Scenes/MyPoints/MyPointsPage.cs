@@ -6,7 +6,6 @@ using System.Windows.Input;
 using Wallet.Helpers;
 using Wallet.Models;
 using Wallet.Models.Network;
-using Wallet.Scenes.AccountVoucher;
 using Wallet.Scenes.MyAccount;
 using Wallet.Utils;
 using Wallet.Views;

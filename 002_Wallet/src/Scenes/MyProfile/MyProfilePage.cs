@@ -4,8 +4,6 @@ using Wallet.Views.Customize;
 using Wallet.ViewModels;
 using Wallet.Utils;
 using Wallet.Helpers;
-using Wallet.Scenes.Home;
-using Wallet.Scenes.Location;
 
 
 namespace Wallet.Scenes.MyProfile

@@ -1,19 +1,9 @@
 using System.Resources;
 
-using Wallet.DataAccess;
-using Wallet.DataAccess.Servers.Wallet;
-using Wallet.DataAccess.Api.Wallet;
 using Wallet.Models;
-using Wallet.Resources;
-using Wallet.Session;
 using Wallet.Utils;
-using Wallet.Controllers;
-using Wallet.Cells;
-using Wallet.Scenes.Placeholders;
-using Wallet.Utils.Helpers;
 using Wallet.ViewModels;
 
-using Wallet.Services;
 
 namespace Wallet.Scenes.MyTransactions
 {

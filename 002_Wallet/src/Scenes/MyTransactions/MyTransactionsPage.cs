@@ -1,5 +1,3 @@
-using Wallet.Cells;
-using Wallet.Libraries;
 using Wallet.Scenes.MyAccount;
 using Wallet.Utils;
 using Wallet.Views;

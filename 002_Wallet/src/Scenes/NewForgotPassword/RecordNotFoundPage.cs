@@ -8,9 +8,6 @@ using Wallet.Models;
 using Wallet.Views;
 using Wallet.ViewModels;
 using Wallet.Utils;
-using Wallet.ServiceRefits;
-using Wallet.Scenes.Settings;
-using Wallet.Views.Converter;
 using Wallet.Scenes.Login;
 
 namespace Wallet.Scenes.NewForgotPassword

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using TraceLogObject;
 using Wallet.Helpers;
 using Wallet.Models;
-using Wallet.Models.Network.Json;
 using Wallet.Models.Network.Requests;
 using Wallet.Scenes.Login;
 using Wallet.Utils;

@@ -12,7 +12,6 @@ using Wallet.Models.Network.Responses;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Refit;
-using Wallet.Models.Network.Shared;
 using ZXing.QrCode;
 
 namespace Wallet.Scenes.NewSignUp

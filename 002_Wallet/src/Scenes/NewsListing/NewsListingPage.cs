@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
-using Wallet.GoogleAnalytics;
 using Wallet.Helpers;
 using Wallet.Models.Network;
 using Wallet.Models.Network.Responses;

@@ -4,8 +4,6 @@ using System.Linq;
 using Wallet.Helpers;
 using Wallet.Models;
 using Wallet.Models.Network;
-using Wallet.Presenters;
-using Wallet.Scenes.Home;
 using Wallet.Utils;
 using Wallet.ViewModels;
 using Wallet.Views;

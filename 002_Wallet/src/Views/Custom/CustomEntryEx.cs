@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Wallet.Behaviors;
 using Wallet.Helpers;
 using Wallet.Models;
 using Xamarin.Forms;

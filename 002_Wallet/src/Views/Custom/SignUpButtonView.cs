@@ -1,5 +1,4 @@
 using System;
-using Wallet.Views.CustomStyle;
 using Xamarin.Forms;
 
 namespace Wallet.Views.Custom

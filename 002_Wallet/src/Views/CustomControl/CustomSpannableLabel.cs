@@ -1,4 +1,3 @@
-using Wallet.Helpers.Constants;
 using Wallet.Models;
 using Wallet.Views.Custom;
 using Xamarin.Essentials;

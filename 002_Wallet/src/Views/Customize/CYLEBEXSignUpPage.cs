@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.Contracts;
 using System.Linq;
-using Wallet.Converters;
-using Wallet.Entities;
 using Wallet.Helpers;
 using Wallet.Models;
 using Wallet.Models.Network.Requests;
@@ -13,7 +11,6 @@ using Wallet.ViewModels.Customize;
 using Wallet.Views.Custom;
 using Wallet.Views.CustomControl;
 using Wallet.Views.CustomLayout;
-using Wallet.Views.Renderer;
 using Wallet.Views.ViewCells;
 using Xamarin.Forms;
 

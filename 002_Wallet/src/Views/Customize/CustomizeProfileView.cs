@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Wallet.Abstraction;
-using Wallet.Controls;
 using Wallet.Helpers;
 using Wallet.Models.Network.Base;
 using Wallet.Models.Network.Requests;
@@ -11,7 +9,6 @@ using Wallet.Views.Base;
 using Wallet.Views.Custom;
 using Wallet.Views.CustomControl;
 using Wallet.Views.CustomLayout;
-using Wallet.Views.Settings;
 using Wallet.Views.ViewCells;
 using Xamarin.Forms;
 using XLabs.Forms.Controls;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Wallet.Scenes.Teldalor;
 using Xamarin.Forms;
 using XLabs.Forms.Controls;
 using XLabs.Forms.Validation;
@@ -10,8 +9,6 @@ using Wallet.Helpers;
 using Wallet.Views.ViewCells;
 using Wallet.Views.Custom;
 using Wallet.Scenes.Login;
-using Wallet.Scenes.Signup;
-using Wallet.Scenes.Dashboard;
 using ZXing;
 using Wallet.Views.CustomLayout;
 using Wallet.Scenes;

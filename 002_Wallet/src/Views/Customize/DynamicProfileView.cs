@@ -16,8 +16,6 @@ using Wallet.ViewModels.Customize;
 using Wallet.Views.Base;
 using Wallet.Views.Custom;
 using Wallet.Views.CustomControl;
-using Wallet.Views.CustomCell;
-using Wallet.Views.CustomItemView;
 using Wallet.Views.CustomLayout;
 using Wallet.Views.ViewCells;
 

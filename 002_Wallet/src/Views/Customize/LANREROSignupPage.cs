@@ -1,12 +1,9 @@
 using System;
 using CocosSharp;
-using Wallet.Enums;
 using Wallet.Helpers;
 using Wallet.Models;
-using Wallet.Models.Exception;
 using Wallet.Models.Network.Requests;
 using Wallet.Models.Network.Responses;
-using Wallet.Services;
 using Wallet.Views.Custom;
 using Wallet.Views.CustomControl;
 using Wallet.Views.CustomLayout;

@@ -4,7 +4,6 @@ using Wallet.Models;
 using Wallet.Models.Network.Responses;
 using Wallet.Utils;
 using Wallet.ViewModels;
-using Wallet.Views.Cells;
 using Wallet.Views.Custom;
 using Wallet.Views.ViewCells;
 using Xamarin.Forms;

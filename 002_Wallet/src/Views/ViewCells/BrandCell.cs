@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Wallet.Views.Custom;
 using Wallet.Helpers;
 using Wallet.Models;
-using Wallet.Common;
 using Plugin.CrossPlatformTintedImage.Abstractions;
 using FFImageLoading.Forms;
 

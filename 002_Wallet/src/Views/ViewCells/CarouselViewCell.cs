@@ -4,7 +4,6 @@ using FFImageLoading;
 using FFImageLoading.Transformations;
 using Wallet.Utils;
 using Wallet.Views.Custom;
-using Wallet.Views.Helpers;
 using Xamarin.Forms;
 
 namespace Wallet.Views.ViewCells

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Wallet.Entities;
 using Wallet.Models;
 using Wallet.ViewModels;
 using Wallet.Helpers;

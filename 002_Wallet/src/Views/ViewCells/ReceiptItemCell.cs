@@ -1,13 +1,9 @@
 using System;
 using Wallet.Helpers;
 using Wallet.Models.Network.Responses;
-using Wallet.Utility;
 using Wallet.Views.Custom;
-using Wallet.Views.CustomControls;
 using Wallet.Views.CustomControl;
 using Xamarin.Forms;
-using Wallet.Common;
-using Wallet.Services;
 
 namespace Wallet.Views.ViewCells
 {

@@ -6,7 +6,6 @@ using Wallet.Utils;
 using Wallet.Models.Network.Requests;
 using System.Linq;
 using System;
-using Wallet.Renderers;
 using Wallet.Models.Network;
 using Wallet.Models.Network.Responses;
 using CocosSharp;

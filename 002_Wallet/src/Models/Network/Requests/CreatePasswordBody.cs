@@ -1,6 +1,5 @@
 using Wallet.Utils;
 using Newtonsoft.Json;
-using Wallet.Helpers.SecurityManager;
 
 namespace Wallet.Models.Network.Requests
 {

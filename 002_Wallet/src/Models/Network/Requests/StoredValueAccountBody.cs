@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Wallet.Helpers.SecurityManager;
 
 namespace Wallet.Models.Network.Requests
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Newtonsoft.Json;
-using Wallet.Helpers.SecurityManager;
 
 namespace Wallet.Models.Network.Requests
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Wallet.Constants;
 using Newtonsoft.Json;
 
 namespace Wallet.Models.Network.Requests
