@@ -163,11 +163,6 @@ namespace Wallet
         }
     }
 
-    public interface ISearchAction
-    {
-        void OnSearchCompleted(string sarchText);
-    }
-
     /// <summary>
     /// Dialog with a title and one text entry. A non-empty entry is passed to ISearchAction when OK
     /// is pressed.

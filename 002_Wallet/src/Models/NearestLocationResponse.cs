@@ -12,18 +12,18 @@ namespace Wallet.Models
         /// Parses Text as "latitude,longitude", so "3.15, 101.7" gives (3.15, 101.7). Null text or
         /// text without a comma gives (0, 0), and any parts after the second are ignored.
         /// </summary>
-        public Position GetPosition()
+        public Plugin.Geolocator.Abstractions.Position GetPosition()
         {
             var parts = this.Text?.Split(',');
 
             if (parts == null || parts.Length < 2)
             {
-                return new Position(0, 0);
+                return new Plugin.Geolocator.Abstractions.Position(0, 0);
             }
 
             var lat = double.Parse(parts[0].Trim());
             var lon = double.Parse(parts[1].Trim());
-            return new Position(lat, lon);
+            return new Plugin.Geolocator.Abstractions.Position(lat, lon);
         }
     }
 

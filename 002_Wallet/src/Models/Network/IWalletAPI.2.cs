@@ -9,6 +9,7 @@ using Wallet.Scenes.MyBenifits;
 using Wallet.Models.Network.Responses;
 using Wallet.Models.Network.Requests;
 using Wallet.Models.Settings;
+using Wallet.Models.JsonModels;
 #endregion
 
 namespace Wallet.Models.Network
@@ -121,7 +122,7 @@ namespace Wallet.Models.Network
         [Post("/getStoreLocatorDetails")]
         Task<GetStoreDetailResponse> GetStoreDetail([Body]GetStoreDetailBody body);
 
-		[Post("/searchStoreLocator ")]
+		[Post("/searchStoreLocator")]
 		Task<IList<StoreItemModel>> GetSearchStoreLocator([Body]SearchLocatorBody body);
 
 		[Post("/scanForSurprises")]

@@ -258,7 +258,7 @@ namespace Wallet.Models.Network
             var iWalletAPI = RestService.For<IWalletAPI>(new HttpClient(handler)
             {
                 BaseAddress = new Uri(baseUrl), Timeout = new TimeSpan(0, 0, App.Instance.ConfigModel.RequestTimeOut)
-            }, new RefitSettings() { JsonSerializerSettings = new JsonSerializerSettings() { DateFormatString = "yyyy-MM-ddThh:mm:ssZ" } });
+            }, new RefitSettings() { ContentSerializer = new NewtonsoftJsonContentSerializer(new JsonSerializerSettings() { DateFormatString = "yyyy-MM-ddThh:mm:ssZ" }) });
 
             // Second client, used only for exception uploads in SendExceptionLog.
             var exceptionHandler = new ExceptionLoggingHandler(new HttpClientHandler()) { SvcAuth = svcAuth, SecretKey = secretKey };
@@ -266,7 +266,7 @@ namespace Wallet.Models.Network
             var iExceptionAPI = RestService.For<IWalletAPI>(new HttpClient(exceptionHandler)
             {
                 BaseAddress = new Uri(baseUrl), Timeout = new TimeSpan(0, 0, App.Instance.ConfigModel.RequestTimeOut)
-            }, new RefitSettings() { JsonSerializerSettings = new JsonSerializerSettings() { DateFormatString = "yyyy-MM-ddThh:mm:ssZ" } });
+            }, new RefitSettings() { ContentSerializer = new NewtonsoftJsonContentSerializer(new JsonSerializerSettings() { DateFormatString = "yyyy-MM-ddThh:mm:ssZ" }) });
 
             proxy = new ExceptionProxy();
             
@@ -724,7 +724,7 @@ namespace Wallet.Models.Network
             return await proxy.Execute<IList<BrandInfo>>(nameof(GetBrands), body);
         }
 
-        public static async Task<IList<StoreItemModel>> GetSearchLocator(string searchValue, string brandCode, Position curPosition)
+        public static async Task<IList<StoreItemModel>> GetSearchLocator(string searchValue, string brandCode, Plugin.Geolocator.Abstractions.Position curPosition)
         {
             // A missing position is sent as -100 for both coordinates. That lies outside the valid
             // latitude range of -90 to 90.

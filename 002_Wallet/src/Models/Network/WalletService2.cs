@@ -251,10 +251,10 @@ namespace Wallet.Models.Network
 			// This format writes whole seconds with a literal T and Z and no fractional part.
 			var api = RestService.For<IWalletAPI>(client, new RefitSettings()
 			{
-				JsonSerializerSettings = new JsonSerializerSettings()
+				ContentSerializer = new NewtonsoftJsonContentSerializer(new JsonSerializerSettings()
 				{
 					DateFormatString = "yyyy-MM-ddTHH:mm:ssZ"
-				}
+				})
 			});
 
 
@@ -270,10 +270,10 @@ namespace Wallet.Models.Network
 				Timeout = new TimeSpan(0, 0, App.Instance.ConfigModel.RequestTimeOut)
 			}, new RefitSettings()
 			{
-				JsonSerializerSettings = new JsonSerializerSettings()
+				ContentSerializer = new NewtonsoftJsonContentSerializer(new JsonSerializerSettings()
 				{
 					DateFormatString = "yyyy-MM-ddTHH:mm:ssZ"
-				}
+				})
 			});
 
 			proxy = new ExceptionProxy();
@@ -582,7 +582,7 @@ namespace Wallet.Models.Network
 			return await proxy.Execute<IList<BrandInfo>>(nameof(GetBrands), new object[] { body });
 		}
 
-		public static async Task<IList<StoreItemModel>> GetSearchLocator(string searchValue, string brandCode, Position curPosition)
+		public static async Task<IList<StoreItemModel>> GetSearchLocator(string searchValue, string brandCode, Plugin.Geolocator.Abstractions.Position curPosition)
 		{
 			// -100 lies outside the valid latitude and longitude ranges, so it marks a missing
 			// position without being mistaken for a real one.

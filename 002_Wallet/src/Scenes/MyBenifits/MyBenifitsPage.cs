@@ -19,11 +19,6 @@ using Wallet.Views;
 
 namespace Wallet.Scenes.MyBenifits
 {
-	public interface IBenifitView : IBaseView
-	{
-		void DisplayBenefitInfo(IList<BenifitModel> benefitItems);
-	}
-
 	/// <summary>
 	/// Row of image, name, description, date and address. The height is fixed and shared with the
 	/// list's RowHeight.

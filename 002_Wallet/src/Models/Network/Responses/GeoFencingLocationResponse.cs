@@ -77,7 +77,7 @@ namespace Wallet.Models.Network.Responses
         /// <summary>
         /// Inclusive at the boundary: 0.50 km against a maxDistance of 0.5 counts as inside.
         /// </summary>
-        public bool IsWithInLocation(Position curPos, Double maxDistance)
+        public bool IsWithInLocation(Plugin.Geolocator.Abstractions.Position curPos, Double maxDistance)
         {
             // The distance is already rounded, so 0.504 km becomes 0.50 before the comparison.
             double currentDistance = this.CalculateDistance(curPos);
@@ -91,7 +91,7 @@ namespace Wallet.Models.Network.Responses
         /// <summary>
         /// Returns kilometres rounded to two places, for example 1.23456 becomes 1.23.
         /// </summary>
-        public Double CalculateDistance(Position curPos)
+        public Double CalculateDistance(Plugin.Geolocator.Abstractions.Position curPos)
         {
             double longtitude = GetLongtitude();
             double langitude = GetLangitude();
