@@ -51,6 +51,8 @@ namespace Wallet
         public string Message { get; set; }
         [Newtonsoft.Json.JsonProperty("errorCode")]
         public int ErrorCode { get; set; }
+
+        public enum ErrorCodeEnum { Ok, Generic }
     }
 
     /// <summary>

@@ -28,6 +28,11 @@ namespace Wallet.ActionsHandler
         /// <summary>
         /// Show Message Info Page
         /// </summary>
-        MessageInfo
+        MessageInfo,
+
+        /// <summary>
+        /// No action
+        /// </summary>
+        None
     }
 }

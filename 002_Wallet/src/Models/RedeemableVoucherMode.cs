@@ -6,6 +6,7 @@ namespace Wallet.Models
     public enum RedeemableVoucherMode
     {
         THE_SAME_LIST_VOUCHER_MODE = 0,
-        FULL_WIDTH_GARVOLIA = 1
+        FULL_WIDTH_GARVOLIA = 1,
+        SQUARE_LIKE_FEATURE = 2
     }
 }

@@ -7,6 +7,7 @@ using Xamarin.Forms;
 using static Wallet.Models.MenuItem;
 using Wallet.ViewModels;
 using Wallet.Utils;
+using MenuItem = Wallet.Models.MenuItem;
 
 namespace Wallet.Views
 {

@@ -12,6 +12,7 @@ using Wallet.Views.Custom;
 using Wallet.Views.CustomControl;
 using Wallet.Models.Network.Base;
 using Wallet.Utils;
+using MenuItem = Wallet.Models.MenuItem;
 
 namespace Wallet.Views
 {

@@ -9,6 +9,7 @@ using Wallet.Views;
 using Wallet.ViewModels;
 using Wallet.Utils;
 using Wallet.Scenes.Login;
+using MenuItem = Wallet.Models.MenuItem;
 
 namespace Wallet.Scenes.NewForgotPassword
 {

@@ -773,7 +773,7 @@ namespace Wallet.Views.Custom
                 case VerticalAlignment.Top:
                     yPos = nameLayoutSetting.pos_Y / 100;
                     break;
-                case VerticalAlignment.Middle:
+                case VerticalAlignment.Center:
                     break;
                 case VerticalAlignment.Bottom:
                     // Bottom measures pos_Y up from the lower edge, so the proportional y is its

@@ -4,6 +4,7 @@ using FFImageLoading.Forms;
 using Wallet.Models;
 using Wallet.Helpers;
 using Xamarin.Forms;
+using MenuItem = Wallet.Models.MenuItem;
 
 namespace Wallet.Views.Custom
 {

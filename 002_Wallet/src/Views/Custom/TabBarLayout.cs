@@ -8,6 +8,7 @@ using Wallet.Models;
 using Wallet.Utils;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using MenuItem = Wallet.Models.MenuItem;
 
 namespace Wallet.Views.Custom
 {
