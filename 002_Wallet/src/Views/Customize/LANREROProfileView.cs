@@ -686,5 +686,14 @@ namespace Wallet.Views.Customize
         {
             return true;
         }
+
+        public IList<SubmitFeedbackField> CreateSendFeedbackBody()
+        {
+            return null;
+        }
+
+        public void RequestDeleteAccountFinished()
+        {
+        }
     }
 }

@@ -1,0 +1,8 @@
+using Wallet.ViewModels;
+
+namespace Wallet
+{
+    public interface IMyTransactionsDetailView : IHeaderBasePageView
+    {
+    }
+}

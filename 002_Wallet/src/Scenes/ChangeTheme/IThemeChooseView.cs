@@ -1,0 +1,8 @@
+using Wallet.ViewModels;
+
+namespace Wallet.Scenes.ChangeTheme
+{
+    public interface IThemeChooseView : IHeaderBasePageView
+    {
+    }
+}

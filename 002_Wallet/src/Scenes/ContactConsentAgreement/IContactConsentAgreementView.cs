@@ -1,0 +1,8 @@
+using Wallet.ViewModels;
+
+namespace Wallet.Scenes.ContactConsentAgreement
+{
+    public interface IContactConsentAgreementView : IHeaderBasePageView
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Wallet.ViewModels;
+
+namespace Wallet.Scenes.GeoFencingPage
+{
+    public interface IGeoFencingView : IHeaderBasePageView
+    {
+    }
+}

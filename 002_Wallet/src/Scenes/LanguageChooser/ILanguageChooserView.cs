@@ -1,0 +1,8 @@
+using Wallet.ViewModels;
+
+namespace Wallet.Scenes.LanguageChooser
+{
+    public interface ILanguageChooserView : IHeaderBasePageView
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Wallet.ViewModels;
+
+namespace Wallet.Scenes.LoginWithMemberCard
+{
+    public interface ILoginWithMemberCardView : IHeaderBasePageView
+    {
+    }
+}

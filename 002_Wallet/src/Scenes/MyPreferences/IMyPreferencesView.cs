@@ -1,0 +1,8 @@
+using Wallet.ViewModels;
+
+namespace Wallet.Scenes.MyPreferences
+{
+    public interface IMyPreferencesView : IHeaderBasePageView
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Wallet.ViewModels;
+
+namespace Wallet.Scenes.MyProfile
+{
+    public interface IMyProfileView : IHeaderBasePageView
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Wallet.ViewModels;
+
+namespace Wallet.Scenes.MyTransactions
+{
+    public interface IMyTransactionsView : IHeaderBasePageView
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Wallet.ViewModels;
+
+namespace Wallet.Scenes.StoredValueAccountDetail
+{
+    public interface IStoredValueAccountDetailView : IHeaderBasePageView
+    {
+    }
+}

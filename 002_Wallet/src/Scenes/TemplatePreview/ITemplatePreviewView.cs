@@ -1,0 +1,8 @@
+using Wallet.ViewModels;
+
+namespace Wallet.Scenes.TemplatePreview
+{
+    public interface ITemplatePreviewView : IHeaderBasePageView
+    {
+    }
+}

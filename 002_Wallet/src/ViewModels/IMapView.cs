@@ -1,0 +1,6 @@
+namespace Wallet.ViewModels
+{
+    public interface IMapView : IHeaderBasePageView
+    {
+    }
+}

@@ -1,0 +1,68 @@
+using System;
+using Xamarin.Forms;
+
+namespace Wallet.Views.Base
+{
+    /// <summary>
+    /// A profile form shown inside a page. The page calls Appearing and Disappearing as it shows
+    /// and hides; the screen calls (IHeaderBasePageView) go to HeaderPage and do nothing when it is
+    /// null.
+    /// </summary>
+    public abstract class BaseProfileView : ContentView
+    {
+        protected BaseProfileView(MyAccountPage page)
+        {
+            HeaderPage = page;
+        }
+
+        public MyAccountPage HeaderPage { get; private set; }
+
+        public virtual void Appearing()
+        {
+        }
+
+        public virtual void Disappearing()
+        {
+        }
+
+        public virtual void DisplayLoadError(Error err)
+        {
+            HeaderPage?.DisplayLoadError(err);
+        }
+
+        public virtual void ShowLoadingScreen(bool show, string message = null)
+        {
+            HeaderPage?.ShowLoadingScreen(show, message);
+        }
+
+        public virtual void ShowWebView(string url, string title = null)
+        {
+            HeaderPage?.ShowWebView(url, title);
+        }
+
+        public virtual void SetBorder(View view)
+        {
+            HeaderPage?.SetBorder(view);
+        }
+
+        public virtual void ShowPopupMessage(string msg, Action callbackOK = null, Action callbackCancel = null, string okString = "", string cancelString = "", string title = null)
+        {
+            HeaderPage?.ShowPopupMessage(msg, callbackOK, callbackCancel, okString, cancelString, title);
+        }
+
+        public virtual void ShowPopupMessage(string msg, Action callbackOK, Action callbackCancel)
+        {
+            HeaderPage?.ShowPopupMessage(msg, callbackOK, callbackCancel);
+        }
+
+        public virtual void UpdateTabBarLayout()
+        {
+            HeaderPage?.UpdateTabBarLayout();
+        }
+
+        public virtual void UpdateUI_NumberUnreadMsg()
+        {
+            HeaderPage?.UpdateUI_NumberUnreadMsg();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Wallet.ViewModels;
+
+namespace Wallet.Views
+{
+    public interface IWebViewPage : IHeaderBasePageView
+    {
+    }
+}
