@@ -1,3 +1,5 @@
+using Wallet.ViewModels;
+
 namespace Wallet
 {
 	public interface IVoucherDetailView : IHeaderBasePageView

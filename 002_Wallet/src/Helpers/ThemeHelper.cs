@@ -5,6 +5,7 @@ using Wallet.Models;
 using System.Reflection;
 using Wallet.Views.Custom;
 using System.Globalization;
+using Wallet.Models.Network.Requests;
 
 namespace Wallet.Helpers
 {

@@ -11,6 +11,7 @@ using Wallet.Models.Network.Base;
 using Wallet.Helpers;
 using Plugin.Geolocator.Abstractions;
 using Plugin.SimpleLogger;
+using Wallet.Models.Network;
 
 namespace Wallet.ViewModels
 {

@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Wallet.Models.Network.Requests;
 using Wallet.Models.Network.Base;
+using Wallet.Models.Network;
 
 namespace Wallet.ViewModels.Customize
 {

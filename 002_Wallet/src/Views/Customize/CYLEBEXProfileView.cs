@@ -460,7 +460,7 @@ namespace Wallet.Views.Customize
 
             var titlePlaceHolder = LayoutHelper.TextForId("TitlePlaceholder", pageId);
             if (string.IsNullOrEmpty(titlePlaceHolder)) { titlePlaceHolder = "Title"; }
-            var titleItem = LayoutHelper.BuildSelectView(new DynamicForm { Value = salutations }, layoutError ?? (layoutError = new CustomErrorLayout()), titlePlaceHolder);
+            var titleItem = LayoutHelper.BuildSelectView(new Models.DynamicForm { Value = salutations }, layoutError ?? (layoutError = new CustomErrorLayout()), titlePlaceHolder);
             titlePicker = titleItem.Item2;
             return titleItem.Item1;
         }

@@ -462,7 +462,7 @@ namespace Wallet.Views.Customize
 			ShowLoadingScreen(isShow, Message.SubmittingSignUp);
 		}
 
-        public void SignupFinished(Models.Network.Responses.LoginResponse signupResponse)
+        public void SignupFinished(LoginResponse signupResponse)
         {
             App.Instance.ShowLoggedInHomePage();
         }
