@@ -274,7 +274,7 @@ namespace Wallet
             // searchEntry is assigned through the out parameter here, and OnActionOK later reads
             // its Text.
             CustomStackLayout entryStackLayout = Views.ViewCells.UserEntryCell.BuildEntryLayout(out searchEntry, out row, "", null, true,
-                                                                                          Page.IdentityKey.FindUsPage, keyboardType: Keyboard.Text,
+                                                                                          nameof(Views.FindUsPage), keyboardType: Keyboard.Text,
                                                                                           addBottomMargin: false, horizOptions: null, iconsDisable: false,
                                                                                           addTopMargin: false, entryWidthRequest: 50);
             searchEntry.HorizontalOptions = LayoutOptions.FillAndExpand;
@@ -360,7 +360,7 @@ namespace Wallet
     public class DialogStoreInfo : BaseDialog
     {
 
-        string pageId => Page.IdentityKey.FindUsPage;
+        string pageId => nameof(Views.FindUsPage);
 		ViewModels.FindUsViewModel _viewModel;
 
         StoreItemModel _storeItemModel;

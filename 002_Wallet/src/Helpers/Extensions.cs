@@ -247,7 +247,7 @@ namespace Wallet.Helpers
         /// Returns null if the container or subview is missing, or if the subview is not a
         /// CustomEntryEx.
         /// </summary>
-        public static CustomEntryEx EntryById(this IList<ControlContainer> controls, string id, string subviewId)
+        public static CustomEntryEx EntryById(this IList<ControlContainer> controls, string id, string subviewId = "entry1")
         {
             ControlContainer container = null;
             View subview = null;
@@ -537,11 +537,11 @@ namespace Wallet.Helpers
         {
         }
 
-        public ControlContainer(DynamicForm formField, View container, Dictionary<string, View> subviews)
+        public ControlContainer(DynamicForm formField, View container, Dictionary<string, View> subviews = null)
         {
             this.FormObject = formField;
             this.Container = container;
-            this.Subviews = subviews;
+            this.Subviews = subviews ?? new Dictionary<string, View>();
         }
 
         /// <summary>

@@ -402,6 +402,18 @@ namespace Wallet.Views
 
         protected virtual void BuildContentContainer() { }
 
+        /// <summary>
+        /// The header sits at the top of the page, above the content. Its menu button shows when
+        /// ShouldShowMenuButton says so; otherwise it acts as Back.
+        /// </summary>
+        protected void BuildHeaderBar()
+        {
+            headerBarLayout = new HeaderLayout(viewModel.MenuButtonClickedHandler, viewModel.HeaderRightButtonClickedHandler,
+                new Command(OnPointGroupPressed), ShouldShowTopRightButton(), Helpers.WalletExtension.PageIdToPageName(pageId), pageId, MenuItem, OnNotificationClicked);
+            IsShowMenu = ShouldShowMenuButton();
+            mainContainerLayout.Children.Add(headerBarLayout, new Rectangle(0f, 0f, 1f, AbsoluteLayout.AutoSize), AbsoluteLayoutFlags.WidthProportional);
+        }
+
         protected override void OnAppearing()
         {
             base.OnAppearing();

@@ -1,5 +1,6 @@
 using System.Reflection;
 using Xamarin.Forms;
+using Wallet.Models.Network.Responses;
 
 namespace Wallet.Scenes.GeoFencingPage
 {
@@ -16,13 +17,13 @@ namespace Wallet.Scenes.GeoFencingPage
         {
             var absoluteLayout = new AbsoluteLayout { BackgroundColor = Color.White };
             var header = new Label { FontSize = 24, FontAttributes = FontAttributes.Bold };
-            header.SetBinding(Label.TextProperty, nameof(GeoFencingModel.Name));
+            header.SetBinding(Label.TextProperty, nameof(GeoFencingLocationResponse.Name));
 
             var address = new Label { FontSize = 18 };
-            address.SetBinding(Label.TextProperty, nameof(GeoFencingModel.Address));
+            address.SetBinding(Label.TextProperty, nameof(GeoFencingLocationResponse.Address));
 
             var position = new Label { FontSize = 18 };
-            position.SetBinding(Label.TextProperty, nameof(GeoFencingModel.Position));
+            position.SetBinding(Label.TextProperty, nameof(GeoFencingLocationResponse.Position));
             
             var stackLayout = new StackLayout
             {

@@ -959,7 +959,7 @@ namespace Wallet.Scenes.MyAccount
                 register.ShowError(entry, msg);
             });
             //length
-            return ValidateHelper.ValidateTextLength(valid, register, entry);
+            return ValidateHelper.ValidateTextLength(valid, register, entry, 50);
         }
 
         /// <summary>

@@ -38,7 +38,7 @@ namespace Wallet.Scenes.RewardUtilize
 		public async System.Threading.Tasks.Task VerifyYourCodeAsync(string code)
 		{
 			View.ShowLoading(true);
-			UtilizeRewardCodeResponse data = null;
+			Models.Network.Responses.ScanForSurpriseResponse data = null;
 			try
 			{
 				data = await WalletService.ScanForSubprise(code);

@@ -54,7 +54,7 @@ namespace Wallet.Views.Customize
 			foreach(var form in formFields){
 				if (form.DisplayType == DisplayType.Password) {
 					form.extraCommand = new Command (obj => {
-						ShowPopupMessage(Message.PasswordCriteria);
+						ShowPopupMessage(Message.PasswordCriteria, null, null);
 					});
 				}
 			}
