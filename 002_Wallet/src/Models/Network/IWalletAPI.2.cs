@@ -6,13 +6,10 @@ using System.Collections;
 using Xamarin.Forms;
 using Wallet.Models;
 using Wallet.Scenes.MyBenifits;
-using Wallet.Scenes.MyPurchases;
-using Wallet.Scenes.SkuItemInfo;
 using Wallet.Models.Network.Responses;
 using Wallet.Models.Network.Requests;
-using Wallet.Scenes.ScanForSize;
 using Wallet.Models.Settings;
-using Wallet.Entities;
+using Wallet.Models.JsonModels;
 #endregion
 
 namespace Wallet.Models.Network
@@ -125,7 +122,7 @@ namespace Wallet.Models.Network
         [Post("/getStoreLocatorDetails")]
         Task<GetStoreDetailResponse> GetStoreDetail([Body]GetStoreDetailBody body);
 
-		[Post("/searchStoreLocator ")]
+		[Post("/searchStoreLocator")]
 		Task<IList<StoreItemModel>> GetSearchStoreLocator([Body]SearchLocatorBody body);
 
 		[Post("/scanForSurprises")]

@@ -5,8 +5,6 @@ using System.Threading.Tasks;
 using System.Collections.Generic;
 using Wallet.Scenes.Landing;
 using Wallet.Utils;
-using Wallet.Services;
-using Wallet.Views.Controls;
 using Plugin.CrossPlatformTintedImage.Abstractions;
 using Plugin.SimpleLogger;
 using Wallet.Views.Custom;
@@ -14,7 +12,12 @@ using Wallet.Helpers;
 using Wallet.Models;
 using Wallet.Enums;
 using Xamarin.Forms.Xaml;
+<<<<<<< HEAD
 using Wallet.Scenes.SignUp;
+=======
+using WalletAppleSignInSample.Models;
+using XLabs.Serialization;
+>>>>>>> formstypes
 using XLabs;
 using Newtonsoft.Json;
 using System.ComponentModel;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using FFImageLoading.Forms;
-using Wallet.Entities;
 using Wallet.Helpers;
 using Wallet.Models.Network.Base;
 using Wallet.Models.Network.Requests;
@@ -962,7 +961,7 @@ namespace Wallet.Scenes.MyAccount
                 register.ShowError(entry, msg);
             });
             //length
-            return ValidateHelper.ValidateTextLength(valid, register, entry);
+            return ValidateHelper.ValidateTextLength(valid, register, entry, 50);
         }
 
         /// <summary>

@@ -10,11 +10,7 @@ using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using Wallet.Helpers;
 using Wallet.Models.Network;
-using Wallet.Scenes.Error;
-using Wallet.Scenes.EventInformation;
-using Wallet.ThemeResource;
 using Wallet.Utils;
-using Wallet.Views.Contents.MemberCard;
 using Plugin.SimpleLogger;
 using Wallet.Models;
 using Wallet.Views.Custom;
@@ -23,11 +19,6 @@ using Wallet.Views;
 
 namespace Wallet.Scenes.MyBenifits
 {
-	public interface IBenifitView : IBaseView
-	{
-		void DisplayBenefitInfo(IList<BenifitModel> benefitItems);
-	}
-
 	/// <summary>
 	/// Row of image, name, description, date and address. The height is fixed and shared with the
 	/// list's RowHeight.

@@ -8,9 +8,8 @@ using Wallet.Models;
 using Wallet.Views;
 using Wallet.ViewModels;
 using Wallet.Utils;
-using Wallet.ServiceRefits;
-using Wallet.Views.Converter;
 using Wallet.Scenes.Login;
+using MenuItem = Wallet.Models.MenuItem;
 
 namespace Wallet.Scenes.NewForgotPassword
 {

@@ -16,8 +16,6 @@ using Wallet.ViewModels.Customize;
 using Wallet.Views.Base;
 using Wallet.Views.Custom;
 using Wallet.Views.CustomControl;
-using Wallet.Views.CustomCell;
-using Wallet.Views.CustomItemView;
 using Wallet.Views.CustomLayout;
 using Wallet.Views.ViewCells;
 
@@ -56,7 +54,7 @@ namespace Wallet.Views.Customize
 			foreach(var form in formFields){
 				if (form.DisplayType == DisplayType.Password) {
 					form.extraCommand = new Command (obj => {
-						ShowPopupMessage(Message.PasswordCriteria);
+						ShowPopupMessage(Message.PasswordCriteria, null, null);
 					});
 				}
 			}

@@ -1,12 +1,9 @@
 using System;
 using CocosSharp;
-using Wallet.Enums;
 using Wallet.Helpers;
 using Wallet.Models;
-using Wallet.Models.Exception;
 using Wallet.Models.Network.Requests;
 using Wallet.Models.Network.Responses;
-using Wallet.Services;
 using Wallet.Views.Custom;
 using Wallet.Views.CustomControl;
 using Wallet.Views.CustomLayout;
@@ -464,7 +461,7 @@ namespace Wallet.Views.Customize
 			ShowLoadingScreen(isShow, Message.SubmittingSignUp);
 		}
 
-        public void SignupFinished(Models.Network.Responses.LoginResponse signupResponse)
+        public void SignupFinished(LoginResponse signupResponse)
         {
             App.Instance.ShowLoggedInHomePage();
         }

@@ -2,9 +2,12 @@ using System;
 using System.Linq;
 using CarouselView.FormsPlugin.Abstractions;
 using FFImageLoading.Forms;
+<<<<<<< HEAD
 using Wallet.Entities;
+=======
+using PubSub;
+>>>>>>> formstypes
 using Wallet.Helpers;
-using Wallet.Resx;
 using Wallet.Utils;
 using Wallet.ViewModels;
 using Wallet.Views.Custom;
