@@ -1,11 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-<<<<<<< HEAD
-using Wallet.Controls;
-=======
-using CocosSharp.Forms;
->>>>>>> formstypes
 using Wallet.Helpers;
 using Wallet.Models;
 using Wallet.Models.Network.Responses;
@@ -14,11 +9,7 @@ using Wallet.Views.Custom;
 using XLabs.Forms.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
-<<<<<<< HEAD
 using Position = Xamarin.Forms.Maps.Position;
-using Wallet.Resx;
-=======
->>>>>>> formstypes
 using Plugin.SimpleLogger;
 using System.Collections.Generic;
 

@@ -12,12 +12,6 @@ using Wallet.Helpers;
 using Wallet.Models;
 using Wallet.Enums;
 using Xamarin.Forms.Xaml;
-<<<<<<< HEAD
-using Wallet.Scenes.SignUp;
-=======
-using WalletAppleSignInSample.Models;
-using XLabs.Serialization;
->>>>>>> formstypes
 using XLabs;
 using Newtonsoft.Json;
 using System.ComponentModel;

@@ -1,10 +1,4 @@
 using Wallet.ViewModels;
-<<<<<<< HEAD
-using Wallet.Services;
-using Wallet.Models.Network.Response;
-=======
-using XLabs.Ioc;
->>>>>>> formstypes
 using Wallet.Models;
 using Xamarin.Forms;
 using Wallet.Views.Custom;

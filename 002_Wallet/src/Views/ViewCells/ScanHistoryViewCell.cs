@@ -2,11 +2,6 @@ using System;
 using System.Linq;
 using CarouselView.FormsPlugin.Abstractions;
 using FFImageLoading.Forms;
-<<<<<<< HEAD
-using Wallet.Entities;
-=======
-using PubSub;
->>>>>>> formstypes
 using Wallet.Helpers;
 using Wallet.Utils;
 using Wallet.ViewModels;
