@@ -1,8 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using CocosSharp.Forms;
-using Wallet.Controls;
 using Wallet.Helpers;
 using Wallet.Models;
 using Wallet.Models.Network.Responses;
@@ -11,7 +9,7 @@ using Wallet.Views.Custom;
 using XLabs.Forms.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
-using Wallet.Resx;
+using Position = Xamarin.Forms.Maps.Position;
 using Plugin.SimpleLogger;
 using System.Collections.Generic;
 

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using FFImageLoading.Forms;
 using PanCardView;
 using PanCardView.Controls;
+using Styles = PanCardView.Controls.Styles;
 using Wallet.ActionsHandler;
 using Wallet.Models;
 using Wallet.Models.Network;
@@ -13,7 +14,6 @@ using Wallet.Models.Network.Responses;
 using Wallet.Utils;
 using Wallet.Views;
 using Wallet.Views.Custom;
-using Wallet.Views.Main.Home;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

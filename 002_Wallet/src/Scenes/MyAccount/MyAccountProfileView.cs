@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using FFImageLoading.Forms;
-using Wallet.Entities;
 using Wallet.Helpers;
 using Wallet.Models.Network.Base;
 using Wallet.Models.Network.Requests;
@@ -15,6 +14,8 @@ using Wallet.Views.CustomControl;
 using Wallet.Views.CustomLayout;
 using Wallet.Views.ViewCells;
 using XLabs.Forms.Controls;
+using Refractored.XamForms.PullToRefresh;
+using CheckBox = XLabs.Forms.Controls.CheckBox;
 using Xamarin.Forms;
 using Color = Xamarin.Forms.Color;
 using Image = FFImageLoading.Forms.CachedImage;
@@ -960,7 +961,7 @@ namespace Wallet.Scenes.MyAccount
                 register.ShowError(entry, msg);
             });
             //length
-            return ValidateHelper.ValidateTextLength(valid, register, entry);
+            return ValidateHelper.ValidateTextLength(valid, register, entry, 50);
         }
 
         /// <summary>

@@ -5,19 +5,12 @@ using System.Threading.Tasks;
 using Wallet.Helpers;
 using Wallet.Helpers.Analytics;
 using Wallet.Models;
-using Wallet.Models.Booking;
-using Wallet.Scenes.Boarding;
-using Wallet.Scenes.BuyTicket;
 using Wallet.Scenes.Login;
 using Wallet.Scenes.MyAccount;
-using Wallet.Scenes.Option;
-using Wallet.Scenes.SignUpWizard;
-using Wallet.Services;
 using Wallet.Utils;
 using Wallet.Views.Custom;
 using Wallet.Views.CustomControl;
 using Xamarin.Forms;
-using XLabs.Ioc;
 
 namespace Wallet.Scenes.NewSignUp
 {

@@ -1,17 +1,14 @@
 using System;
 using System.Collections.Generic;
-using Wallet.Scenes.Teldalor;
 using Xamarin.Forms;
 using XLabs.Forms.Controls;
-using XLabs.Forms.Validation;
+using CheckBox = XLabs.Forms.Controls.CheckBox;
 using Wallet.Models.Network.Responses;
 using Wallet.Models.Network.Requests;
 using Wallet.Helpers;
 using Wallet.Views.ViewCells;
 using Wallet.Views.Custom;
 using Wallet.Scenes.Login;
-using Wallet.Scenes.Signup;
-using Wallet.Scenes.Dashboard;
 using ZXing;
 using Wallet.Views.CustomLayout;
 using Wallet.Scenes;

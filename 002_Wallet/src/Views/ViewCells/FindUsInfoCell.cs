@@ -1,12 +1,10 @@
 using System;
 using System.Linq;
-using Wallet.Entities;
 using Wallet.Models;
 using Wallet.ViewModels;
 using Wallet.Helpers;
 using Wallet.Views.Custom;
 using Xamarin.Forms;
-using PubSub;
 using Wallet.Utils;
 
 namespace Wallet.Views.ViewCells
