@@ -330,7 +330,7 @@ namespace WalletServer
 
         static MembershipSummary Membership(State state, Member member)
         {
-            var active = member.Vouchers.Where(v => (string)v["Status"] == "ACTIVE" && !Expired(v)).ToList();
+            var active = member.Vouchers.Where(v => v.Status == VoucherType.Active && !Expired(v)).ToList();
             var summary = new JObject
             {
                 ["accountSummary"] = new JObject { ["name"] = "Points", ["balance"] = member.Points },
@@ -345,7 +345,7 @@ namespace WalletServer
                 ["voucherSummary"] = new JObject
                 {
                     ["activeRecords"] = active.Count,
-                    ["activeEarliestExpiry"] = active.Select(v => (DateTime?)v["ExpiryDate"]).Where(d => d.HasValue).DefaultIfEmpty(DateTime.UtcNow.Date.AddYears(1)).Min()
+                    ["activeEarliestExpiry"] = active.Select(v => v.ExpiryDate).Where(d => d.HasValue).DefaultIfEmpty(DateTime.UtcNow.Date.AddYears(1)).Min()
                 }
             };
             return summary.ToObject<MembershipSummary>(JsonSerializer.Create(JsonSettings));
@@ -354,7 +354,7 @@ namespace WalletServer
         /// <summary>
         /// The member's summary, benefits, stored-value accounts and running vouchers.
         /// </summary>
-        static JObject MemberInfo(State state, Member member)
+        static MemberInfoResponse MemberInfo(State state, Member member)
         {
             var info = new MemberInfoResponse
             {
@@ -369,12 +369,11 @@ namespace WalletServer
                 MemberStoredValueAccounts = member.StoredValueAccounts
                     .Select(a => new MemberStoredValueAccount { Name = a.Name, Amount = a.Amount, Currency = a.Currency, AccountNumber = a.AccountNumber }).ToList()
             };
-            var json = JObject.FromObject(info, JsonSerializer.Create(JsonSettings));
             lock (state.Lock)
             {
-                json["MemberVouchers"] = new JArray(member.Vouchers.Where(v => (string)v["Status"] == "ACTIVE" && !Expired(v)).Select(v => v.DeepClone()));
+                info.MemberVouchers = member.Vouchers.Where(v => v.Status == VoucherType.Active && !Expired(v)).ToList();
             }
-            return json;
+            return info;
         }
 
         /// <summary>

@@ -533,13 +533,13 @@ namespace WalletServer
         }
 
         /// <summary>
-        /// A guest gets the public entries; a member gets all but the login entry.
+        /// A guest gets the public entries; a member gets all but the login entry. They are kept
+        /// as the JSON that MenuItem reads (Id, MenuType, ActionType, TargetPageName, ...).
         /// </summary>
         static List<JToken> Menu(State state, bool member)
         {
             return (state.Seed["menuItems"] as JArray ?? new JArray())
                 .Where(m => member ? (string)m["Id"] != "menu_login" : (bool?)m["IsPublic"] == true)
-                .Select(m => m.DeepClone())
                 .ToList();
         }
 

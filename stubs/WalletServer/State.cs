@@ -60,7 +60,7 @@ namespace WalletServer
         public List<MessageInfo> Messages { get; set; } = new List<MessageInfo>();
         public List<ReceiptResponse> Receipts { get; set; } = new List<ReceiptResponse>();
         public JArray Benefits { get; set; } = new JArray();
-        public JArray Vouchers { get; set; } = new JArray();
+        public List<MemberVoucher> Vouchers { get; set; } = new List<MemberVoucher>();
         public List<string> ScannedSurprises { get; set; } = new List<string>();
     }
 
@@ -71,6 +71,7 @@ namespace WalletServer
         public JObject Seed;
         public string SvcAuth;
         public List<Member> Members;
+        public List<MemberVoucher> Rewards;
         public readonly Dictionary<string, Member> Tokens = new Dictionary<string, Member>();
         public readonly Dictionary<string, string> VerificationCodes = new Dictionary<string, string>();
         public readonly Dictionary<string, Member> ResetTickets = new Dictionary<string, Member>();
@@ -87,7 +88,8 @@ namespace WalletServer
             {
                 Seed = seed,
                 SvcAuth = (string)seed["svcAuth"],
-                Members = Section<List<Member>>(seed, "members") ?? new List<Member>()
+                Members = Section<List<Member>>(seed, "members") ?? new List<Member>(),
+                Rewards = Section<List<MemberVoucher>>(seed, "rewards") ?? new List<MemberVoucher>()
             };
         }
 

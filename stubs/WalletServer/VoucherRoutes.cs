@@ -7,15 +7,11 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json.Linq;
 using Wallet;
+using Wallet.Models;
 using Wallet.Models.Network.Responses;
 
 namespace WalletServer
 {
-    /// <summary>
-    /// Vouchers and menu items are kept as the JSON the app reads into MemberVoucher and MenuItem
-    /// (VoucherNumber, VoucherCode, Status, CostValue, ExpiryDate, ...; Id, MenuType,
-    /// TargetPageName, ...).
-    /// </summary>
     public static partial class Program
     {
         static partial void MapVouchers(WebApplication app, State state)
@@ -30,16 +26,18 @@ namespace WalletServer
                 }
                 lock (state.Lock)
                 {
-                    foreach (var voucher in member.Vouchers.Where(v => (string)v["Status"] == "ACTIVE" && Expired(v)))
+                    foreach (var voucher in member.Vouchers.Where(v => v.Status == VoucherType.Active && Expired(v)))
                     {
-                        voucher["Status"] = "EXPIRED";
+                        voucher.Status = VoucherType.Expired;
                     }
-                    var wanted = status.ToUpperInvariant() == "USED" ? new[] { "USED", "COLLECTED", "FULLYUTILIZED" } : new[] { status.ToUpperInvariant() };
-                    return Json(member.Vouchers.Where(v => wanted.Contains((string)v["Status"])).ToList());
+                    var wanted = status.ToUpperInvariant() == VoucherType.Used
+                        ? new[] { VoucherType.Used, VoucherType.Collected, VoucherType.FullyUtilized }
+                        : new[] { status.ToUpperInvariant() };
+                    return Json(member.Vouchers.Where(v => wanted.Contains(v.Status)).ToList());
                 }
             });
 
-            app.MapPost("/getMemberRedeemableVouchers", () => Json(state.Seed["rewards"] ?? new JArray()));
+            app.MapPost("/getMemberRedeemableVouchers", () => Json(state.Rewards));
 
             // Each reward costs its CostValue in points; short points refuse the whole request.
             app.MapPost("/redeem-voucher", async (HttpRequest request) =>
@@ -51,7 +49,7 @@ namespace WalletServer
                     return TokenExpired();
                 }
                 var rewards = (body.VoucherDetails ?? new List<IssuedVoucherBody>())
-                    .Select(d => (state.Seed["rewards"] as JArray ?? new JArray()).FirstOrDefault(r => (string)r["VoucherCode"] == d.VoucherCode))
+                    .Select(d => state.Rewards.FirstOrDefault(r => r.VoucherCode == d.VoucherCode))
                     .ToList();
                 if (rewards.Count == 0 || rewards.Any(r => r == null))
                 {
@@ -59,24 +57,25 @@ namespace WalletServer
                 }
                 lock (state.Lock)
                 {
-                    var cost = rewards.Sum(r => (double?)r["CostValue"] ?? 0);
+                    var cost = rewards.Sum(r => r.CostValue ?? 0);
                     if (member.Points < cost)
                     {
                         return Json(new RedeemResponse { IsSuccess = false, ErrorMessage = "You do not have enough points for this reward" });
                     }
                     member.Points -= cost;
-                    JObject issued = null;
+                    MemberVoucher issued = null;
                     foreach (var reward in rewards)
                     {
-                        issued = (JObject)reward.DeepClone();
-                        issued["VoucherNumber"] = "V" + DateTime.UtcNow.ToString("yyMMddHHmmss", CultureInfo.InvariantCulture) + state.NewCode(4);
-                        issued["RefNumber"] = "REF" + state.NewCode(8);
-                        issued["Status"] = "ACTIVE";
-                        issued["RemainingUtilizedQuantity"] = 1;
+                        issued = JObject.FromObject(reward).ToObject<MemberVoucher>();
+                        issued.VoucherNumber = "V" + DateTime.UtcNow.ToString("yyMMddHHmmss", CultureInfo.InvariantCulture) + state.NewCode(4);
+                        issued.RefNumber = "REF" + state.NewCode(8);
+                        issued.Status = VoucherType.Active;
+                        issued.CollectedDate = DateTime.UtcNow;
+                        issued.RemainingUtilizedQuantity = 1;
                         member.Vouchers.Add(issued);
                     }
-                    state.Info("{0} redeemed {1} for {2} points", member.MemberNumber, string.Join(",", rewards.Select(r => (string)r["VoucherCode"])), cost);
-                    return Json(new RedeemResponse { IsSuccess = true, VoucherInfo = new VoucherInfo { VoucherNumber = (string)issued["VoucherNumber"], ReferenceNumber = (string)issued["RefNumber"] } });
+                    state.Info("{0} redeemed {1} for {2} points", member.MemberNumber, string.Join(",", rewards.Select(r => r.VoucherCode)), cost);
+                    return Json(new RedeemResponse { IsSuccess = true, VoucherInfo = new VoucherInfo { VoucherNumber = issued.VoucherNumber, ReferenceNumber = issued.RefNumber } });
                 }
             });
 
@@ -91,19 +90,18 @@ namespace WalletServer
                 }
                 lock (state.Lock)
                 {
-                    var voucher = member.Vouchers.FirstOrDefault(v => (string)v["VoucherNumber"] == body.VoucherNumber);
-                    if (voucher == null || (string)voucher["Status"] != "ACTIVE" || Expired(voucher))
+                    var voucher = member.Vouchers.FirstOrDefault(v => v.VoucherNumber == body.VoucherNumber);
+                    if (voucher == null || voucher.Status != VoucherType.Active || Expired(voucher))
                     {
                         return Json(new UseVoucherResponse { IsSuccessfull = false });
                     }
-                    var left = Math.Max(((int?)voucher["RemainingUtilizedQuantity"] ?? 1) - 1, 0);
                     var store = (state.Seed["stores"] as JArray ?? new JArray()).FirstOrDefault(s => (string)s["code"] == body.LocationCode);
-                    voucher["RemainingUtilizedQuantity"] = left;
-                    voucher["UtilizeDate"] = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture);
-                    voucher["UtilizeLocationName"] = (string)store?["storeName"]?["text"] ?? body.LocationCode;
-                    if (left == 0)
+                    voucher.RemainingUtilizedQuantity = Math.Max(voucher.RemainingUtilizedQuantity - 1, 0);
+                    voucher.UtilizeDate = DateTime.UtcNow;
+                    voucher.UtilizeLocationName = (string)store?["storeName"]?["text"] ?? body.LocationCode;
+                    if (voucher.RemainingUtilizedQuantity == 0)
                     {
-                        voucher["Status"] = "USED";
+                        voucher.Status = VoucherType.Used;
                     }
                     return Json(new UseVoucherResponse { IsSuccessfull = true });
                 }
@@ -113,12 +111,12 @@ namespace WalletServer
             app.MapPost("/voucher-info/{voucherCode}", async (string voucherCode, HttpRequest request) =>
             {
                 var member = state.ByToken((await Body<GetUserInfoBody>(request))?.ProfileToken);
-                JToken voucher;
+                MemberVoucher voucher;
                 lock (state.Lock)
                 {
-                    voucher = member?.Vouchers.FirstOrDefault(v => (string)v["VoucherNumber"] == voucherCode)
-                        ?? member?.Vouchers.FirstOrDefault(v => (string)v["VoucherCode"] == voucherCode && (string)v["Status"] == "ACTIVE")
-                        ?? (state.Seed["rewards"] as JArray ?? new JArray()).FirstOrDefault(r => (string)r["VoucherCode"] == voucherCode);
+                    voucher = member?.Vouchers.FirstOrDefault(v => v.VoucherNumber == voucherCode)
+                        ?? member?.Vouchers.FirstOrDefault(v => v.VoucherCode == voucherCode && v.Status == VoucherType.Active)
+                        ?? state.Rewards.FirstOrDefault(r => r.VoucherCode == voucherCode);
                 }
                 return voucher == null ? Fail(404, 1000, "Voucher not found") : Json(voucher);
             });
@@ -127,10 +125,9 @@ namespace WalletServer
                 Json(Menu(state, state.ByToken((await Body<GetUserInfoBody>(request))?.ProfileToken) != null)));
         }
 
-        static bool Expired(JToken voucher)
+        static bool Expired(MemberVoucher voucher)
         {
-            var expiry = (DateTime?)voucher["ExpiryDate"];
-            return expiry.HasValue && expiry.Value.ToUniversalTime() < DateTime.UtcNow;
+            return voucher.ExpiryDate.HasValue && voucher.ExpiryDate.Value.ToUniversalTime() < DateTime.UtcNow;
         }
     }
 }
