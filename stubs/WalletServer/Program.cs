@@ -1,6 +1,7 @@
 // The stand-in for the loyalty backend of 002_Wallet: the IWalletAPI routes the app calls, in memory, seeded from seed.json.
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
@@ -68,10 +69,10 @@ namespace WalletServer
         public static WebApplication Build(string[] args)
         {
             var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
-            if (string.IsNullOrEmpty(builder.Configuration["urls"]))
-            {
-                builder.WebHost.UseUrls("http://127.0.0.1:5080");
-            }
+            // Only the loopback address is served; --urls gives the port.
+            var urls = (builder.Configuration["urls"] ?? "http://127.0.0.1:5080").Split(';', StringSplitOptions.RemoveEmptyEntries)
+                .Select(u => new UriBuilder(u.Replace("://*", "://localhost").Replace("://+", "://localhost")) { Host = "127.0.0.1" }.Uri.ToString().TrimEnd('/'));
+            builder.WebHost.UseUrls(urls.ToArray());
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
             builder.Logging.AddFilter("WalletServer", LogLevel.Information);
 
