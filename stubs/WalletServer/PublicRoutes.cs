@@ -90,7 +90,9 @@ namespace WalletServer
                     }
                     state.ResetTickets.Remove(form["ticket"].ToString());
                     member.Password = form["password"];
-                    return Results.Content("<html><body>Your password has been changed.</body></html>", "text/html");
+                    // The app's web view goes back to login on any message from the page.
+                    return Results.Content("<html><body>Your password has been changed."
+                        + "<script>if (window.invokeCSharpAction) invokeCSharpAction('done');</script></body></html>", "text/html");
                 }
             });
 
