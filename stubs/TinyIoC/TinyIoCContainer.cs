@@ -33,11 +33,6 @@ namespace TinyIoC
             return Add(typeof(TRegister), new RegisterOptions(typeof(TRegister), false));
         }
 
-        public RegisterOptions Register<TRegister>(TRegister instance) where TRegister : class
-        {
-            return Add(typeof(TRegister), new RegisterOptions(instance.GetType(), true) { Instance = instance });
-        }
-
         public void RegisterMultiple<TRegister>(IEnumerable<Type> implementationTypes)
         {
             var options = new List<RegisterOptions>();
