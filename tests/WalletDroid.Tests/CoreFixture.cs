@@ -49,6 +49,7 @@ namespace WalletDroid.Tests
         {
             await _server.StopAsync();
             await _server.DisposeAsync();
+            File.Delete(DatabasePath);
         }
     }
 
