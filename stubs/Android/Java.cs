@@ -35,6 +35,13 @@ namespace Java.Lang
 		{
 			return value == null ? null : value.ToString();
 		}
+
+		public static explicit operator int(Object value)
+		{
+			var integer = value as Integer;
+			if (integer == null) throw new InvalidCastException("not a java.lang.Integer");
+			return integer.IntValue();
+		}
 	}
 
 	public sealed class Class : Object

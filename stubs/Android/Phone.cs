@@ -309,7 +309,7 @@ namespace Android.App
 				}
 				return;
 			}
-			if (name != null || !string.IsNullOrEmpty(text))
+			if (!string.IsNullOrEmpty(text) || (name != null && !(view is ViewGroup)))
 			{
 				sb.Append(name ?? "-").Append(": ").Append(text).Append('\n');
 			}
