@@ -107,6 +107,8 @@ namespace Android.Widget
 		public Bitmap Bitmap { get; private set; }
 		public Drawable Drawable { get; private set; }
 
+		internal override string DisplayText { get { return Bitmap == null ? null : "(image " + Bitmap.Width + "x" + Bitmap.Height + ")"; } }
+
 		public void SetImageBitmap(Bitmap bm) { Bitmap = bm; }
 		public void SetImageDrawable(Drawable drawable) { Drawable = drawable; }
 	}
