@@ -29,6 +29,9 @@ namespace Wallet.Droid
         {
             base.OnCreate(bundle);
 
+            // The wallet is reached only after login, so ticket monitoring for the stored email starts here.
+            RalraRaWalletApplication.CheckMonitorEmailStarted();
+
             _groupId = Intent.GetStringExtra("GroupId");
             Tickets = GetMainTicketList();
 

@@ -280,13 +280,15 @@ namespace Android.App
 	{
 		public void Notify(int id, Notification notification)
 		{
-			Phone.Notifications[id] = notification;
+			lock (Phone.Alarms) Phone.Notifications[id] = notification;
 			Console.WriteLine("[notification " + id + "] " + notification.Title + ": " + (notification.BigText ?? notification.Text));
 		}
 
 		public void Cancel(int id)
 		{
-			if (Phone.Notifications.Remove(id)) Console.WriteLine("[notification " + id + "] cancelled");
+			bool removed;
+			lock (Phone.Alarms) removed = Phone.Notifications.Remove(id);
+			if (removed) Console.WriteLine("[notification " + id + "] cancelled");
 		}
 	}
 
@@ -305,7 +307,13 @@ namespace Android.App
 		internal bool Broadcast;
 		internal Intent[] Intents;
 
+		/// <summary>Alarms may be set from any thread: the phone's lists are guarded by Phone.Alarms.</summary>
 		public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
+		{
+			lock (Phone.Alarms) return FindOrCreate(requestCode, intent, flags);
+		}
+
+		private static PendingIntent FindOrCreate(int requestCode, Intent intent, PendingIntentFlags flags)
 		{
 			var existing = Phone.PendingIntents.FirstOrDefault(p => p.Broadcast && p.RequestCode == requestCode && p.Intents[0].FilterEquals(intent));
 			if ((flags & PendingIntentFlags.NoCreate) != 0) return existing;
@@ -348,8 +356,11 @@ namespace Android.App
 		/// <summary>Records the alarm (replacing one for the same PendingIntent); the phone fires it on request.</summary>
 		public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation)
 		{
-			Phone.Alarms.RemoveAll(a => a.Operation == operation);
-			Phone.Alarms.Add(new Alarm { TriggerAtMillis = triggerAtMillis, Operation = operation });
+			lock (Phone.Alarms)
+			{
+				Phone.Alarms.RemoveAll(a => a.Operation == operation);
+				Phone.Alarms.Add(new Alarm { TriggerAtMillis = triggerAtMillis, Operation = operation });
+			}
 			Console.WriteLine("[alarm] set for " + DateTimeOffset.FromUnixTimeMilliseconds(triggerAtMillis).LocalDateTime + ": " + operation.Intents[0]);
 		}
 	}

@@ -236,12 +236,16 @@ namespace Android.App
 		/// <summary>Delivers the earliest pending alarm's broadcast to its receiver; false when none is set.</summary>
 		public static bool FireAlarm()
 		{
-			var alarm = Alarms.OrderBy(a => a.TriggerAtMillis).FirstOrDefault();
-			if (alarm == null) return false;
-			Looper.MainLooper.Run(() =>
+			AlarmManager.Alarm alarm;
+			lock (Alarms)
 			{
+				alarm = Alarms.OrderBy(a => a.TriggerAtMillis).FirstOrDefault();
+				if (alarm == null) return false;
 				Alarms.Remove(alarm);
 				PendingIntents.Remove(alarm.Operation);
+			}
+			Looper.MainLooper.Run(() =>
+			{
 				var intent = alarm.Operation.Intents[0];
 				var receiver = (BroadcastReceiver)Activator.CreateInstance(intent.Component);
 				receiver.OnReceive(Application, intent);
