@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using Wallet.Views;
-using Wallet.Controls;
 using System.Globalization;
 using Wallet.Utils;
 using Wallet.Models;
@@ -13,7 +12,7 @@ using Wallet.Helpers;
 using Plugin.Geolocator.Abstractions;
 using Position = Plugin.Geolocator.Abstractions.Position;
 using Plugin.SimpleLogger;
-using Wallet.Common;
+using Wallet.Models.Network;
 
 namespace Wallet.ViewModels
 {

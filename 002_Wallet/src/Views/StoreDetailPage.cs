@@ -12,7 +12,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Position = Xamarin.Forms.Maps.Position;
 using Wallet.Models;
-using Wallet.Views.ListViewAdapter;
 
 namespace Wallet.Views
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Wallet.Helpers;
 using Wallet.Models;
-using Wallet.Models.Network.Json;
 using Wallet.Models.Network.Requests;
 using Wallet.Scenes.Login;
 using Wallet.Utils;
