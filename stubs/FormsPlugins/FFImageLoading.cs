@@ -16,7 +16,6 @@ namespace FFImageLoading.Work
 
     public interface ITransformation
     {
-        string Key { get; }
     }
 
     public class ImageInformation
@@ -70,8 +69,6 @@ namespace FFImageLoading.Transformations
         public double XOffset { get; }
 
         public double YOffset { get; }
-
-        public string Key => string.Format("CropTransformation,zoomFactor={0},xOffset={1},yOffset={2}", ZoomFactor, XOffset, YOffset);
     }
 }
 
@@ -91,12 +88,6 @@ namespace FFImageLoading.Forms
 
         public class ErrorEventArgs : EventArgs
         {
-            public ErrorEventArgs(Exception exception)
-            {
-                Exception = exception;
-            }
-
-            public Exception Exception { get; }
         }
     }
 

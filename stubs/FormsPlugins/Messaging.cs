@@ -8,7 +8,7 @@ namespace Plugin.Messaging
     {
         bool CanMakePhoneCall { get; }
 
-        void MakePhoneCall(string number, string name = null);
+        void MakePhoneCall(string number);
     }
 
     public interface IMessaging
@@ -26,7 +26,7 @@ namespace Plugin.Messaging
 
             public bool CanMakePhoneCall => true;
 
-            public void MakePhoneCall(string number, string name = null)
+            public void MakePhoneCall(string number)
             {
                 Console.WriteLine("[phone] call " + number);
             }
