@@ -15,7 +15,7 @@ using Wallet.Models;
 using Wallet.Models.Network.Requests;
 using Wallet.Views;
 using Wallet.Views.Custom;
-using Wallet.Views.Custom.HeaderLayout;
+using static Wallet.Views.Custom.HeaderLayout;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -248,7 +248,7 @@ namespace Wallet.Helpers
         /// Returns null if the container or subview is missing, or if the subview is not a
         /// CustomEntryEx.
         /// </summary>
-        public static CustomEntryEx EntryById(this IList<ControlContainer> controls, string id, string subviewId)
+        public static CustomEntryEx EntryById(this IList<ControlContainer> controls, string id, string subviewId = "entry1")
         {
             ControlContainer container = null;
             View subview = null;
@@ -538,11 +538,11 @@ namespace Wallet.Helpers
         {
         }
 
-        public ControlContainer(DynamicForm formField, View container, Dictionary<string, View> subviews)
+        public ControlContainer(DynamicForm formField, View container, Dictionary<string, View> subviews = null)
         {
             this.FormObject = formField;
             this.Container = container;
-            this.Subviews = subviews;
+            this.Subviews = subviews ?? new Dictionary<string, View>();
         }
 
         /// <summary>

@@ -9,14 +9,11 @@ using System.Linq;
 using Plugin.Geolocator.Abstractions;
 
 using Wallet.Utils;
-using Wallet.Datasources;
 using Wallet.Models;
 using Wallet.Models.Network;
 using Wallet.Models.Network.Requests;
 using Wallet.Models.Network.Responses;
 using Wallet.Views;
-using Wallet.Events;
-using Wallet.Controls;
 using Wallet.Helpers;
 
 
@@ -28,7 +25,6 @@ using XLabs;
 using XLabs.Forms.Controls;
 
 
-using Wallet.Common;
 
 namespace Wallet.ViewModels
 {

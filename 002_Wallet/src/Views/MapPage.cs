@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using Wallet.Controls;
 using Wallet.Helpers;
 using Wallet.Models;
 using Wallet.Models.Network.Responses;
@@ -11,7 +10,6 @@ using XLabs.Forms.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Position = Xamarin.Forms.Maps.Position;
-using Wallet.Resx;
 using Plugin.SimpleLogger;
 using System.Collections.Generic;
 

@@ -251,10 +251,10 @@ namespace Wallet.Models.Network
 			// This format writes whole seconds with a literal T and Z and no fractional part.
 			var api = RestService.For<IWalletAPI>(client, new RefitSettings()
 			{
-				JsonSerializerSettings = new JsonSerializerSettings()
+				ContentSerializer = new NewtonsoftJsonContentSerializer(new JsonSerializerSettings()
 				{
 					DateFormatString = "yyyy-MM-ddTHH:mm:ssZ"
-				}
+				})
 			});
 
 
@@ -270,10 +270,10 @@ namespace Wallet.Models.Network
 				Timeout = new TimeSpan(0, 0, App.Instance.ConfigModel.RequestTimeOut)
 			}, new RefitSettings()
 			{
-				JsonSerializerSettings = new JsonSerializerSettings()
+				ContentSerializer = new NewtonsoftJsonContentSerializer(new JsonSerializerSettings()
 				{
 					DateFormatString = "yyyy-MM-ddTHH:mm:ssZ"
-				}
+				})
 			});
 
 			proxy = new ExceptionProxy();

@@ -5,13 +5,9 @@ using FFImageLoading.Transformations;
 using Wallet.Helpers;
 using Wallet.Models;
 using Wallet.Models.Network.Base;
-using Wallet.Models.Network.Extra;
 using Wallet.Models.Network.Requests;
 using Wallet.Models.Network.Responses;
-using Wallet.Models.Network.Services;
-using Wallet.Models.Shared;
 using Wallet.Scenes.MyAccount;
-using Wallet.Services;
 using Wallet.ViewModels;
 using Wallet.Views.Base;
 using Wallet.Views.Custom;
@@ -690,6 +686,15 @@ namespace Wallet.Views.Customize
         public virtual bool ShouldShowChildren14()
         {
             return true;
+        }
+
+        public IList<SubmitFeedbackField> CreateSendFeedbackBody()
+        {
+            return null;
+        }
+
+        public void RequestDeleteAccountFinished()
+        {
         }
     }
 }
