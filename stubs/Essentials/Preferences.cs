@@ -53,6 +53,36 @@ namespace Xamarin.Essentials
             }
         }
 
+        public static string Get(string key, string defaultValue) => GetRaw(key) ?? defaultValue;
+
+        public static void Set(string key, string value) => SetRaw(key, value);
+
+        public static bool Get(string key, bool defaultValue)
+        {
+            var raw = GetRaw(key);
+            return raw == null ? defaultValue : bool.Parse(raw);
+        }
+
+        public static void Set(string key, bool value) => SetRaw(key, value.ToString());
+
+        public static int Get(string key, int defaultValue)
+        {
+            var raw = GetRaw(key);
+            return raw == null ? defaultValue : int.Parse(raw, CultureInfo.InvariantCulture);
+        }
+
+        public static void Set(string key, int value) => SetRaw(key, value.ToString(CultureInfo.InvariantCulture));
+
+        public static void Remove(string key)
+        {
+            lock (gate)
+            {
+                var values = Load();
+                if (values.Remove(key))
+                    Save(values);
+            }
+        }
+
         public static DateTime Get(string key, DateTime defaultValue)
         {
             var raw = GetRaw(key);
