@@ -274,9 +274,7 @@ namespace Wallet
             // searchEntry is assigned through the out parameter here, and OnActionOK later reads
             // its Text.
             CustomStackLayout entryStackLayout = Views.ViewCells.UserEntryCell.BuildEntryLayout(out searchEntry, out row, "", null, true,
-                                                                                          nameof(Views.FindUsPage), keyboardType: Keyboard.Text,
-                                                                                          addBottomMargin: false, horizOptions: null, iconsDisable: false,
-                                                                                          addTopMargin: false, entryWidthRequest: 50);
+                                                                                          nameof(Views.FindUsPage), keyboardType: Keyboard.Text);
             searchEntry.HorizontalOptions = LayoutOptions.FillAndExpand;
             // Completed only stores the text. It neither submits nor closes, and OK reads the
             // entry again anyway.

@@ -222,7 +222,7 @@ namespace Wallet.Helpers
             CustomEntryEx entryInput = null;
             var idSubView = GetSubViewIds(element, "entry", 1);
             var container = UserEntryCell.BuildEntryLayoutv2(out entryInput, out var secBoundView, out var captionLabel,
-                idSubView, caption, element.ShowCaption, pageId, type, isPassword, element.extraCommand, showIconEye: isShowIconEye, showIconClose: isShowIconClose, showIconInfo: isShowIconInfo, maxLength: element.MaxLength ?? 50);
+                idSubView, caption, element.ShowCaption, pageId, type, isPassword, element.extraCommand, isShowIconEye: isShowIconEye, isShowIconClose: isShowIconClose, isShowIconInfo: isShowIconInfo, maxLength: element.MaxLength ?? 50);
             entry = entryInput;
 
             controls.Add(new ControlContainer(element, container, new Dictionary<string, View>()
@@ -766,7 +766,7 @@ namespace Wallet.Helpers
         static void BuildFacebookHeader(DynamicForm element, out View container, List<ControlContainer> controls, EventHandler HandleFBButtonClicked = null, string pageId = null)
         {
             var wrapper = new FacebookSignUpView(HandleFBButtonClicked, element.Field,
-                pageId, lb1Id: "SignupFbLabel", lb2Id: "DontHaveFbLabel", imgFbId: "Signup_With_Fb");
+                pageId, SignupFbLabelId: "SignupFbLabel", DontHaveFBLabelId: "DontHaveFbLabel", SignupFbImgId: "Signup_With_Fb");
             container = wrapper;
             // The sub-view keys "label1", "label2" and "image1" give callers access to the
             // header's parts.
@@ -1051,7 +1051,7 @@ namespace Wallet.Helpers
                 layoutCk.Margin = new Thickness(0, -15, 0, 10);
             }
             CustomLabel label = null;
-            var picker = new CustomControl.CustomCountryPicker(caption, ds, required: element.Required, financialDropDown: true);
+            var picker = new CustomControl.CustomCountryPicker(caption, ds, isRequired: element.Required, isSelectPicker: true);
 
             View ctrl = BuildPicker(picker, out label, element.Field, pageId, sideButtonCommand: element.extraCommand,
                 sideButtonImageName: "arrow_dropdown_blue.png", caption: caption, showCaption: element.ShowCaption);
@@ -1187,7 +1187,7 @@ namespace Wallet.Helpers
             }
 
             CustomLabel label = null;
-            var picker = new CustomControl.CustomCountryPicker(caption, ds, required: element.Required, financialDropDown: true);
+            var picker = new CustomControl.CustomCountryPicker(caption, ds, isRequired: element.Required, isSelectPicker: true);
             View ctrl = BuildPicker(picker, out label, element.Field, pageId, sideButtonImageName: "arrow_dropdown_blue.png", sideButtonCommand: element.extraCommand, caption: caption, showCaption: element.ShowCaption);
 
             picker.SelectedIndexChanged += (sender, e) =>
@@ -1347,7 +1347,7 @@ namespace Wallet.Helpers
             // The custom view id comes from the "customView1" entry, or is null when that entry is
             // missing.
             dynamicForm.SubviewIds.TryGetValue("customView1", out KeyVal temp);
-            var marketAdBox = new MarketAdBoxView(signUpFormData, dynamicForm.Field, showCheckBoxAd, linkTapAction, pageId, tempView: temp?.Value?.ToString(), isSignUpView);
+            var marketAdBox = new MarketAdBoxView(signUpFormData, dynamicForm.Field, showCheckBoxAd, linkTapAction, pageId, contactPrefsId: temp?.Value?.ToString(), isSignUpView);
             controls.Add(new ControlContainer(dynamicForm, marketAdBox));
             views.Add(marketAdBox);
         }

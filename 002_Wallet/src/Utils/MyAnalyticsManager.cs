@@ -182,9 +182,9 @@ namespace Wallet.Utils
             return tmpID;
         }
 
-        public static double Calculate_CharacterSpacing(double value)
+        public static double Calculate_CharacterSpacing(double kLetterSpacing)
         {
-            return value;
+            return kLetterSpacing;
         }
 
         public static string ConvertNumber(double? number)

@@ -78,8 +78,8 @@ namespace Wallet.Views
             // The controls are styled with the account page's ids so they match that screen.
             var pageMyAccount = "MyAccountPage";
 
-            entryFN = UserEntryCell.BuildEntry("First Name", Placeholder: null, "FirstNameEntry", pageMyAccount, isValidTextRequire: false, isEmailRequire: false);
-            entryLN = UserEntryCell.BuildEntry("Last Name", Placeholder: null, "LastNameEntry", pageMyAccount, isValidTextRequire: false, isEmailRequire: false);
+            entryFN = UserEntryCell.BuildEntry("First Name", null, "FirstNameEntry", pageMyAccount);
+            entryLN = UserEntryCell.BuildEntry("Last Name", null, "LastNameEntry", pageMyAccount);
 
             // This action is shared by picker selection and the unfocus fallback. It stores the
             // date, clears the birth-date error and marks the profile as changed.
@@ -93,7 +93,7 @@ namespace Wallet.Views
             boxBirthDate = UserEntryCell.BuildBirthDateEntry(out datePickerDoB, out lblBirthDate, "DOBBox", dobSelectedAction, new Action(() =>
             {
                 datePickerDoB.Focus();
-            }), boxPageId: "DOBLabel", sourcePageId: pageMyAccount, isRequire: true);
+            }), labelId: "DOBLabel", pageId: pageMyAccount);
 
             // If the label does not parse as a date (still empty or placeholder), closing the
             // picker commits its current date. Parsing uses the current culture, so the

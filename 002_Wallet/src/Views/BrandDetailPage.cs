@@ -191,7 +191,7 @@ namespace Wallet.Views
                                     {
                                       await viewModel.LoadNewsAndPromotionsAsync(viewModel.BrandCode);
                                     }else{
-                                        await viewModel.OpenPageAsync(new WebViewPage(App.Instance.appConfig.BrandsURL,prev: true));
+                                        await viewModel.OpenPageAsync(new WebViewPage(App.Instance.appConfig.BrandsURL, true));
                                     }
                               }), false);
 

@@ -223,23 +223,21 @@ namespace Wallet.Views
             // The second out value is not needed, so it is discarded.
             SignInGroup.Children.Add(UserEntryCell.BuildEntryLayout_NoConfgi(out usernamelEntry, out _, emailLabelName, "NEW PASSWORD",
 
-                                                                                  true, pageId, Keyboard.Default, showErrorLable: true,
-                                                                                  isPasswordEntry: true));
+                                                                                  true, pageId, Keyboard.Default,
+                                                                                  isPassword: true));
 
             // Password
             string passwordLabelName = "Boarding_ConfirmNewPassword"; 
             SignInGroup.Children.Add(UserEntryCell.BuildEntryLayout_NoConfgi(out passwordEntry, out _, passwordLabelName, "CONFIRM NEW PASSWORD",
 
                                                                                   true, pageId, Keyboard.Default,
-                                                                                  addInforCommand: new Command((obj) =>
+                                                                                  extraCommand: new Command((obj) =>
                                                                                   {
                                                                                       // The info action on the confirmation field opens
                                                                                       // the password criteria popup.
                                                                                       ShowPopupMessage(Message.PasswordCriteria);
                                                                                   }),
-                                                                                  showErrorLable: true,
-                                                                                  isPasswordEntry: true,
-                                                                                  isLastCell: false
+                                                                                  isPassword: true
                                                                                  )
                             );
 
@@ -296,12 +294,12 @@ namespace Wallet.Views
 
 		public void ShowLoading()
 		{
-            ShowLoadingScreen(isShow:true, Message.SubmittingChangePass);
+            ShowLoadingScreen(show:true, Message.SubmittingChangePass);
 		}
 
 		public void HideLoading()
 		{
-            ShowLoadingScreen(isShow: false);
+            ShowLoadingScreen(show: false);
 		}
 
 		public void SubmitSuccess()

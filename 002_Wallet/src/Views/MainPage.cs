@@ -64,7 +64,7 @@ namespace Wallet.Views
             }
             else if (App.Instance.AppSettings.IsPushNotificationData())
             {
-                Detail = new Views.Pages.StartupPage(initialized: true);
+                Detail = new Views.Pages.StartupPage(ignoreLoadData: true);
             }
             else
             {

@@ -228,7 +228,7 @@ namespace Wallet.Views
         {
             // Closing the failure popup resumes analysis so the user can scan again.
             ShowPopupMessage_V2(err.Message, () => IsAnalyzing = true,
-                customTitle: Message.TryAgain);
+                title: Message.TryAgain);
         }
 
         public void ScanQrReceiptFinishedHandler(UploadReceiptResponse result)

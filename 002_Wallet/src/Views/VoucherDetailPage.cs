@@ -1522,14 +1522,14 @@ namespace Wallet.Views
                 var nativePermissionDescriptionMsg = "\n";
                 nativePermissionDescriptionMsg += (isGrant) ? "" : Message.Camera;
                 ShowPopupMessage(Message.MustGrantPermissions + nativePermissionDescriptionMsg,
-                                action: () =>
+                                callbackOK: () =>
                                 {
                                     CrossPermissions.Current.OpenAppSettings();
                                 },
-                                cancel: () =>
+                                callbackCancel: () =>
                                 {
 
-                                }, positiveStr: Message.OpenAppSettings, negativeStr: Message.Cancel);
+                                }, OK: Message.OpenAppSettings, Cancel: Message.Cancel);
                 return;
             }
 

@@ -18,7 +18,7 @@ namespace Wallet.Scenes.InviteFriend
             // called and the page stays empty.
             if (!WalletService.CheckNetworkConnectivity())
                 return;
-            View.ShowLoadingScreen(networking: true);
+            View.ShowLoadingScreen(show: true);
             InviteFriendContentResponse result = null;
             try
             {
@@ -32,7 +32,7 @@ namespace Wallet.Scenes.InviteFriend
             }
 
             View.SetUpLayout(result);
-            View.ShowLoadingScreen(networking: false);
+            View.ShowLoadingScreen(show: false);
         }
     }
 }

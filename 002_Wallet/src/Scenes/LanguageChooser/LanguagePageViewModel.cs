@@ -28,7 +28,7 @@ namespace Wallet.Scenes.LanguageChooser
                 foreach (var language in languages)
                 {
                     var details = language.Split('|');
-                    this.Languages.Add(new LanguageModel(imagePath: "", name: details[0], codeName: details[1], isSelected: false));
+                    this.Languages.Add(new LanguageModel(displayName: details[0], localDisplayName: details[0], codeName: details[1], isSelected: false));
                 }
             }
             catch (Exception)
@@ -37,10 +37,10 @@ namespace Wallet.Scenes.LanguageChooser
                 // this fixed one.
                 this.Languages = new ObservableCollection<LanguageModel>
                 {
-                    new LanguageModel(imagePath: "", name: "English", codeName: "en-US", isSelected: false),
-                    new LanguageModel(imagePath: "", name: "Thai", codeName: "th-TH", isSelected: false),
-                    new LanguageModel(imagePath: "", name: "Thai", codeName: "zh-CN", isSelected: false),
-                    new LanguageModel(imagePath: "", name: "Viet Nam", codeName: "vi-VN", isSelected: false)
+                    new LanguageModel(displayName: "English", localDisplayName: "English", codeName: "en-US", isSelected: false),
+                    new LanguageModel(displayName: "Thai", localDisplayName: "Thai", codeName: "th-TH", isSelected: false),
+                    new LanguageModel(displayName: "Thai", localDisplayName: "Thai", codeName: "zh-CN", isSelected: false),
+                    new LanguageModel(displayName: "Viet Nam", localDisplayName: "Viet Nam", codeName: "vi-VN", isSelected: false)
                 };
             }
 

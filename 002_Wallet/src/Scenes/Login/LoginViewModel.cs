@@ -552,8 +552,8 @@ namespace Wallet.Scenes.Login
                                                     AppSettings.Instance.CurrentLanguageCode = profileInfo.LanguagePreference;
                                                     App.Instance.ReloadApp();
                                                 },
-                                                cancelText: Message.ReloadLater,
-                                                acceptText: Message.ReloadNow);
+                                                OK: Message.ReloadLater,
+                                                Cancel: Message.ReloadNow);
                 return true;
             }
             return false;

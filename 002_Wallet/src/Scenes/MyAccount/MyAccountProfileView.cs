@@ -599,7 +599,7 @@ namespace Wallet.Scenes.MyAccount
 
         protected virtual CustomStackLayout CreateMarketAgreeBox() {
             // The market box is built with its options hidden.
-            boxMarketAgree = UserEntryCell.BuildBoxMarketAd(null, out chkAgreeMarket, out chkMarketEmail, out chkMarketSMS, out chkMarketMail, out chkMarketCall, out boxMarketOptions, isShowOptions: false);
+            boxMarketAgree = UserEntryCell.BuildBoxMarketAd(null, out chkAgreeMarket, out chkMarketEmail, out chkMarketSMS, out chkMarketMail, out chkMarketCall, out boxMarketOptions, showCheckBoxAd: true);
             return boxMarketAgree;
         }
 

@@ -463,7 +463,7 @@ namespace Wallet.Scenes.MyPoints
                     viewModel.FinishLoadData_MemberInfo(data);
                     viewModel.FinishLoadData_PointHistory(data.PointsHistory);
                 },
-                allowCache: true);
+                forceReload: false);
         }
 
         private void TransactionList_ItemSelected(object sender, SelectedItemChangedEventArgs e)

@@ -188,7 +188,7 @@ namespace Wallet.Scenes.MyPreferences
                     {
                         return;
                     }
-                    var content = new WebViewPage(url, showLogo: false);
+                    var content = new WebViewPage(url, false);
                     content.ShowLogo(false);
                     App.Instance.MainContentPage.ShowMenuChildPage(content, new Models.MenuItem("menu_webViewPage"));
 

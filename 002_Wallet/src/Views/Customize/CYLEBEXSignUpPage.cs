@@ -190,8 +190,8 @@ namespace Wallet.Views.Customize
         /// </summary>
         bool ValidatePostalCode(bool valid, CustomErrorLayout register) =>
                 valid ? ValidateHelper.ValidateControl(
-                    validator: ValidateHelper.ValidateControl_DataEmpty(valid, PostalCodeEntry, msg => register.ShowError(PostalCodeEntry, msg)),
-                    validatorFunc: () =>
+                    preCheck: ValidateHelper.ValidateControl_DataEmpty(valid, PostalCodeEntry, msg => register.ShowError(PostalCodeEntry, msg)),
+                    funcCheck: () =>
                     {
                         var isValid = true;
                         string message = string.Empty;
@@ -211,7 +211,7 @@ namespace Wallet.Views.Customize
                             Message = isValid ? "" : message
                         };
                     },
-                    action: msg => register.ShowError(PostalCodeEntry, msg)) : valid;
+                    displayErr: msg => register.ShowError(PostalCodeEntry, msg)) : valid;
 
         public override CustomSignupBody CreateCustomSignupBody()
         {
