@@ -78,7 +78,7 @@ namespace Wallet.Helpers
 
         // get day left from endday to the last time
 
-        public static string caculateDayLeft(DateTime? endDay, bool isFVExpired = false, string dateFormat = null)
+        public static string caculateDayLeft(this DateTime? endDay, bool isFVExpired = false, string dateFormat = null)
         {
             if (!endDay.HasValue)
             {
@@ -179,7 +179,7 @@ namespace Wallet.Helpers
             }
             return string.Format(strFormat, getStringHour((endDayValue - DateTime.Now).Hours));
         }
-        public static string caculateDayLeftForRedeem(DateTime? endDay, string redeemBeforeFormat = null, string dateFormat = null)
+        public static string caculateDayLeftForRedeem(this DateTime? endDay, string redeemBeforeFormat = null, string dateFormat = null)
         {
             string datetimeFormat = string.IsNullOrEmpty(dateFormat) ? "dd MMMM yyyy" : dateFormat;
             string redeemBefore = string.IsNullOrEmpty(redeemBeforeFormat) ? Message.RedeemBeforeOnFormatText : redeemBeforeFormat;
@@ -227,7 +227,7 @@ namespace Wallet.Helpers
             }
             return getStringHour((endDayValue - DateTime.Now).Hours);
         }
-        public static string caculateDayForValidity(DateTime? endDay)
+        public static string caculateDayForValidity(this DateTime? endDay)
         {
             if (!endDay.HasValue)
             {

@@ -98,7 +98,7 @@ namespace Wallet.Helpers
         /// The flag is kept apart from the data so that a cached null still counts as cached. An
         /// unknown key gives false.
         /// </summary>
-        public static bool DataCachedWithKey(string cachedDataKey)
+        public static bool DataCachedWithKey(this string cachedDataKey)
         {
             bool cached = false;
             App.Instance.CachedFlags.TryGetValue(cachedDataKey, out cached);
@@ -121,7 +121,7 @@ namespace Wallet.Helpers
             return null;
         }
 
-        public static void CacheToMemWithKey(string cachedDataKey, object data)
+        public static void CacheToMemWithKey(this string cachedDataKey, object data)
         {
             App.Instance.CachedFlags[cachedDataKey] = true;
             App.Instance.CachedData[cachedDataKey] = data;
@@ -140,7 +140,7 @@ namespace Wallet.Helpers
         /// Picks the first pair whose Lang equals key. Returns null if the list is null or nothing
         /// matches.
         /// </summary>
-        public static string CaptionFrom(IList<LangCaptionPair> langCaptionPairs, string key)
+        public static string CaptionFrom(this IList<LangCaptionPair> langCaptionPairs, string key)
         {
             if (langCaptionPairs == null)
                 return null;
@@ -383,7 +383,7 @@ namespace Wallet.Helpers
             CrossMessaging.Current.PhoneDialer.MakePhoneCall(number);
         }
 
-        public static string DeviceFontFamilyValue(string fontFamily)
+        public static string DeviceFontFamilyValue(this string fontFamily)
         {
             return fontFamily;
         }

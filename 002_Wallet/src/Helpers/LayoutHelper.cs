@@ -20,7 +20,7 @@ namespace Wallet.Helpers
     /// visibility from PageConfig and validates the entered values. Builders register each input in
     /// the controls list, which the validators read back.
     /// </summary>
-    public class LayoutHelper
+    public static class LayoutHelper
     {
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace Wallet.Helpers
         /// </summary>
         public static List<PageConfig> PageConfigs;
 
-        public static void ApplyDisplayConfig(ICustomControl control, List<PageConfig> pageConfigs = null)
+        public static void ApplyDisplayConfig(this ICustomControl control, List<PageConfig> pageConfigs = null)
         {
             // A page-specific list passed here stays the shared PageConfigs for later calls,
             // including TextForId.

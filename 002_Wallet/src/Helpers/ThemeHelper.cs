@@ -13,7 +13,7 @@ namespace Wallet.Helpers
     /// Applies theme styles to custom controls through reflection and selects per-package splash
     /// colours and theme images.
     /// </summary>
-    public class ThemeHelper
+    public static class ThemeHelper
     {
         /// <summary>
         /// Kept false, so none of the debug logging in this class runs.
@@ -21,7 +21,7 @@ namespace Wallet.Helpers
         private static bool shouldPrintLog = false;
 
         //Theme & StyleConfig : StyleConfig holds configuration for particular page that will be later reference by controls using PageId
-        public static void ApplyTheme(ICustomControl control)
+        public static void ApplyTheme(this ICustomControl control)
         {
             // StyleConfigs and StyleClasses are read below without their own null check.
             if (App.Instance.AppTheme == null || App.Instance.AppTheme.TypeStyles == null)
@@ -505,7 +505,7 @@ namespace Wallet.Helpers
         /// <summary>
         /// Uses the same theme-then-default lookup as the ImageSource case in ApplyThemetoControl.
         /// </summary>
-        public static ImageSource ImageResourceForImageName(string imageName)
+        public static ImageSource ImageResourceForImageName(this string imageName)
         {
             Assembly assembly = typeof(ThemeHelper).GetTypeInfo().Assembly;
             string resourceName = App.Instance.AppTheme.ImagesPath() + imageName;

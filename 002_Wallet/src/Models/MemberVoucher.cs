@@ -14,6 +14,7 @@ namespace Wallet.Models
 
 		public event PropertyChangedEventHandler PropertyChanged;
 
+		public int ItemID { get; set; }
 		public string VoucherNumber { get; set; }
 		public string VoucherCode { get; set; }
 		public string VoucherName { get; set; }

@@ -273,8 +273,8 @@ namespace Wallet.Views
 		{
             // Any edit in either field clears the error state on both, since ShowError marks both
             // lines.
-            usernamelEntry.ResetInputStatus();
-            passwordEntry.ResetInputStatus();
+            usernamelEntry.IsShowLineError = false;
+            passwordEntry.IsShowLineError = false;
 
 			// Enabling depends only on both fields being non-empty; the rules on the content are
 			// left to viewModel.Validate at submit.

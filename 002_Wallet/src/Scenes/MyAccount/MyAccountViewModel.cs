@@ -423,7 +423,7 @@ namespace Wallet.Scenes.MyAccount
 
 			if (profileInfo != null)
 			{
-				profileInfo.CacheToMemWithKey("ProfileInfo");
+				"ProfileInfo".CacheToMemWithKey(profileInfo);
 			}
 		}
 
@@ -464,7 +464,7 @@ namespace Wallet.Scenes.MyAccount
 
 			if (profileInfo != null)
 			{
-				profileInfo.CacheToMemWithKey("ProfileInfo");
+				"ProfileInfo".CacheToMemWithKey(profileInfo);
 			}
 
 			// Prompts only when the profile has a language and it differs from the current code.

@@ -143,7 +143,7 @@ namespace Wallet.Scenes.NewsListing
 
             var headerLabelFirst = new CustomLabel("Header1_Text", pageId)
             {
-                TextColor = Color.FromHex("#000000".ConvertBlackToGreenColor()),
+                TextColor = Color.FromHex(ThemeManager.ConvertBlackToGreenColor("#000000")),
                 VerticalTextAlignment = TextAlignment.Center,
                 HorizontalTextAlignment = TextAlignment.Center,
                 HorizontalOptions = LayoutOptions.CenterAndExpand
@@ -160,7 +160,7 @@ namespace Wallet.Scenes.NewsListing
             }
             var headerLabelSecond = new CustomLabel("Header2_Text", pageId)
             {
-                TextColor = Color.FromHex("#000000".ConvertBlackToGreenColor()),
+                TextColor = Color.FromHex(ThemeManager.ConvertBlackToGreenColor("#000000")),
                 VerticalTextAlignment = TextAlignment.Center,
                 HorizontalTextAlignment = TextAlignment.Center,
                 HorizontalOptions = LayoutOptions.CenterAndExpand
