@@ -283,7 +283,7 @@ namespace Wallet.Views
             return new DataTemplate(() =>
             {
                 // The display mode is read each time a cell is created, not once per template.
-                int DisplayMode = App.Instance.appConfig.VoucherInfoDisplayMode;
+                VoucherDisplayMode DisplayMode = App.Instance.appConfig.VoucherInfoDisplayMode;
                 FullWidthVoucherCell _cell = new FullWidthVoucherCell(DisplayMode, viewModel, hImage, pageId);
                 _cell.VoucherFullScreenCallback = (MemberVoucher memberVoucherItem) =>
                 {
@@ -297,7 +297,7 @@ namespace Wallet.Views
         {
             return new DataTemplate(() =>
             {
-                int DisplayMode = App.Instance.appConfig.VoucherInfoDisplayMode;
+                VoucherDisplayMode DisplayMode = App.Instance.appConfig.VoucherInfoDisplayMode;
                 SquareVoucherCell _cell = new SquareVoucherCell(DisplayMode, viewModel, pageId);
                 _cell.VoucherFullScreenCallback = (MemberVoucher memberVoucherItem) =>
                 {

@@ -508,5 +508,21 @@ namespace Wallet.Scenes.NewForgotPassword
         public void ForgotPasswordSuccessfully() {
         }
 
+        public void ShowWebView(string url, string title = null)
+        {
+        }
+
+        public void SetBorder(View view)
+        {
+        }
+
+        public void UpdateTabBarLayout()
+        {
+        }
+
+        public void UpdateUI_NumberUnreadMsg()
+        {
+        }
+
     }
 }

@@ -253,5 +253,33 @@ namespace Wallet.Scenes.NewSignUp
             BuildUI_WithNoHeaderLayout();
 			createLoginWithExsitingAccount_UI();
 		}
+
+        public void ShowWebView(string url, string title = null)
+        {
+        }
+
+        public void SetBorder(View view)
+        {
+        }
+
+        public void UpdateTabBarLayout()
+        {
+        }
+
+        public void UpdateUI_NumberUnreadMsg()
+        {
+        }
+
+        /// <summary>
+        /// Returning false makes SignupAsync submit directly without a popup.
+        /// </summary>
+        bool INewSignUpView.EnableConfirmPopup()
+        {
+            return false;
+        }
+
+        void INewSignUpView.ShowConfirmPopup(SignupBody signupBody)
+        {
+        }
     }
 }

@@ -148,7 +148,7 @@ namespace Wallet.Views.Customize
 									var found = 
 
 										item.FormObject.ListLookupData.Where( x => x.Value == stateCode).FirstOrDefault();
-									if (found != null) {
+									if (found.Value != null) {
 										picker.SelectedItem = found.Display;
 										labelPicker.Text = found.Display;
 									}
