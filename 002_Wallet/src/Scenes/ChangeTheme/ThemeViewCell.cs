@@ -33,7 +33,7 @@ namespace Wallet.Scenes.ChangeTheme
 				Margin = new Thickness(10, 0, 0, 0)
 			};
 
-			var checkMarkSource = ImageSource.FromResource(Theme.DefaultImagesPath() + "icon_checkmark.png", null);
+			var checkMarkSource = ImageSource.FromResource(Theme.DefaultImagesPath() + "icon_checkmark.png");
 			checkMark = new Image
 			{
 				Source = checkMarkSource,
