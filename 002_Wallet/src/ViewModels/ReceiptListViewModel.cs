@@ -9,7 +9,6 @@ using Wallet.Helpers;
 using Xamarin.Forms;
 using Wallet.Views.Custom;
 using XLabs;
-using XLabs.Forms.Services;
 using Wallet.Models;
 using Xamarin.Essentials;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using CocosSharp.Forms;
 using Wallet.Helpers;
 using Wallet.Models;
 using Wallet.Models.Network.Responses;
@@ -10,6 +9,7 @@ using Wallet.Views.Custom;
 using XLabs.Forms.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
+using Position = Xamarin.Forms.Maps.Position;
 using Plugin.SimpleLogger;
 using System.Collections.Generic;
 

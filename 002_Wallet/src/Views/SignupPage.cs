@@ -13,6 +13,7 @@ using Wallet.Views.CustomLayout;
 using Wallet.Views.Customize;
 using Wallet.Views.ViewCells;
 using XLabs.Forms.Controls;
+using CheckBox = XLabs.Forms.Controls.CheckBox;
 using Xamarin.Forms;
 using ZXing;
 using ZXing.Net.Mobile.Forms;

@@ -1,5 +1,4 @@
 using Wallet.ViewModels;
-using XLabs.Ioc;
 using Wallet.Models;
 using Xamarin.Forms;
 using Wallet.Views.Custom;

@@ -6,7 +6,6 @@ using ZXing.Net.Mobile.Forms;
 using Wallet.Views.Customize;
 
 using Xamarin.Forms;
-using XLabs.Platform.Device;
 using Plugin.Messaging;
 
 using Wallet.Scenes.Landing;

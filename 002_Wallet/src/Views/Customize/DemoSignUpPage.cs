@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using XLabs.Forms.Controls;
-using XLabs.Forms.Validation;
+using CheckBox = XLabs.Forms.Controls.CheckBox;
 using Wallet.Models.Network.Responses;
 using Wallet.Models.Network.Requests;
 using Wallet.Helpers;
