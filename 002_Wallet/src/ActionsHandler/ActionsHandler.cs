@@ -86,7 +86,7 @@ namespace Wallet.ActionsHandler {
 			}
 
 			if (useOldSignUp) {
-				App.Instance.MainContentPage.SetDetailPage(SignupPage.CreateSignUpPage(null, ""));
+				App.Instance.MainContentPage.SetDetailPage((ContentPage)SignupPage.CreateSignUpPage(null, ""));
 			}
 			else {
 				App.Instance.MainContentPage.SetDetailPage(new Scenes.NewSignUp.SignUpPageStep1());

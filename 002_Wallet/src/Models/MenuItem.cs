@@ -37,6 +37,8 @@ namespace Wallet.Models
 		public bool OpenInBrowser { get; set; }
 		public bool IsSelected { get; set; }
 		public bool IsTabItem { get; set; }
+		public bool IsBottomMenuItem { get; set; }
+		public bool IsCakeMenu { get; set; }
 		public bool IsOverrideURL { get; set; }
 		public bool IsAnonymousHomePage { get; set; }
 		public bool IsMemberHomePage { get; set; }

@@ -91,7 +91,7 @@ namespace Wallet.Models.Network.Responses
         {
             // Duplicate matches resolve to the first entry.
             var dynamic = App.Instance.appConfig.Profiles.Where(item => item.Field == "CountryBox").FirstOrDefault();
-            return dynamic?.ListLookupData.Where(item => item.Display == CountryOfResidence).FirstOrDefault()?.Value ?? "";
+            return dynamic?.ListLookupData.Where(item => item.Display == CountryOfResidence).FirstOrDefault().Value ?? "";
         }
     }
 
