@@ -10,7 +10,6 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
 
 namespace WalletServer
@@ -121,8 +120,8 @@ namespace WalletServer
         /// </summary>
         public static IResult Fail(int status, int errorCode, string message)
         {
-            var error = new JObject { ["errorCode"] = errorCode, ["message"] = message };
-            return Results.Content(error.ToString(Formatting.None), "application/json", null, status);
+            var error = new Wallet.Error { ErrorCode = errorCode, Message = message };
+            return Results.Content(JsonConvert.SerializeObject(error, JsonSettings), "application/json", null, status);
         }
 
         public static IResult TokenExpired()

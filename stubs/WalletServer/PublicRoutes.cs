@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Wallet;
 using Wallet.Models;
@@ -370,8 +371,8 @@ namespace WalletServer
             {
                 var config = (JObject)(state.Seed["mobileConfig"]?.DeepClone() ?? new JObject());
                 var appConfig = config["AppConfig"] as JObject ?? new JObject();
-                appConfig["menuItems"] = new JArray(Menu(state, false));
-                appConfig["MenuItemAfterLogin"] = new JArray(Menu(state, true));
+                appConfig["menuItems"] = JArray.FromObject(Menu(state, false), JsonSerializer.Create(JsonSettings));
+                appConfig["MenuItemAfterLogin"] = JArray.FromObject(Menu(state, true), JsonSerializer.Create(JsonSettings));
                 config["AppConfig"] = appConfig;
                 return Json(config);
             });
@@ -535,14 +536,11 @@ namespace WalletServer
         }
 
         /// <summary>
-        /// A guest gets the public entries; a member gets all but the login entry. They are kept
-        /// as the JSON that MenuItem reads (Id, MenuType, ActionType, TargetPageName, ...).
+        /// A guest gets the public entries; a member gets all but the login entry.
         /// </summary>
-        static List<JToken> Menu(State state, bool member)
+        static List<MenuItem> Menu(State state, bool member)
         {
-            return (state.Seed["menuItems"] as JArray ?? new JArray())
-                .Where(m => member ? (string)m["Id"] != "menu_login" : (bool?)m["IsPublic"] == true)
-                .ToList();
+            return state.MenuItems.Where(m => member ? m.Id != MenuItem.LoginMenuId : m.IsPublic).ToList();
         }
 
         class StoreRecord

@@ -72,6 +72,7 @@ namespace WalletServer
         public string SvcAuth;
         public List<Member> Members;
         public List<MemberVoucher> Rewards;
+        public List<MenuItem> MenuItems;
         public readonly Dictionary<string, Member> Tokens = new Dictionary<string, Member>();
         public readonly Dictionary<string, string> VerificationCodes = new Dictionary<string, string>();
         public readonly Dictionary<string, Member> ResetTickets = new Dictionary<string, Member>();
@@ -89,7 +90,8 @@ namespace WalletServer
                 Seed = seed,
                 SvcAuth = (string)seed["svcAuth"],
                 Members = Section<List<Member>>(seed, "members") ?? new List<Member>(),
-                Rewards = Section<List<MemberVoucher>>(seed, "rewards") ?? new List<MemberVoucher>()
+                Rewards = Section<List<MemberVoucher>>(seed, "rewards") ?? new List<MemberVoucher>(),
+                MenuItems = Section<List<MenuItem>>(seed, "menuItems") ?? new List<MenuItem>()
             };
         }
 

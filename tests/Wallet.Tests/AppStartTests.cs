@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Wallet.Tests
 {
+    [Collection("Phone")]
     public class AppStartTests
     {
         [Fact]
