@@ -168,7 +168,10 @@ namespace WalletServer
                 {
                     state.ExceptionLogs.AddRange(reports.Select(r => JObject.FromObject(r, JsonSerializer.Create(JsonSettings))));
                 }
-                state.Info("{0} exception report(s) logged", reports.Count);
+                foreach (var report in reports)
+                {
+                    state.Info("Exception report: {0}\n{1}", report.ExceptionMessage, report.StackTrace);
+                }
                 return Results.Ok();
             });
         }
