@@ -42,6 +42,7 @@ namespace Wallet
         /// Embedded config holding BASE_URL, SVC_AUTH and RequestTimeOut.
         /// </summary>
         const string ConfigResourceName = "Wallet.Resources.Jsons.config.json";
+        const string DefaultThemeResourceName = "Wallet.Resources.Jsons.Themes.Default.json";
         const string ExceptionReportKey = "ExceptionReport";
 
         public static App Instance { get; private set; }
@@ -85,7 +86,7 @@ namespace Wallet
         public Views.MainPage MainContentPage { get; set; }
 
         public List<PageConfig> PageConfigs => appConfig?.PageConfigs;
-        public IList<KeyValLang> ErrorMessages => appConfig?.ErrorMessages;
+        public IList<KeyValLang> ErrorMessages => appConfig?.ErrorMessages ?? new List<KeyValLang>();
         public IList<HeaderPointConfig> HeaderPointConfigs => appConfig?.HeaderPoints;
         public IList<DynamicForm> SignUpFields => appConfig?.SignUps;
         public IList<DynamicForm> ProfileFields => appConfig?.Profiles;
@@ -275,6 +276,9 @@ namespace Wallet
             {
                 string themeName = theme ?? appConfig.ThemeName;
                 IList<Theme> themes = await ThemeManager.GetInstance().GetThemesAsync(themeName, appConfig.GetThemeVersionNumber());
+                // A theme the app does not bundle falls back to the bundled default one.
+                if (themes == null || themes.Count == 0)
+                    themes = await LoadThemeJson(DefaultThemeResourceName);
                 AppTheme = themes?.FirstOrDefault(t => t.Name == themeName) ?? themes?.FirstOrDefault();
             }
             catch (Exception e)
