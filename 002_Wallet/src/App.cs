@@ -85,11 +85,12 @@ namespace Wallet
 
         public Views.MainPage MainContentPage { get; set; }
 
-        public List<PageConfig> PageConfigs => appConfig?.PageConfigs;
+        // Lists the config leaves out read as empty.
+        public List<PageConfig> PageConfigs => appConfig?.PageConfigs ?? new List<PageConfig>();
         public IList<KeyValLang> ErrorMessages => appConfig?.ErrorMessages ?? new List<KeyValLang>();
-        public IList<HeaderPointConfig> HeaderPointConfigs => appConfig?.HeaderPoints;
-        public IList<DynamicForm> SignUpFields => appConfig?.SignUps;
-        public IList<DynamicForm> ProfileFields => appConfig?.Profiles;
+        public IList<HeaderPointConfig> HeaderPointConfigs => appConfig?.HeaderPoints ?? new List<HeaderPointConfig>();
+        public IList<DynamicForm> SignUpFields => appConfig?.SignUps ?? new List<DynamicForm>();
+        public IList<DynamicForm> ProfileFields => appConfig?.Profiles ?? new List<DynamicForm>();
         public ProfileFormStatus ProfileFormType => appConfig.ProfileUpdateFormType;
         public int CarouselAutoSlideInterval => appConfig.CarouselAutoSlideInterval;
         public int AgeRequired => appConfig.AgeRequired;

@@ -119,8 +119,6 @@ namespace Wallet.Views.Custom
             }
             var backBtn = CreateBackButton ();
 
-            MenuButtonClickedHandler = menuClickedHandler;
-
             var menuLayout = new CustomStackLayout ("MenuIcon", "CommonPage");
             var menuLayout_RTL = new CustomStackLayout ("MenuIcon_RTL", "CommonPage");
 
@@ -147,6 +145,8 @@ namespace Wallet.Views.Custom
 
             mainLayout.Children.Add (backBtnLayout, 
                 new Rectangle (0, 0.5, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize), AbsoluteLayoutFlags.PositionProportional); 
+
+            MenuButtonClickedHandler = menuClickedHandler;
 
             ComponentAlign alignInfo= GetComponentAlign("HeaderInfo_Align", ComponentAlign.Center);
             float posX = GetPosX(alignInfo);
