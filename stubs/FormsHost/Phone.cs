@@ -145,7 +145,8 @@ namespace FormsHost
             var taps = view?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
             if (taps != null && taps.Count > 0 && !(element is Button))
             {
-                Item(text, "[tap] " + Texts(element), _ => taps.ForEach(t => t.SendTapped(view)));
+                var caption = Texts(element);
+                Item(text, "[tap] " + (caption != "" ? caption : "(" + ControlName(element) + ")"), _ => taps.ForEach(t => t.SendTapped(view)));
                 return;
             }
 
@@ -189,6 +190,22 @@ namespace FormsHost
                 Walk(child, text);
         }
 
+        /// <summary>
+        /// The theme id of an icon-only control, or of the first control inside it that has one.
+        /// </summary>
+        static string ControlName(Element element)
+        {
+            if (element is Wallet.Views.Custom.ICustomControl control && !string.IsNullOrEmpty(control.ControlId))
+                return control.ControlId;
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                var name = ControlName(child);
+                if (name != element.GetType().Name && name != child.GetType().Name)
+                    return name;
+            }
+            return element.GetType().Name;
+        }
+
         static string Texts(Element element)
         {
             if (element is VisualElement visual && !visual.IsVisible)
@@ -197,8 +214,6 @@ namespace FormsHost
             var parts = new List<string>();
             if (!string.IsNullOrWhiteSpace(own))
                 parts.Add(own.Trim());
-            if (element is ViewCell cell && cell.View != null)
-                parts.Add(Texts(cell.View));
             foreach (var child in ((IElementController)element).LogicalChildren)
                 parts.Add(Texts(child));
             return string.Join(" ", parts.Where(p => !string.IsNullOrWhiteSpace(p)));
