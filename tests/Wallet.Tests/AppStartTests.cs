@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using FormsHost;
 using Wallet.Scenes.Login;
 using Wallet.Views.Pages;
@@ -11,8 +12,10 @@ namespace Wallet.Tests
         [Fact]
         public void Start_WithNoServer_ShowsSplashThenBoardingLogin()
         {
-            // Nothing listens on port 1, so every call fails the way it does offline.
+            // Nothing listens on port 1, so every call fails the way it does offline; a fresh
+            // device has no stored session.
             Environment.SetEnvironmentVariable("WALLET_API_URL", "http://127.0.0.1:1");
+            Environment.SetEnvironmentVariable("WALLET_PREFERENCES_FILE", Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json"));
             Phone.Setup();
             object firstPage = null;
             string splash = null;
