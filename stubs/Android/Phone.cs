@@ -313,7 +313,18 @@ namespace Android.App
 				}
 				return;
 			}
-			if (!string.IsNullOrEmpty(text) || (name != null && !(view is ViewGroup)))
+			if (view is Android.Support.V4.Widget.DrawerLayout)
+			{
+				var drawer = (ViewGroup)view;
+				Describe(drawer.GetChildAt(0), sb);
+				for (int i = 1; i < drawer.ChildCount; i++)
+				{
+					var entries = Visible(drawer.GetChildAt(i)).Where(v => v.DisplayText != null).Select(v => (NameOf(v.Id) ?? "-") + ": " + v.DisplayText);
+					sb.Append("[side menu] ").Append(string.Join(" | ", entries)).Append('\n');
+				}
+				return;
+			}
+			if (!string.IsNullOrEmpty(text) || (name != null && view is TextView))
 			{
 				sb.Append(name ?? "-").Append(": ").Append(text).Append('\n');
 			}
