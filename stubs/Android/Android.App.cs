@@ -72,7 +72,6 @@ namespace Android.App
 		internal Result ResultCode = Result.Canceled;
 		internal Intent ResultData;
 		internal IMenu OptionsMenu;
-		private string _title;
 
 		public Activity()
 		{
@@ -87,11 +86,7 @@ namespace Android.App
 		public LayoutInflater LayoutInflater { get { return new LayoutInflater(this); } }
 		public MenuInflater MenuInflater { get { return new MenuInflater(); } }
 
-		public string Title
-		{
-			get { return _title; }
-			set { _title = value; }
-		}
+		public string Title { get; set; }
 
 		protected virtual void OnCreate(Bundle savedInstanceState) { }
 		protected virtual void OnStart() { }

@@ -132,6 +132,13 @@ namespace Android.Support.V4.App
 		private Op Apply(Op op)
 		{
 			var f = op.Fragment;
+			// As on Android, adding an added fragment, or removing, detaching or attaching one that is
+			// already so, changes nothing (a popped back stack entry may meet such a state).
+			bool added = _added.Contains(f);
+			if ((op.Kind == 'a') == added || (op.Kind == 'd' && f.Detached) || (op.Kind == 't' && !f.Detached))
+			{
+				return op;
+			}
 			switch (op.Kind)
 			{
 				case 'a':
