@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using Android.App;
 using Android.OS;
 using Xunit;
@@ -19,6 +20,20 @@ namespace WalletDroid.Tests
 
         [Fact]
         public void FirstRunShowsTutorialThenLoginAndAPasswordLoginAsksForTheDeviceName()
+        {
+            // The phone makes this thread its main loop; the test runner gets its own context back at the end.
+            var runnerContext = SynchronizationContext.Current;
+            try
+            {
+                StartToDeviceName();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(runnerContext);
+            }
+        }
+
+        private static void StartToDeviceName()
         {
             Phone.Start(typeof(Wallet.Droid.LoginActivity).Assembly, Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N")));
             Looper.MainLooper.RunUntilIdle();
