@@ -90,7 +90,9 @@ namespace WalletServer
                     }
                     state.ResetTickets.Remove(form["ticket"].ToString());
                     member.Password = form["password"];
-                    return Results.Content("<html><body>Your password has been changed.</body></html>", "text/html");
+                    // The app's web view goes back to login on any message from the page.
+                    return Results.Content("<html><body>Your password has been changed."
+                        + "<script>if (window.invokeCSharpAction) invokeCSharpAction('done');</script></body></html>", "text/html");
                 }
             });
 
@@ -363,12 +365,13 @@ namespace WalletServer
             // CYLEBEXSignUpContentResponse and DynamicForm: their getters read the phone's settings.
             app.MapGet("/getSettings", () => Json(state.Seed["settings"] ?? new JObject()));
 
-            // The menu of the config is the menu of /access-menu-items.
+            // The config's menus ("menuItems" before login, "MenuItemAfterLogin") are those of /access-menu-items.
             app.MapGet("/setting/mobile-config", () =>
             {
                 var config = (JObject)(state.Seed["mobileConfig"]?.DeepClone() ?? new JObject());
                 var appConfig = config["AppConfig"] as JObject ?? new JObject();
-                appConfig["MenuItems"] = state.Seed["menuItems"]?.DeepClone();
+                appConfig["menuItems"] = new JArray(Menu(state, false));
+                appConfig["MenuItemAfterLogin"] = new JArray(Menu(state, true));
                 config["AppConfig"] = appConfig;
                 return Json(config);
             });
@@ -529,6 +532,17 @@ namespace WalletServer
                 member.Receipts.Add(receipt);
             }
             return receipt;
+        }
+
+        /// <summary>
+        /// A guest gets the public entries; a member gets all but the login entry. They are kept
+        /// as the JSON that MenuItem reads (Id, MenuType, ActionType, TargetPageName, ...).
+        /// </summary>
+        static List<JToken> Menu(State state, bool member)
+        {
+            return (state.Seed["menuItems"] as JArray ?? new JArray())
+                .Where(m => member ? (string)m["Id"] != "menu_login" : (bool?)m["IsPublic"] == true)
+                .ToList();
         }
 
         class StoreRecord
