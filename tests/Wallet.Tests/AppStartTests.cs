@@ -15,7 +15,8 @@ namespace Wallet.Tests
             // Nothing listens on port 1, so every call fails the way it does offline; a fresh
             // device has no stored session.
             Environment.SetEnvironmentVariable("WALLET_API_URL", "http://127.0.0.1:1");
-            Environment.SetEnvironmentVariable("WALLET_PREFERENCES_FILE", Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json"));
+            string preferences = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+            Environment.SetEnvironmentVariable("WALLET_PREFERENCES_FILE", preferences);
             Phone.Setup();
             object firstPage = null;
             string splash = null;
@@ -36,6 +37,7 @@ namespace Wallet.Tests
             Assert.Contains("Loading...", splash);
             Assert.True(reached, "first screen not reached: " + Phone.Show());
             Assert.Contains("[button] Sign in", Phone.Show());
+            File.Delete(preferences);
         }
     }
 }
