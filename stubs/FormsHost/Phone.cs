@@ -172,6 +172,9 @@ namespace FormsHost
                 case Picker picker:
                     Item(text, "[picker] " + picker.Title + ": " + picker.SelectedItem, value => picker.SelectedIndex = int.TryParse(value, out var i) ? i : picker.SelectedIndex);
                     return;
+                case ZXing.Net.Mobile.Forms.ZXingScannerView scanner:
+                    Item(text, "[camera] type the code it sees", value => ZXing.Net.Mobile.Forms.ZXingScannerView.PendingScanText = value);
+                    return;
                 case WebView web:
                     Item(text, "[web] " + (web.Source as UrlWebViewSource)?.Url, null);
                     return;
