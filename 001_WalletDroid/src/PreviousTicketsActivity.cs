@@ -31,7 +31,7 @@ namespace Wallet.Droid
 
         protected override Ticket.TicketType TicketType()
         {
-            return Ticket.TicketType.Archived;
+            return Ticket.TicketType.Previous;
         }
     }
 }

@@ -285,7 +285,7 @@ namespace Android.Webkit
 		public virtual bool ShouldOverrideUrlLoading(WebView view, string url) { return false; }
 	}
 
-	/// <summary>Loads nothing: it keeps the address, which the phone shows as its text.</summary>
+	/// <summary>Loads nothing: it keeps the address, which the phone shows as its text, with a bundled page's words.</summary>
 	public class WebView : Android.Views.ViewGroup
 	{
 		public WebView(Android.Content.Context context) : base(context) { }
@@ -297,6 +297,16 @@ namespace Android.Webkit
 
 		public void LoadUrl(string url) { Url = url; }
 
-		internal override string DisplayText { get { return Url; } }
+		internal override string DisplayText { get { return Url == null || !Url.StartsWith(AssetPrefix) ? Url : Url + " | " + AssetText(); } }
+
+		private const string AssetPrefix = "file:///android_asset/";
+
+		private string AssetText()
+		{
+			var path = System.IO.Path.Combine(Android.App.Phone.AssetsDir, Url.Substring(AssetPrefix.Length));
+			if (!System.IO.File.Exists(path)) return "(no such page)";
+			var text = System.Text.RegularExpressions.Regex.Replace(System.IO.File.ReadAllText(path), "<[^>]*>", " ");
+			return System.Text.RegularExpressions.Regex.Replace(System.Net.WebUtility.HtmlDecode(text), "\\s+", " ").Trim();
+		}
 	}
 }

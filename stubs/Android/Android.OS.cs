@@ -118,6 +118,16 @@ namespace Android.OS
 			}
 		}
 
+		/// <summary>Lets this much time pass for the posted work: what falls due in it runs on the next turn.</summary>
+		internal void Advance(TimeSpan by)
+		{
+			lock (_gate)
+			{
+				foreach (var i in _items) i.Due -= by;
+				Monitor.PulseAll(_gate);
+			}
+		}
+
 		internal void AsyncOperation(int change)
 		{
 			Interlocked.Add(ref _openAsyncOperations, change);

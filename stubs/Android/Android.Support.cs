@@ -112,6 +112,8 @@ namespace Android.Support.V4.App
 
 		internal void Execute(List<Op> ops, bool addToBackStack)
 		{
+			// A child fragment's work that comes after its parent was taken away is dropped, as on Android.
+			if (_parent != null && _parent.RootView == null) return;
 			var done = new List<Op>();
 			foreach (var op in ops)
 			{

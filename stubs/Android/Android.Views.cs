@@ -103,6 +103,13 @@ namespace Android.Views
 		}
 
 		public virtual bool OnTouchEvent(MotionEvent e) { return false; }
+
+		/// <summary>A finger pulling the view down past its top in steps of these pixels, then lifting.</summary>
+		internal void PullDown(params int[] steps)
+		{
+			foreach (var dy in steps) OverScrollBy(0, -dy, 0, 0, 0, 0, 0, 0, true);
+			OnTouchEvent(new MotionEvent { Action = MotionEventActions.Up });
+		}
 	}
 
 	public class ViewGroup : View

@@ -51,6 +51,9 @@ namespace Android.App
 		public static Application Start(Assembly app, string dataDir)
 		{
 			DataDir = dataDir;
+			// The phone's language and region (prices, dates): ANDROID_LOCALE, by default British English.
+			System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.CurrentCulture =
+				new System.Globalization.CultureInfo(Environment.GetEnvironmentVariable("ANDROID_LOCALE") ?? "en-GB");
 			Directory.CreateDirectory(DataDir);
 			Looper.MainLooper.Prepare();
 			Android.Content.Res.Resources.Instance.Load(app);
@@ -231,6 +234,56 @@ namespace Android.App
 				done = true;
 			});
 			return done;
+		}
+
+		/// <summary>Home key, then back to the app after this many seconds: the top activity stops and starts again.</summary>
+		public static void Away(int seconds)
+		{
+			var top = Current;
+			if (top == null) return;
+			Looper.MainLooper.Run(() =>
+			{
+				if (top.LifeState == Activity.State.Resumed) top.PerformPause();
+				top.PerformStop();
+			});
+			Looper.MainLooper.RunUntilIdle();
+			Looper.MainLooper.Advance(TimeSpan.FromSeconds(seconds));
+			Looper.MainLooper.RunUntilIdle();
+			Looper.MainLooper.Run(() =>
+			{
+				top.PerformStart();
+				top.PerformResume();
+			});
+		}
+
+		/// <summary>Pulls the list on screen down past its top (pull-to-refresh); false when no list shows.</summary>
+		public static bool Pull()
+		{
+			bool done = false;
+			Looper.MainLooper.Run(() =>
+			{
+				var list = Current == null ? null : Visible(Current.ContentRoot).OfType<ListView>().LastOrDefault();
+				if (list == null) return;
+				list.PullDown(20, 2000);
+				done = true;
+			});
+			return done;
+		}
+
+		/// <summary>Taps the newest notification: it goes away and its activities start; false when none shows.</summary>
+		public static bool OpenNotification()
+		{
+			Notification notification;
+			lock (Alarms)
+			{
+				if (Notifications.Count == 0) return false;
+				var id = Notifications.Keys.Last();
+				notification = Notifications[id];
+				Notifications.Remove(id);
+			}
+			if (notification.ContentIntent == null) return true;
+			foreach (var intent in notification.ContentIntent.Intents) StartActivity(Application, intent, -1);
+			return true;
 		}
 
 		/// <summary>Delivers the earliest pending alarm's broadcast to its receiver; false when none is set.</summary>

@@ -8,7 +8,7 @@ namespace AndroidHost
 {
 	public static class Program
 	{
-		private const string Help = "commands: tap ID | tap row N | type ID TEXT | back | show | alarm | quit";
+		private const string Help = "commands: tap ID | tap row N | type ID TEXT | pull | away SECONDS | back | show | alarm | notification | quit";
 
 		/// <summary>App data (preferences, files) lives in ANDROID_DATA_DIR, by default a folder in the temp directory.</summary>
 		public static int Main(string[] args)
@@ -34,6 +34,17 @@ namespace AndroidHost
 						break;
 					case "back":
 						Phone.Back();
+						break;
+					case "away":
+						int seconds = 0;
+						ok = words.Length > 1 && int.TryParse(words[1], out seconds);
+						if (ok) Phone.Away(seconds);
+						break;
+					case "pull":
+						ok = Phone.Pull();
+						break;
+					case "notification":
+						ok = Phone.OpenNotification();
 						break;
 					case "alarm":
 						ok = Phone.FireAlarm();

@@ -205,7 +205,7 @@ namespace Wallet.Droid.Adapters
 
             // Upcoming tickets are always coloured; previous ones only when the activation result
             // sets Colour.
-            bool trueColours = _type == Ticket.TicketType.Upcoming ||
+            bool trueColours = _type == Ticket.TicketType.Upcoming || _type == Ticket.TicketType.Current ||
                 (_type == Ticket.TicketType.Previous && result.Colour);
 
             ColourScheme scheme = trueColours ? _active : _expired;
