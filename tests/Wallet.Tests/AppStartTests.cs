@@ -1,43 +1,36 @@
-using System;
-using System.IO;
-using FormsHost;
 using Wallet.Scenes.Login;
 using Wallet.Views.Pages;
 using Xunit;
 
 namespace Wallet.Tests
 {
+    [Collection("Phone")]
     public class AppStartTests
     {
+        readonly PhoneSession session;
+
+        public AppStartTests(PhoneSession session) => this.session = session;
+
         [Fact]
         public void Start_WithNoServer_ShowsSplashThenBoardingLogin()
         {
-            // Nothing listens on port 1, so every call fails the way it does offline; a fresh
-            // device has no stored session.
-            Environment.SetEnvironmentVariable("WALLET_API_URL", "http://127.0.0.1:1");
-            string preferences = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
-            Environment.SetEnvironmentVariable("WALLET_PREFERENCES_FILE", preferences);
-            Phone.Setup();
-            object firstPage = null;
-            string splash = null;
-            Phone.Loop.Invoke(() =>
-            {
-                Phone.Start();
-                firstPage = Phone.CurrentPage;
-                splash = Phone.Show();
-            });
+            session.ServerDown();
+            session.StartApp(fresh: true);
+            Assert.IsType<StartupPage>(FormsHost.Phone.CurrentPage);
+            Assert.Contains("Loading...", session.Screen());
 
-            bool reached = Phone.Loop.Run(() =>
-            {
-                Phone.Refresh();
-                return Phone.CurrentPage is BoardingLoginPage;
-            }, TimeSpan.FromSeconds(60));
+            session.WaitFor<BoardingLoginPage>(60);
+            Assert.Contains("[button] Sign in", session.Screen());
+        }
 
-            Assert.IsType<StartupPage>(firstPage);
-            Assert.Contains("Loading...", splash);
-            Assert.True(reached, "first screen not reached: " + Phone.Show());
-            Assert.Contains("[button] Sign in", Phone.Show());
-            File.Delete(preferences);
+        [Fact]
+        public void Start_WithServer_ShowsBoardingLoginThenLanding()
+        {
+            session.ServerUp();
+            session.Start<BoardingLoginPage>();
+            session.Do("tap " + session.Find("[button] Sign in"));
+            session.WaitFor<LandingPage>();
+            Assert.Contains("LOG IN WITH EXISTING ACCOUNT", session.Screen());
         }
     }
 }
