@@ -507,13 +507,14 @@ namespace Wallet
 
         public void ShowLoginWithMemberCardPage()
         {
-            ShowPage(new LoginWithMemberCardPage(), LoginWithMemberCardPage.ShouldBePushed = true);
+            LoginWithMemberCardPage.ShouldBePushed = true;
+            ShowPage(new LoginWithMemberCardPage(), true);
         }
 
-        public async Task ShowLoginPageRequiredForGuestUserAccessMemberPageAsync()
+        public Task ShowLoginPageRequiredForGuestUserAccessMemberPageAsync()
         {
             ShowLogin(true);
-            await Task.CompletedTask;
+            return Task.CompletedTask;
         }
 
         /// <summary>
