@@ -69,6 +69,7 @@ namespace Wallet
             ConfigModel = JsonConvert.DeserializeObject<ConfigModel>(ConfigurationLoader.ReadContentFile(ConfigResourceName)) ?? new ConfigModel();
             ConfigModel.MustFetchLocationWhenAppStarts = GlobalEnv.CONSTANTS_MUSTFETCHLOCATION_WHENAPPSTART;
             IsLoginSuccess = AppSettings.IsUserLoggedIn();
+            needCheckingUpdate = true;
 
             ShowStartupPage();
         }
@@ -194,6 +195,25 @@ namespace Wallet
         {
             MainContentPage = new Views.MainPage();
             MainPage = new NavigationPage(MainContentPage);
+            CheckAppVersion();
+        }
+
+        /// <summary>
+        /// On start and on return to the app the main page compares the app with the store
+        /// versions in the mobile settings.
+        /// </summary>
+        void CheckAppVersion()
+        {
+            if (!needCheckingUpdate || MainContentPage == null)
+                return;
+            Device.BeginInvokeOnMainThread(async () => await MainContentPage.CheckNewAppVersionUpdateAsync());
+        }
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+            needCheckingUpdate = true;
+            CheckAppVersion();
         }
 
         public void ReloadApp()
@@ -213,6 +233,7 @@ namespace Wallet
                 var setting = await LocalCache.GetInstance().GetSettings();
                 if (setting != null)
                     AppSettings.MobileSettings = setting;
+                BrandsItems = await LocalCache.GetInstance().GetBrands();
             }
             catch (Exception)
             {
