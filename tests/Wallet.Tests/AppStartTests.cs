@@ -1,14 +1,36 @@
 using System;
 using System.IO;
 using FormsHost;
+using AppSettings = Wallet.Models.AppSettings;
 using Wallet.Scenes.Login;
 using Wallet.Views.Pages;
+using Xamarin.Essentials;
 using Xunit;
 
 namespace Wallet.Tests
 {
+    // One class, so the tests that point Preferences at their own file do not run at once.
     public class AppStartTests
     {
+        [Fact]
+        public void Session_IsKeptInPreferencesUntilCleared()
+        {
+            string preferences = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+            Environment.SetEnvironmentVariable("WALLET_PREFERENCES_FILE", preferences);
+            var settings = AppSettings.Instance;
+
+            settings.UserInfo = new LoginResponse { Token = "T1", CustomerNumber = "C1", MemberNumber = "M1" };
+            Assert.True(settings.IsUserLoggedIn());
+            Assert.Equal("T1", Preferences.Get("Token", null));
+            Assert.Equal("C1", Preferences.Get("CustomerNumber", null));
+
+            settings.ClearSessionData();
+            Assert.False(settings.IsUserLoggedIn());
+            Assert.Null(Preferences.Get("Token", null));
+            Assert.Null(settings.UserInfo);
+            File.Delete(preferences);
+        }
+
         [Fact]
         public void Start_WithNoServer_ShowsSplashThenBoardingLogin()
         {
