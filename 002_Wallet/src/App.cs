@@ -42,6 +42,7 @@ namespace Wallet
         /// Embedded config holding BASE_URL, SVC_AUTH and RequestTimeOut.
         /// </summary>
         const string ConfigResourceName = "Wallet.Resources.Jsons.config.json";
+        const string DefaultThemeResourceName = "Wallet.Resources.Jsons.Themes.Default.json";
         const string ExceptionReportKey = "ExceptionReport";
 
         public static App Instance { get; private set; }
@@ -68,6 +69,7 @@ namespace Wallet
             ConfigModel = JsonConvert.DeserializeObject<ConfigModel>(ConfigurationLoader.ReadContentFile(ConfigResourceName)) ?? new ConfigModel();
             ConfigModel.MustFetchLocationWhenAppStarts = GlobalEnv.CONSTANTS_MUSTFETCHLOCATION_WHENAPPSTART;
             IsLoginSuccess = AppSettings.IsUserLoggedIn();
+            needCheckingUpdate = true;
 
             ShowStartupPage();
         }
@@ -84,11 +86,12 @@ namespace Wallet
 
         public Views.MainPage MainContentPage { get; set; }
 
-        public List<PageConfig> PageConfigs => appConfig?.PageConfigs;
-        public IList<KeyValLang> ErrorMessages => appConfig?.ErrorMessages;
-        public IList<HeaderPointConfig> HeaderPointConfigs => appConfig?.HeaderPoints;
-        public IList<DynamicForm> SignUpFields => appConfig?.SignUps;
-        public IList<DynamicForm> ProfileFields => appConfig?.Profiles;
+        // Lists the config leaves out read as empty.
+        public List<PageConfig> PageConfigs => appConfig?.PageConfigs ?? new List<PageConfig>();
+        public IList<KeyValLang> ErrorMessages => appConfig?.ErrorMessages ?? new List<KeyValLang>();
+        public IList<HeaderPointConfig> HeaderPointConfigs => appConfig?.HeaderPoints ?? new List<HeaderPointConfig>();
+        public IList<DynamicForm> SignUpFields => appConfig?.SignUps ?? new List<DynamicForm>();
+        public IList<DynamicForm> ProfileFields => appConfig?.Profiles ?? new List<DynamicForm>();
         public ProfileFormStatus ProfileFormType => appConfig.ProfileUpdateFormType;
         public int CarouselAutoSlideInterval => appConfig.CarouselAutoSlideInterval;
         public int AgeRequired => appConfig.AgeRequired;
@@ -192,6 +195,25 @@ namespace Wallet
         {
             MainContentPage = new Views.MainPage();
             MainPage = new NavigationPage(MainContentPage);
+            CheckAppVersion();
+        }
+
+        /// <summary>
+        /// On start and on return to the app the main page compares the app with the store
+        /// versions in the mobile settings.
+        /// </summary>
+        void CheckAppVersion()
+        {
+            if (!needCheckingUpdate || MainContentPage == null)
+                return;
+            Device.BeginInvokeOnMainThread(async () => await MainContentPage.CheckNewAppVersionUpdateAsync());
+        }
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+            needCheckingUpdate = true;
+            CheckAppVersion();
         }
 
         public void ReloadApp()
@@ -211,6 +233,7 @@ namespace Wallet
                 var setting = await LocalCache.GetInstance().GetSettings();
                 if (setting != null)
                     AppSettings.MobileSettings = setting;
+                BrandsItems = await LocalCache.GetInstance().GetBrands();
             }
             catch (Exception)
             {
@@ -275,6 +298,9 @@ namespace Wallet
             {
                 string themeName = theme ?? appConfig.ThemeName;
                 IList<Theme> themes = await ThemeManager.GetInstance().GetThemesAsync(themeName, appConfig.GetThemeVersionNumber());
+                // A theme the app does not bundle falls back to the bundled default one.
+                if (themes == null || themes.Count == 0)
+                    themes = await LoadThemeJson(DefaultThemeResourceName);
                 AppTheme = themes?.FirstOrDefault(t => t.Name == themeName) ?? themes?.FirstOrDefault();
             }
             catch (Exception e)
@@ -502,13 +528,14 @@ namespace Wallet
 
         public void ShowLoginWithMemberCardPage()
         {
-            ShowPage(new LoginWithMemberCardPage(), LoginWithMemberCardPage.ShouldBePushed = true);
+            LoginWithMemberCardPage.ShouldBePushed = true;
+            ShowPage(new LoginWithMemberCardPage(), true);
         }
 
-        public async Task ShowLoginPageRequiredForGuestUserAccessMemberPageAsync()
+        public Task ShowLoginPageRequiredForGuestUserAccessMemberPageAsync()
         {
             ShowLogin(true);
-            await Task.CompletedTask;
+            return Task.CompletedTask;
         }
 
         /// <summary>

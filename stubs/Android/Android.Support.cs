@@ -112,6 +112,8 @@ namespace Android.Support.V4.App
 
 		internal void Execute(List<Op> ops, bool addToBackStack)
 		{
+			// A child fragment's work that comes after its parent was taken away is dropped, as on Android.
+			if (_parent != null && _parent.RootView == null) return;
 			var done = new List<Op>();
 			foreach (var op in ops)
 			{
@@ -132,6 +134,13 @@ namespace Android.Support.V4.App
 		private Op Apply(Op op)
 		{
 			var f = op.Fragment;
+			// As on Android, adding an added fragment, or removing, detaching or attaching one that is
+			// already so, changes nothing (a popped back stack entry may meet such a state).
+			bool added = _added.Contains(f);
+			if ((op.Kind == 'a') == added || (op.Kind == 'd' && f.Detached) || (op.Kind == 't' && !f.Detached))
+			{
+				return op;
+			}
 			switch (op.Kind)
 			{
 				case 'a':
