@@ -79,10 +79,12 @@ namespace WalletServer
             var state = State.Load(builder.Configuration["seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json"));
             state.Log = app.Services.GetService(typeof(ILoggerFactory)) is ILoggerFactory f ? f.CreateLogger("WalletServer") : null;
 
-            // The app's LoggingHandler sends the SvcAuth header of its config; a seed with svcAuth set requires it.
+            // The app's LoggingHandler sends the SvcAuth header of its config; a seed with svcAuth set
+            // requires it on every API call (the password page opens in a web view, without it).
             app.Use(async (context, next) =>
             {
-                if (!string.IsNullOrEmpty(state.SvcAuth) && context.Request.Headers["SvcAuth"] != state.SvcAuth)
+                if (!string.IsNullOrEmpty(state.SvcAuth) && context.Request.Headers["SvcAuth"] != state.SvcAuth
+                    && !context.Request.Path.StartsWithSegments("/reset-password"))
                 {
                     await Fail(401, 401, "Unauthorized").ExecuteAsync(context);
                     return;
