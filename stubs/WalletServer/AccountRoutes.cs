@@ -369,6 +369,7 @@ namespace WalletServer
                 },
                 MembershipSummary = Membership(state, member),
                 BenefitList = member.Benefits.ToObject<List<BenifitModel>>(),
+                BenefitMiniCardsList = new List<BenifitModel>(),
                 MemberStoredValueAccounts = member.StoredValueAccounts
                     .Select(a => new MemberStoredValueAccount { Name = a.Name, Amount = a.Amount, Currency = a.Currency, AccountNumber = a.AccountNumber }).ToList()
             };
