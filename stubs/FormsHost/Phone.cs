@@ -33,6 +33,9 @@ namespace FormsHost
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
             DependencyService.Register<IDevice, PhoneDevice>();
+            DependencyService.Register<IFileHelper, PhoneFileHelper>();
+            DependencyService.Register<IFirebaseAnalytics, PhoneAnalytics>();
+            DependencyService.Register<IReCaptchaService, PhoneReCaptcha>();
 
             App.ScreenWidth = (int)Width;
             App.ScreenHeight = Height;

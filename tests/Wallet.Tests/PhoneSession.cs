@@ -65,7 +65,11 @@ namespace Wallet.Tests
         public void StartApp(bool fresh)
         {
             if (fresh)
-                Environment.SetEnvironmentVariable("WALLET_PREFERENCES_FILE", Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json"));
+            {
+                string device = Path.Combine(Path.GetTempPath(), "wallet-test-" + Guid.NewGuid());
+                Environment.SetEnvironmentVariable("WALLET_PREFERENCES_FILE", device + ".json");
+                Environment.SetEnvironmentVariable("WALLET_FILES_DIR", device);
+            }
             Phone.Setup();
             bool started = false;
             Phone.Loop.Invoke(() =>
