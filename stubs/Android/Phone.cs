@@ -50,6 +50,10 @@ namespace Android.App
 		/// </summary>
 		public static Application Start(Assembly app, string dataDir)
 		{
+			// A start is a new process: no activity, dialog or toast of an earlier one is left.
+			_stack.Clear();
+			Dialogs.Clear();
+			Toasts.Clear();
 			DataDir = dataDir;
 			// The phone's language and region (prices, dates): ANDROID_LOCALE, by default British English.
 			System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.CurrentCulture =

@@ -1,0 +1,243 @@
+using System;
+using Android.App;
+using TinyIoC;
+using Wallet.Core.Interfaces;
+using Wallet.Droid;
+using Xunit;
+
+namespace WalletDroid.Tests
+{
+    /// <summary>Issue 15's jobs on the phone stand-in: session, PIN, device name, settings, side menu, logout.</summary>
+    [Collection("Core")]
+    public class AccountJobsTests
+    {
+        private static IUserService Users
+        {
+            get { return TinyIoCContainer.Current.Resolve<IUserService>(); }
+        }
+
+        [Fact]
+        public void J5_StoredSessionWithAPinAsksForItAtLaunch()
+        {
+            PhoneApp.LogIn();
+            PhoneApp.AddPin("2468");
+
+            PhoneApp.Start(samePhone: true);
+            Assert.Contains("TitleTextView: Enter your PIN", PhoneApp.Screen);
+            PhoneApp.EnterPin("1111");
+            Assert.IsType<LoginActivity>(PhoneApp.Current);
+            PhoneApp.EnterPin("2468");
+
+            Assert.IsType<MainActivity>(PhoneApp.Current);
+        }
+
+        [Fact]
+        public void J6_ForgottenPinGoesBackToThePasswordWhichRemovesThePin()
+        {
+            PhoneApp.LogIn();
+            PhoneApp.AddPin("2468");
+            PhoneApp.Start(samePhone: true);
+
+            PhoneApp.Tap("PinForgottenButton");
+            Assert.Contains("email: " + CoreFixture.Email, PhoneApp.Screen);
+            PhoneApp.Type("password", CoreFixture.Password);
+            PhoneApp.Tap("login");
+
+            Assert.IsType<MainActivity>(PhoneApp.Current);
+            Assert.False(Users.HasPin());
+        }
+
+        [Fact]
+        public void J7_FirstLoginNamesTheDevice()
+        {
+            PhoneApp.LogIn();
+
+            Assert.True(Users.CheckDeviceName());
+            Assert.Equal("Sam's phone", Users.GetDeviceName());
+        }
+
+        [Fact]
+        public void J8_StoredSessionWithoutPinLoadsTheTicketsAndOpensTheList()
+        {
+            PhoneApp.LogIn();
+
+            PhoneApp.Start(samePhone: true);
+            PhoneApp.DismissPrompts();
+
+            Assert.IsType<MainActivity>(PhoneApp.Current);
+            Assert.Single(Phone.Activities);
+            Assert.Contains("Doncaster | To | London Kings Cross", PhoneApp.Screen);
+        }
+
+        [Fact]
+        public void J18_SideMenuOpensEachScreen()
+        {
+            PhoneApp.LogIn();
+
+            PhoneApp.Tap("menu_item_expired_tickets");
+            Assert.IsType<PreviousTicketsActivity>(PhoneApp.Current);
+            PhoneApp.Tap("menu_item_setup");
+            Assert.IsType<SettingsActivity>(PhoneApp.Current);
+            PhoneApp.Tap("menu_item_delay_repay");
+            Assert.IsType<DelayRepayActivity>(PhoneApp.Current);
+            PhoneApp.Tap("menu_item_help");
+            Assert.IsType<HelpActivity>(PhoneApp.Current);
+            PhoneApp.Tap("menu_item_feedback");
+            Assert.IsType<FeedbackActivity>(PhoneApp.Current);
+            PhoneApp.Tap("menu_item_all_tickets");
+
+            Assert.IsType<MainActivity>(PhoneApp.Current);
+            Assert.Single(Phone.Activities);
+        }
+
+        [Fact]
+        public void J19_LogoutShowsTheLoginFormAndForgetsTheSession()
+        {
+            PhoneApp.LogIn();
+            PhoneApp.Tap("menu_item_setup");
+
+            PhoneApp.Tap("menu_item_logout");
+            Assert.IsType<LoginActivity>(PhoneApp.Current);
+            Assert.Single(Phone.Activities);
+
+            PhoneApp.Start(samePhone: true);
+            Assert.IsType<LoginActivity>(PhoneApp.Current);
+            Assert.Contains("login: Log in", PhoneApp.Screen);
+        }
+
+        [Fact]
+        public void J20_AwayForMoreThan15SecondsAsksForThePin()
+        {
+            PhoneApp.LogIn();
+            PhoneApp.AddPin("2468");
+
+            // Coming back cancels a timer started in the next 3 s as a screen change: stay a while first.
+            System.Threading.Thread.Sleep(3100);
+            PhoneApp.Idle();
+            Phone.Away(20);
+            PhoneApp.Idle();
+            Assert.Contains("TitleTextView: Enter your PIN", PhoneApp.Screen);
+            PhoneApp.EnterPin("2468");
+            Assert.DoesNotContain("Enter your PIN", PhoneApp.Screen);
+
+            System.Threading.Thread.Sleep(3100);
+            PhoneApp.Idle();
+            Phone.Away(10);
+            PhoneApp.Idle();
+            Assert.DoesNotContain("Enter your PIN", PhoneApp.Screen);
+        }
+
+        [Fact]
+        public void J21_J25_SettingsShowTheDeviceNameWhichCanBeChanged()
+        {
+            PhoneApp.LogIn();
+            PhoneApp.Tap("menu_item_setup");
+            Assert.Contains("SettingsManagePinButton: Add a PIN", PhoneApp.Screen);
+
+            PhoneApp.Tap("SettingsDeviceNameButton");
+            Assert.Contains("txt_device_name: Sam's phone", PhoneApp.Screen);
+            PhoneApp.Tap("btn_edit");
+            PhoneApp.Type("edit_device_name", "Work phone");
+            PhoneApp.Tap("menu_save");
+
+            Assert.Contains("txt_device_name: Work phone", PhoneApp.Screen);
+            Assert.Equal("Work phone", Users.GetDeviceName());
+        }
+
+        [Fact]
+        public void J22_AddPinSaysWhenTheConfirmationDoesNotMatch()
+        {
+            PhoneApp.LogIn();
+            PhoneApp.Tap("menu_item_setup");
+            PhoneApp.Tap("SettingsManagePinButton");
+
+            PhoneApp.EnterPin("1234");
+            PhoneApp.EnterPin("1243");
+            Assert.Contains("Those PINs didn't match, please try again.", Phone.Toasts);
+            Assert.False(Users.HasPin());
+            PhoneApp.EnterPin("1234");
+
+            Assert.Contains("SettingsManagePinButton: Change or remove PIN", PhoneApp.Screen);
+            Assert.True(Users.LoginWithPin(new[] { 1, 2, 3, 4 }));
+        }
+
+        [Fact]
+        public void J23_ChangePinAfterTheOldOne()
+        {
+            PhoneApp.LogIn();
+            PhoneApp.AddPin("1234");
+            PhoneApp.Tap("menu_item_setup");
+            PhoneApp.Tap("SettingsManagePinButton");
+
+            PhoneApp.Tap("change");
+            PhoneApp.EnterPin("1234");
+            PhoneApp.EnterPin("5678");
+            PhoneApp.EnterPin("5678");
+
+            Assert.True(Users.LoginWithPin(new[] { 5, 6, 7, 8 }));
+            Assert.False(Users.LoginWithPin(new[] { 1, 2, 3, 4 }));
+        }
+
+        [Fact]
+        public void J24_RemovePinAfterEnteringIt()
+        {
+            PhoneApp.LogIn();
+            PhoneApp.AddPin("1234");
+            PhoneApp.Tap("menu_item_setup");
+            PhoneApp.Tap("SettingsManagePinButton");
+
+            PhoneApp.Tap("remove");
+            PhoneApp.EnterPin("1234");
+
+            Assert.IsType<SettingsActivity>(PhoneApp.Current);
+            Assert.Contains("SettingsManagePinButton: Add a PIN", PhoneApp.Screen);
+            Assert.False(Users.HasPin());
+        }
+
+        [Fact]
+        public void LoginForm_RejectsBlankOrMalformedInputAndReportsAnUnreachableServer()
+        {
+            PhoneApp.Start();
+            PhoneApp.Tap("introduction_screen_button");
+
+            PhoneApp.Tap("login");
+            Assert.Contains("[dialog] Missing details", PhoneApp.Screen);
+            PhoneApp.Tap("positive");
+            PhoneApp.Type("email", "sam.traveller@");
+            PhoneApp.Type("password", CoreFixture.Password);
+            PhoneApp.Tap("login");
+            Assert.Contains("[dialog] Missing details", PhoneApp.Screen);
+            PhoneApp.Tap("positive");
+
+            var url = Environment.GetEnvironmentVariable(Wallet.Core.LiveConfiguration.ApiUrlSetting);
+            Environment.SetEnvironmentVariable(Wallet.Core.LiveConfiguration.ApiUrlSetting, "http://127.0.0.1:9");
+            try
+            {
+                PhoneApp.Type("email", CoreFixture.Email);
+                PhoneApp.Tap("login");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(Wallet.Core.LiveConfiguration.ApiUrlSetting, url);
+            }
+            Assert.Contains("[dialog] Login failed | Something went wrong.", PhoneApp.Screen);
+            Assert.IsType<LoginActivity>(PhoneApp.Current);
+        }
+
+        [Fact]
+        public void DeviceName_CancelledAtFirstLoginClosesTheApp()
+        {
+            PhoneApp.Start();
+            PhoneApp.Tap("introduction_screen_button");
+            PhoneApp.Type("email", CoreFixture.Email);
+            PhoneApp.Type("password", CoreFixture.Password);
+            PhoneApp.Tap("login");
+            Assert.IsType<ManageDeviceNameActivity>(PhoneApp.Current);
+
+            Phone.Back();
+            PhoneApp.Idle();
+
+            Assert.Null(PhoneApp.Current);
+        }
+    }
+}
