@@ -54,7 +54,7 @@ namespace Wallet.Droid
         {
             var ticketDetail = new Intent(this, typeof(TicketDetailActivity));
             ticketDetail.PutExtra(TicketDetailActivity.TicketIssuerReference, aTicket.IssuerRef);
-            ticketDetail.PutExtra(TicketDetailActivity.TicketValid, 1);
+            ticketDetail.PutExtra(TicketDetailActivity.TicketValid, (int)TicketType());
             ticketDetail.PutExtra(TicketDetailActivity.TicketDirection, aTicket.Direction);
             ticketDetail.PutExtra(TicketDetailActivity.TicketOrigin, aTicket.OrigDesc);
             StartActivity(ticketDetail);

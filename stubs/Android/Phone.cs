@@ -54,6 +54,16 @@ namespace Android.App
 			_stack.Clear();
 			Dialogs.Clear();
 			Toasts.Clear();
+			if (dataDir != DataDir)
+			{
+				// Another phone: the system's alarms and notifications of this one are not there.
+				lock (Alarms)
+				{
+					Alarms.Clear();
+					PendingIntents.Clear();
+					Notifications.Clear();
+				}
+			}
 			DataDir = dataDir;
 			// The phone's language and region (prices, dates): ANDROID_LOCALE, by default British English.
 			System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.CurrentCulture =

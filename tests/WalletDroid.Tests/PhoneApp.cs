@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Android.App;
 using Android.OS;
@@ -107,8 +108,15 @@ namespace WalletDroid.Tests
             }
         }
 
+        /// <summary>"row N" of the list row on screen that shows this text.</summary>
+        public static string Row(string text)
+        {
+            var line = Screen.Split('\n').First(l => l.StartsWith("row ") && l.Contains(text));
+            return line.Substring(0, line.IndexOf(':'));
+        }
+
         /// <summary>First run on a new phone: tutorial, password login, device name, then the ticket list.</summary>
-        public static void LogIn()
+        public static void LogIn(bool dismissPrompts = true)
         {
             Start();
             Tap("introduction_screen_button");
@@ -117,7 +125,7 @@ namespace WalletDroid.Tests
             Tap("login");
             Type("edit_device_name", "Sam's phone");
             Tap("menu_save");
-            DismissPrompts();
+            if (dismissPrompts) DismissPrompts();
             Assert.IsType<Wallet.Droid.MainActivity>(Current);
         }
 
