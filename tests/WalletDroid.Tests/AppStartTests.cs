@@ -20,8 +20,7 @@ namespace WalletDroid.Tests
         [Fact]
         public void FirstRunShowsTutorialThenLoginAndAPasswordLoginAsksForTheDeviceName()
         {
-            Phone.Start(typeof(Wallet.Droid.LoginActivity).Assembly, Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N")));
-            Looper.MainLooper.RunUntilIdle();
+            PhoneApp.Start();
             Assert.IsType<Wallet.Droid.TutorialActivity>(Phone.Current);
 
             Assert.True(Phone.Tap("introduction_screen_button"));
