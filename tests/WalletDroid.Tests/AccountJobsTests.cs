@@ -9,7 +9,7 @@ namespace WalletDroid.Tests
 {
     /// <summary>Issue 15's jobs on the phone stand-in: session, PIN, device name, settings, side menu, logout.</summary>
     [Collection("Core")]
-    public class AccountJobsTests
+    public class AccountJobsTests : PhoneTest
     {
         private static IUserService Users
         {

@@ -11,7 +11,7 @@ namespace WalletDroid.Tests
 {
     /// <summary>Issue 17's jobs on the phone stand-in: delay repay, help, feedback, analytics.</summary>
     [Collection("Core")]
-    public class DelayRepayHelpFeedbackTests
+    public class DelayRepayHelpFeedbackTests : PhoneTest
     {
         [Fact]
         public void J26_DelayRepayListsRecentPastJourneysWithTheirPrice()

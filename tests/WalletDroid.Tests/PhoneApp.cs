@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Android.App;
 using Android.OS;
 using Wallet.Core.Notifications;
@@ -12,6 +13,17 @@ using Xunit;
 
 namespace WalletDroid.Tests
 {
+    /// <summary>Base of the tests that drive the phone: its main loop takes the thread's context, given back after each test.</summary>
+    public abstract class PhoneTest : IDisposable
+    {
+        private readonly SynchronizationContext _runnerContext = SynchronizationContext.Current;
+
+        public void Dispose()
+        {
+            SynchronizationContext.SetSynchronizationContext(_runnerContext);
+        }
+    }
+
     /// <summary>
     /// Drives the app on the phone stand-in as a user does: start (a new process on a phone), tap, type, log in.
     /// Use it from tests of the "Core" collection, whose fixture runs the ticket server.

@@ -20,7 +20,7 @@ namespace WalletDroid.Tests
 {
     /// <summary>Issue 16's jobs on the phone stand-in: ticket list, detail, activation, barcode, colours, reminders.</summary>
     [Collection("Core")]
-    public class TicketJobsTests
+    public class TicketJobsTests : PhoneTest
     {
         private static ITicketRepository Tickets
         {
