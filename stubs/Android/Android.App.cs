@@ -193,6 +193,9 @@ namespace Android.App
 	{
 		private IDialogInterfaceOnDismissListener _onDismiss;
 
+		/// <summary>The activity whose window holds the dialog: it shows only while that activity is on top.</summary>
+		internal Context Owner;
+
 		public bool IsShowing { get; private set; }
 
 		public void Show()
@@ -235,7 +238,7 @@ namespace Android.App
 			private readonly Context _context;
 			private readonly AlertDialog _dialog = new AlertDialog();
 
-			public Builder(Context context) { _context = context; }
+			public Builder(Context context) { _context = context; _dialog.Owner = context; }
 
 			public Builder SetTitle(int titleId) { return SetTitle(_context.GetString(titleId)); }
 			public Builder SetTitle(string title) { _dialog.TitleText = title; return this; }

@@ -149,8 +149,16 @@ namespace Android.App
 			Remove(activity);
 		}
 
+		/// <summary>The dialogs on screen: those of the top activity, or of no activity.</summary>
+		private static IEnumerable<Dialog> Shown()
+		{
+			return Dialogs.Where(d => !(d.Owner is Activity) || d.Owner == Current).ToList();
+		}
+
 		private static void Remove(Activity activity)
 		{
+			// A window goes with its activity, and the dialogs on it.
+			Dialogs.RemoveAll(d => d.Owner == activity);
 			_stack.Remove(activity);
 			if (activity.LifeState == Activity.State.Started || activity.LifeState == Activity.State.Paused) activity.PerformStop();
 			if (activity.LifeState != Activity.State.Destroyed) activity.PerformDestroy();
@@ -161,7 +169,7 @@ namespace Android.App
 		{
 			Looper.MainLooper.Run(() =>
 			{
-				var dialog = Dialogs.LastOrDefault() as AlertDialog;
+				var dialog = Shown().LastOrDefault() as AlertDialog;
 				if (dialog != null)
 				{
 					if (dialog.Cancelable) dialog.Dismiss();
@@ -182,7 +190,7 @@ namespace Android.App
 			bool done = false;
 			Looper.MainLooper.Run(() =>
 			{
-				var dialog = Dialogs.LastOrDefault() as AlertDialog;
+				var dialog = Shown().LastOrDefault() as AlertDialog;
 				if (dialog != null)
 				{
 					foreach (var b in dialog.Buttons)
@@ -356,7 +364,7 @@ namespace Android.App
 				foreach (var i in activity.OptionsMenu.Items.Where(i => i.IsVisible))
 					sb.Append("[menu] ").Append(NameOf(i.ItemId)).Append(": ").Append(i.TitleFormatted).Append('\n');
 			}
-			foreach (var d in Dialogs.OfType<AlertDialog>())
+			foreach (var d in Shown().OfType<AlertDialog>())
 			{
 				sb.Append("[dialog] ").Append(d.TitleText).Append(" | ").Append(d.MessageText);
 				foreach (var b in d.Buttons) sb.Append(" | ").Append(ButtonName(b.Key)).Append(": ").Append(b.Value.Item1);
