@@ -168,7 +168,7 @@ namespace WalletServer
                 {
                     state.ExceptionLogs.AddRange(reports.Select(r => JObject.FromObject(r, JsonSerializer.Create(JsonSettings))));
                 }
-                state.Info("{0} exception report(s) logged", reports.Count);
+                state.Info("{0} exception report(s) logged: {1}", reports.Count, string.Join(" | ", reports.Select(r => r.ExceptionMessage + " " + r.StackTrace)));
                 return Results.Ok();
             });
         }

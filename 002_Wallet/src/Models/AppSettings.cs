@@ -43,9 +43,12 @@ namespace Wallet.Models
             set => Set(nameof(MemberLocationCode), value);
         }
 
+        /// <summary>
+        /// en-US until a language is picked.
+        /// </summary>
         public string CurrentLanguageCode
         {
-            get => Get(nameof(CurrentLanguageCode));
+            get => Get(nameof(CurrentLanguageCode)) ?? "en-US";
             set => Set(nameof(CurrentLanguageCode), value);
         }
 
@@ -166,7 +169,7 @@ namespace Wallet.Models
         /// </summary>
         public string LanguageName()
         {
-            string code = CurrentLanguageCode ?? "en-US";
+            string code = CurrentLanguageCode;
             string list = new CustomLabel("LanguageText", "MenuLanguagePage").Text ?? "";
             var name = list.Split(',').Select(l => l.Split('|')).FirstOrDefault(l => l.Length == 2 && l[1] == code)?[0];
             if (name != null)
