@@ -175,6 +175,7 @@ namespace Wallet
         void ShowStartupPage()
         {
             pendingStartupLoads = 2;
+            needCheckingUpdate = true;
             MainPage = new NavigationPage(new StartupPage());
         }
 
@@ -190,10 +191,16 @@ namespace Wallet
             Device.BeginInvokeOnMainThread(ShowMainPage);
         }
 
+        /// <summary>
+        /// The version check runs on the first main page after a start, and again until an
+        /// optional update has been answered.
+        /// </summary>
         void ShowMainPage()
         {
             MainContentPage = new Views.MainPage();
             MainPage = new NavigationPage(MainContentPage);
+            if (needCheckingUpdate)
+                _ = MainContentPage.CheckNewAppVersionUpdateAsync();
         }
 
         public void ReloadApp()

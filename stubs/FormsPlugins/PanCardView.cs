@@ -16,6 +16,28 @@ namespace PanCardView
 
         View currentView;
         IEnumerable itemsSource;
+        bool appeared;
+
+        // As on a phone, the first card appears when the page holding the view first shows.
+        public CardsView()
+        {
+            if (Application.Current != null)
+                Application.Current.PageAppearing += OnPageAppearing;
+        }
+
+        void OnPageAppearing(object sender, Page page)
+        {
+            for (Element e = Parent; e != null && !appeared; e = e.Parent)
+            {
+                if (e == page)
+                {
+                    appeared = true;
+                    Application.Current.PageAppearing -= OnPageAppearing;
+                    ItemBeforeAppearingCommand?.Execute(null);
+                    ItemAppearingCommand?.Execute(null);
+                }
+            }
+        }
 
         public IEnumerable ItemsSource
         {
@@ -68,6 +90,7 @@ namespace PanCardView
 
         void OnSelectedIndexChanged()
         {
+            appeared = true;
             ItemDisappearingCommand?.Execute(null);
             ItemBeforeAppearingCommand?.Execute(null);
             ShowCurrent();
