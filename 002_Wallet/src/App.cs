@@ -69,6 +69,7 @@ namespace Wallet
             ConfigModel = JsonConvert.DeserializeObject<ConfigModel>(ConfigurationLoader.ReadContentFile(ConfigResourceName)) ?? new ConfigModel();
             ConfigModel.MustFetchLocationWhenAppStarts = GlobalEnv.CONSTANTS_MUSTFETCHLOCATION_WHENAPPSTART;
             IsLoginSuccess = AppSettings.IsUserLoggedIn();
+            needCheckingUpdate = true;
 
             ShowStartupPage();
         }
@@ -175,7 +176,6 @@ namespace Wallet
         void ShowStartupPage()
         {
             pendingStartupLoads = 2;
-            needCheckingUpdate = true;
             MainPage = new NavigationPage(new StartupPage());
         }
 
@@ -191,16 +191,29 @@ namespace Wallet
             Device.BeginInvokeOnMainThread(ShowMainPage);
         }
 
-        /// <summary>
-        /// The version check runs on the first main page after a start, and again until an
-        /// optional update has been answered.
-        /// </summary>
         void ShowMainPage()
         {
             MainContentPage = new Views.MainPage();
             MainPage = new NavigationPage(MainContentPage);
-            if (needCheckingUpdate)
-                _ = MainContentPage.CheckNewAppVersionUpdateAsync();
+            CheckAppVersion();
+        }
+
+        /// <summary>
+        /// On start and on return to the app the main page compares the app with the store
+        /// versions in the mobile settings.
+        /// </summary>
+        void CheckAppVersion()
+        {
+            if (!needCheckingUpdate || MainContentPage == null)
+                return;
+            Device.BeginInvokeOnMainThread(async () => await MainContentPage.CheckNewAppVersionUpdateAsync());
+        }
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+            needCheckingUpdate = true;
+            CheckAppVersion();
         }
 
         public void ReloadApp()
@@ -220,6 +233,7 @@ namespace Wallet
                 var setting = await LocalCache.GetInstance().GetSettings();
                 if (setting != null)
                     AppSettings.MobileSettings = setting;
+                BrandsItems = await LocalCache.GetInstance().GetBrands();
             }
             catch (Exception)
             {
@@ -514,13 +528,14 @@ namespace Wallet
 
         public void ShowLoginWithMemberCardPage()
         {
-            ShowPage(new LoginWithMemberCardPage(), LoginWithMemberCardPage.ShouldBePushed = true);
+            LoginWithMemberCardPage.ShouldBePushed = true;
+            ShowPage(new LoginWithMemberCardPage(), true);
         }
 
-        public async Task ShowLoginPageRequiredForGuestUserAccessMemberPageAsync()
+        public Task ShowLoginPageRequiredForGuestUserAccessMemberPageAsync()
         {
             ShowLogin(true);
-            await Task.CompletedTask;
+            return Task.CompletedTask;
         }
 
         /// <summary>
