@@ -168,14 +168,10 @@ namespace WalletServer
                 {
                     state.ExceptionLogs.AddRange(reports.Select(r => JObject.FromObject(r, JsonSerializer.Create(JsonSettings))));
                 }
-<<<<<<< HEAD
                 foreach (var report in reports)
                 {
                     state.Info("Exception report: {0}\n{1}", report.ExceptionMessage, report.StackTrace);
                 }
-=======
-                state.Info("{0} exception report(s) logged: {1}", reports.Count, string.Join(" | ", reports.Select(r => r.ExceptionMessage + " " + r.StackTrace)));
->>>>>>> jobs7
                 return Results.Ok();
             });
         }
