@@ -63,7 +63,7 @@ namespace WalletServer
 
         /// <summary>
         /// Builds the server on the address of --urls (default http://127.0.0.1:5080), with the
-        /// state seeded from the JSON file beside the program.
+        /// state seeded from the JSON file beside the program (or the file of --seed).
         /// </summary>
         public static WebApplication Build(string[] args)
         {
@@ -76,7 +76,7 @@ namespace WalletServer
             builder.Logging.AddFilter("WalletServer", LogLevel.Information);
 
             var app = builder.Build();
-            var state = State.Load(Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            var state = State.Load(builder.Configuration["seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json"));
             state.Log = app.Services.GetService(typeof(ILoggerFactory)) is ILoggerFactory f ? f.CreateLogger("WalletServer") : null;
 
             // The app's LoggingHandler sends the SvcAuth header of its config; a seed with svcAuth set

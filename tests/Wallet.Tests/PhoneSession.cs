@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using FormsHost;
 using Microsoft.AspNetCore.Builder;
+using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using Xunit;
 
@@ -39,6 +40,21 @@ namespace Wallet.Tests
         {
             ServerDown();
             server = WalletServer.Program.Build(new[] { "--urls", Url });
+            server.StartAsync().Wait();
+        }
+
+        /// <summary>
+        /// The server stand-in seeded from seed.json as changed by edit (another config, settings
+        /// or member), on the session's address.
+        /// </summary>
+        public void ServerUp(Action<JObject> edit)
+        {
+            var seed = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+            edit(seed);
+            string file = Path.Combine(Path.GetTempPath(), "wallet-seed-" + Guid.NewGuid() + ".json");
+            File.WriteAllText(file, seed.ToString());
+            ServerDown();
+            server = WalletServer.Program.Build(new[] { "--urls", Url, "--seed", file });
             server.StartAsync().Wait();
         }
 
