@@ -203,7 +203,7 @@ namespace Wallet.Droid.Adapters
             // ticket.
             var result = TinyIoCContainer.Current.Resolve<ActivationService>().Update(ticket);
 
-            // Upcoming tickets are always coloured; previous ones only when the activation result
+            // Current and upcoming tickets are always coloured; previous ones only when the activation result
             // sets Colour.
             bool trueColours = _type == Ticket.TicketType.Upcoming || _type == Ticket.TicketType.Current ||
                 (_type == Ticket.TicketType.Previous && result.Colour);
