@@ -197,7 +197,7 @@ namespace Android.Animation
 		Reverse = 2
 	}
 
-	/// <summary>Animations jump to their end: start and end are raised on the main loop, no frames in between.</summary>
+	/// <summary>Animations run no frames: start is raised on the main loop, then, once their whole time has passed, their end.</summary>
 	public abstract class Animator : Java.Lang.Object
 	{
 		private bool _canceled;
@@ -210,14 +210,20 @@ namespace Android.Animation
 			_canceled = false;
 			Android.OS.Looper.MainLooper.Post(() =>
 			{
+				if (!_canceled) AnimationStart?.Invoke(this, EventArgs.Empty);
+			}, 0);
+			Android.OS.Looper.MainLooper.Post(() =>
+			{
 				if (_canceled) return;
-				AnimationStart?.Invoke(this, EventArgs.Empty);
 				Finish();
 				AnimationEnd?.Invoke(this, EventArgs.Empty);
-			}, 0);
+			}, TotalMillis);
 		}
 
 		public void Cancel() { _canceled = true; }
+
+		/// <summary>The time from start to end, repeats included.</summary>
+		protected virtual long TotalMillis { get { return 0; } }
 
 		protected virtual void Finish() { }
 	}
@@ -242,7 +248,15 @@ namespace Android.Animation
 			return new ValueAnimator { Values = values };
 		}
 
-		public virtual ValueAnimator SetDuration(long duration) { return this; }
+		private long _duration;
+
+		public virtual ValueAnimator SetDuration(long duration)
+		{
+			_duration = duration;
+			return this;
+		}
+
+		protected override long TotalMillis { get { return _duration * (RepeatCount + 1); } }
 
 		public void SetInterpolator(ITimeInterpolator value) { }
 	}
@@ -258,7 +272,11 @@ namespace Android.Animation
 			return new ObjectAnimator { _target = target, _property = propertyName, _ints = values };
 		}
 
-		public new ObjectAnimator SetDuration(long duration) { return this; }
+		public new ObjectAnimator SetDuration(long duration)
+		{
+			base.SetDuration(duration);
+			return this;
+		}
 
 		/// <summary>Sets the property (by its Java name, e.g. "progress") to the last value.</summary>
 		protected override void Finish()

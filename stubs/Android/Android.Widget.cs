@@ -107,7 +107,15 @@ namespace Android.Widget
 		public Bitmap Bitmap { get; private set; }
 		public Drawable Drawable { get; private set; }
 
-		internal override string DisplayText { get { return Bitmap == null ? null : "(image " + Bitmap.Width + "x" + Bitmap.Height + ")"; } }
+		internal override string DisplayText
+		{
+			get
+			{
+				var colour = Drawable as ColorDrawable;
+				if (Bitmap == null && colour != null) return "(colour #" + (colour.Color.ToArgb() & 0xFFFFFF).ToString("X6") + ")";
+				return Bitmap == null ? null : "(image " + Bitmap.Width + "x" + Bitmap.Height + ")";
+			}
+		}
 
 		public void SetImageBitmap(Bitmap bm) { Bitmap = bm; }
 		public void SetImageDrawable(Drawable drawable) { Drawable = drawable; }

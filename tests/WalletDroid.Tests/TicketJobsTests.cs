@@ -3,7 +3,6 @@ using System.Linq;
 using Android.App;
 using Android.Graphics;
 using Android.Views;
-using Android.Widget;
 using TinyIoC;
 using Wallet.Core.Interfaces;
 using Wallet.Core.Models;
@@ -11,7 +10,6 @@ using Wallet.Core.Notifications;
 using Wallet.Core.RSP;
 using Wallet.Core.Utilities;
 using Wallet.Droid;
-using Wallet.Droid.Views;
 using MessagingCenter = Xamarin.Forms.MessagingCenter;
 using Xunit;
 using Resource = Wallet.Droid.Resource;
@@ -152,9 +150,9 @@ namespace WalletDroid.Tests
             var seed = TinyIoCContainer.Current.Resolve<ISeedService>().GetCurrentSeed(DateTime.Now);
             Assert.NotEmpty(seed);
             var colours = TinyIoCContainer.Current.Resolve<TriColourBuilder>().WithSeed(seed).WithTicket(ticket).Build();
-            var shown = ((Android.Graphics.Drawables.ColorDrawable)PhoneApp.Current.FindViewById<ImageView>(Resource.Id.cvv_bg_imageview1).Drawable).Color;
-            Assert.Equal(ColourValidatorView.GetColorFromRGB(colours[0]), shown);
-            Assert.Contains("show_watermark_button: Colour check", PhoneApp.Screen);
+            Assert.Contains("cvv_bg_imageview1: (colour #" + (colours[0] & 0xFFFFFF).ToString("X6") + ")", PhoneApp.Screen);
+            Assert.Contains("cvv_bg_imageview3: (colour #" + (colours[2] & 0xFFFFFF).ToString("X6") + ")", PhoneApp.Screen);
+            Assert.DoesNotContain("show_watermark_button", PhoneApp.Screen);
         }
 
         [Fact]
