@@ -225,6 +225,32 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
+        public void DeviceName_NotSavedWhileTheServerCannotBeReached()
+        {
+            PhoneApp.Start();
+            PhoneApp.Tap("introduction_screen_button");
+            PhoneApp.Type("email", CoreFixture.Email);
+            PhoneApp.Type("password", CoreFixture.Password);
+            PhoneApp.Tap("login");
+            PhoneApp.Type("edit_device_name", "Sam's phone");
+
+            var url = Environment.GetEnvironmentVariable(Wallet.Core.LiveConfiguration.ApiUrlSetting);
+            Environment.SetEnvironmentVariable(Wallet.Core.LiveConfiguration.ApiUrlSetting, "http://127.0.0.1:9");
+            try
+            {
+                PhoneApp.Tap("menu_save");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(Wallet.Core.LiveConfiguration.ApiUrlSetting, url);
+            }
+
+            Assert.Contains("[dialog] Device name not saved", PhoneApp.Screen);
+            Assert.IsType<ManageDeviceNameActivity>(PhoneApp.Current);
+            Assert.False(Users.CheckDeviceName());
+        }
+
+        [Fact]
         public void DeviceName_CancelledAtFirstLoginClosesTheApp()
         {
             PhoneApp.Start();
