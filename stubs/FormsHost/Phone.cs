@@ -139,7 +139,8 @@ namespace FormsHost
 
         static void Walk(Element element, StringBuilder text)
         {
-            if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity == 0))
+            // A hidden picker opens from the label beside it on a phone: it stays listed to be chosen.
+            if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity == 0) && !(element is Picker))
                 return;
             var view = element as View;
             var taps = view?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
@@ -158,7 +159,13 @@ namespace FormsHost
                         Item(text, labelText.Trim(), null);
                     return;
                 case Button button:
-                    Item(text, "[button] " + button.Text, _ => button.SendClicked());
+                    Item(text, "[button] " + button.Text, _ =>
+                    {
+                        // A finger presses and releases before the click, as on a phone.
+                        button.SendPressed();
+                        button.SendReleased();
+                        button.SendClicked();
+                    });
                     return;
                 case Entry entry:
                     Item(text, "[entry] " + entry.Placeholder + ": " + (entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text), value => entry.Text = value);
@@ -176,7 +183,13 @@ namespace FormsHost
                     Item(text, "[camera] type the code it sees", value => ZXing.Net.Mobile.Forms.ZXingScannerView.PendingScanText = value);
                     return;
                 case WebView web:
-                    Item(text, "[web] " + (web.Source as UrlWebViewSource)?.Url, null);
+                    Item(text, "[web] " + ((web.Source as UrlWebViewSource)?.Url ?? (web.Source as HtmlWebViewSource)?.Html), null);
+                    return;
+                case Xamarin.Forms.Maps.Map map:
+                    var centre = map.VisibleRegion?.Center;
+                    Item(text, "[map] centre " + (centre == null ? "-" : centre.Value.Latitude + "," + centre.Value.Longitude), null);
+                    foreach (var pin in map.Pins)
+                        Item(text, "[pin] " + pin.Label + " | " + pin.Address + " (" + pin.Position.Latitude + "," + pin.Position.Longitude + ")", null);
                     return;
                 case ListView list:
                     var cells = list.TemplatedItems;
@@ -184,7 +197,15 @@ namespace FormsHost
                     {
                         int index = i;
                         var cell = cells[i];
-                        Item(text, "[row] " + Texts(cell), _ => list.NotifyRowTapped(index, cell));
+                        // A tap recognizer on the row's view takes the touch before the list does.
+                        var rowTaps = ((cell as ViewCell)?.View?.GestureRecognizers.OfType<TapGestureRecognizer>() ?? Enumerable.Empty<TapGestureRecognizer>()).ToList();
+                        Item(text, "[row] " + Texts(cell), _ =>
+                        {
+                            if (rowTaps.Count > 0)
+                                rowTaps.ForEach(t => t.SendTapped(((ViewCell)cell).View));
+                            else
+                                list.NotifyRowTapped(index, cell);
+                        });
                     }
                     return;
             }

@@ -10,39 +10,33 @@ namespace Wallet.Tests
 {
     /// <summary>
     /// WalletService keeps the client it builds on first use, from the base URL the app has then;
-    /// the tests that start the phone share one collection, and this one runs first in it.
+    /// the tests that start the phone share one collection and the session's one server address.
     /// </summary>
     [Collection("Phone")]
     public class WalletServiceLoginTests
     {
+        readonly PhoneSession session;
+
+        public WalletServiceLoginTests(PhoneSession session) => this.session = session;
+
         [Fact]
         public void LoginTask_RightPasswordSignsIn_WrongPasswordIsRefused()
         {
-            // The loyalty server stand-in on a free loopback port, seeded with alice@example.com.
-            var server = WalletServer.Program.Build(new[] { "--urls", "http://127.0.0.1:0" });
-            server.StartAsync().Wait();
-            try
+            // The loyalty server stand-in on the session's address, seeded with alice@example.com.
+            session.ServerUp();
+            session.StartApp(fresh: true);
+            Task<LoginResponse> signedIn = null, refused = null;
+            Phone.Loop.Invoke(() =>
             {
-                Environment.SetEnvironmentVariable("WALLET_API_URL", server.Urls.First());
-                Phone.Setup();
-                Task<LoginResponse> signedIn = null, refused = null;
-                Phone.Loop.Invoke(() =>
-                {
-                    Phone.Start();
-                    signedIn = WalletService.LoginTask("alice@example.com", "Passw0rd!", "");
-                    refused = WalletService.LoginTask("alice@example.com", "wrong", "");
-                });
-                Phone.Loop.Run(() => signedIn != null && signedIn.IsCompleted && refused.IsCompleted, TimeSpan.FromSeconds(30));
+                signedIn = WalletService.LoginTask("alice@example.com", "Passw0rd!", "");
+                refused = WalletService.LoginTask("alice@example.com", "wrong", "");
+            });
+            Phone.Loop.Run(() => signedIn != null && signedIn.IsCompleted && refused.IsCompleted, TimeSpan.FromSeconds(30));
 
-                Assert.Equal("C000001", signedIn.Result.CustomerNumber);
-                Assert.False(string.IsNullOrEmpty(signedIn.Result.Token));
-                var error = Assert.IsType<ApiException>(refused.Exception?.InnerException);
-                Assert.Equal(1001, WalletService.GetErrorCode(error).ErrorCode);
-            }
-            finally
-            {
-                Task.Run(() => server.StopAsync()).Wait();
-            }
+            Assert.Equal("C000001", signedIn.Result.CustomerNumber);
+            Assert.False(string.IsNullOrEmpty(signedIn.Result.Token));
+            var error = Assert.IsType<ApiException>(refused.Exception?.InnerException);
+            Assert.Equal(1001, WalletService.GetErrorCode(error).ErrorCode);
         }
     }
 }

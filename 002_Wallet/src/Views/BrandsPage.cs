@@ -69,6 +69,8 @@ namespace Wallet.Views
             if (isFirstLoad)
             {
                 isFirstLoad = false;
+                ShowLoadingScreen(true);
+                viewModel.GetBrands();
             }
 
             //Show error message if network not available

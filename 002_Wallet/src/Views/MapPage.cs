@@ -151,7 +151,6 @@ namespace Wallet.Views
                         {
                             storeMap?.MoveToRegion(MapSpan.FromCenterAndRadius(pos, Distance.FromKilometers(mapZoomKM)));
                             storeMap?.ShowInfoWindow(pin);
-                            break;
                         }
                     }
                 }
