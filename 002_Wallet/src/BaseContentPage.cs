@@ -396,7 +396,9 @@ namespace Wallet
                , timeAnimation, Easing.Linear);
             Device.StartTimer(TimeSpan.FromMilliseconds(timeAnimation), () =>
             {
-                confirmLayout.IsVisible = false;
+                // A popup opened meanwhile has replaced this one and stays up.
+                if (confirmLayout.Children.Contains(layout))
+                    confirmLayout.IsVisible = false;
                 return false;
             });
         }
