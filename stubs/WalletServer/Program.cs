@@ -63,7 +63,7 @@ namespace WalletServer
 
         /// <summary>
         /// Builds the server on the address of --urls (default http://127.0.0.1:5080), with the
-        /// state seeded from the JSON file beside the program (or the file of --seed).
+        /// state seeded from the JSON file beside the program.
         /// </summary>
         public static WebApplication Build(string[] args)
         {
@@ -76,13 +76,15 @@ namespace WalletServer
             builder.Logging.AddFilter("WalletServer", LogLevel.Information);
 
             var app = builder.Build();
-            var state = State.Load(builder.Configuration["seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            var state = State.Load(Path.Combine(AppContext.BaseDirectory, "seed.json"));
             state.Log = app.Services.GetService(typeof(ILoggerFactory)) is ILoggerFactory f ? f.CreateLogger("WalletServer") : null;
 
-            // The app's LoggingHandler sends the SvcAuth header of its config; a seed with svcAuth set requires it.
+            // The app's LoggingHandler sends the SvcAuth header of its config; a seed with svcAuth set
+            // requires it on every API call (the password page opens in a web view, without it).
             app.Use(async (context, next) =>
             {
-                if (!string.IsNullOrEmpty(state.SvcAuth) && context.Request.Headers["SvcAuth"] != state.SvcAuth)
+                if (!string.IsNullOrEmpty(state.SvcAuth) && context.Request.Headers["SvcAuth"] != state.SvcAuth
+                    && !context.Request.Path.StartsWithSegments("/reset-password"))
                 {
                     await Fail(401, 401, "Unauthorized").ExecuteAsync(context);
                     return;
