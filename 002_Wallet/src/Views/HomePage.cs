@@ -48,6 +48,10 @@ namespace Wallet.Views
 		private int focus_index = -1;
 		private long ticks = -1;
 
+		public HomePage() : this(true)
+		{
+		}
+
 		public HomePage(bool shouldShowTabBar = true):base(shouldShowTabBar)
 		{
 			
