@@ -233,6 +233,9 @@ namespace Wallet
                 var setting = await LocalCache.GetInstance().GetSettings();
                 if (setting != null)
                     AppSettings.MobileSettings = setting;
+                // The sign-up content's consent texts and contact channels serve the sign-up,
+                // profile and preferences forms.
+                SignUpContent = await LocalCache.GetInstance().GetSignUpFormContent() ?? SignUpContent;
                 BrandsItems = await LocalCache.GetInstance().GetBrands();
             }
             catch (Exception)

@@ -188,12 +188,26 @@ namespace FormsHost
                         int index = i;
                         var cell = cells[i];
                         Item(text, "[row] " + Texts(cell), _ => list.NotifyRowTapped(index, cell));
+                        // A switch in a row is toggled on its own.
+                        if (cell is ViewCell viewCell && viewCell.View != null)
+                            foreach (var toggle in Descendants(viewCell.View).OfType<Switch>().Where(t => t.IsVisible))
+                                Item(text, "  [switch] " + (toggle.IsToggled ? "on" : "off"), _ => toggle.IsToggled = !toggle.IsToggled);
                     }
                     return;
             }
 
             foreach (var child in ((IElementController)element).LogicalChildren)
                 Walk(child, text);
+        }
+
+        static IEnumerable<Element> Descendants(Element element)
+        {
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                yield return child;
+                foreach (var inner in Descendants(child))
+                    yield return inner;
+            }
         }
 
         /// <summary>

@@ -134,7 +134,8 @@ namespace WalletServer
                 {
                     foreach (var preference in body.ContactPreferences ?? new List<CodeVal>())
                     {
-                        member.ContactPreferences[preference.Code] = preference.Value;
+                        // The app sends each channel as "Y" or "N".
+                        member.ContactPreferences[preference.Code] = preference.Value == "Y" ? "true" : "false";
                     }
                 }
                 return Results.Ok();
