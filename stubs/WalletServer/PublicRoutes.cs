@@ -143,6 +143,30 @@ namespace WalletServer
                 return Json(new PreSignResponse { RequireAgreeContactConsent = !member.ContactConsent, RequireUpdateDOB = minAge > 0 && member.Dob == null, MinAgeRestriction = minAge });
             });
 
+            // Accepting the contact consent, with a birth date where the minimum age asks for one,
+            // lets the member in.
+            app.MapPost("/post-signin", async (HttpRequest request) =>
+            {
+                var body = await Body<UpdateContactConsentBody>(request);
+                var member = state.ByToken(body?.ProfileToken);
+                if (member == null)
+                {
+                    return TokenExpired();
+                }
+                var minAge = (int?)state.Seed["minAgeRestriction"] ?? 0;
+                var dob = body.Dob ?? member.Dob;
+                if (minAge > 0 && (dob == null || dob.Value.AddYears(minAge) > DateTime.UtcNow))
+                {
+                    return Fail(400, 3, "Members must be at least " + minAge + " years old");
+                }
+                lock (state.Lock)
+                {
+                    member.ContactConsent = true;
+                    member.Dob = dob;
+                }
+                return Results.Ok();
+            });
+
             app.MapPost("/profile/invite-friend-content", async (HttpRequest request) =>
             {
                 var member = state.ByToken((await Body<GetUserInfoBody>(request))?.ProfileToken);

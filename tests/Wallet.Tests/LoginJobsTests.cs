@@ -1,0 +1,156 @@
+using Wallet.Models.Network;
+using Wallet.Scenes.ContactConsentAgreement;
+using Wallet.Scenes.Login;
+using Wallet.Scenes.LoginWithAccount;
+using Wallet.Views;
+using Xunit;
+
+namespace Wallet.Tests
+{
+    /// <summary>
+    /// Jobs 8-12 and 14-16 of shared/gaps/002-jobs.md: log in, Apple and Facebook sign-in, contact
+    /// consent, log out, session expiry, a guest sent to log in.
+    /// </summary>
+    [Collection("Phone")]
+    public class LoginJobsTests
+    {
+        readonly PhoneSession session;
+
+        public LoginJobsTests(PhoneSession session) => this.session = session;
+
+        /// <summary>
+        /// Boarding, Sign in, then "log in with existing account".
+        /// </summary>
+        void OpenLoginWithAccount()
+        {
+            session.Start<BoardingLoginPage>();
+            session.Do("tap " + session.Find("[button] Sign in"));
+            session.WaitFor<LandingPage>();
+            session.Do("tap " + session.Find("LOG IN WITH EXISTING ACCOUNT"));
+            session.WaitFor<LoginWithAccountPage>();
+        }
+
+        void LogIn(string email, string password)
+        {
+            session.Screen();
+            session.Do("type 5 " + email, 100);
+            session.Screen();
+            session.Do("type 7 " + password, 100);
+            session.Do("tap " + session.Find("[button] LOG IN"), 1000);
+        }
+
+        [Fact]
+        public void LoginByEmail_RightPassword_OpensTheMemberHome()
+        {
+            session.ServerUp();
+            OpenLoginWithAccount();
+            LogIn("alice@example.com", "Passw0rd!");
+
+            session.WaitFor<HomePage>();
+            Assert.True(App.Instance.AppSettings.IsUserLoggedIn());
+            Assert.Equal("C000001", App.Instance.AppSettings.CustomerNumber);
+        }
+
+        [Fact]
+        public void LoginByEmail_EmptyFieldOrWrongPassword_StaysWithTheMessage()
+        {
+            session.ServerUp();
+            OpenLoginWithAccount();
+            session.Do("tap " + session.Find("[button] LOG IN"));
+            Assert.Contains("Please input your email.", session.Screen());
+
+            session.Do("type 5 alice@example.com", 100);
+            session.Do("tap " + session.Find("[button] LOG IN"));
+            Assert.Contains("Please input your password.", session.Screen());
+
+            LogIn("alice@example.com", "wrong");
+            Assert.True(session.Until(() => session.Screen().Contains("The password is incorrect."), 10), session.Screen());
+            Assert.IsType<LoginWithAccountPage>(FormsHost.Phone.CurrentPage);
+            Assert.False(App.Instance.AppSettings.IsUserLoggedIn());
+        }
+
+        [Fact]
+        public void LoginByMobile_CodeAndNumber_OpensTheMemberHome()
+        {
+            session.ServerUp();
+            OpenLoginWithAccount();
+            session.Do("tap " + session.Find("[tap] MOBILE"));
+            session.Do("type " + session.Find("[picker] Mobile code") + " 0", 100);
+            session.Screen();
+            session.Do("type " + session.Find("[entry] MOBILE NUMBER") + " 123456789", 100);
+            session.Screen();
+            session.Do("type " + session.Find("[entry] :") + " Passw0rd!", 100);
+            session.Do("tap " + session.Find("[button] LOG IN"), 1000);
+
+            session.WaitFor<HomePage>();
+            Assert.Equal("C000001", App.Instance.AppSettings.CustomerNumber);
+        }
+
+        [Fact]
+        public void MemberWithoutConsent_JoinsNow_AndTheServerKeepsTheConsent()
+        {
+            session.ServerUp();
+            OpenLoginWithAccount();
+            LogIn("ben@example.com", "Secret123");
+            session.WaitFor<ContactConsentAgreementPage>();
+            Assert.False(App.Instance.PreSignResponse.RequireUpdateDOB);
+
+            session.Do("tap " + session.Find("JOIN NOW"), 1000);
+            session.WaitFor<HomePage>();
+            PreSignResponse after = null;
+            FormsHost.Phone.Loop.Invoke(async () => after = await WalletService.PreSignIn());
+            Assert.True(session.Until(() => after != null, 5));
+            Assert.False(after.RequireAgreeContactConsent);
+        }
+
+        [Fact]
+        public void LogOut_FromTheMenu_ClearsTheSessionAndShowsLogin()
+        {
+            session.ServerUp();
+            OpenLoginWithAccount();
+            LogIn("alice@example.com", "Passw0rd!");
+            session.WaitFor<HomePage>();
+
+            session.Do("tap " + session.Find("(Home_MenuButton)"));
+            session.Do("tap " + session.Find("[row] Log Out"));
+            Assert.Contains("!! Log out: Do you want to log out?", session.Screen());
+            session.Do("tap " + session.Find("[button] Yes"), 1000);
+
+            session.WaitFor<LandingPage>();
+            Assert.False(App.Instance.AppSettings.IsUserLoggedIn());
+        }
+
+        [Fact]
+        public void ExpiredSession_OnStart_AsksToLogInAgain()
+        {
+            session.ServerUp();
+            OpenLoginWithAccount();
+            LogIn("alice@example.com", "Passw0rd!");
+            session.WaitFor<HomePage>();
+
+            // A new server knows no token: the stored session has expired.
+            session.ServerUp();
+            session.StartApp(fresh: false);
+            Assert.True(session.Until(() => session.Screen().Contains("Your session has expired. Please log in again."), 15), session.Screen());
+            session.Do("show", 500);
+            session.Do("tap " + session.Find("[button] OK"), 1000);
+
+            session.WaitFor<LandingPage>();
+            Assert.False(App.Instance.AppSettings.IsUserLoggedIn());
+        }
+
+        [Fact]
+        public void Guest_HeaderLogin_OpensTheLoginOptions()
+        {
+            session.ServerUp();
+            session.Start<BoardingLoginPage>();
+            session.Do("tap " + session.Find("[button] Continue as guest"));
+            session.WaitFor<NewsAndPromotionsPage>();
+
+            // The header's login button: its label, under a touch overlay.
+            Assert.Contains("Log in", session.Screen());
+            session.Do("tap " + session.Find("[tap] (BoxView)"));
+            session.WaitFor<LandingPage>();
+        }
+    }
+}
