@@ -91,6 +91,15 @@ namespace FormsHost
             for (Element e = page; e != null; e = e.Parent)
                 if (e is Page shown)
                     shown.IsPlatformEnabled = true;
+            // It renders each view of the page too, and lays the page out at the screen's size
+            // (dp), which raises the views' SizeChanged.
+            if (page != null && (Enable(page) || page != shownPage))
+            {
+                if (page.Bounds.Width > 0)
+                    page.ForceLayout();
+                else
+                    page.Layout(new Rectangle(0, 0, 360, 640));
+            }
             if (page == shownPage)
                 return false;
             var old = shownPage;
@@ -99,6 +108,22 @@ namespace FormsHost
             Application.Current?.MainPage?.SendAppearing();
             page?.SendAppearing();
             return true;
+        }
+
+        /// <summary>
+        /// Enables the element and the views inside it; true when one was not enabled yet.
+        /// </summary>
+        static bool Enable(Element element)
+        {
+            bool changed = false;
+            if (element is VisualElement visual && !visual.IsPlatformEnabled)
+            {
+                visual.IsPlatformEnabled = true;
+                changed = true;
+            }
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                changed |= Enable(child);
+            return changed;
         }
 
         /// <summary>
@@ -172,6 +197,9 @@ namespace FormsHost
                 case Picker picker:
                     Item(text, "[picker] " + picker.Title + ": " + picker.SelectedItem, value => picker.SelectedIndex = int.TryParse(value, out var i) ? i : picker.SelectedIndex);
                     return;
+                case ZXing.Net.Mobile.Forms.ZXingBarcodeImageView code:
+                    Item(text, "[code] " + code.BarcodeValue, null);
+                    return;
                 case ZXing.Net.Mobile.Forms.ZXingScannerView scanner:
                     Item(text, "[camera] type the code it sees", value => ZXing.Net.Mobile.Forms.ZXingScannerView.PendingScanText = value);
                     return;
@@ -213,7 +241,8 @@ namespace FormsHost
         {
             if (element is VisualElement visual && !visual.IsVisible)
                 return "";
-            var own = (element as Label)?.Text ?? (element as Button)?.Text ?? (element as TextCell)?.Text;
+            var own = (element as Label)?.Text ?? (element as Button)?.Text ?? (element as TextCell)?.Text
+                ?? (element as ZXing.Net.Mobile.Forms.ZXingBarcodeImageView)?.BarcodeValue;
             var parts = new List<string>();
             if (!string.IsNullOrWhiteSpace(own))
                 parts.Add(own.Trim());
