@@ -334,6 +334,9 @@ namespace WalletServer
             var summary = new JObject
             {
                 ["accountSummary"] = new JObject { ["name"] = "Points", ["balance"] = member.Points },
+                ["chanceSummary"] = new JObject { ["name"] = "Chances", ["balance"] = 0 },
+                ["pointsExpiry"] = JArray.FromObject(member.PointExpiries, JsonSerializer.Create(JsonSettings)),
+                ["pointsHistory"] = JArray.FromObject(member.PointsHistory, JsonSerializer.Create(JsonSettings)),
                 ["type"] = member.Type,
                 ["tier"] = member.Tier,
                 ["memberNo"] = member.MemberNumber,

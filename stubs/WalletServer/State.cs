@@ -57,6 +57,8 @@ namespace WalletServer
         public List<MemberTransactionResponse> Transactions { get; set; } = new List<MemberTransactionResponse>();
         public Dictionary<string, List<SkuItemResponse>> SkuItems { get; set; } = new Dictionary<string, List<SkuItemResponse>>();
         public List<AdditionPoint> AdditionalPoints { get; set; } = new List<AdditionPoint>();
+        public List<PointExpiry> PointExpiries { get; set; } = new List<PointExpiry>();
+        public List<PointHistory> PointsHistory { get; set; } = new List<PointHistory>();
         public List<MessageInfo> Messages { get; set; } = new List<MessageInfo>();
         public List<ReceiptResponse> Receipts { get; set; } = new List<ReceiptResponse>();
         public JArray Benefits { get; set; } = new JArray();

@@ -63,6 +63,7 @@ namespace WalletServer
                         return Json(new RedeemResponse { IsSuccess = false, ErrorMessage = "You do not have enough points for this reward" });
                     }
                     member.Points -= cost;
+                    member.PointsHistory.Insert(0, new PointHistory { Category = "Redeem", Date = DateTime.UtcNow, Balance = -cost, Description = string.Join(", ", rewards.Select(r => r.VoucherName)) });
                     MemberVoucher issued = null;
                     foreach (var reward in rewards)
                     {
