@@ -56,20 +56,9 @@ namespace Wallet.Tests
             session.Do("tap " + session.Find("[row] Sole Street Penang"));
             session.WaitFor<FindUsDetailPage>();
 
-            var printed = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(printed);
-            try
-            {
-                session.Do("tap " + session.Find("+6042224444"));
-                session.Do("tap " + session.Find("60123000004"));
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            Assert.Contains("call +6042224444", printed.ToString());
-            Assert.Contains("whatsapp://send?phone=60123000004", printed.ToString());
+            var printed = Printed(session, "tap " + session.Find("+6042224444"), "tap " + session.Find("60123000004"));
+            Assert.Contains("call +6042224444", printed);
+            Assert.Contains("whatsapp://send?phone=60123000004", printed);
 
             session.Do("tap " + session.Find("[tap] (Image)"));
             session.WaitFor<MapPage>();
@@ -86,6 +75,64 @@ namespace Wallet.Tests
             session.WaitFor<MapPage>();
             Assert.True(session.Find("[pin] Urban Threads Pavilion") > 0, session.Screen());
             Assert.NotEqual(0, session.Find("[pin] Sole Street Penang"));
+        }
+
+        /// <summary>
+        /// Runs the commands and gives what the phone printed meanwhile (dialer, browser).
+        /// </summary>
+        internal static string Printed(PhoneSession session, params string[] commands)
+        {
+            var printed = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(printed);
+            try
+            {
+                foreach (var command in commands)
+                    session.Do(command);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return printed.ToString();
+        }
+
+        [Fact]
+        public void StoreLocator_BrandOpensItsStoresWithMapAndDistance()
+        {
+            OpenMenu<StoreLocatorPage>("Stores");
+            // The brand tiles are logos, in the server's order: Urban Threads, Sole Street.
+            Assert.True(session.Until(() => session.Find("BrandCell_Layout") > 0, 10), session.Screen());
+            session.Do("tap " + (session.Find("BrandCell_Layout") + 1));
+            session.WaitFor<StoreDetailPage>();
+            Assert.True(session.Until(() => session.Find("[row] Gurney Plaza") > 0, 10), session.Screen());
+            Assert.NotEqual(0, session.Find("[pin] Sole Street | Lot G-12"));
+            Assert.Equal(0, session.Find("Urban Threads"));
+            Assert.Contains("597.55 km", session.Screen());
+        }
+
+        [Fact]
+        public void Brands_DetailOpensBrandNewsStoresAndWebsite()
+        {
+            OpenMenu<BrandsPage>("Brands");
+            Assert.True(session.Until(() => session.Find("BrandCell_Layout") > 0, 10), session.Screen());
+            session.Do("tap " + session.Find("BrandCell_Layout"));
+            session.WaitFor<BrandDetailPage>();
+            Assert.True(session.Until(() => session.Find("Urban Threads makes everyday clothing.") > 0, 10), session.Screen());
+
+            Assert.Contains("https://example.com/urban-threads", Printed(session, "tap " + session.Find("BrandDetail_Lookbook")));
+
+            session.Do("tap " + session.Find("BrandDetail_StoreImage"));
+            session.WaitFor<FindUsPage>();
+            Assert.True(session.Until(() => session.Find("[row] Urban Threads KLCC") > 0, 10), session.Screen());
+            Assert.Equal(0, session.Find("[row] Sole Street"));
+            session.Do("back");
+            session.WaitFor<BrandDetailPage>();
+
+            session.Do("tap " + session.Find("BrandDetail_NewsImage"));
+            session.WaitFor<NewsAndPromotionsPage>();
+            Assert.True(session.Until(() => session.Find("Year-end sale") > 0 || session.Find("App-only: free delivery") > 0, 10), session.Screen());
+            Assert.Equal(0, session.Find("New sneakers are in"));
         }
     }
 }

@@ -48,10 +48,12 @@ namespace Wallet.Controls
 
 		void Build()
 		{
+			// Clearing the definitions lays the grid out again; the column count is settled first
+			// so that layout does not rebuild it.
+			columns = ColumnCount();
 			Children.Clear();
 			RowDefinitions.Clear();
 			ColumnDefinitions.Clear();
-			columns = ColumnCount();
 			if (itemsSource == null || ItemTemplate == null) return;
 			List<object> items = itemsSource.Cast<object>().ToList();
 
