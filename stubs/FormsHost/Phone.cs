@@ -29,6 +29,8 @@ namespace FormsHost
         {
             Loop = new MainLoop();
             Device.PlatformServices = new PhonePlatformServices(Loop);
+            // Animations tick on this loop: a ticker made for an earlier loop is replaced.
+            typeof(Ticker).GetProperty("Default").GetSetMethod(true).Invoke(null, new object[] { Device.PlatformServices.CreateTicker() });
             Device.Info = new PhoneDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
@@ -54,10 +56,37 @@ namespace FormsHost
         public static App Start()
         {
             App = new App();
+            App.DescendantAdded += (sender, e) => LoadWebViews(e.Element);
             App.ConfigModel.BASE_URL = Environment.GetEnvironmentVariable("WALLET_API_URL") ?? "http://127.0.0.1:5080";
             App.SendStart();
             Refresh();
             return App;
+        }
+
+        /// <summary>
+        /// A web view's renderer loads each source it is given: the page hears it navigate there.
+        /// </summary>
+        static void LoadWebViews(Element element)
+        {
+            if (!(element is WebView web))
+                return;
+            if (web.Source != null)
+                Device.BeginInvokeOnMainThread(() => Navigate(web));
+            web.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == WebView.SourceProperty.PropertyName && web.Source != null)
+                    Device.BeginInvokeOnMainThread(() => Navigate(web));
+            };
+        }
+
+        static void Navigate(WebView web)
+        {
+            var source = web.Source;
+            var url = (source as UrlWebViewSource)?.Url ?? "about:blank";
+            var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, url);
+            ((IWebViewController)web).SendNavigating(navigating);
+            if (!navigating.Cancel)
+                ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, WebNavigationResult.Success));
         }
 
         /// <summary>

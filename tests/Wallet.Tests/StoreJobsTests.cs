@@ -17,13 +17,16 @@ namespace Wallet.Tests
         /// <summary>
         /// A guest opens a menu entry from the side menu and waits for its page.
         /// </summary>
-        T OpenMenu<T>(string entry) where T : Xamarin.Forms.Page
+        T OpenMenu<T>(string entry) where T : Xamarin.Forms.Page => OpenMenu<T>(session, entry);
+
+        internal static T OpenMenu<T>(PhoneSession session, string entry) where T : Xamarin.Forms.Page
         {
             session.ServerUp();
             session.Start<BoardingLoginPage>();
             session.Do("tap " + session.Find("Continue as guest"));
             session.WaitFor<NewsAndPromotionsPage>();
             session.Do("tap " + session.Find("Home_MenuButton"));
+            Assert.True(session.Until(() => session.Find("[row] " + entry) > 0, 10), session.Screen());
             session.Do("tap " + session.Find("[row] " + entry));
             return session.WaitFor<T>();
         }

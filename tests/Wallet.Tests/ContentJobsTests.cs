@@ -1,0 +1,56 @@
+using Wallet.Views;
+using Xunit;
+
+namespace Wallet.Tests
+{
+    [Collection("Phone")]
+    public class ContentJobsTests
+    {
+        readonly PhoneSession session;
+
+        public ContentJobsTests(PhoneSession session) => this.session = session;
+
+        [Fact]
+        public void Feedback_FormFromServer_SubmitsOnlyWhenRequiredFieldsAreFilled()
+        {
+            StoreJobsTests.OpenMenu<FeedBackPage>(session, "Contact Us");
+            Assert.True(session.Until(() => session.Find("[button] Submit") > 0, 10), session.Screen());
+            Assert.NotEqual(0, session.Find("[picker] Topic"));
+
+            // The name is required: nothing is sent without it.
+            session.Do("type " + (session.Find("E-mail") + 2) + " bob@example.com");
+            session.Do("type " + session.Find("[picker] Topic") + " 1");
+            session.Do("type " + (session.Find("Message") + 2) + " Where is my voucher?");
+            session.Do("tap " + session.Find("[button] Submit"), 1500);
+            Assert.NotEqual(0, session.Find("[button] Submit"));
+
+            session.Do("type " + (session.Find("Name") + 2) + " Bob");
+            session.Do("tap " + session.Find("[button] Submit"));
+            Assert.True(session.Until(() => session.Find("[button] Submit") == 0, 10), session.Screen());
+        }
+
+        [Fact]
+        public void HtmlMenuPage_ShowsTheMenusContentFromTheServer()
+        {
+            StoreJobsTests.OpenMenu<Xamarin.Forms.ContentPage>(session, "About Us");
+            Assert.True(session.Until(() => FormsHost.Phone.CurrentPage.GetType().Name == "HtmlContentPage", 10), session.Screen());
+            Assert.True(session.Until(() => session.Find("<h1>About Urban Rewards</h1>") > 0, 10), session.Screen());
+        }
+
+        [Fact]
+        public void Membership_ShowsTheMembershipDetails()
+        {
+            StoreJobsTests.OpenMenu<Xamarin.Forms.ContentPage>(session, "Membership");
+            Assert.True(session.Until(() => FormsHost.Phone.CurrentPage.GetType().Name == "MembershipPage", 10), session.Screen());
+            Assert.True(session.Until(() => session.Find("Classic, Silver and Gold tiers") > 0, 10), session.Screen());
+        }
+
+        [Fact]
+        public void CustomWebMenu_LoadsTheUrlTheServerGives()
+        {
+            StoreJobsTests.OpenMenu<Xamarin.Forms.ContentPage>(session, "Our Website");
+            Assert.True(session.Until(() => FormsHost.Phone.CurrentPage.GetType().Name == "MyWebViewPage", 10), session.Screen());
+            Assert.True(session.Until(() => session.Find("[web] https://example.com/") > 0, 10), session.Screen());
+        }
+    }
+}
