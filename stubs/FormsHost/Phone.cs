@@ -238,12 +238,26 @@ namespace FormsHost
                             else
                                 list.NotifyRowTapped(index, cell);
                         });
+                        // A switch in a row is toggled on its own.
+                        if (cell is ViewCell viewCell && viewCell.View != null)
+                            foreach (var toggle in Descendants(viewCell.View).OfType<Switch>().Where(t => t.IsVisible))
+                                Item(text, "  [switch] " + (toggle.IsToggled ? "on" : "off"), _ => toggle.IsToggled = !toggle.IsToggled);
                     }
                     return;
             }
 
             foreach (var child in ((IElementController)element).LogicalChildren)
                 Walk(child, text);
+        }
+
+        static IEnumerable<Element> Descendants(Element element)
+        {
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                yield return child;
+                foreach (var inner in Descendants(child))
+                    yield return inner;
+            }
         }
 
         /// <summary>
@@ -266,7 +280,7 @@ namespace FormsHost
         {
             if (element is VisualElement visual && !visual.IsVisible)
                 return "";
-            var own = (element as Label)?.Text ?? (element as Button)?.Text ?? (element as TextCell)?.Text;
+            var own = (element as Label)?.FormattedText?.ToString() ?? (element as Label)?.Text ?? (element as Button)?.Text ?? (element as TextCell)?.Text;
             var parts = new List<string>();
             if (!string.IsNullOrWhiteSpace(own))
                 parts.Add(own.Trim());
