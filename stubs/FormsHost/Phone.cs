@@ -69,6 +69,10 @@ namespace FormsHost
             get
             {
                 Page page = Application.Current?.MainPage;
+                // A page pushed modally covers the rest.
+                var modals = page?.Navigation.ModalStack;
+                if (modals != null && modals.Count > 0)
+                    page = modals[modals.Count - 1];
                 while (true)
                 {
                     if (page is NavigationPage nav)
@@ -145,6 +149,13 @@ namespace FormsHost
             // A hidden picker opens from the label beside it on a phone: it stays listed to be chosen.
             if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity == 0) && !(element is Picker))
                 return;
+            if (element is PhotoViewerTest.PhotoView photo)
+            {
+                var files = DependencyService.Get<Wallet.Helpers.IFileHelper>();
+                var shownFile = string.IsNullOrEmpty(photo.ImageName) ? null : files?.GetPictureFilePath(photo.ImageName);
+                Item(text, "[photo] " + (shownFile != null && System.IO.File.Exists(shownFile) ? shownFile + " (" + new System.IO.FileInfo(shownFile).Length + " bytes)" : "(none)"), null);
+                return;
+            }
             var view = element as View;
             var taps = view?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
             if (taps != null && taps.Count > 0 && !(element is Button))

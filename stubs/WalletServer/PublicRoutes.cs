@@ -415,7 +415,8 @@ namespace WalletServer
                 return Json(new UploadReceiptResponse { ReceiptName = receipt.ImageName, ReceiptStatus = receipt.ReceiptStatus });
             });
 
-            // A receipt QR code holds "receipt number|amount|date"; each receipt number counts once.
+            // A receipt QR code holds "store code;receipt number;dd/MM/yyyy HH:mm:ss;amount", as the
+            // app's scanner checks it; each receipt number counts once.
             app.MapPost("/member/scan-receipt-qrcode", async (HttpRequest request) =>
             {
                 var body = await Body<UploadReceiptBody>(request);
@@ -424,14 +425,14 @@ namespace WalletServer
                 {
                     return TokenExpired();
                 }
-                var parts = (body.ImageData ?? "").Split('|');
-                if (string.IsNullOrWhiteSpace(parts[0]))
+                var parts = (body.ImageData ?? "").Split(';');
+                if (parts.Length != 4 || string.IsNullOrWhiteSpace(parts[1]))
                 {
                     return Fail(400, 3, "The QR code is not a receipt");
                 }
                 lock (state.Lock)
                 {
-                    if (state.Members.Any(m => m.Receipts.Any(r => r.ReceiptNo == parts[0].Trim())))
+                    if (state.Members.Any(m => m.Receipts.Any(r => r.ReceiptNo == parts[1].Trim())))
                     {
                         return Fail(400, 3, "This receipt has already been submitted");
                     }
@@ -518,12 +519,12 @@ namespace WalletServer
             {
                 decimal amount;
                 DateTime date;
-                receipt.ReceiptNo = qr[0].Trim();
-                if (qr.Length > 1 && decimal.TryParse(qr[1], NumberStyles.Number, CultureInfo.InvariantCulture, out amount))
+                receipt.ReceiptNo = qr[1].Trim();
+                if (decimal.TryParse(qr[3], NumberStyles.Number, CultureInfo.InvariantCulture, out amount))
                 {
                     receipt.Amount = amount;
                 }
-                if (qr.Length > 2 && DateTime.TryParse(qr[2], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out date))
+                if (DateTime.TryParseExact(qr[2], "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
                 {
                     receipt.TransactionDate = date;
                 }
