@@ -20,6 +20,8 @@ namespace FormsHost
 
         static readonly List<Action<string>> actions = new List<Action<string>>();
         static AlertArguments alert;
+        static Picker openPicker;
+        static readonly HashSet<Picker> pickers = new HashSet<Picker>();
         static Page shownPage;
 
         /// <summary>
@@ -115,6 +117,7 @@ namespace FormsHost
             if (page == null)
                 return "(no page)\n";
             text.AppendLine("== " + (string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title) + " ==");
+            HookPickers(page);
             Walk(page, text);
             if (alert != null)
             {
@@ -125,7 +128,30 @@ namespace FormsHost
                 if (shown.Cancel != null)
                     Item(text, "[button] " + shown.Cancel, _ => Answer(shown, false));
             }
+            else if (openPicker != null)
+            {
+                // A picker that the app opens (a tap on the label beside it) shows its list.
+                var shown = openPicker;
+                text.AppendLine("?? " + shown.Title);
+                for (int i = 0; i < shown.Items.Count; i++)
+                {
+                    int index = i;
+                    Item(text, "[choice] " + shown.Items[i], _ => { openPicker = null; shown.SelectedIndex = index; });
+                }
+            }
             return text.ToString();
+        }
+
+        static void HookPickers(Element element)
+        {
+            if (element is Picker picker && pickers.Add(picker))
+                picker.FocusChangeRequested += (sender, args) =>
+                {
+                    openPicker = args.Focus ? picker : null;
+                    args.Result = true;
+                };
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                HookPickers(child);
         }
 
         static void Answer(AlertArguments args, bool result)
@@ -278,6 +304,8 @@ namespace FormsHost
                 case "back":
                     if (alert != null)
                         Answer(alert, false);
+                    else if (openPicker != null)
+                        openPicker = null;
                     else if (!Application.Current.MainPage.SendBackButtonPressed())
                         return "(nothing to go back to)\n";
                     return "";
