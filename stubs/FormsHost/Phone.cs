@@ -29,10 +29,15 @@ namespace FormsHost
         {
             Loop = new MainLoop();
             Device.PlatformServices = new PhonePlatformServices(Loop);
+            // Animations tick on this loop: a ticker made for an earlier loop is replaced.
+            typeof(Ticker).GetProperty("Default").GetSetMethod(true).Invoke(null, new object[] { Device.PlatformServices.CreateTicker() });
             Device.Info = new PhoneDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
             DependencyService.Register<IDevice, PhoneDevice>();
+            DependencyService.Register<IFileHelper, PhoneFileHelper>();
+            DependencyService.Register<IFirebaseAnalytics, PhoneAnalytics>();
+            DependencyService.Register<IReCaptchaService, PhoneReCaptcha>();
 
             App.ScreenWidth = (int)Width;
             App.ScreenHeight = Height;
@@ -51,10 +56,37 @@ namespace FormsHost
         public static App Start()
         {
             App = new App();
+            App.DescendantAdded += (sender, e) => LoadWebViews(e.Element);
             App.ConfigModel.BASE_URL = Environment.GetEnvironmentVariable("WALLET_API_URL") ?? "http://127.0.0.1:5080";
             App.SendStart();
             Refresh();
             return App;
+        }
+
+        /// <summary>
+        /// A web view's renderer loads each source it is given: the page hears it navigate there.
+        /// </summary>
+        static void LoadWebViews(Element element)
+        {
+            if (!(element is WebView web))
+                return;
+            if (web.Source != null)
+                Device.BeginInvokeOnMainThread(() => Navigate(web));
+            web.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == WebView.SourceProperty.PropertyName && web.Source != null)
+                    Device.BeginInvokeOnMainThread(() => Navigate(web));
+            };
+        }
+
+        static void Navigate(WebView web)
+        {
+            var source = web.Source;
+            var url = (source as UrlWebViewSource)?.Url ?? "about:blank";
+            var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, url);
+            ((IWebViewController)web).SendNavigating(navigating);
+            if (!navigating.Cancel)
+                ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, WebNavigationResult.Success));
         }
 
         /// <summary>
@@ -66,6 +98,10 @@ namespace FormsHost
             get
             {
                 Page page = Application.Current?.MainPage;
+                // A page pushed modally covers the rest.
+                var modals = page?.Navigation.ModalStack;
+                if (modals != null && modals.Count > 0)
+                    page = modals[modals.Count - 1];
                 while (true)
                 {
                     if (page is NavigationPage nav)
@@ -164,8 +200,16 @@ namespace FormsHost
 
         static void Walk(Element element, StringBuilder text)
         {
-            if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity == 0))
+            // A hidden picker opens from the label beside it on a phone: it stays listed to be chosen.
+            if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity == 0) && !(element is Picker))
                 return;
+            if (element is PhotoViewerTest.PhotoView photo)
+            {
+                var files = DependencyService.Get<Wallet.Helpers.IFileHelper>();
+                var shownFile = string.IsNullOrEmpty(photo.ImageName) ? null : files?.GetPictureFilePath(photo.ImageName);
+                Item(text, "[photo] " + (shownFile != null && System.IO.File.Exists(shownFile) ? shownFile + " (" + new System.IO.FileInfo(shownFile).Length + " bytes)" : "(none)"), null);
+                return;
+            }
             var view = element as View;
             var taps = view?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
             if (taps != null && taps.Count > 0 && !(element is Button))
@@ -183,7 +227,13 @@ namespace FormsHost
                         Item(text, labelText.Trim(), null);
                     return;
                 case Button button:
-                    Item(text, "[button] " + button.Text, _ => button.SendClicked());
+                    Item(text, "[button] " + button.Text, _ =>
+                    {
+                        // A finger presses and releases before the click, as on a phone.
+                        button.SendPressed();
+                        button.SendReleased();
+                        button.SendClicked();
+                    });
                     return;
                 case Entry entry:
                     Item(text, "[entry] " + entry.Placeholder + ": " + (entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text), value => entry.Text = value);
@@ -204,7 +254,13 @@ namespace FormsHost
                     Item(text, "[camera] type the code it sees", value => ZXing.Net.Mobile.Forms.ZXingScannerView.PendingScanText = value);
                     return;
                 case WebView web:
-                    Item(text, "[web] " + (web.Source as UrlWebViewSource)?.Url, null);
+                    Item(text, "[web] " + ((web.Source as UrlWebViewSource)?.Url ?? (web.Source as HtmlWebViewSource)?.Html), null);
+                    return;
+                case Xamarin.Forms.Maps.Map map:
+                    var centre = map.VisibleRegion?.Center;
+                    Item(text, "[map] centre " + (centre == null ? "-" : centre.Value.Latitude + "," + centre.Value.Longitude), null);
+                    foreach (var pin in map.Pins)
+                        Item(text, "[pin] " + pin.Label + " | " + pin.Address + " (" + pin.Position.Latitude + "," + pin.Position.Longitude + ")", null);
                     return;
                 case ListView list:
                     var cells = list.TemplatedItems;
@@ -212,13 +268,35 @@ namespace FormsHost
                     {
                         int index = i;
                         var cell = cells[i];
-                        Item(text, "[row] " + Texts(cell), _ => list.NotifyRowTapped(index, cell));
+                        // A tap recognizer on the row's view takes the touch before the list does.
+                        var rowTaps = ((cell as ViewCell)?.View?.GestureRecognizers.OfType<TapGestureRecognizer>() ?? Enumerable.Empty<TapGestureRecognizer>()).ToList();
+                        Item(text, "[row] " + Texts(cell), _ =>
+                        {
+                            if (rowTaps.Count > 0)
+                                rowTaps.ForEach(t => t.SendTapped(((ViewCell)cell).View));
+                            else
+                                list.NotifyRowTapped(index, cell);
+                        });
+                        // A switch in a row is toggled on its own.
+                        if (cell is ViewCell viewCell && viewCell.View != null)
+                            foreach (var toggle in Descendants(viewCell.View).OfType<Switch>().Where(t => t.IsVisible))
+                                Item(text, "  [switch] " + (toggle.IsToggled ? "on" : "off"), _ => toggle.IsToggled = !toggle.IsToggled);
                     }
                     return;
             }
 
             foreach (var child in ((IElementController)element).LogicalChildren)
                 Walk(child, text);
+        }
+
+        static IEnumerable<Element> Descendants(Element element)
+        {
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                yield return child;
+                foreach (var inner in Descendants(child))
+                    yield return inner;
+            }
         }
 
         /// <summary>
@@ -241,7 +319,7 @@ namespace FormsHost
         {
             if (element is VisualElement visual && !visual.IsVisible)
                 return "";
-            var own = (element as Label)?.Text ?? (element as Button)?.Text ?? (element as TextCell)?.Text
+            var own = (element as Label)?.FormattedText?.ToString() ?? (element as Label)?.Text ?? (element as Button)?.Text ?? (element as TextCell)?.Text
                 ?? (element as ZXing.Net.Mobile.Forms.ZXingBarcodeImageView)?.BarcodeValue;
             var parts = new List<string>();
             if (!string.IsNullOrWhiteSpace(own))

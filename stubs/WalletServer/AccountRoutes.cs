@@ -134,7 +134,8 @@ namespace WalletServer
                 {
                     foreach (var preference in body.ContactPreferences ?? new List<CodeVal>())
                     {
-                        member.ContactPreferences[preference.Code] = preference.Value;
+                        // The app sends each channel as "Y" or "N".
+                        member.ContactPreferences[preference.Code] = preference.Value == "Y" ? "true" : "false";
                     }
                 }
                 return Results.Ok();
@@ -168,7 +169,10 @@ namespace WalletServer
                 {
                     state.ExceptionLogs.AddRange(reports.Select(r => JObject.FromObject(r, JsonSerializer.Create(JsonSettings))));
                 }
-                state.Info("{0} exception report(s) logged", reports.Count);
+                foreach (var report in reports)
+                {
+                    state.Info("Exception report: {0}\n{1}", report.ExceptionMessage, report.StackTrace);
+                }
                 return Results.Ok();
             });
         }
@@ -369,6 +373,7 @@ namespace WalletServer
                 },
                 MembershipSummary = Membership(state, member),
                 BenefitList = member.Benefits.ToObject<List<BenifitModel>>(),
+                BenefitMiniCardsList = new List<BenifitModel>(),
                 MemberStoredValueAccounts = member.StoredValueAccounts
                     .Select(a => new MemberStoredValueAccount { Name = a.Name, Amount = a.Amount, Currency = a.Currency, AccountNumber = a.AccountNumber }).ToList()
             };

@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using FormsHost;
 using Microsoft.AspNetCore.Builder;
+using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using Xunit;
 
@@ -42,6 +43,21 @@ namespace Wallet.Tests
             server.StartAsync().Wait();
         }
 
+        /// <summary>
+        /// The server stand-in seeded from seed.json as changed by edit (another config, settings
+        /// or member), on the session's address.
+        /// </summary>
+        public void ServerUp(Action<JObject> edit)
+        {
+            var seed = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+            edit(seed);
+            string file = Path.Combine(Path.GetTempPath(), "wallet-seed-" + Guid.NewGuid() + ".json");
+            File.WriteAllText(file, seed.ToString());
+            ServerDown();
+            server = WalletServer.Program.Build(new[] { "--urls", Url, "--seed", file });
+            server.StartAsync().Wait();
+        }
+
         public void ServerDown()
         {
             if (server != null)
@@ -65,7 +81,11 @@ namespace Wallet.Tests
         public void StartApp(bool fresh)
         {
             if (fresh)
-                Environment.SetEnvironmentVariable("WALLET_PREFERENCES_FILE", Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json"));
+            {
+                string device = Path.Combine(Path.GetTempPath(), "wallet-test-" + Guid.NewGuid());
+                Environment.SetEnvironmentVariable("WALLET_PREFERENCES_FILE", device + ".json");
+                Environment.SetEnvironmentVariable("WALLET_FILES_DIR", device);
+            }
             Phone.Setup();
             bool started = false;
             Phone.Loop.Invoke(() =>
