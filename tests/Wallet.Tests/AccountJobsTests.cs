@@ -1,0 +1,124 @@
+using System.Threading.Tasks;
+using FormsHost;
+using Wallet.Models.Network;
+using Wallet.Scenes.Login;
+using Wallet.Scenes.MyAccount;
+using Wallet.Scenes.MyBenifits;
+using Wallet.Scenes.MyPoints;
+using Wallet.Scenes.MyTransactions;
+using Wallet.Scenes.StoredValueAccountDetail;
+using Wallet.Views;
+using Xunit;
+
+namespace Wallet.Tests
+{
+    /// <summary>
+    /// The seeded member signed in, as the login pages leave the session, on a fresh server.
+    /// </summary>
+    static class SignedIn
+    {
+        public static HomePage Start(PhoneSession session)
+        {
+            session.ServerUp();
+            session.Start<BoardingLoginPage>();
+            Task<LoginResponse> login = null;
+            Phone.Loop.Invoke(() => login = WalletService.LoginTask("alice@example.com", "Passw0rd!", ""));
+            session.Until(() => login != null && login.IsCompleted);
+            Phone.Loop.Invoke(() =>
+            {
+                App.Instance.AppSettings.UserInfo = login.Result;
+                App.Instance.ShowLoggedInHomePage();
+            });
+            var home = session.WaitFor<HomePage>();
+            session.Until(() => session.Screen().Contains("ALICE TAN"), 10);
+            return home;
+        }
+
+        /// <summary>
+        /// Taps the first item whose line holds the text, then waits for page T.
+        /// </summary>
+        public static T Tap<T>(PhoneSession session, string text) where T : Xamarin.Forms.Page
+        {
+            int n = session.Find(text);
+            Assert.True(n > 0, text + " not on screen: " + session.Screen());
+            session.Do("tap " + n);
+            return session.WaitFor<T>(10);
+        }
+
+        /// <summary>
+        /// Opens a tab of the bottom bar by its title (the tap target follows the title).
+        /// </summary>
+        public static T Tab<T>(PhoneSession session, string title) where T : Xamarin.Forms.Page
+        {
+            // The bar takes taps 600 ms after it is built.
+            session.Until(() => false, 1);
+            var lines = session.Screen().Split('\n');
+            int n = 0;
+            foreach (var line in lines)
+                if (line.EndsWith(". " + title))
+                    n = int.Parse(line.Substring(0, line.IndexOf('.')));
+            Assert.True(n > 0, title + " tab not on screen");
+            session.Do("tap " + (n + 1));
+            return session.WaitFor<T>(10);
+        }
+    }
+
+    [Collection("Phone")]
+    public class AccountJobsTests
+    {
+        readonly PhoneSession session;
+
+        public AccountJobsTests(PhoneSession session) => this.session = session;
+
+        [Fact]
+        public void Home_ShowsTheMembersCard_AndFlipsToTheOneTimeCode()
+        {
+            SignedIn.Start(session);
+            Assert.Contains("[row]", session.Screen());
+
+            session.Do("tap " + session.Find("ALICE TAN"), 1500);
+            Assert.True(session.Until(() => session.Screen().Contains("M00000001-"), 10), session.Screen());
+        }
+
+        [Fact]
+        public void MyAccount_ShowsPointsAndExpiry_AndItsRowsOpenTheirPages()
+        {
+            SignedIn.Start(session);
+            SignedIn.Tab<MyAccountPage>(session, "My Account");
+            Assert.True(session.Until(() => session.Screen().Contains("1,200 Points"), 10), session.Screen());
+            Assert.Contains("15 Jan 2027", session.Screen());
+
+            SignedIn.Tap<MyPointsPage>(session, "My Points");
+            Assert.True(session.Until(() => session.Screen().Contains("300 points expire on 31 Mar 2027"), 10), session.Screen());
+            Assert.Contains("Birthday bonus", session.Screen());
+            Assert.Contains("Purchase R-1001", session.Screen());
+            // "Use points" opens the voucher list.
+            Phone.Loop.Invoke(() => new MyPointsViewModel().BtnUsePoints_Clicked(null, null));
+            session.WaitFor<VoucherListPage>(10);
+
+            SignedIn.Tab<MyAccountPage>(session, "My Account");
+            SignedIn.Tap<MyBenifitsPage>(session, "My Benefits");
+            Assert.True(session.Until(() => session.Screen().Contains("Free alteration One free alteration each month"), 10), session.Screen());
+        }
+
+        [Fact]
+        public void StoredValue_ListsTheAccountsTransactions()
+        {
+            SignedIn.Start(session);
+            SignedIn.Tab<MyAccountPage>(session, "My Account");
+            session.Until(() => session.Find("Gift Card: MYR 80.50") > 0, 10);
+            SignedIn.Tap<StoredValueAccountDetailPage>(session, "Gift Card: MYR 80.50");
+            Assert.True(session.Until(() => session.Screen().Contains("SPEND Purchase -19.50"), 10), session.Screen());
+            Assert.Contains("MYR 80.50", session.Screen());
+        }
+
+        [Fact]
+        public void Purchases_ListTheMembersTransactions()
+        {
+            SignedIn.Start(session);
+            SignedIn.Tab<MyAccountPage>(session, "My Account");
+            SignedIn.Tap<MyTransactionsPage>(session, "My Purchases");
+            Assert.True(session.Until(() => session.Screen().Split("[row]").Length == 3, 10), session.Screen());
+        }
+    }
+}
