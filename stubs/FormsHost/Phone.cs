@@ -238,6 +238,9 @@ namespace FormsHost
                             else
                                 list.NotifyRowTapped(index, cell);
                         });
+                        // A button or link inside the row takes its own taps.
+                        if ((cell as ViewCell)?.View != null)
+                            RowButtons(((ViewCell)cell).View, text);
                         // A switch in a row is toggled on its own.
                         if (cell is ViewCell viewCell && viewCell.View != null)
                             foreach (var toggle in Descendants(viewCell.View).OfType<Switch>().Where(t => t.IsVisible))
@@ -257,6 +260,30 @@ namespace FormsHost
                 yield return child;
                 foreach (var inner in Descendants(child))
                     yield return inner;
+            }
+        }
+
+        static void RowButtons(Element element, StringBuilder text)
+        {
+            if (element is VisualElement visual && !visual.IsVisible)
+                return;
+            if (element is Button button)
+            {
+                Item(text, "  [button] " + button.Text, _ =>
+                {
+                    button.SendPressed();
+                    button.SendReleased();
+                    button.SendClicked();
+                });
+                return;
+            }
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                var taps = (child as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
+                if (taps != null && taps.Count > 0 && !(child is VisualElement hidden && !hidden.IsVisible))
+                    Item(text, "  [tap] " + Texts(child), _ => taps.ForEach(t => t.SendTapped((View)child)));
+                else
+                    RowButtons(child, text);
             }
         }
 
@@ -310,6 +337,16 @@ namespace FormsHost
                     else if (!Application.Current.MainPage.SendBackButtonPressed())
                         return "(nothing to go back to)\n";
                     return "";
+                case "push":
+                    // A push notification or deep link tapped: its data, "Action=FindUs StoreCode=S001".
+                    var data = new Dictionary<string, string>();
+                    foreach (var pair in line.Trim().Substring(4).Split(' ', StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        var kv = pair.Split('=', 2);
+                        data[kv[0]] = kv.Length > 1 ? kv[1] : "";
+                    }
+                    Wallet.ActionsHandler.ExternalActionsHandler.getInstance().OnProcess(data);
+                    return "";
                 case "tap":
                 case "type":
                     if (words.Length < 2 || !int.TryParse(words[1], out int n) || n < 1 || n > actions.Count || actions[n - 1] == null)
@@ -317,7 +354,7 @@ namespace FormsHost
                     actions[n - 1](words.Length > 2 ? words[2] : "");
                     return "";
                 default:
-                    return "(commands: tap N, type N text, back, show, quit)\n";
+                    return "(commands: tap N, type N text, back, push Key=Value ..., show, quit)\n";
             }
         }
     }

@@ -311,6 +311,33 @@ namespace WalletServer
                 }
             });
 
+            // The header's badge: how many of the member's messages are still unread.
+            app.MapPost("/push-message/unread-count", async (HttpRequest request) =>
+            {
+                var member = state.ByToken((await Body<GetMessagesBody>(request))?.ProfileToken);
+                if (member == null)
+                {
+                    return TokenExpired();
+                }
+                lock (state.Lock)
+                {
+                    return Json(new NumberUnreadMsgResponse { Count = member.Messages.Count(m => !m.IsRead) });
+                }
+            });
+
+            app.MapPost("/push-message/unread-check", async (HttpRequest request) =>
+            {
+                var member = state.ByToken((await Body<GetMessagesBody>(request))?.ProfileToken);
+                if (member == null)
+                {
+                    return TokenExpired();
+                }
+                lock (state.Lock)
+                {
+                    return Json(member.Messages.Any(m => !m.IsRead));
+                }
+            });
+
             app.MapPut("/ReadMessage", async (HttpRequest request) =>
             {
                 var id = (await Body<ReadMessageBody>(request))?.ID;

@@ -31,5 +31,61 @@ namespace Wallet.Tests
             Assert.True(session.Until(() => session.Find("App-only: free delivery") > 0, 10), session.Screen());
             Assert.Equal(0, session.Find("Year-end sale"));
         }
+
+        /// <summary>
+        /// Alice logs in by e-mail from the welcome screen and reaches her home page.
+        /// </summary>
+        internal static void LogIn(PhoneSession session)
+        {
+            session.ServerUp();
+            session.Start<BoardingLoginPage>();
+            session.Do("tap " + session.Find("[button] Sign in"));
+            session.WaitFor<LandingPage>();
+            session.Do("tap " + session.Find("LOG IN WITH EXISTING ACCOUNT"));
+            Assert.True(session.Until(() => session.Find("PASSWORD") > 0, 10), session.Screen());
+            session.Do("type " + session.Find("[entry]") + " alice@example.com");
+            session.Do("type " + (session.Find("PASSWORD") + 1) + " Passw0rd!");
+            session.Do("tap " + session.Find("[button] LOG IN"));
+            Assert.True(session.Until(() => session.Find("Home_MenuButton") > 0, 20), session.Screen());
+        }
+
+        [Fact]
+        public void Inbox_TappingAMessageExpandsAndReadsIt_BadgeGoesDown_ItsButtonRunsTheAction()
+        {
+            LogIn(session);
+            session.Do("tap " + session.Find("Home_MenuButton"));
+            Assert.True(session.Until(() => session.Find("[row] Messages") > 0, 10), session.Screen());
+            session.Do("tap " + session.Find("[row] Messages"));
+            session.WaitFor<MessageInboxPage>();
+            Assert.True(session.Until(() => session.Find("[row] Welcome to Urban Rewards") > 0 && session.Find("[row] Double points weekend") > 0, 10), session.Screen());
+            int badge = session.Find("[row] Double points weekend") - 1;
+            Assert.EndsWith(". 2", session.Screen().Split('\n')[badge]);
+
+            session.Do("tap " + session.Find("[row] Double points weekend"));
+            Assert.True(session.Until(() => session.Screen().Split('\n')[badge].EndsWith(". 1"), 10), session.Screen());
+            Assert.Contains("12/05/2026", session.Screen());
+
+            session.Do("tap " + session.Find("[row] Welcome to Urban Rewards"));
+            Assert.True(session.Until(() => session.Find("  [tap] See the store") > 0, 10), session.Screen());
+            session.Do("tap " + session.Find("  [tap] See the store"));
+            session.WaitFor<FindUsDetailPage>();
+            Assert.True(session.Until(() => session.Find("Sole Street Penang") > 0, 10), session.Screen());
+        }
+
+        [Fact]
+        public void PushNotification_OpensTheScreenOfItsAction()
+        {
+            LogIn(session);
+            session.Do("push Action=FindUs StoreCode=S002");
+            session.WaitFor<FindUsDetailPage>();
+            Assert.True(session.Until(() => session.Find("Urban Threads Pavilion") > 0, 10), session.Screen());
+
+            session.Do("push Action=Message");
+            session.WaitFor<MessageInboxPage>();
+
+            session.Do("push Action=BrandsNews BrandCode=SS");
+            session.WaitFor<NewsAndPromotionsPage>();
+            Assert.True(session.Until(() => session.Find("New sneakers are in") > 0, 10), session.Screen());
+        }
     }
 }
