@@ -98,6 +98,10 @@ namespace FormsHost
             get
             {
                 Page page = Application.Current?.MainPage;
+                // A page pushed modally covers the rest.
+                var modals = page?.Navigation.ModalStack;
+                if (modals != null && modals.Count > 0)
+                    page = modals[modals.Count - 1];
                 while (true)
                 {
                     if (page is NavigationPage nav)
@@ -123,6 +127,15 @@ namespace FormsHost
             for (Element e = page; e != null; e = e.Parent)
                 if (e is Page shown)
                     shown.IsPlatformEnabled = true;
+            // It renders each view of the page too, and lays the page out at the screen's size
+            // (dp), which raises the views' SizeChanged.
+            if (page != null && (Enable(page) || page != shownPage))
+            {
+                if (page.Bounds.Width > 0)
+                    page.ForceLayout();
+                else
+                    page.Layout(new Rectangle(0, 0, 360, 640));
+            }
             if (page == shownPage)
                 return false;
             var old = shownPage;
@@ -131,6 +144,22 @@ namespace FormsHost
             Application.Current?.MainPage?.SendAppearing();
             page?.SendAppearing();
             return true;
+        }
+
+        /// <summary>
+        /// Enables the element and the views inside it; true when one was not enabled yet.
+        /// </summary>
+        static bool Enable(Element element)
+        {
+            bool changed = false;
+            if (element is VisualElement visual && !visual.IsPlatformEnabled)
+            {
+                visual.IsPlatformEnabled = true;
+                changed = true;
+            }
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                changed |= Enable(child);
+            return changed;
         }
 
         /// <summary>
@@ -174,6 +203,13 @@ namespace FormsHost
             // A hidden picker opens from the label beside it on a phone: it stays listed to be chosen.
             if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity == 0) && !(element is Picker))
                 return;
+            if (element is PhotoViewerTest.PhotoView photo)
+            {
+                var files = DependencyService.Get<Wallet.Helpers.IFileHelper>();
+                var shownFile = string.IsNullOrEmpty(photo.ImageName) ? null : files?.GetPictureFilePath(photo.ImageName);
+                Item(text, "[photo] " + (shownFile != null && System.IO.File.Exists(shownFile) ? shownFile + " (" + new System.IO.FileInfo(shownFile).Length + " bytes)" : "(none)"), null);
+                return;
+            }
             var view = element as View;
             var taps = view?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
             if (taps != null && taps.Count > 0 && !(element is Button))
@@ -210,6 +246,9 @@ namespace FormsHost
                     return;
                 case Picker picker:
                     Item(text, "[picker] " + picker.Title + ": " + picker.SelectedItem, value => picker.SelectedIndex = int.TryParse(value, out var i) ? i : picker.SelectedIndex);
+                    return;
+                case ZXing.Net.Mobile.Forms.ZXingBarcodeImageView code:
+                    Item(text, "[code] " + code.BarcodeValue, null);
                     return;
                 case ZXing.Net.Mobile.Forms.ZXingScannerView scanner:
                     Item(text, "[camera] type the code it sees", value => ZXing.Net.Mobile.Forms.ZXingScannerView.PendingScanText = value);
@@ -307,7 +346,8 @@ namespace FormsHost
         {
             if (element is VisualElement visual && !visual.IsVisible)
                 return "";
-            var own = (element as Label)?.FormattedText?.ToString() ?? (element as Label)?.Text ?? (element as Button)?.Text ?? (element as TextCell)?.Text;
+            var own = (element as Label)?.FormattedText?.ToString() ?? (element as Label)?.Text ?? (element as Button)?.Text ?? (element as TextCell)?.Text
+                ?? (element as ZXing.Net.Mobile.Forms.ZXingBarcodeImageView)?.BarcodeValue;
             var parts = new List<string>();
             if (!string.IsNullOrWhiteSpace(own))
                 parts.Add(own.Trim());
