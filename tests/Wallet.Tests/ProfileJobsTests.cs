@@ -1,0 +1,150 @@
+using Wallet.Scenes.Login;
+using Wallet.Scenes.MyProfile;
+using Wallet.Views;
+using Xunit;
+
+namespace Wallet.Tests
+{
+    /// <summary>
+    /// The seeded member logs in from the boarding page and opens side-menu entries.
+    /// </summary>
+    static class Member
+    {
+        public static void LogIn(PhoneSession session, string password = "Passw0rd!", bool newServer = true)
+        {
+            if (newServer)
+                session.ServerUp();
+            session.Start<BoardingLoginPage>();
+            session.Do("tap " + session.Find("[button] Sign in"));
+            session.WaitFor<LandingPage>();
+            session.Do("tap " + session.Find("LOG IN WITH EXISTING ACCOUNT"));
+            session.WaitFor<Scenes.LoginWithAccount.LoginWithAccountPage>();
+            session.Do("type " + session.Find("[entry]") + " alice@example.com");
+            session.Do("type " + (session.Find("PASSWORD") + 1) + " " + password);
+            session.Do("tap " + session.Find("[button] LOG IN"), 1500);
+            // The consent question, when the server asks it, is accepted.
+            if (session.Find("[button] OK") > 0)
+                session.Do("tap " + session.Find("[button] OK"));
+            session.WaitFor<HomePage>();
+        }
+
+        public static T Open<T>(PhoneSession session, string entry) where T : Xamarin.Forms.Page
+        {
+            session.Do("tap " + session.Find("Home_MenuButton"));
+            session.Do("tap " + session.Find("[row] " + entry), 1000);
+            return session.WaitFor<T>();
+        }
+
+        /// <summary>
+        /// For the pages the app keeps internal: waits for a page of that class name.
+        /// </summary>
+        public static void Open(PhoneSession session, string entry, string pageName)
+        {
+            session.Do("tap " + session.Find("Home_MenuButton"));
+            session.Do("tap " + session.Find("[row] " + entry), 1000);
+            Assert.True(session.Until(() => FormsHost.Phone.CurrentPage?.GetType().Name == pageName, 10), session.Screen());
+        }
+    }
+
+    [Collection("Phone")]
+    public class ProfileJobsTests
+    {
+        readonly PhoneSession session;
+
+        public ProfileJobsTests(PhoneSession session) => this.session = session;
+
+        void OpenProfile()
+        {
+            Member.Open<MyProfilePage>(session, "My Profile");
+            Assert.True(session.Until(() => session.Screen().Contains("[entry] : Alice"), 10), session.Screen());
+        }
+
+        [Fact]
+        public void Profile_SavedChangeIsHeldByTheServer()
+        {
+            Member.LogIn(session);
+            OpenProfile();
+            session.Do("type " + (session.Find("Address") + 1) + " 5 Jalan Bukit");
+            session.Do("tap " + session.Find("[button] Save"), 1500);
+            Assert.Contains("Your profile has been updated.", session.Screen());
+
+            // A new start of the app reads the profile from the server again.
+            session.StartApp(fresh: false);
+            session.WaitFor<HomePage>();
+            OpenProfile();
+            Assert.Contains("[entry] : 5 Jalan Bukit", session.Screen());
+        }
+
+        [Fact]
+        public void Profile_ChangedPasswordIsTheOneThatLogsIn()
+        {
+            Member.LogIn(session);
+            OpenProfile();
+            session.Do("type " + (session.Find("Current password") + 1) + " Passw0rd!");
+            session.Do("type " + (session.Find("New password") + 1) + " NewPass123");
+            session.Do("type " + (session.Find("Confirm new password") + 1) + " NewPass123");
+            session.Do("tap " + session.Find("[button] Save"), 1500);
+            Assert.Contains("Your profile has been updated.", session.Screen());
+
+            // On a fresh device, with the same server, the new password logs in.
+            Member.LogIn(session, "NewPass123", newServer: false);
+        }
+
+        [Fact]
+        public void Profile_MismatchedNewPasswordsStopTheSave()
+        {
+            Member.LogIn(session);
+            OpenProfile();
+            session.Do("type " + (session.Find("Current password") + 1) + " Passw0rd!");
+            session.Do("type " + (session.Find("New password") + 1) + " NewPass123");
+            session.Do("type " + (session.Find("Confirm new password") + 1) + " Other1234");
+            session.Do("tap " + session.Find("[button] Save"), 1500);
+            Assert.DoesNotContain("Your profile has been updated.", session.Screen());
+        }
+
+        [Fact]
+        public void Profile_AccountDeletionRequestGoesThroughFeedback()
+        {
+            Member.LogIn(session);
+            OpenProfile();
+            session.Do("tap " + session.Find("delete my account"));
+            Assert.Contains("Send a request to delete your account?", session.Screen());
+            session.Do("tap " + session.Find("[button] SEND"), 1500);
+            Assert.Contains("We have received your request to delete your account.", session.Screen());
+        }
+
+        [Fact]
+        public void Preferences_SavedChannelsStaySaved()
+        {
+            Member.LogIn(session);
+            Member.Open(session, "My Preferences", "MyPreferencesPage");
+            // Rows: E-mail (on), SMS, Phone call, Post; each row's switch follows it.
+            Assert.Equal("[switch] off", Line(session.Find("[row] SMS") + 1));
+            session.Do("tap " + (session.Find("[row] SMS") + 1));
+
+            // Saving asks for the marketing consent first.
+            session.Do("tap " + session.Find("[button] Save"), 1000);
+            Assert.Contains("Please agree to receive news and offers.", session.Screen());
+            session.Do("tap " + session.Find("[button] OK"));
+            session.Do("tap " + session.Find("[button] [ ]"));
+            session.Do("tap " + session.Find("[button] Save"), 1000);
+            Assert.Contains("Your profile has been updated.", session.Screen());
+
+            // A new start reads them from the server; the preferences page takes them from the
+            // profile that login or the profile page loads.
+            session.StartApp(fresh: false);
+            session.WaitFor<HomePage>();
+            OpenProfile();
+            Member.Open(session, "My Preferences", "MyPreferencesPage");
+            Assert.Equal("[switch] on", Line(session.Find("[row] SMS") + 1));
+        }
+
+        string Line(int number)
+        {
+            foreach (var line in session.Screen().Split('\n'))
+                if (line.StartsWith(number + "."))
+                    return line.Substring(line.IndexOf(".") + 1).Trim();
+            return null;
+        }
+    }
+}
