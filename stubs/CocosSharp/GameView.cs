@@ -119,6 +119,13 @@ namespace CocosSharp
             }
         }
 
+        // For the phone stand-in: the visible labels of the running scene, each with the point a
+        // tap on it touches (the middle of the button it sits on; null for a label on a layer).
+        public IEnumerable<(string Text, CCPoint? Tap)> VisibleLabels()
+        {
+            return runningScene == null ? Enumerable.Empty<(string, CCPoint?)>() : runningScene.VisibleLabels();
+        }
+
         internal void Stop()
         {
             running = false;
@@ -151,6 +158,8 @@ namespace CocosSharp
                     gameView.Paused = value;
             }
         }
+
+        public CCGameView GameView => gameView;
 
         protected override void OnParentSet()
         {

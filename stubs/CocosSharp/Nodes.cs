@@ -139,6 +139,18 @@ namespace CocosSharp
 
         internal IEnumerable<CCEventListener> Listeners => listeners;
 
+        internal IEnumerable<(string Text, CCPoint? Tap)> VisibleLabels()
+        {
+            if (!Visible)
+                yield break;
+            if (this is CCLabel label && !string.IsNullOrEmpty(label.Text))
+                yield return (label.Text, Parent == null || Parent is CCLayer ? (CCPoint?)null
+                    : Parent.ConvertToWorldspace(new CCPoint(Parent.ContentSize.Width / 2, Parent.ContentSize.Height / 2)));
+            foreach (var child in children.ToList())
+                foreach (var item in child.VisibleLabels())
+                    yield return item;
+        }
+
         internal void RunSchedules(float dt)
         {
             foreach (var schedule in schedules.ToList())

@@ -196,6 +196,10 @@ namespace FormsHost
                 case ZXing.Net.Mobile.Forms.ZXingScannerView scanner:
                     Item(text, "[camera] type the code it sees", value => ZXing.Net.Mobile.Forms.ZXingScannerView.PendingScanText = value);
                     return;
+                case CocosSharp.CocosSharpView game:
+                    foreach (var (label, tap) in game.GameView?.VisibleLabels().ToList() ?? new List<(string, CocosSharp.CCPoint?)>())
+                        Item(text, "[game] " + label, tap == null ? null : (Action<string>)(_ => game.GameView.DispatchTouch(tap.Value)));
+                    return;
                 case WebView web:
                     Item(text, "[web] " + ((web.Source as UrlWebViewSource)?.Url ?? (web.Source as HtmlWebViewSource)?.Html), null);
                     return;

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text;
 using Microsoft.AspNetCore.Builder;
@@ -367,12 +368,26 @@ namespace WalletServer
             app.MapGet("/getSettings", () => Json(state.Seed["settings"] ?? new JObject()));
 
             // The config's menus ("menuItems" before login, "MenuItemAfterLogin") are those of /access-menu-items.
-            app.MapGet("/setting/mobile-config", () =>
+            app.MapGet("/game/{file}", (string file) =>
+            {
+                var path = Path.Combine(AppContext.BaseDirectory, "game", Path.GetFileName(file));
+                return File.Exists(path) ? Results.File(path, "image/png") : Fail(404, 1000, "No such picture");
+            });
+
+            app.MapGet("/setting/mobile-config", (HttpRequest request) =>
             {
                 var config = (JObject)(state.Seed["mobileConfig"]?.DeepClone() ?? new JObject());
                 var appConfig = config["AppConfig"] as JObject ?? new JObject();
                 appConfig["menuItems"] = JArray.FromObject(Menu(state, false), JsonSerializer.Create(JsonSettings));
                 appConfig["MenuItemAfterLogin"] = JArray.FromObject(Menu(state, true), JsonSerializer.Create(JsonSettings));
+                // The wheel's piece pictures are served here; the seed names them by path.
+                foreach (var pie in appConfig["gameSetting"]?["Pies"] ?? new JArray())
+                {
+                    if (((string)pie["ImageLink"])?.StartsWith("/") == true)
+                    {
+                        pie["ImageLink"] = BaseUrl(request) + (string)pie["ImageLink"];
+                    }
+                }
                 config["AppConfig"] = appConfig;
                 return Json(config);
             });
