@@ -31,6 +31,8 @@ namespace FormsHost
         {
             Loop = new MainLoop();
             Device.PlatformServices = new PhonePlatformServices(Loop);
+            // Animations tick on this loop: a ticker made for an earlier loop is replaced.
+            typeof(Ticker).GetProperty("Default").GetSetMethod(true).Invoke(null, new object[] { Device.PlatformServices.CreateTicker() });
             Device.Info = new PhoneDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
@@ -56,10 +58,37 @@ namespace FormsHost
         public static App Start()
         {
             App = new App();
+            App.DescendantAdded += (sender, e) => LoadWebViews(e.Element);
             App.ConfigModel.BASE_URL = Environment.GetEnvironmentVariable("WALLET_API_URL") ?? "http://127.0.0.1:5080";
             App.SendStart();
             Refresh();
             return App;
+        }
+
+        /// <summary>
+        /// A web view's renderer loads each source it is given: the page hears it navigate there.
+        /// </summary>
+        static void LoadWebViews(Element element)
+        {
+            if (!(element is WebView web))
+                return;
+            if (web.Source != null)
+                Device.BeginInvokeOnMainThread(() => Navigate(web));
+            web.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == WebView.SourceProperty.PropertyName && web.Source != null)
+                    Device.BeginInvokeOnMainThread(() => Navigate(web));
+            };
+        }
+
+        static void Navigate(WebView web)
+        {
+            var source = web.Source;
+            var url = (source as UrlWebViewSource)?.Url ?? "about:blank";
+            var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, url);
+            ((IWebViewController)web).SendNavigating(navigating);
+            if (!navigating.Cancel)
+                ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, WebNavigationResult.Success));
         }
 
         /// <summary>
@@ -71,6 +100,10 @@ namespace FormsHost
             get
             {
                 Page page = Application.Current?.MainPage;
+                // A page pushed modally covers the rest.
+                var modals = page?.Navigation.ModalStack;
+                if (modals != null && modals.Count > 0)
+                    page = modals[modals.Count - 1];
                 while (true)
                 {
                     if (page is NavigationPage nav)
@@ -96,6 +129,15 @@ namespace FormsHost
             for (Element e = page; e != null; e = e.Parent)
                 if (e is Page shown)
                     shown.IsPlatformEnabled = true;
+            // It renders each view of the page too, and lays the page out at the screen's size
+            // (dp), which raises the views' SizeChanged.
+            if (page != null && (Enable(page) || page != shownPage))
+            {
+                if (page.Bounds.Width > 0)
+                    page.ForceLayout();
+                else
+                    page.Layout(new Rectangle(0, 0, 360, 640));
+            }
             if (page == shownPage)
                 return false;
             var old = shownPage;
@@ -104,6 +146,22 @@ namespace FormsHost
             Application.Current?.MainPage?.SendAppearing();
             page?.SendAppearing();
             return true;
+        }
+
+        /// <summary>
+        /// Enables the element and the views inside it; true when one was not enabled yet.
+        /// </summary>
+        static bool Enable(Element element)
+        {
+            bool changed = false;
+            if (element is VisualElement visual && !visual.IsPlatformEnabled)
+            {
+                visual.IsPlatformEnabled = true;
+                changed = true;
+            }
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                changed |= Enable(child);
+            return changed;
         }
 
         /// <summary>
@@ -171,6 +229,13 @@ namespace FormsHost
             // A hidden picker opens from the label beside it on a phone: it stays listed to be chosen.
             if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity == 0) && !(element is Picker))
                 return;
+            if (element is PhotoViewerTest.PhotoView photo)
+            {
+                var files = DependencyService.Get<Wallet.Helpers.IFileHelper>();
+                var shownFile = string.IsNullOrEmpty(photo.ImageName) ? null : files?.GetPictureFilePath(photo.ImageName);
+                Item(text, "[photo] " + (shownFile != null && System.IO.File.Exists(shownFile) ? shownFile + " (" + new System.IO.FileInfo(shownFile).Length + " bytes)" : "(none)"), null);
+                return;
+            }
             var view = element as View;
             var taps = view?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
             if (taps != null && taps.Count > 0 && !(element is Button))
@@ -207,6 +272,9 @@ namespace FormsHost
                     return;
                 case Picker picker:
                     Item(text, "[picker] " + picker.Title + ": " + picker.SelectedItem, value => picker.SelectedIndex = int.TryParse(value, out var i) ? i : picker.SelectedIndex);
+                    return;
+                case ZXing.Net.Mobile.Forms.ZXingBarcodeImageView code:
+                    Item(text, "[code] " + code.BarcodeValue, null);
                     return;
                 case ZXing.Net.Mobile.Forms.ZXingScannerView scanner:
                     Item(text, "[camera] type the code it sees", value => ZXing.Net.Mobile.Forms.ZXingScannerView.PendingScanText = value);
@@ -277,7 +345,8 @@ namespace FormsHost
         {
             if (element is VisualElement visual && !visual.IsVisible)
                 return "";
-            var own = (element as Label)?.FormattedText?.ToString() ?? (element as Label)?.Text ?? (element as Button)?.Text ?? (element as TextCell)?.Text;
+            var own = (element as Label)?.FormattedText?.ToString() ?? (element as Label)?.Text ?? (element as Button)?.Text ?? (element as TextCell)?.Text
+                ?? (element as ZXing.Net.Mobile.Forms.ZXingBarcodeImageView)?.BarcodeValue;
             var parts = new List<string>();
             if (!string.IsNullOrWhiteSpace(own))
                 parts.Add(own.Trim());
