@@ -31,6 +31,8 @@ namespace FormsHost
             Device.PlatformServices = new PhonePlatformServices(Loop);
             // Animations tick on this loop: a ticker made for an earlier loop is replaced.
             typeof(Ticker).GetProperty("Default").GetSetMethod(true).Invoke(null, new object[] { Device.PlatformServices.CreateTicker() });
+            // A new phone starts the app afresh: its tap guard waits on no timer of an earlier loop.
+            typeof(Wallet.Utils.TapManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.SetValue(null, null);
             Device.Info = new PhoneDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();

@@ -116,6 +116,29 @@ namespace FormsHost
     /// <summary>
     /// The device services Xamarin.Forms asks the platform for, on an Android-like phone.
     /// </summary>
+    /// <summary>
+    /// The app's isolated storage (where Forms caches downloaded images): a folder in the temp folder.
+    /// </summary>
+    class PhoneStorage : IIsolatedStorageFile
+    {
+        static readonly string root = Path.Combine(Path.GetTempPath(), "wallet-phone-storage");
+
+        static string Full(string path) => Path.Combine(root, path ?? "");
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Full(path)));
+            return Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
+        }
+    }
+
     public class PhonePlatformServices : IPlatformServices
     {
         readonly MainLoop loop;
@@ -164,10 +187,7 @@ namespace FormsHost
             return await http.GetStreamAsync(uri, cancellationToken);
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication()
-        {
-            throw new NotSupportedException("no isolated storage on this phone");
-        }
+        public IIsolatedStorageFile GetUserStoreForApplication() => new PhoneStorage();
 
         public void OpenUriAction(Uri uri) => Console.WriteLine("(open " + uri + ")");
         public void StartTimer(TimeSpan interval, Func<bool> callback) => loop.StartTimer(interval, callback);

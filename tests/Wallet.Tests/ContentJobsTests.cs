@@ -52,5 +52,16 @@ namespace Wallet.Tests
             Assert.True(session.Until(() => FormsHost.Phone.CurrentPage.GetType().Name == "MyWebViewPage", 10), session.Screen());
             Assert.True(session.Until(() => session.Find("[web] https://example.com/") > 0, 10), session.Screen());
         }
+
+        [Fact]
+        public void InviteFriend_TappingTheReferralCodeCopiesIt()
+        {
+            NewsJobsTests.LogIn(session);
+            session.Do("tap " + session.Find("Home_MenuButton"));
+            Assert.True(session.Until(() => session.Find("[row] Invite a Friend") > 0, 10), session.Screen());
+            session.Do("tap " + session.Find("[row] Invite a Friend"));
+            Assert.True(session.Until(() => session.Find("[tap] ALICE2026") > 0, 10), session.Screen());
+            Assert.Contains("[clipboard] ALICE2026", StoreJobsTests.Printed(session, "tap " + session.Find("[tap] ALICE2026")));
+        }
     }
 }

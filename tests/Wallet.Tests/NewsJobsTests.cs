@@ -87,5 +87,22 @@ namespace Wallet.Tests
             session.WaitFor<NewsAndPromotionsPage>();
             Assert.True(session.Until(() => session.Find("New sneakers are in") > 0, 10), session.Screen());
         }
+
+        [Fact]
+        public void NewsListing_ArticleButtonRunsItsAction()
+        {
+            LogIn(session);
+            session.Do("tap " + session.Find("Home_MenuButton"));
+            Assert.True(session.Until(() => session.Find("[row] Latest News") > 0, 10), session.Screen());
+            session.Do("tap " + session.Find("[row] Latest News"));
+            Assert.True(session.Until(() => session.Find("[row] 2026-12-03 New sneakers are in") > 0, 10), session.Screen());
+            session.Do("tap " + session.Find("[row] 2026-12-03 New sneakers are in"));
+            Assert.True(session.Until(() => session.Find("[button] MORE FROM SOLE STREET") > 0, 10), session.Screen());
+            Assert.NotEqual(0, session.Find("The spring collection at Sole Street"));
+            session.Do("tap " + session.Find("[button] MORE FROM SOLE STREET"));
+            session.WaitFor<NewsAndPromotionsPage>();
+            Assert.True(session.Until(() => session.Find("New sneakers are in") > 0, 10), session.Screen());
+            Assert.Equal(0, session.Find("Year-end sale"));
+        }
     }
 }
