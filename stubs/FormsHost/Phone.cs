@@ -29,6 +29,8 @@ namespace FormsHost
         {
             Loop = new MainLoop();
             Device.PlatformServices = new PhonePlatformServices(Loop);
+            // Animations tick on this loop: a ticker made for an earlier loop is replaced.
+            typeof(Ticker).GetProperty("Default").GetSetMethod(true).Invoke(null, new object[] { Device.PlatformServices.CreateTicker() });
             Device.Info = new PhoneDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
@@ -54,10 +56,37 @@ namespace FormsHost
         public static App Start()
         {
             App = new App();
+            App.DescendantAdded += (sender, e) => LoadWebViews(e.Element);
             App.ConfigModel.BASE_URL = Environment.GetEnvironmentVariable("WALLET_API_URL") ?? "http://127.0.0.1:5080";
             App.SendStart();
             Refresh();
             return App;
+        }
+
+        /// <summary>
+        /// A web view's renderer loads each source it is given: the page hears it navigate there.
+        /// </summary>
+        static void LoadWebViews(Element element)
+        {
+            if (!(element is WebView web))
+                return;
+            if (web.Source != null)
+                Device.BeginInvokeOnMainThread(() => Navigate(web));
+            web.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == WebView.SourceProperty.PropertyName && web.Source != null)
+                    Device.BeginInvokeOnMainThread(() => Navigate(web));
+            };
+        }
+
+        static void Navigate(WebView web)
+        {
+            var source = web.Source;
+            var url = (source as UrlWebViewSource)?.Url ?? "about:blank";
+            var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, url);
+            ((IWebViewController)web).SendNavigating(navigating);
+            if (!navigating.Cancel)
+                ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, WebNavigationResult.Success));
         }
 
         /// <summary>
@@ -98,6 +127,15 @@ namespace FormsHost
             for (Element e = page; e != null; e = e.Parent)
                 if (e is Page shown)
                     shown.IsPlatformEnabled = true;
+            // It renders each view of the page too, and lays the page out at the screen's size
+            // (dp), which raises the views' SizeChanged.
+            if (page != null && (Enable(page) || page != shownPage))
+            {
+                if (page.Bounds.Width > 0)
+                    page.ForceLayout();
+                else
+                    page.Layout(new Rectangle(0, 0, 360, 640));
+            }
             if (page == shownPage)
                 return false;
             var old = shownPage;
@@ -106,6 +144,22 @@ namespace FormsHost
             Application.Current?.MainPage?.SendAppearing();
             page?.SendAppearing();
             return true;
+        }
+
+        /// <summary>
+        /// Enables the element and the views inside it; true when one was not enabled yet.
+        /// </summary>
+        static bool Enable(Element element)
+        {
+            bool changed = false;
+            if (element is VisualElement visual && !visual.IsPlatformEnabled)
+            {
+                visual.IsPlatformEnabled = true;
+                changed = true;
+            }
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                changed |= Enable(child);
+            return changed;
         }
 
         /// <summary>
@@ -193,6 +247,9 @@ namespace FormsHost
                 case Picker picker:
                     Item(text, "[picker] " + picker.Title + ": " + picker.SelectedItem, value => picker.SelectedIndex = int.TryParse(value, out var i) ? i : picker.SelectedIndex);
                     return;
+                case ZXing.Net.Mobile.Forms.ZXingBarcodeImageView code:
+                    Item(text, "[code] " + code.BarcodeValue, null);
+                    return;
                 case ZXing.Net.Mobile.Forms.ZXingScannerView scanner:
                     Item(text, "[camera] type the code it sees", value => ZXing.Net.Mobile.Forms.ZXingScannerView.PendingScanText = value);
                     return;
@@ -266,7 +323,8 @@ namespace FormsHost
         {
             if (element is VisualElement visual && !visual.IsVisible)
                 return "";
-            var own = (element as Label)?.FormattedText?.ToString() ?? (element as Label)?.Text ?? (element as Button)?.Text ?? (element as TextCell)?.Text;
+            var own = (element as Label)?.FormattedText?.ToString() ?? (element as Label)?.Text ?? (element as Button)?.Text ?? (element as TextCell)?.Text
+                ?? (element as ZXing.Net.Mobile.Forms.ZXingBarcodeImageView)?.BarcodeValue;
             var parts = new List<string>();
             if (!string.IsNullOrWhiteSpace(own))
                 parts.Add(own.Trim());
