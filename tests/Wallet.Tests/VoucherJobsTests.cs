@@ -65,6 +65,19 @@ namespace Wallet.Tests
         }
 
         [Fact]
+        public void RewardCode_FromTheSideMenu_VerifiesAPromoCode()
+        {
+            SignedIn.Start(session);
+            session.Do("tap " + session.Find("(Home_MenuButton)"), 1000);
+            SignedIn.Tap<Wallet.Scenes.RewardUtilize.RewardUtilizePage>(session, "[row] Reward Code");
+            Assert.True(session.Until(() => session.Screen().Contains("Show this code to the cashier"), 10), session.Screen());
+
+            session.Do("type " + session.Find("[entry]") + " SURPRISE-XMAS");
+            session.Do("tap " + session.Find("VERIFY YOUR CODE"), 1500);
+            Assert.True(session.Until(() => session.Screen().Contains("successfully verified"), 10), session.Screen());
+        }
+
+        [Fact]
         public void RedeemAndUse_ShortPointsAreRefused_AndAUsedVoucherCannotBeUsedAgain()
         {
             SignedIn.Start(session);
