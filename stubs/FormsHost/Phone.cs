@@ -20,6 +20,8 @@ namespace FormsHost
 
         static readonly List<Action<string>> actions = new List<Action<string>>();
         static AlertArguments alert;
+        static Picker openPicker;
+        static readonly HashSet<Picker> pickers = new HashSet<Picker>();
         static Page shownPage;
 
         /// <summary>
@@ -31,6 +33,8 @@ namespace FormsHost
             Device.PlatformServices = new PhonePlatformServices(Loop);
             // Animations tick on this loop: a ticker made for an earlier loop is replaced.
             typeof(Ticker).GetProperty("Default").GetSetMethod(true).Invoke(null, new object[] { Device.PlatformServices.CreateTicker() });
+            // A new phone starts the app afresh: its tap guard waits on no timer of an earlier loop.
+            typeof(Wallet.Utils.TapManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.SetValue(null, null);
             Device.Info = new PhoneDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
@@ -173,6 +177,7 @@ namespace FormsHost
             if (page == null)
                 return "(no page)\n";
             text.AppendLine("== " + (string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title) + " ==");
+            HookPickers(page);
             Walk(page, text);
             if (alert != null)
             {
@@ -183,7 +188,30 @@ namespace FormsHost
                 if (shown.Cancel != null)
                     Item(text, "[button] " + shown.Cancel, _ => Answer(shown, false));
             }
+            else if (openPicker != null)
+            {
+                // A picker that the app opens (a tap on the label beside it) shows its list.
+                var shown = openPicker;
+                text.AppendLine("?? " + shown.Title);
+                for (int i = 0; i < shown.Items.Count; i++)
+                {
+                    int index = i;
+                    Item(text, "[choice] " + shown.Items[i], _ => { openPicker = null; shown.SelectedIndex = index; });
+                }
+            }
             return text.ToString();
+        }
+
+        static void HookPickers(Element element)
+        {
+            if (element is Picker picker && pickers.Add(picker))
+                picker.FocusChangeRequested += (sender, args) =>
+                {
+                    openPicker = args.Focus ? picker : null;
+                    args.Result = true;
+                };
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                HookPickers(child);
         }
 
         static void Answer(AlertArguments args, bool result)
@@ -253,6 +281,10 @@ namespace FormsHost
                 case ZXing.Net.Mobile.Forms.ZXingScannerView scanner:
                     Item(text, "[camera] type the code it sees", value => ZXing.Net.Mobile.Forms.ZXingScannerView.PendingScanText = value);
                     return;
+                case CocosSharp.CocosSharpView game:
+                    foreach (var (label, tap) in game.GameView?.VisibleLabels().ToList() ?? new List<(string, CocosSharp.CCPoint?)>())
+                        Item(text, "[game] " + label, tap == null ? null : (Action<string>)(_ => game.GameView.DispatchTouch(tap.Value)));
+                    return;
                 case WebView web:
                     Item(text, "[web] " + ((web.Source as UrlWebViewSource)?.Url ?? (web.Source as HtmlWebViewSource)?.Html), null);
                     return;
@@ -277,6 +309,9 @@ namespace FormsHost
                             else
                                 list.NotifyRowTapped(index, cell);
                         });
+                        // A button or link inside the row takes its own taps.
+                        if ((cell as ViewCell)?.View != null)
+                            RowButtons(((ViewCell)cell).View, text);
                         // A switch in a row is toggled on its own.
                         if (cell is ViewCell viewCell && viewCell.View != null)
                             foreach (var toggle in Descendants(viewCell.View).OfType<Switch>().Where(t => t.IsVisible))
@@ -296,6 +331,30 @@ namespace FormsHost
                 yield return child;
                 foreach (var inner in Descendants(child))
                     yield return inner;
+            }
+        }
+
+        static void RowButtons(Element element, StringBuilder text)
+        {
+            if (element is VisualElement visual && !visual.IsVisible)
+                return;
+            if (element is Button button)
+            {
+                Item(text, "  [button] " + button.Text, _ =>
+                {
+                    button.SendPressed();
+                    button.SendReleased();
+                    button.SendClicked();
+                });
+                return;
+            }
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                var taps = (child as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
+                if (taps != null && taps.Count > 0 && !(child is VisualElement hidden && !hidden.IsVisible))
+                    Item(text, "  [tap] " + Texts(child), _ => taps.ForEach(t => t.SendTapped((View)child)));
+                else
+                    RowButtons(child, text);
             }
         }
 
@@ -347,8 +406,20 @@ namespace FormsHost
                 case "back":
                     if (alert != null)
                         Answer(alert, false);
+                    else if (openPicker != null)
+                        openPicker = null;
                     else if (!Application.Current.MainPage.SendBackButtonPressed())
                         return "(nothing to go back to)\n";
+                    return "";
+                case "push":
+                    // A push notification or deep link tapped: its data, "Action=FindUs StoreCode=S001".
+                    var data = new Dictionary<string, string>();
+                    foreach (var pair in line.Trim().Substring(4).Split(' ', StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        var kv = pair.Split('=', 2);
+                        data[kv[0]] = kv.Length > 1 ? kv[1] : "";
+                    }
+                    Wallet.ActionsHandler.ExternalActionsHandler.getInstance().OnProcess(data);
                     return "";
                 case "tap":
                 case "type":
@@ -357,7 +428,7 @@ namespace FormsHost
                     actions[n - 1](words.Length > 2 ? words[2] : "");
                     return "";
                 default:
-                    return "(commands: tap N, type N text, back, show, quit)\n";
+                    return "(commands: tap N, type N text, back, push Key=Value ..., show, quit)\n";
             }
         }
     }
