@@ -39,6 +39,8 @@ namespace Wallet.Tests
         /// </summary>
         public static T Tap<T>(PhoneSession session, string text) where T : Xamarin.Forms.Page
         {
+            // Rows still loading move the others: let the page settle first.
+            session.Until(() => false, 1);
             int n = session.Find(text);
             Assert.True(n > 0, text + " not on screen: " + session.Screen());
             session.Do("tap " + n);
