@@ -1,4 +1,3 @@
-using System;
 using Xamarin.Forms;
 
 namespace Wallet.Views.Base
@@ -8,51 +7,10 @@ namespace Wallet.Views.Base
     /// and hides; the screen calls (IHeaderBasePageView) go to HeaderPage and do nothing when it is
     /// null.
     /// </summary>
-    public abstract class BaseProfileView : ContentView
+    public abstract class BaseProfileView : BaseContentView
     {
-        protected BaseProfileView(MyAccountPage page)
+        protected BaseProfileView(MyAccountPage page) : base(page)
         {
-            HeaderPage = page;
-        }
-
-        public MyAccountPage HeaderPage { get; private set; }
-
-        public virtual void Appearing()
-        {
-        }
-
-        public virtual void Disappearing()
-        {
-        }
-
-        public virtual void DisplayLoadError(Error err)
-        {
-            HeaderPage?.DisplayLoadError(err);
-        }
-
-        public virtual void ShowLoadingScreen(bool show, string message = null)
-        {
-            HeaderPage?.ShowLoadingScreen(show, message);
-        }
-
-        public virtual void ShowWebView(string url, string title = null)
-        {
-            HeaderPage?.ShowWebView(url, title);
-        }
-
-        public virtual void SetBorder(View view)
-        {
-            HeaderPage?.SetBorder(view);
-        }
-
-        public virtual void ShowPopupMessage(string msg, Action callbackOK = null, Action callbackCancel = null, string okString = "", string cancelString = "", string title = null)
-        {
-            HeaderPage?.ShowPopupMessage(msg, callbackOK, callbackCancel, okString, cancelString, title);
-        }
-
-        public virtual void ShowPopupMessage(string msg, Action callbackOK, Action callbackCancel)
-        {
-            HeaderPage?.ShowPopupMessage(msg, callbackOK, callbackCancel);
         }
 
         public virtual void UpdateTabBarLayout()
