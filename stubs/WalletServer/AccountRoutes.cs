@@ -190,7 +190,7 @@ namespace WalletServer
                 MemberNumber = member.MemberNumber,
                 Token = token,
                 ExpiryDate = DateTime.UtcNow.AddDays(30).ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture),
-                NeedPasswordChange = false
+                NeedPasswordChange = member.NeedPasswordChange
             });
         }
 

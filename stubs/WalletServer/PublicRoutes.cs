@@ -113,6 +113,7 @@ namespace WalletServer
                         return Json(false);
                     }
                     member.Password = body.Password;
+                    member.NeedPasswordChange = false;
                     return Json(true);
                 }
             });

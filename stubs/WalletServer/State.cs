@@ -41,6 +41,7 @@ namespace WalletServer
         public string PostalCode { get; set; }
         public string LanguagePreference { get; set; }
         public bool ContactConsent { get; set; }
+        public bool NeedPasswordChange { get; set; }
         public string Tier { get; set; }
         public string Type { get; set; }
         public string Status { get; set; } = "ACTIVE";

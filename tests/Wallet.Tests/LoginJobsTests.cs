@@ -87,6 +87,29 @@ namespace Wallet.Tests
         }
 
         [Fact]
+        public void LoginAskingForANewPassword_ChangesIt_ThenOpensTheMemberHome()
+        {
+            session.ServerUp();
+            OpenLoginWithAccount();
+            LogIn("dora@example.com", "Temp1234");
+            session.WaitFor<ChangePasswordPage>();
+            Assert.False(App.Instance.AppSettings.IsUserLoggedIn());
+
+            session.Do("type " + session.Find("[entry]") + " Newpass1!", 100);
+            session.Do("type " + (session.Find("CONFIRM NEW PASSWORD") + 1) + " Newpass2!", 100);
+            session.Do("tap " + session.Find("[button] SUBMIT"));
+            Assert.Contains("Your passwords must match", session.Screen());
+
+            session.Do("type " + (session.Find("CONFIRM NEW PASSWORD") + 1) + " Newpass1!", 100);
+            session.Do("tap " + session.Find("[button] SUBMIT"), 1000);
+            Assert.True(session.Until(() => session.Screen().Contains("SUCCESS"), 10), session.Screen());
+            session.Do("tap " + session.Find("[button] VIEW ALL REWARDS"), 1000);
+            session.WaitFor<HomePage>();
+            // Signed in again with the new password, which the server no longer asks to change.
+            Assert.True(App.Instance.AppSettings.IsUserLoggedIn());
+        }
+
+        [Fact]
         public void MemberWithoutConsent_JoinsNow_AndTheServerKeepsTheConsent()
         {
             session.ServerUp();

@@ -56,7 +56,7 @@ namespace Wallet.Tests
 
             session.WaitFor<HomePage>();
             Assert.True(App.Instance.AppSettings.IsUserLoggedIn());
-            Assert.Equal("C000003", App.Instance.AppSettings.CustomerNumber);
+            Assert.Equal("C000004", App.Instance.AppSettings.CustomerNumber);
         }
 
         [Fact]
