@@ -39,7 +39,11 @@ namespace TicketServer
             app.MapGet("/api/tickets", (HttpRequest http) =>
             {
                 var member = store.Session(http.Headers.Authorization);
-                return member == null ? Results.Unauthorized() : Results.Ok(store.Tickets(member));
+                if (member == null)
+                {
+                    return Results.Unauthorized();
+                }
+                return store.RecaptchaRequired(member) ? Results.StatusCode(StatusCodes.Status429TooManyRequests) : Results.Ok(store.Tickets(member));
             });
 
             app.MapGet("/api/seed", (DateTime? date) => Results.Ok(store.Seed(date ?? DateTime.Today)));

@@ -74,6 +74,13 @@ namespace TicketServer
                 return _sessions.TryGetValue(authorization.Substring(Bearer.Length), out member) ? member : null;
         }
 
+        /// <summary>After too many wrong passwords the member's sessions are held until a reCAPTCHA (or a right password).</summary>
+        public bool RecaptchaRequired(Member member)
+        {
+            lock (_lock)
+                return member.Failures >= RecaptchaAfterFailures;
+        }
+
         public List<Ticket> Tickets(Member member)
         {
             lock (_lock)

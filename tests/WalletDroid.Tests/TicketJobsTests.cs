@@ -252,14 +252,29 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J36_RecaptchaErrorShowsADialog()
+        public void J36_RefreshAfterWrongPasswordsElsewhereShowsTheRecaptchaDialog()
         {
             PhoneApp.LogIn();
+            var url = Environment.GetEnvironmentVariable(Wallet.Core.LiveConfiguration.ApiUrlSetting);
+            using (var web = new System.Net.Http.HttpClient { BaseAddress = new Uri(url) })
+            {
+                try
+                {
+                    for (var i = 0; i < 3; i++)
+                    {
+                        web.PostAsync("api/login", new System.Net.Http.StringContent("{\"Email\":\"" + CoreFixture.Email + "\",\"Password\":\"wrong\"}", System.Text.Encoding.UTF8, "application/json")).Result.Dispose();
+                    }
 
-            MessagingCenter.Send(new ErrorNotification { Error = ErrorNotification.ErrorType.Recaptcha }, "ErrorNotification");
-            PhoneApp.Idle();
+                    Phone.Pull();
+                    PhoneApp.Idle();
 
-            Assert.Contains("[dialog] Please try again | The security check failed.", PhoneApp.Screen);
+                    Assert.Contains("[dialog] Please try again | The security check failed.", PhoneApp.Screen);
+                }
+                finally
+                {
+                    web.PostAsync("api/login", new System.Net.Http.StringContent("{\"Email\":\"" + CoreFixture.Email + "\",\"Password\":\"" + CoreFixture.Password + "\"}", System.Text.Encoding.UTF8, "application/json")).Result.Dispose();
+                }
+            }
         }
 
         [Fact]

@@ -5,6 +5,8 @@ using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
 using Wallet.Core.Interfaces;
+using Wallet.Core.Notifications;
+using Xamarin.Forms;
 
 namespace Wallet.Core.Services
 {
@@ -38,6 +40,12 @@ namespace Wallet.Core.Services
 				}
 				using (var response = await _httpClientFactory.Create().SendAsync(request).ConfigureAwait(false))
 				{
+					if (response.StatusCode == (HttpStatusCode)429)
+					{
+						// The server takes no more requests for this member until a reCAPTCHA is passed.
+						MessagingCenter.Send(new ErrorNotification { Error = ErrorNotification.ErrorType.Recaptcha }, "ErrorNotification");
+						return (response.StatusCode, default(T));
+					}
 					var text = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
 					var value = string.IsNullOrWhiteSpace(text) ? default(T) : Parser.Parse<T>(text);
 					return (response.StatusCode, value);
