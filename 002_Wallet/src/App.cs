@@ -493,12 +493,20 @@ namespace Wallet
             await MainPage.Navigation.PushAsync(page);
         }
 
+        /// <summary>
+        /// Removes the pushed pages under the one on top (callers have just pushed it), so that
+        /// back leaves it for the root page.
+        /// </summary>
         public void RemoveAllPages()
         {
-            Device.BeginInvokeOnMainThread(async () =>
+            Device.BeginInvokeOnMainThread(() =>
             {
-                listSignUpPages.Clear();
-                await MainPage.Navigation.PopToRootAsync();
+                var top = MainPage.Navigation.NavigationStack.LastOrDefault();
+                listSignUpPages.RemoveAll(page => page != top);
+                foreach (var page in MainPage.Navigation.NavigationStack.Skip(1).Where(page => page != top).ToList())
+                {
+                    MainPage.Navigation.RemovePage(page);
+                }
             });
         }
 

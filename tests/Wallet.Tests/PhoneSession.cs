@@ -58,6 +58,11 @@ namespace Wallet.Tests
             server.StartAsync().Wait();
         }
 
+        /// <summary>
+        /// The running server's state (codes it would send by e-mail or SMS, members).
+        /// </summary>
+        public WalletServer.State ServerState => (WalletServer.State)server.Services.GetService(typeof(WalletServer.State));
+
         public void ServerDown()
         {
             if (server != null)

@@ -8,7 +8,7 @@ namespace Wallet.CustomWebView
 	{
 		public HybridWebViewPageCS(string url)
 		{
-            var hybridWebView = new MyHybridWebView();
+            var hybridWebView = new MyHybridWebView { Source = url };
 			// Any non-null message from the page opens the login-with-account page. The payload
 			// itself is ignored.
 			hybridWebView.RegisterAction(data => {
