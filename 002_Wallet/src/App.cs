@@ -583,7 +583,8 @@ namespace Wallet
         }
 
         /// <summary>
-        /// Drops the login pages and opens the page the guest asked for before logging in, if any.
+        /// Drops the login pages and opens the page the guest asked for before logging in, if any;
+        /// the member home when only a login page is left under them.
         /// </summary>
         public void ShowLoggedInPreviousPage()
         {
@@ -594,6 +595,12 @@ namespace Wallet
             Device.BeginInvokeOnMainThread(async () =>
             {
                 await LoadMemberConfigAsync();
+                var under = MainContentPage?.Detail;
+                if (previous == null && (under is LandingPage || under is LoginWithAccountPage || under is LoginPage))
+                {
+                    ShowMainPage();
+                    return;
+                }
                 await MainPage.Navigation.PopToRootAsync();
                 MainContentPage.ReloadMenuPage();
                 if (previous != null)

@@ -56,7 +56,19 @@ namespace WalletServer
             app.MapPost("/fbsignup", async (HttpRequest request) => SignUp(state, await Body<SignupBody>(request), false, null));
 
             // SignupBody sends contactPreferences as a list, CustomSignupBody as one object.
-            app.MapPost("/customize/signup", async (HttpRequest request, bool? assignAllChannels) => SignUp(state, await AnySignupBody(request), assignAllChannels == true, null));
+            // The confirmation e-mail of a member who chose no password links to the page that sets one.
+            app.MapPost("/customize/signup", async (HttpRequest request, bool? assignAllChannels, bool? includeSendEmail) =>
+            {
+                var body = await AnySignupBody(request);
+                int before = state.Members.Count;
+                var result = SignUp(state, body, assignAllChannels == true, null);
+                var member = state.Members.Count > before ? state.Members.Last() : null;
+                if (includeSendEmail == true && member?.Email != null && string.IsNullOrEmpty(member.Password))
+                {
+                    state.Info("Confirmation e-mail to {0}: {1}", member.Email, ResetLink(state, member, request));
+                }
+                return result;
+            });
 
             app.MapPost("/customize/fbsignup", async (HttpRequest request) => SignUp(state, await AnySignupBody(request), false, null));
 

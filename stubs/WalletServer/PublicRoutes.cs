@@ -68,9 +68,7 @@ namespace WalletServer
                         return Json(new ValidateMobileVerificationCodeResponse { isSuccess = false });
                     }
                     state.VerificationCodes.Remove(member.CustomerNumber);
-                    var ticket = Guid.NewGuid().ToString("N");
-                    state.ResetTickets[ticket] = member;
-                    return Json(new ValidateMobileVerificationCodeResponse { isSuccess = true, VerifyLink = BaseUrl(request) + "/reset-password?ticket=" + ticket });
+                    return Json(new ValidateMobileVerificationCodeResponse { isSuccess = true, VerifyLink = ResetLink(state, member, request) });
                 }
             });
 
@@ -555,6 +553,19 @@ namespace WalletServer
             {
                 return null;
             }
+        }
+
+        /// <summary>
+        /// A one-time link to the page that sets the member's password.
+        /// </summary>
+        static string ResetLink(State state, Member member, HttpRequest request)
+        {
+            var ticket = Guid.NewGuid().ToString("N");
+            lock (state.Lock)
+            {
+                state.ResetTickets[ticket] = member;
+            }
+            return BaseUrl(request) + "/reset-password?ticket=" + ticket;
         }
 
         static bool IssueCode(State state, Member member, string channel)

@@ -1,4 +1,9 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
 using Wallet.Scenes.Login;
+using Wallet.Scenes.LoginWithAccount;
+using Wallet.Scenes.NewForgotPassword;
 using Wallet.Scenes.NewSignUp;
 using Wallet.Views;
 using Wallet.Views.Customize;
@@ -69,10 +74,11 @@ namespace Wallet.Tests
             Assert.False(App.Instance.AppSettings.IsUserLoggedIn());
         }
 
-        [Fact]
-        public void MultiStepSignUp_CountryThenDetails()
+        /// <summary>
+        /// Landing, Sign up, the country on step 1, then step 2's details with the terms agreed.
+        /// </summary>
+        void MultiStepDetails(string email, string mobile, bool marketing)
         {
-            session.ServerUp();
             session.Start<BoardingLoginPage>();
             session.Do("tap " + session.Find("[button] Sign in"));
             session.WaitFor<LandingPage>();
@@ -84,7 +90,62 @@ namespace Wallet.Tests
             session.Do("tap " + session.Find("[button] NEXT"));
             session.WaitFor<SignUpPageStep2>();
             Assert.Equal("Malaysia", App.Instance.SignupBody.Country);
-            Assert.Contains("FIRST NAME", session.Screen());
+            session.Screen();
+            Type("FIRST NAME", "Erin");
+            Type("LAST NAME", "Goh");
+            session.Do("type " + session.Find("[entry] MOBILE NUMBER") + " " + mobile, 100);
+            session.Screen();
+            Type("EMAIL", email);
+            session.Do("tap " + (session.Find("Agree to terms") - 2), 100);
+            session.Screen();
+            if (marketing)
+            {
+                session.Do("tap " + (session.Find("I agree to receive news and offers.") - 1), 100);
+                session.Screen();
+            }
+            session.Do("tap " + session.Find("[button] NEXT"), 1000);
+        }
+
+        [Fact]
+        public void MultiStepSignUp_NewMember_SetsAPasswordFromTheEmail_ThenLogsIn()
+        {
+            session.ServerUp();
+            MultiStepDetails("erin@example.com", "165432109", marketing: true);
+            session.WaitFor<SignUpPageStep3>();
+            session.Do("tap " + session.Find("[button] CREATE ACCOUNT"));
+            session.Do("tap " + session.Find("[button] CONFIRM"), 1000);
+            session.WaitFor<SuccessfullySignUpPage>();
+            Assert.Contains("erin@example.com", session.Screen());
+
+            var member = session.ServerState.ByEmail("erin@example.com");
+            Assert.Equal("true", member.ContactPreferences["email"]);
+            // The confirmation e-mail's link sets the password, as its web page would.
+            var ticket = session.ServerState.ResetTickets.Single(t => t.Value == member).Key;
+            using (var http = new HttpClient())
+            {
+                var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["ticket"] = ticket, ["password"] = "Erin2026!" });
+                Assert.True(http.PostAsync(session.Url + "/reset-password", form).Result.IsSuccessStatusCode);
+            }
+
+            session.Do("tap " + session.Find("[button] LOGIN"));
+            session.WaitFor<LoginWithAccountPage>();
+            session.Screen();
+            session.Do("type 5 erin@example.com", 100);
+            session.Screen();
+            session.Do("type 7 Erin2026!", 100);
+            session.Do("tap " + session.Find("[button] LOG IN"), 1000);
+            session.WaitFor<HomePage>();
+            Assert.Equal(member.CustomerNumber, App.Instance.AppSettings.CustomerNumber);
+        }
+
+        [Fact]
+        public void MultiStepSignUp_KnownEmail_ShowsTheExistingMemberPage()
+        {
+            session.ServerUp();
+            MultiStepDetails("alice@example.com", "100000001", marketing: false);
+            session.WaitFor<ExistingMemberPage>();
+            session.Do("tap " + session.Find("[button] WITH EMAIL / MOBILE NUMBER"));
+            session.WaitFor<NewForgotPasswordPage>();
         }
     }
 }
