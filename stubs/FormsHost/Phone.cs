@@ -352,7 +352,11 @@ namespace FormsHost
             {
                 var taps = (child as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
                 if (taps != null && taps.Count > 0 && !(child is VisualElement hidden && !hidden.IsVisible))
+                {
                     Item(text, "  [tap] " + Texts(child), _ => taps.ForEach(t => t.SendTapped((View)child)));
+                    // A tap target inside it (a card's confirm button) takes its own taps.
+                    RowButtons(child, text);
+                }
                 else
                     RowButtons(child, text);
             }

@@ -96,10 +96,15 @@ namespace WalletServer
                     {
                         return Json(new UseVoucherResponse { IsSuccessfull = false });
                     }
+                    // The location is a store's code: the cashier's, the one the member types or the store QR's.
                     var store = (state.Seed["stores"] as JArray ?? new JArray()).FirstOrDefault(s => (string)s["code"] == body.LocationCode);
+                    if (store == null)
+                    {
+                        return Json(new UseVoucherResponse { IsSuccessfull = false });
+                    }
                     voucher.RemainingUtilizedQuantity = Math.Max(voucher.RemainingUtilizedQuantity - 1, 0);
                     voucher.UtilizeDate = DateTime.UtcNow;
-                    voucher.UtilizeLocationName = (string)store?["storeName"]?["text"] ?? body.LocationCode;
+                    voucher.UtilizeLocationName = (string)store["storeName"]?["text"] ?? body.LocationCode;
                     if (voucher.RemainingUtilizedQuantity == 0)
                     {
                         voucher.Status = VoucherType.Used;
