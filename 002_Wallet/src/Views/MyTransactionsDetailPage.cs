@@ -110,7 +110,7 @@ namespace Wallet.Views
             _TableColumnFieldNames = getString("TableColumnFieldNames", "SKU, SIZE, QTY, AMOUNT");
             _TableColumnFieldAlignments = getString("TableColumnFieldAlignments", "0, 1, 1, 1");
             _TableColumnFieldMaxWidth = getString("TableColumnFieldMaxWidth", "20, 10, 5, 10");
-            _TableRowGroupFieldNamesFormat = getString("TableRowGroupFieldNamesFormat", "Item: { f1}");
+            _TableRowGroupFieldNamesFormat = getString("TableRowGroupFieldNamesFormat", "Item: {f1}");
 
             var fields = _TableColumnFieldCodes.Split(',');
             var names = _TableColumnFieldNames.Split(',');
