@@ -1,4 +1,5 @@
 using Wallet.Scenes.Login;
+using Wallet.Scenes.NewsListing;
 using Wallet.Views;
 using Xunit;
 
@@ -103,6 +104,20 @@ namespace Wallet.Tests
             session.WaitFor<NewsAndPromotionsPage>();
             Assert.True(session.Until(() => session.Find("New sneakers are in") > 0, 10), session.Screen());
             Assert.Equal(0, session.Find("Year-end sale"));
+        }
+    
+
+        [Fact]
+        public void NewsArticle_GetTheVoucherOpensTheVoucherDetails()
+        {
+            StoreJobsTests.OpenMenu<NewsListingPage>(session, "Latest News");
+            Assert.True(session.Until(() => session.Find("[row] 2026-12-01 Year-end sale") > 0, 10), session.Screen());
+            session.Do("tap " + session.Find("[row] 2026-12-01 Year-end sale"));
+            Assert.True(session.Until(() => session.Find("[button] GET THE VOUCHER") > 0, 10), session.Screen());
+            session.Do("tap " + session.Find("[button] GET THE VOUCHER"));
+            session.WaitFor<VoucherDetailPageV2>();
+            Assert.True(session.Until(() => session.Find("Free coffee") > 0, 10), session.Screen());
+            Assert.NotEqual(0, session.Find("[button] LOGIN TO REDEEM"));
         }
     }
 }
