@@ -1,6 +1,7 @@
 // Stand-in for the phone's Xamarin.Forms platform: main-thread loop, timers, device services.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Reflection;
@@ -78,16 +79,52 @@ namespace FormsHost
             return done != null && done();
         }
 
-        public void StartTimer(TimeSpan interval, Func<bool> callback)
+        class TimerEntry
         {
-            Timer timer = null;
-            timer = new Timer(_ => Invoke(() =>
+            public DateTime Due;
+            public long Seq;
+            public TimeSpan Interval;
+            public Func<bool> Callback;
+            public Timer Timer;
+        }
+
+        readonly SortedSet<TimerEntry> timers = new SortedSet<TimerEntry>(Comparer<TimerEntry>.Create(
+            (a, b) => a.Due != b.Due ? a.Due.CompareTo(b.Due) : a.Seq.CompareTo(b.Seq)));
+        long timerSeq;
+
+        public void StartTimer(TimeSpan interval, Func<bool> callback) => Schedule(new TimerEntry { Interval = interval, Callback = callback });
+
+        void Schedule(TimerEntry entry)
+        {
+            long seq;
+            lock (timers)
             {
-                if (callback())
-                    timer.Change(interval, Timeout.InfiniteTimeSpan);
-                else
-                    timer.Dispose();
-            }), null, interval, Timeout.InfiniteTimeSpan);
+                entry.Due = DateTime.UtcNow + entry.Interval;
+                entry.Seq = seq = ++timerSeq;
+                timers.Add(entry);
+            }
+            entry.Timer = new Timer(_ => Invoke(() => RunTimersUpTo(entry, seq)), null, entry.Interval, Timeout.InfiniteTimeSpan);
+        }
+
+        // As on a phone, timers run in the order they fall due, those due together in the order they were started.
+        void RunTimersUpTo(TimerEntry last, long seq)
+        {
+            while (true)
+            {
+                TimerEntry first;
+                lock (timers)
+                {
+                    if (last.Seq != seq || !timers.Contains(last))
+                        return;
+                    first = timers.Min;
+                    timers.Remove(first);
+                }
+                first.Timer?.Dispose();
+                if (first.Callback())
+                    Schedule(first);
+                if (first == last)
+                    return;
+            }
         }
     }
 

@@ -16,6 +16,7 @@ namespace PanCardView
 
         View currentView;
         IEnumerable itemsSource;
+        DataTemplate itemTemplate;
         bool appeared;
 
         // As on a phone, the first card appears when the page holding the view first shows.
@@ -50,7 +51,15 @@ namespace PanCardView
             }
         }
 
-        public DataTemplate ItemTemplate { get; set; }
+        public DataTemplate ItemTemplate
+        {
+            get { return itemTemplate; }
+            set
+            {
+                itemTemplate = value;
+                ShowCurrent();
+            }
+        }
 
         public int SelectedIndex
         {

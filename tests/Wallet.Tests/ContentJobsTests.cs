@@ -1,3 +1,4 @@
+using Wallet.Scenes.HomeWeb;
 using Wallet.Views;
 using Xunit;
 
@@ -62,6 +63,26 @@ namespace Wallet.Tests
             session.Do("tap " + session.Find("[row] Invite a Friend"));
             Assert.True(session.Until(() => session.Find("[tap] ALICE2026") > 0, 10), session.Screen());
             Assert.Contains("[clipboard] ALICE2026", StoreJobsTests.Printed(session, "tap " + session.Find("[tap] ALICE2026")));
+        }
+    
+
+        [Fact]
+        public void FeaturedHome_ShowsTheConfiguredSectionsInOrder_TheirImagesAndLinksRunTheirActions()
+        {
+            StoreJobsTests.OpenMenu<HomeWebContentPage>(session, "Featured");
+            Assert.True(session.Until(() => session.Find("[tap] New sneakers are in") > 0, 10), session.Screen());
+            Assert.True(session.Find("This week") < session.Find("Our brands"));
+            Assert.NotEqual(0, session.Find("[button] Lookbook"));
+
+            session.Do("tap " + session.Find("[tap] See the lookbook"));
+            session.WaitFor<WebViewPage>();
+            Assert.NotEqual(0, session.Find("[web] https://example.com/lookbook"));
+            session.Do("back");
+            session.WaitFor<HomeWebContentPage>();
+
+            session.Do("tap " + (session.Find("Free coffee for members") - 1));
+            session.WaitFor<VoucherDetailPageV2>();
+            Assert.True(session.Until(() => session.Find("Free coffee 100") > 0, 10), session.Screen());
         }
     }
 }
