@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
@@ -75,8 +76,9 @@ namespace WalletServer
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
             builder.Logging.AddFilter("WalletServer", LogLevel.Information);
 
-            var app = builder.Build();
             var state = State.Load(builder.Configuration["seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            builder.Services.AddSingleton(state);
+            var app = builder.Build();
             state.Log = app.Services.GetService(typeof(ILoggerFactory)) is ILoggerFactory f ? f.CreateLogger("WalletServer") : null;
 
             // The app's LoggingHandler sends the SvcAuth header of its config; a seed with svcAuth set

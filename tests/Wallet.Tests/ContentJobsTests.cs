@@ -1,4 +1,6 @@
 using Wallet.Scenes.HomeWeb;
+using Wallet.Scenes.LanguageChooser;
+using Wallet.Scenes.Login;
 using Wallet.Views;
 using Xunit;
 
@@ -28,6 +30,24 @@ namespace Wallet.Tests
             session.Do("type " + (session.Find("Name") + 2) + " Bob");
             session.Do("tap " + session.Find("[button] Submit"));
             Assert.True(session.Until(() => session.Find("[button] Submit") == 0, 10), session.Screen());
+        }
+
+        [Fact]
+        public void Feedback_EmptyRequiredPickerAndTextArea_ShowTheFormsRequiredMessage()
+        {
+            StoreJobsTests.OpenMenu<FeedBackPage>(session, "Contact Us");
+            Assert.True(session.Until(() => session.Find("[button] Submit") > 0, 10), session.Screen());
+            Assert.Equal(0, session.Find("This field is required."));
+            session.Do("tap " + session.Find("[button] Submit"));
+            // The topic picker and the message area say so; the text entries (not in the
+            // classical style) only turn their line red.
+            Assert.Equal(session.Find("Message") - 1, session.Find("This field is required."));
+            Assert.Equal(3, session.Screen().Split("This field is required.").Length);
+
+            session.Do("type " + (session.Find("Message") + 2) + " Where is my voucher?");
+            session.Do("tap " + session.Find("[button] Submit"));
+            Assert.Equal(2, session.Screen().Split("This field is required.").Length);
+            Assert.NotEqual(0, session.Find("[button] Submit"));
         }
 
         [Fact]
@@ -83,6 +103,25 @@ namespace Wallet.Tests
             session.Do("tap " + (session.Find("Free coffee for members") - 1));
             session.WaitFor<VoucherDetailPageV2>();
             Assert.True(session.Until(() => session.Find("Free coffee 100") > 0, 10), session.Screen());
+        }
+    
+
+        [Fact]
+        public void Language_PickedFromTheMenu_ReloadNowRestartsTheAppInThatLanguage()
+        {
+            StoreJobsTests.OpenMenu<MenuLanguagePage>(session, "Language");
+            Assert.True(session.Until(() => session.Find("[row] ไทย") > 0, 10), session.Screen());
+            session.Do("tap " + session.Find("[row] ไทย"));
+            session.Do("tap " + session.Find("[button] Save"));
+            Assert.True(session.Until(() => session.Find("[button] โหลดใหม่ตอนนี้") > 0, 10), session.Screen());
+            session.Do("tap " + session.Find("[button] โหลดใหม่ตอนนี้"));
+
+            session.WaitFor<BoardingLoginPage>();
+            session.Do("tap " + session.Find("Continue as guest"));
+            session.WaitFor<NewsAndPromotionsPage>();
+            Assert.True(session.Until(() => session.Find("เข้าสู่ระบบ") > 0, 10), session.Screen());
+            session.Do("tap " + session.Find("Home_MenuButton"));
+            Assert.True(session.Until(() => session.Find("[row] Language ไทย") > 0, 10), session.Screen());
         }
     }
 }

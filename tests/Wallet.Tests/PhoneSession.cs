@@ -58,6 +58,11 @@ namespace Wallet.Tests
             server.StartAsync().Wait();
         }
 
+        /// <summary>
+        /// What the running server stand-in holds (tracked actions, exception reports...).
+        /// </summary>
+        public WalletServer.State Server => (WalletServer.State)server?.Services.GetService(typeof(WalletServer.State));
+
         public void ServerDown()
         {
             if (server != null)
