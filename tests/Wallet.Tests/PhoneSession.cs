@@ -61,7 +61,7 @@ namespace Wallet.Tests
         /// <summary>
         /// The running server's state (codes it would send by e-mail or SMS, members).
         /// </summary>
-        public WalletServer.State ServerState => (WalletServer.State)server.Services.GetService(typeof(WalletServer.State));
+        public WalletServer.State ServerState => (WalletServer.State)server?.Services.GetService(typeof(WalletServer.State));
 
         public void ServerDown()
         {
