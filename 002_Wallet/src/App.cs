@@ -181,14 +181,20 @@ namespace Wallet
 
         /// <summary>
         /// The splash runs GetSettingAsync and GetMobileConfigAsync; once both are done the main
-        /// page takes its place.
+        /// page takes its place. A stored session first gets the profile that a login caches (the
+        /// preferences page reads it), as My Account preloads it when it is missing.
         /// </summary>
         void StartupLoadFinished()
         {
             if (pendingStartupLoads <= 0 || --pendingStartupLoads > 0)
                 return;
 
-            Device.BeginInvokeOnMainThread(ShowMainPage);
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                if (IsLoginSuccess && !WalletExtension.DataCachedWithKey("ProfileInfo"))
+                    await new Scenes.MyAccount.MyAccountViewModel().PreloadProfileInfoAsync();
+                ShowMainPage();
+            });
         }
 
         void ShowMainPage()

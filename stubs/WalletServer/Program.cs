@@ -92,6 +92,8 @@ namespace WalletServer
                 await next();
             });
 
+            // Tests read what the server holds through the app's properties.
+            ((IApplicationBuilder)app).Properties[nameof(State)] = state;
             MapPublic(app, state);
             MapAccount(app, state);
             MapVouchers(app, state);

@@ -108,7 +108,13 @@ namespace WalletServer
                 }
                 lock (state.Lock)
                 {
-                    if (member.Password != body.OldPassword || string.IsNullOrEmpty(body.Password))
+                    // A wrong current password is refused as the login refuses it: the profile
+                    // form stops its save only on an error answer.
+                    if (member.Password != body.OldPassword)
+                    {
+                        return Fail(400, 1001, "The current password is incorrect");
+                    }
+                    if (string.IsNullOrEmpty(body.Password))
                     {
                         return Json(false);
                     }

@@ -58,6 +58,11 @@ namespace Wallet.Tests
             server.StartAsync().Wait();
         }
 
+        /// <summary>
+        /// What the running server stand-in holds (members, feedback, receipts...).
+        /// </summary>
+        public WalletServer.State ServerState => (WalletServer.State)((IApplicationBuilder)server).Properties[nameof(WalletServer.State)];
+
         public void ServerDown()
         {
             if (server != null)

@@ -1,3 +1,4 @@
+using System.Linq;
 using Wallet.Scenes.Login;
 using Wallet.Scenes.MyProfile;
 using Wallet.Views;
@@ -111,14 +112,41 @@ namespace Wallet.Tests
             Assert.Contains("Send a request to delete your account?", session.Screen());
             session.Do("tap " + session.Find("[button] SEND"), 1500);
             Assert.Contains("We have received your request to delete your account.", session.Screen());
+            // The server holds the request with the member's details.
+            var request = session.ServerState.Feedback.Single();
+            Assert.Contains(request, f => f.ItemCode == "email" && f.ItemValue == "alice@example.com");
+            Assert.Contains(request, f => f.ItemCode == "subject" && f.ItemValue == "Account deletion");
         }
 
         [Fact]
-        public void Preferences_SavedChannelsStaySaved()
+        public void Profile_WrongCurrentPasswordIsRefusedAndNothingSaved()
         {
             Member.LogIn(session);
+            OpenProfile();
+            session.Do("type " + (session.Find("Address") + 1) + " 9 Jalan Lain");
+            session.Do("type " + (session.Find("Current password") + 1) + " Wrong1234");
+            session.Do("type " + (session.Find("New password") + 1) + " NewPass123");
+            session.Do("type " + (session.Find("Confirm new password") + 1) + " NewPass123");
+            session.Do("tap " + session.Find("[button] Save"), 1500);
+            Assert.Contains("The current password is incorrect", session.Screen());
+            Assert.DoesNotContain("Your profile has been updated.", session.Screen());
+            // The refused password change stops the profile save too.
+            var alice = session.ServerState.ByEmail("alice@example.com");
+            Assert.Equal("Passw0rd!", alice.Password);
+            Assert.Equal("12 Jalan Ampang", alice.Address1);
+        }
+
+        [Fact]
+        public void Preferences_AfterARestartAreShownAndSaved()
+        {
+            Member.LogIn(session);
+            // A new start with the stored session: neither login nor the profile page runs, the
+            // start loads the profile that the preferences page reads.
+            session.StartApp(fresh: false);
+            session.WaitFor<HomePage>();
             Member.Open(session, "My Preferences", "MyPreferencesPage");
             // Rows: E-mail (on), SMS, Phone call, Post; each row's switch follows it.
+            Assert.Equal("[switch] on", Line(session.Find("[row] E-mail") + 1));
             Assert.Equal("[switch] off", Line(session.Find("[row] SMS") + 1));
             session.Do("tap " + (session.Find("[row] SMS") + 1));
 
@@ -129,14 +157,7 @@ namespace Wallet.Tests
             session.Do("tap " + session.Find("[button] [ ]"));
             session.Do("tap " + session.Find("[button] Save"), 1000);
             Assert.Contains("Your profile has been updated.", session.Screen());
-
-            // A new start reads them from the server; the preferences page takes them from the
-            // profile that login or the profile page loads.
-            session.StartApp(fresh: false);
-            session.WaitFor<HomePage>();
-            OpenProfile();
-            Member.Open(session, "My Preferences", "MyPreferencesPage");
-            Assert.Equal("[switch] on", Line(session.Find("[row] SMS") + 1));
+            Assert.Equal("true", session.ServerState.ByEmail("alice@example.com").ContactPreferences["sms"]);
         }
 
         string Line(int number)
