@@ -120,7 +120,8 @@ namespace WalletServer
 
         /// <summary>
         /// The error body the app reads with GetErrorCode: 9 is an expired token, 1000 an unknown
-        /// account, 1001 a wrong password.
+        /// account, 1001 a wrong password; 3 shows the message and, on a member page, logs out;
+        /// 1 (Error.ErrorCodeEnum.Generic) only shows the message.
         /// </summary>
         public static IResult Fail(int status, int errorCode, string message)
         {

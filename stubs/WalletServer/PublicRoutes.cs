@@ -481,7 +481,7 @@ namespace WalletServer
                 }
                 if (string.IsNullOrEmpty(body.ImageData))
                 {
-                    return Fail(400, 3, "The receipt image is empty");
+                    return Fail(400, 1, "The receipt image is empty");
                 }
                 var receipt = AddReceipt(state, member, body, null);
                 return Json(new UploadReceiptResponse { ReceiptName = receipt.ImageName, ReceiptStatus = receipt.ReceiptStatus });
@@ -500,13 +500,13 @@ namespace WalletServer
                 var parts = (body.ImageData ?? "").Split(';');
                 if (parts.Length != 4 || string.IsNullOrWhiteSpace(parts[1]))
                 {
-                    return Fail(400, 3, "The QR code is not a receipt");
+                    return Fail(400, 1, "The QR code is not a receipt");
                 }
                 lock (state.Lock)
                 {
                     if (state.Members.Any(m => m.Receipts.Any(r => r.ReceiptNo == parts[1].Trim())))
                     {
-                        return Fail(400, 3, "This receipt has already been submitted");
+                        return Fail(400, 1, "This receipt has already been submitted");
                     }
                 }
                 var receipt = AddReceipt(state, member, body, parts);

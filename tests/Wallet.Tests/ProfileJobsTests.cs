@@ -92,15 +92,24 @@ namespace Wallet.Tests
         }
 
         [Fact]
-        public void Profile_MismatchedNewPasswordsStopTheSave()
+        public void Profile_BlankRequiredFieldOrMismatchedNewPasswordsStopTheSave()
         {
             Member.LogIn(session);
             OpenProfile();
+            session.Do("type " + (session.Find("First name") + 2) + " ");
+            session.Do("tap " + session.Find("[button] Save"), 1000);
+            Assert.Contains("This field is required.", session.Screen());
+            Assert.DoesNotContain("Your profile has been updated.", session.Screen());
+            Assert.Equal("Alice", session.ServerState.ByEmail("alice@example.com").FirstName);
+
+            session.Do("type " + (session.Find("First name") + 2) + " Alice");
             session.Do("type " + (session.Find("Current password") + 1) + " Passw0rd!");
             session.Do("type " + (session.Find("New password") + 1) + " NewPass123");
             session.Do("type " + (session.Find("Confirm new password") + 1) + " Other1234");
             session.Do("tap " + session.Find("[button] Save"), 1500);
+            Assert.Contains("The passwords do not match.", session.Screen());
             Assert.DoesNotContain("Your profile has been updated.", session.Screen());
+            Assert.Equal("Passw0rd!", session.ServerState.ByEmail("alice@example.com").Password);
         }
 
         [Fact]

@@ -58,6 +58,41 @@ namespace Wallet.Tests
         }
 
         [Fact]
+        public void ReceiptPhoto_RefusedUploadLeavesARetake()
+        {
+            var blank = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
+            var photo = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
+            File.WriteAllBytes(blank, new byte[0]);
+            File.WriteAllBytes(photo, new byte[] { 0x89, 0x50, 0x4E, 0x47, 5, 6 });
+            try
+            {
+                OpenReceipts();
+                Plugin.Media.CrossMedia.PendingPhotoPath = blank;
+                session.Do("tap " + session.Find("[button] Photograph a receipt"));
+                session.Do("tap " + session.Find("[button] OK"));
+                var refused = session.WaitFor<ReceiptUploadPage>();
+                session.Do("tap " + session.Find("[button] Upload"), 1500);
+                // The server's refusal is shown and the photo stays for another try.
+                Assert.Contains("The receipt image is empty", session.Screen());
+                session.Do("tap " + session.Find("[button] OK"));
+                Assert.Same(refused, FormsHost.Phone.CurrentPage);
+
+                // A retake goes straight to the camera, without the capture prompt.
+                Plugin.Media.CrossMedia.PendingPhotoPath = photo;
+                session.Do("tap " + session.Find("[button] Retake"), 1000);
+                Assert.True(session.Until(() => FormsHost.Phone.CurrentPage is ReceiptUploadPage page && page != refused, 10), session.Screen());
+                session.Do("tap " + session.Find("[button] Upload"), 1500);
+                Assert.Contains("Your receipt has been submitted for review.", session.Screen());
+                Assert.Single(session.ServerState.ByEmail("alice@example.com").Receipts);
+            }
+            finally
+            {
+                File.Delete(blank);
+                File.Delete(photo);
+            }
+        }
+
+        [Fact]
         public void ReceiptQrCode_IsSubmittedOnce()
         {
             OpenReceipts();
@@ -74,6 +109,11 @@ namespace Wallet.Tests
             session.WaitFor<ReceiptScanQrPage>();
             ScanQr("S001;R-2001;12/12/2026 15:30:00;45.50");
             Assert.Contains("This receipt has already been submitted", session.Screen());
+            while (session.Find("[button] OK") > 0)
+                session.Do("tap " + session.Find("[button] OK"));
+            Assert.IsType<ReceiptScanQrPage>(FormsHost.Phone.CurrentPage);
+            ScanQr("S001;R-2002;12/12/2026 16:00:00;12.00");
+            Assert.Contains("Your receipt has been submitted for review.", session.Screen());
         }
 
         [Fact]
