@@ -108,7 +108,13 @@ namespace WalletServer
                 }
                 lock (state.Lock)
                 {
-                    if (member.Password != body.OldPassword || string.IsNullOrEmpty(body.Password))
+                    // A wrong current password is refused as the login refuses it: the profile
+                    // form stops its save only on an error answer.
+                    if (member.Password != body.OldPassword)
+                    {
+                        return Fail(400, 1001, "The current password is incorrect");
+                    }
+                    if (string.IsNullOrEmpty(body.Password))
                     {
                         return Json(false);
                     }
@@ -476,7 +482,7 @@ namespace WalletServer
                 }
                 if (string.IsNullOrEmpty(body.ImageData))
                 {
-                    return Fail(400, 3, "The receipt image is empty");
+                    return Fail(400, 1, "The receipt image is empty");
                 }
                 var receipt = AddReceipt(state, member, body, null);
                 return Json(new UploadReceiptResponse { ReceiptName = receipt.ImageName, ReceiptStatus = receipt.ReceiptStatus });
@@ -495,13 +501,13 @@ namespace WalletServer
                 var parts = (body.ImageData ?? "").Split(';');
                 if (parts.Length != 4 || string.IsNullOrWhiteSpace(parts[1]))
                 {
-                    return Fail(400, 3, "The QR code is not a receipt");
+                    return Fail(400, 1, "The QR code is not a receipt");
                 }
                 lock (state.Lock)
                 {
                     if (state.Members.Any(m => m.Receipts.Any(r => r.ReceiptNo == parts[1].Trim())))
                     {
-                        return Fail(400, 3, "This receipt has already been submitted");
+                        return Fail(400, 1, "This receipt has already been submitted");
                     }
                 }
                 var receipt = AddReceipt(state, member, body, parts);
