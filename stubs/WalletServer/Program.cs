@@ -82,11 +82,11 @@ namespace WalletServer
             state.Log = app.Services.GetService(typeof(ILoggerFactory)) is ILoggerFactory f ? f.CreateLogger("WalletServer") : null;
 
             // The app's LoggingHandler sends the SvcAuth header of its config; a seed with svcAuth set
-            // requires it on every API call (the password page opens in a web view, without it).
+            // requires it on every API call (the password and Apple pages open in a web view, without it).
             app.Use(async (context, next) =>
             {
                 if (!string.IsNullOrEmpty(state.SvcAuth) && context.Request.Headers["SvcAuth"] != state.SvcAuth
-                    && !context.Request.Path.StartsWithSegments("/reset-password"))
+                    && !context.Request.Path.StartsWithSegments("/reset-password") && !context.Request.Path.StartsWithSegments("/apple/signin"))
                 {
                     await Fail(401, 401, "Unauthorized").ExecuteAsync(context);
                     return;

@@ -444,9 +444,17 @@ namespace WalletServer
                         pie["ImageLink"] = BaseUrl(request) + (string)pie["ImageLink"];
                     }
                 }
+                // Sign in with Apple opens in a web view: the seed names the page by path.
+                if (((string)appConfig["externalLoginType"]?["appleUrl"])?.StartsWith("/") == true)
+                {
+                    appConfig["externalLoginType"]["appleUrl"] = BaseUrl(request) + (string)appConfig["externalLoginType"]["appleUrl"];
+                }
                 config["AppConfig"] = appConfig;
                 return Json(config);
             });
+
+            // The Apple sign-in stand-in: no Apple ID signs in here, so it never calls back with a token.
+            app.MapGet("/apple/signin", () => Results.Content("<html><body>Sign in with Apple is not available.</body></html>", "text/html"));
 
             app.MapGet("/getSignUpFormContent", () => Json(state.Seed["signUpContent"] ?? new JObject()));
 

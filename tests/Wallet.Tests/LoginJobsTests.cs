@@ -110,6 +110,40 @@ namespace Wallet.Tests
         }
 
         [Fact]
+        public void SignInWithApple_TheSignInPageNeverCallsBack_StaysSignedOut()
+        {
+            session.ServerUp();
+            session.Start<BoardingLoginPage>();
+            session.Do("tap " + session.Find("[button] Sign in"));
+            session.WaitFor<LandingPage>();
+            session.Do("tap " + session.Find("SIGN IN WITH APPLE"), 1000);
+            Assert.Contains("[web] " + session.Url + "/apple/signin", session.Screen());
+
+            // The sheet's close icon.
+            session.Do("tap " + session.Find("(CachedImage)"), 1000);
+            Assert.DoesNotContain("/apple/signin", session.Screen());
+            Assert.IsType<LandingPage>(FormsHost.Phone.CurrentPage);
+            Assert.False(App.Instance.AppSettings.IsUserLoggedIn());
+        }
+
+        [Fact]
+        public void FacebookLogin_OnTheLoginPageOfALoginAction_NoTokenStaysSignedOut()
+        {
+            session.ServerUp();
+            session.Start<BoardingLoginPage>();
+            session.Do("tap " + session.Find("[button] Continue as guest"));
+            session.WaitFor<NewsAndPromotionsPage>();
+            // A notification's login action opens the login page that has the Facebook button.
+            session.Do("push Action=Login", 1000);
+            session.WaitFor<LoginPage>();
+            int facebook = session.Find("[button] Log in with Facebook");
+            Assert.NotEqual(0, facebook);
+            session.Do("tap " + facebook, 1000);
+            Assert.IsType<LoginPage>(FormsHost.Phone.CurrentPage);
+            Assert.False(App.Instance.AppSettings.IsUserLoggedIn());
+        }
+
+        [Fact]
         public void MemberWithoutConsent_JoinsNow_AndTheServerKeepsTheConsent()
         {
             session.ServerUp();
