@@ -371,9 +371,13 @@ namespace Wallet
 
         public IList<MenuItem> SubMenuItems => MenuItems.Where(m => m.IsCakeMenu && m.IsVisible).ToList();
 
+        /// <summary>
+        /// A guest's menu also holds the member-only tabs (the tab bar asks for a login); the side
+        /// menu lists only its public items.
+        /// </summary>
         public IList<MenuItem> GetListMenuItemForMenuPage()
         {
-            return MenuItems.Where(m => m.IsVisible && !m.IsBottomMenuItem && !m.IsCakeMenu).ToList();
+            return MenuItems.Where(m => m.IsVisible && !m.IsBottomMenuItem && !m.IsCakeMenu && (IsLoginSuccess || m.IsPublic)).ToList();
         }
 
         public IList<MenuItem> GetListMenuItemForBottom()
@@ -536,9 +540,12 @@ namespace Wallet
             return Task.CompletedTask;
         }
 
+        /// <summary>
+        /// LoginPage.ShouldBePushed stays as ShowLogin set it: after the login the page the guest
+        /// asked for opens.
+        /// </summary>
         public void ShowLoginWithAccountPage(bool pushed = false)
         {
-            LoginPage.ShouldBePushed = pushed;
             LoginWithAccountPage.ShouldBePushed = pushed;
             ShowPage(new LoginWithAccountPage(), pushed);
         }

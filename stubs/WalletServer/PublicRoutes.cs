@@ -631,9 +631,12 @@ namespace WalletServer
         /// <summary>
         /// A guest gets the public entries; a member gets all but the login entry.
         /// </summary>
+        /// <summary>
+        /// A guest gets the public items and the tab bar's member-only tabs, which ask for a login.
+        /// </summary>
         static List<MenuItem> Menu(State state, bool member)
         {
-            return state.MenuItems.Where(m => member ? m.Id != MenuItem.LoginMenuId : m.IsPublic).ToList();
+            return state.MenuItems.Where(m => member ? m.Id != MenuItem.LoginMenuId : m.IsPublic || m.IsTabItem).ToList();
         }
 
         class StoreRecord

@@ -197,6 +197,24 @@ namespace Wallet.Tests
         }
 
         [Fact]
+        public void Guest_MemberOnlyTab_AsksToLogIn_ThenOpensTheTab()
+        {
+            session.ServerUp();
+            session.Start<BoardingLoginPage>();
+            session.Do("tap " + session.Find("[button] Continue as guest"));
+            session.WaitFor<NewsAndPromotionsPage>();
+
+            // The tab bar takes taps 600 ms after it is built; the tab's label, then its touch overlay.
+            session.Do("show", 700);
+            session.Do("tap " + (session.Find("My Vouchers") + 1));
+            session.WaitFor<LandingPage>();
+            session.Do("tap " + session.Find("LOG IN WITH EXISTING ACCOUNT"));
+            session.WaitFor<LoginWithAccountPage>();
+            LogIn("alice@example.com", "Passw0rd!");
+            session.WaitFor<VoucherListPage>();
+        }
+
+        [Fact]
         public void Guest_HeaderLogin_OpensTheLoginOptions()
         {
             session.ServerUp();

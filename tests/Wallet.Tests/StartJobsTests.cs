@@ -31,7 +31,7 @@ namespace Wallet.Tests
             Assert.NotEmpty(App.Instance.SignUpFields);
             Assert.Equal("The password is incorrect.", Helpers.Message.LoginWrongCredentials);
             Assert.Contains(App.Instance.MenuItems, m => m.Id == "menu_news");
-            Assert.DoesNotContain(App.Instance.MenuItems, m => m.Id == "menu_account");
+            Assert.DoesNotContain(App.Instance.MenuItems, m => m.Id == "menu_points");
         }
 
         [Fact]
