@@ -68,9 +68,7 @@ namespace WalletServer
                         return Json(new ValidateMobileVerificationCodeResponse { isSuccess = false });
                     }
                     state.VerificationCodes.Remove(member.CustomerNumber);
-                    var ticket = Guid.NewGuid().ToString("N");
-                    state.ResetTickets[ticket] = member;
-                    return Json(new ValidateMobileVerificationCodeResponse { isSuccess = true, VerifyLink = BaseUrl(request) + "/reset-password?ticket=" + ticket });
+                    return Json(new ValidateMobileVerificationCodeResponse { isSuccess = true, VerifyLink = ResetLink(state, member, request) });
                 }
             });
 
@@ -446,9 +444,17 @@ namespace WalletServer
                         pie["ImageLink"] = BaseUrl(request) + (string)pie["ImageLink"];
                     }
                 }
+                // Sign in with Apple opens in a web view: the seed names the page by path.
+                if (((string)appConfig["externalLoginType"]?["appleUrl"])?.StartsWith("/") == true)
+                {
+                    appConfig["externalLoginType"]["appleUrl"] = BaseUrl(request) + (string)appConfig["externalLoginType"]["appleUrl"];
+                }
                 config["AppConfig"] = appConfig;
                 return Json(config);
             });
+
+            // The Apple sign-in stand-in: no Apple ID signs in here, so it never calls back with a token.
+            app.MapGet("/apple/signin", () => Results.Content("<html><body>Sign in with Apple is not available.</body></html>", "text/html"));
 
             app.MapGet("/getSignUpFormContent", () => Json(state.Seed["signUpContent"] ?? new JObject()));
 
@@ -561,6 +567,19 @@ namespace WalletServer
             {
                 return null;
             }
+        }
+
+        /// <summary>
+        /// A one-time link to the page that sets the member's password.
+        /// </summary>
+        static string ResetLink(State state, Member member, HttpRequest request)
+        {
+            var ticket = Guid.NewGuid().ToString("N");
+            lock (state.Lock)
+            {
+                state.ResetTickets[ticket] = member;
+            }
+            return BaseUrl(request) + "/reset-password?ticket=" + ticket;
         }
 
         static bool IssueCode(State state, Member member, string channel)
