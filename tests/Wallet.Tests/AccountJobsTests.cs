@@ -1,3 +1,5 @@
+using System;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using FormsHost;
 using Wallet.Models.Network;
@@ -39,12 +41,30 @@ namespace Wallet.Tests
         /// </summary>
         public static T Tap<T>(PhoneSession session, string text) where T : Xamarin.Forms.Page
         {
-            // Rows still loading move the others: let the page settle first.
-            session.Until(() => false, 1);
-            int n = session.Find(text);
+            int n = Settled(session, text);
             Assert.True(n > 0, text + " not on screen: " + session.Screen());
             session.Do("tap " + n);
             return session.WaitFor<T>(10);
+        }
+
+        /// <summary>
+        /// Waits until the screen holds the text and has stopped changing (rows still loading move
+        /// the others), then gives the number of the item that holds it.
+        /// </summary>
+        public static int Settled(PhoneSession session, string text, int seconds = 10)
+        {
+            string last = null;
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            while (DateTime.UtcNow < end)
+            {
+                Phone.Loop.Run(() => false, TimeSpan.FromMilliseconds(400));
+                Phone.Refresh();
+                string screen = session.Screen();
+                if (screen == last && session.Find(text) > 0)
+                    break;
+                last = screen;
+            }
+            return session.Find(text);
         }
 
         /// <summary>
@@ -120,7 +140,34 @@ namespace Wallet.Tests
             SignedIn.Start(session);
             SignedIn.Tab<MyAccountPage>(session, "My Account");
             SignedIn.Tap<MyTransactionsPage>(session, "My Purchases");
-            Assert.True(session.Until(() => session.Screen().Split("[row]").Length == 3, 10), session.Screen());
+            Assert.True(session.Until(() => session.Screen().Contains("[row] 20 NOV 2026 MYR 159.00 Urban Threads KLCC +159 pts"), 10), session.Screen());
+            Assert.Contains("[row] 05 OCT 2026 MYR 89.90 Sole Street Mid Valley +89 pts", session.Screen());
+        }
+
+        [Fact]
+        public void PurchaseItems_OpenFromTheirPurchase()
+        {
+            SignedIn.Start(session);
+            SignedIn.Tab<MyAccountPage>(session, "My Account");
+            SignedIn.Tap<MyTransactionsPage>(session, "My Purchases");
+            SignedIn.Tap<MyTransactionsDetailPage>(session, "Urban Threads KLCC");
+            Assert.True(session.Until(() => session.Screen().Contains("[row] T-shirt, white M 1 59.00"), 10), session.Screen());
+            Assert.Contains("[row] Jeans, slim 32 1 100.00", session.Screen());
+            Assert.DoesNotContain("Running shoes", session.Screen());
+        }
+
+        [Fact]
+        public void Header_ShowsTheMembersPoints_AndItsPointsBellAndBackOpenTheirPages()
+        {
+            SignedIn.Start(session);
+            Assert.True(session.Until(() => Regex.IsMatch(session.Screen(), @"My points\n\d+\. 1200\n"), 10), session.Screen());
+
+            // The points open My Account, its bell the messages, whose back returns there.
+            session.Do("tap " + (SignedIn.Settled(session, "My points") + 2), 1000);
+            session.WaitFor<MyAccountPage>(10);
+            SignedIn.Tap<MessageInboxPage>(session, "[tap] (CustomImage)");
+            Assert.True(session.Until(() => session.Screen().Contains("Double points weekend"), 10), session.Screen());
+            SignedIn.Tap<MyAccountPage>(session, "(Back_MenuButton)");
         }
     }
 }
