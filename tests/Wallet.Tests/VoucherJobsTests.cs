@@ -77,6 +77,89 @@ namespace Wallet.Tests
             Assert.True(session.Until(() => session.Screen().Contains("successfully verified"), 10), session.Screen());
         }
 
+        /// <summary>
+        /// Opens an active voucher of the member from the My Vouchers tab on its detail page.
+        /// </summary>
+        VoucherDetailPage OpenActive(string name)
+        {
+            SignedIn.Tab<VoucherListPage>(session, "My Vouchers");
+            session.Do("tap " + SignedIn.Settled(session, "[tap] Active"), 1500);
+            return SignedIn.Tap<VoucherDetailPage>(session, "[row] " + name);
+        }
+
+        Wallet.Models.MemberVoucher Used(string number)
+        {
+            return Call(() => WalletService.GetListVouchers("USED")).FirstOrDefault(v => v.VoucherNumber == number);
+        }
+
+        [Fact]
+        public void HomeVoucher_ShowsItsCard_AndFlipsToItsTermsAndNumber()
+        {
+            SignedIn.Start(session);
+            int card = SignedIn.Settled(session, "[tap] 1 left RM10 welcome voucher");
+            Assert.True(card > 0, session.Screen());
+            session.Do("tap " + card, 1500);
+            Assert.True(session.Until(() => session.Screen().Contains("One voucher per purchase. Voucher No:\nV0001 Tap to use voucher"), 10), session.Screen());
+        }
+
+        [Fact]
+        public void UseVoucher_TapToUseOnTheHomeCard_TakesTwoTaps()
+        {
+            SignedIn.Start(session);
+            session.Do("tap " + SignedIn.Settled(session, "[tap] 1 left RM10 welcome voucher"), 1500);
+            session.Do("tap " + SignedIn.Settled(session, "[tap] Tap to use voucher"), 1000);
+            Assert.Null(Used("V0001"));
+            session.Do("tap " + SignedIn.Settled(session, "[tap] Tap again to confirm"), 1500);
+            Assert.True(session.Until(() => !session.Screen().Contains("RM10 welcome voucher"), 10), session.Screen());
+            Assert.Equal("Urban Threads KLCC", Used("V0001").UtilizeLocationName);
+        }
+
+        [Fact]
+        public void UseVoucher_InFrontOfTheCashier_FromItsDetailPage()
+        {
+            SignedIn.Start(session);
+            OpenActive("RM10 welcome voucher");
+            Assert.True(session.Until(() => session.Screen().Contains("Voucher No V0001 Valid until 30 Jun 2027 1 left"), 10), session.Screen());
+            session.Do("tap " + SignedIn.Settled(session, "TAP IN FRONT OF CASHIER"), 1000);
+            session.Do("tap " + SignedIn.Settled(session, "TAP AGAIN TO CONFIRM"), 1500);
+            Assert.True(session.Until(() => !session.Screen().Contains("[button] TAP"), 10), session.Screen());
+            Assert.Equal("Urban Threads KLCC", Used("V0001").UtilizeLocationName);
+        }
+
+        [Fact]
+        public void UseVoucher_WithTheCodeTheCashierEnters()
+        {
+            SignedIn.Start(session);
+            OpenActive("Birthday cake slice");
+            session.Do("tap " + SignedIn.Settled(session, "ENTER CODE TO USE"), 1000);
+            // Both boxes ticked, the blank button under its label goes on to the code.
+            session.Do("tap " + SignedIn.Settled(session, "[button] [ ]"));
+            session.Do("tap " + SignedIn.Settled(session, "[button] [ ]"));
+            session.Do("tap " + (SignedIn.Settled(session, "CONTINUE") - 1), 1000);
+            session.Do("type " + SignedIn.Settled(session, "[entry]") + " S002");
+            session.Do("tap " + (SignedIn.Settled(session, "CONFIRM") - 1), 1500);
+            Assert.True(session.Until(() => session.Screen().Contains("You have used this voucher."), 10), session.Screen());
+            Assert.Equal("Urban Threads Pavilion", Used("V0005").UtilizeLocationName);
+        }
+
+        [Fact]
+        public void UseVoucher_ByScanningTheStoresQrCode_AndAnotherCodeIsRefused()
+        {
+            SignedIn.Start(session);
+            OpenActive("Free gift wrapping");
+            SignedIn.Tap<CustomScanPage>(session, "SCAN STORE QR TO USE");
+            session.Do("type " + SignedIn.Settled(session, "[camera]") + " http://example.com/menu", 1500);
+            session.WaitFor<VoucherDetailPage>(10);
+            Assert.True(session.Until(() => session.Screen().Contains("This is not a store QR code."), 10), session.Screen());
+            session.Do("tap " + session.Find("[button] OK"), 1000);
+
+            SignedIn.Tap<CustomScanPage>(session, "SCAN STORE QR TO USE");
+            session.Do("type " + SignedIn.Settled(session, "[camera]") + " tenantcode=S003", 1500);
+            session.WaitFor<VoucherDetailPage>(10);
+            Assert.True(session.Until(() => Used("V0006") != null, 10));
+            Assert.Equal("Sole Street Mid Valley", Used("V0006").UtilizeLocationName);
+        }
+
         [Fact]
         public void RedeemAndUse_ShortPointsAreRefused_AndAUsedVoucherCannotBeUsedAgain()
         {
@@ -89,7 +172,9 @@ namespace Wallet.Tests
             Assert.Contains("not have enough points", refused.ErrorMessage);
             Assert.Equal(1200, Call(() => WalletService.GetMemberPoints()).MembershipSummary.AccountSummary.balance);
 
-            // The welcome voucher is used once in store, then shows as used and is refused again.
+            // The welcome voucher is used once in store (a code that names no store is refused),
+            // then shows as used and is refused again.
+            Assert.False(Call(() => WalletService.UseVoucher("V0001", "S999")).IsSuccessfull);
             Assert.True(Call(() => WalletService.UseVoucher("V0001", "S001")).IsSuccessfull);
             Assert.Contains(Call(() => WalletService.GetListVouchers("USED")), v => v.VoucherNumber == "V0001");
             Assert.False(Call(() => WalletService.UseVoucher("V0001", "S001")).IsSuccessfull);
