@@ -161,6 +161,51 @@ namespace Wallet.Tests
         }
 
         [Fact]
+        public void Catalogue_FiltersByCategory_AndSortsByPoints()
+        {
+            SignedIn.Start(session);
+            SignedIn.Tab<RedemptionCataloguePage>(session, "Rewards");
+            // Newest (highest item id) first by default.
+            Assert.True(session.Until(() => session.Screen().Contains("[row] Shopping RM50 shopping voucher 2,000  →\n"), 10), session.Screen());
+
+            session.Do("tap " + SignedIn.Settled(session, "[tap] Filter All"));
+            session.Do("tap " + session.Find("[choice] Merchandise"), 1000);
+            Assert.True(session.Until(() => session.Screen().Contains("[tap] Filter Merchandise"), 10), session.Screen());
+            Assert.Single(session.Screen().Split('\n'), line => line.Contains("[row]"));
+            Assert.Contains("Canvas tote bag", session.Screen());
+
+            session.Do("tap " + session.Find("[tap] Filter Merchandise"));
+            session.Do("tap " + session.Find("[choice] All"), 1000);
+            session.Do("tap " + SignedIn.Settled(session, "[tap] Sort by"));
+            session.Do("tap " + session.Find("[choice] Points: Lowest To Highest"), 1000);
+            var rows = session.Screen().Split('\n').Where(line => line.Contains("[row]")).ToList();
+            Assert.Equal(3, rows.Count);
+            Assert.Contains("Free coffee 100", rows[0]);
+            Assert.Contains("Canvas tote bag 500", rows[1]);
+            Assert.Contains("RM50 shopping voucher 2,000", rows[2]);
+        }
+
+        [Fact]
+        public void ScanForSurprise_FromTheRewardCodePage_AddsItsPointsOnce()
+        {
+            SignedIn.Start(session);
+            session.Do("tap " + session.Find("(Home_MenuButton)"), 1000);
+            SignedIn.Tap<Wallet.Scenes.RewardUtilize.RewardUtilizePage>(session, "[row] Reward Code");
+            session.Do("tap " + SignedIn.Settled(session, "SCAN QR CODE FOR PROMO"), 1500);
+            Assert.True(session.Until(() => Phone.CurrentPage.GetType().Name == "ScanForSurprisePage", 10), session.Screen());
+
+            session.Do("type " + SignedIn.Settled(session, "[camera]") + " reward=SURPRISE-XMAS", 1500);
+            Assert.True(session.Until(() => session.Screen().Contains("You found a surprise!"), 10), session.Screen());
+            Assert.Equal(1225, Call(() => WalletService.GetMemberPoints()).MembershipSummary.AccountSummary.balance);
+
+            // The scanner runs again once the message is closed; the same code counts once only.
+            session.Do("tap " + session.Find("[button] OK"), 1000);
+            session.Do("type " + SignedIn.Settled(session, "[camera]") + " reward=SURPRISE-XMAS", 1500);
+            Assert.True(session.Until(() => session.Screen().Contains("This code is not recognised."), 10), session.Screen());
+            Assert.Equal(1225, Call(() => WalletService.GetMemberPoints()).MembershipSummary.AccountSummary.balance);
+        }
+
+        [Fact]
         public void RedeemAndUse_ShortPointsAreRefused_AndAUsedVoucherCannotBeUsedAgain()
         {
             SignedIn.Start(session);
