@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
@@ -75,8 +76,9 @@ namespace WalletServer
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
             builder.Logging.AddFilter("WalletServer", LogLevel.Information);
 
-            var app = builder.Build();
             var state = State.Load(builder.Configuration["seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            builder.Services.AddSingleton(state);
+            var app = builder.Build();
             state.Log = app.Services.GetService(typeof(ILoggerFactory)) is ILoggerFactory f ? f.CreateLogger("WalletServer") : null;
 
             // The app's LoggingHandler sends the SvcAuth header of its config; a seed with svcAuth set
@@ -118,7 +120,8 @@ namespace WalletServer
 
         /// <summary>
         /// The error body the app reads with GetErrorCode: 9 is an expired token, 1000 an unknown
-        /// account, 1001 a wrong password.
+        /// account, 1001 a wrong password; 3 shows the message and, on a member page, logs out;
+        /// 1 (Error.ErrorCodeEnum.Generic) only shows the message.
         /// </summary>
         public static IResult Fail(int status, int errorCode, string message)
         {
