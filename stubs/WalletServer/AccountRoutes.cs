@@ -34,6 +34,10 @@ namespace WalletServer
                 {
                     return Fail(400, 1001, "The password is incorrect");
                 }
+                if (member.Status == "LOCKED")
+                {
+                    return Fail(400, 1004, "This account is locked");
+                }
                 return SignedIn(state, member);
             });
 

@@ -74,6 +74,19 @@ namespace Wallet.Tests
         }
 
         [Fact]
+        public void ForgotPassword_EmptyOrInvalidEntries_AreNotSent()
+        {
+            session.ServerUp();
+            RequestByEmail("alice");
+            Assert.Contains("Invalid email.", session.Screen());
+            session.Do("tap " + session.Find("[tap] MOBILE"));
+            session.Do("tap " + session.Find("[button] CONTINUE"), 1000);
+            Assert.Contains("Please input your mobile information.", session.Screen());
+            Assert.IsType<NewForgotPasswordPage>(FormsHost.Phone.CurrentPage);
+            Assert.Empty(session.ServerState.VerificationCodes);
+        }
+
+        [Fact]
         public void ForgotPasswordByMobile_TheTextedCode_OpensThePasswordPage_ThenLogin()
         {
             session.ServerUp();

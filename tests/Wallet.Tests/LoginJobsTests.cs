@@ -70,6 +70,19 @@ namespace Wallet.Tests
         }
 
         [Fact]
+        public void LoginByEmail_UnknownOrLockedAccount_ShowsTheirMessages()
+        {
+            session.ServerUp(seed => seed["members"][1]["Status"] = "LOCKED");
+            OpenLoginWithAccount();
+            LogIn("nobody@example.com", "Whatever1");
+            Assert.True(session.Until(() => session.Screen().Contains("No account was found with these details."), 10), session.Screen());
+
+            LogIn("ben@example.com", "Secret123");
+            Assert.True(session.Until(() => session.Screen().Contains("This account is locked. Please contact us."), 10), session.Screen());
+            Assert.False(App.Instance.AppSettings.IsUserLoggedIn());
+        }
+
+        [Fact]
         public void LoginByMobile_CodeAndNumber_OpensTheMemberHome()
         {
             session.ServerUp();

@@ -139,6 +139,23 @@ namespace Wallet.Tests
         }
 
         [Fact]
+        public void MultiStepSignUp_Step2WithoutTheRequiredFields_StaysOnTheStep()
+        {
+            session.ServerUp();
+            session.Start<BoardingLoginPage>();
+            session.Do("tap " + session.Find("[button] Sign in"));
+            session.WaitFor<LandingPage>();
+            session.Do("tap " + session.Find("SIGN UP TO JOIN THE CLUB"));
+            session.WaitFor<SignUpPageStep1>();
+            session.Do("tap " + session.Find("[button] NEXT"));
+            session.WaitFor<SignUpPageStep2>();
+
+            session.Do("tap " + session.Find("[button] NEXT"), 1000);
+            Assert.Contains("This field is required.", session.Screen());
+            Assert.IsType<SignUpPageStep2>(FormsHost.Phone.CurrentPage);
+        }
+
+        [Fact]
         public void MultiStepSignUp_KnownEmail_ShowsTheExistingMemberPage()
         {
             session.ServerUp();
