@@ -181,14 +181,20 @@ namespace Wallet
 
         /// <summary>
         /// The splash runs GetSettingAsync and GetMobileConfigAsync; once both are done the main
-        /// page takes its place.
+        /// page takes its place. A stored session first gets the profile that a login caches (the
+        /// preferences page reads it), as My Account preloads it when it is missing.
         /// </summary>
         void StartupLoadFinished()
         {
             if (pendingStartupLoads <= 0 || --pendingStartupLoads > 0)
                 return;
 
-            Device.BeginInvokeOnMainThread(ShowMainPage);
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                if (IsLoginSuccess && !WalletExtension.DataCachedWithKey("ProfileInfo"))
+                    await new Scenes.MyAccount.MyAccountViewModel().PreloadProfileInfoAsync();
+                ShowMainPage();
+            });
         }
 
         void ShowMainPage()
@@ -493,12 +499,20 @@ namespace Wallet
             await MainPage.Navigation.PushAsync(page);
         }
 
+        /// <summary>
+        /// Removes the pushed pages under the one on top (callers have just pushed it), so that
+        /// back leaves it for the root page.
+        /// </summary>
         public void RemoveAllPages()
         {
-            Device.BeginInvokeOnMainThread(async () =>
+            Device.BeginInvokeOnMainThread(() =>
             {
-                listSignUpPages.Clear();
-                await MainPage.Navigation.PopToRootAsync();
+                var top = MainPage.Navigation.NavigationStack.LastOrDefault();
+                listSignUpPages.RemoveAll(page => page != top);
+                foreach (var page in MainPage.Navigation.NavigationStack.Skip(1).Where(page => page != top).ToList())
+                {
+                    MainPage.Navigation.RemovePage(page);
+                }
             });
         }
 

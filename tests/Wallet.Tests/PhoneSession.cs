@@ -59,9 +59,9 @@ namespace Wallet.Tests
         }
 
         /// <summary>
-        /// What the running server stand-in holds (tracked actions, exception reports...).
+        /// The running server's state (codes it would send by e-mail or SMS, members).
         /// </summary>
-        public WalletServer.State Server => (WalletServer.State)server?.Services.GetService(typeof(WalletServer.State));
+        public WalletServer.State ServerState => (WalletServer.State)server?.Services.GetService(typeof(WalletServer.State));
 
         public void ServerDown()
         {
