@@ -16,7 +16,7 @@ namespace Wallet.Tests
 
         List<JToken> Reached(List<JToken> list)
         {
-            lock (session.Server.Lock)
+            lock (session.ServerState.Lock)
                 return list.ToList();
         }
 
@@ -24,11 +24,11 @@ namespace Wallet.Tests
         public void Tracking_ALoginReachesTheServerWithTheMember()
         {
             NewsJobsTests.LogIn(session);
-            Assert.True(session.Until(() => Reached(session.Server.TrackedActions).Any(a => (int)a["ActionCode"] == 2
+            Assert.True(session.Until(() => Reached(session.ServerState.TrackedActions).Any(a => (int)a["ActionCode"] == 2
                 && (string)a["CustomerNumber"] == "C000001" && (string)a["InteractionData"] == "Login by Email"), 10));
             // The start is tracked too; actions the settings don't allow are not sent.
-            Assert.Contains(Reached(session.Server.TrackedActions), a => (int)a["ActionCode"] == 0);
-            Assert.DoesNotContain(Reached(session.Server.TrackedActions), a => (int)a["ActionCode"] > 2);
+            Assert.Contains(Reached(session.ServerState.TrackedActions), a => (int)a["ActionCode"] == 0);
+            Assert.DoesNotContain(Reached(session.ServerState.TrackedActions), a => (int)a["ActionCode"] > 2);
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace Wallet.Tests
             ServerWithNewerTheme();
             session.Start<BoardingLoginPage>();
             Assert.True(session.Until(() => session.Find("Welcome to the new season") > 0, 10), session.Screen());
-            Assert.True(session.Until(() => Reached(session.Server.ExceptionLogs).Any(r => (string)r["RequestApi"] == "/theme/Default.50100"), 10));
+            Assert.True(session.Until(() => Reached(session.ServerState.ExceptionLogs).Any(r => (string)r["RequestApi"] == "/theme/Default.50100"), 10));
         }
 
         [Fact]
@@ -67,8 +67,8 @@ namespace Wallet.Tests
             ServerWithNewerTheme("not a theme");
             session.Start<BoardingLoginPage>();
             Assert.True(session.Until(() => session.Find("Continue as guest") > 0, 10), session.Screen());
-            Assert.True(session.Until(() => Reached(session.Server.ExceptionLogs).Any(r => ((string)r["ExceptionMessage"])?.Contains("parsing") == true), 10),
-                string.Join("\n", Reached(session.Server.ExceptionLogs)));
+            Assert.True(session.Until(() => Reached(session.ServerState.ExceptionLogs).Any(r => ((string)r["ExceptionMessage"])?.Contains("parsing") == true), 10),
+                string.Join("\n", Reached(session.ServerState.ExceptionLogs)));
         }
     }
 }
