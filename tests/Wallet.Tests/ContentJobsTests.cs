@@ -1,3 +1,4 @@
+using Newtonsoft.Json.Linq;
 using Wallet.Scenes.HomeWeb;
 using Wallet.Scenes.LanguageChooser;
 using Wallet.Scenes.Login;
@@ -120,6 +121,38 @@ namespace Wallet.Tests
             session.Do("tap " + session.Find("Continue as guest"));
             session.WaitFor<NewsAndPromotionsPage>();
             Assert.True(session.Until(() => session.Find("เข้าสู่ระบบ") > 0, 10), session.Screen());
+            session.Do("tap " + session.Find("Home_MenuButton"));
+            Assert.True(session.Until(() => session.Find("[row] Language ไทย") > 0, 10), session.Screen());
+        }
+    
+
+        [Fact]
+        public void FeaturedHome_GuestsSeeOnlyPublicSectionsAndImages()
+        {
+            StoreJobsTests.OpenMenu<HomeWebContentPage>(session, "Featured", seed =>
+            {
+                var sections = (JArray)seed["mobileConfig"]["AppConfig"]["preLoadHomePageWebContentResources"];
+                var membersOnly = sections[0].DeepClone();
+                membersOnly["sectionName"] = "Members' week";
+                membersOnly["isPublic"] = false;
+                sections.Add(membersOnly);
+                ((JArray)sections[0]["images"]).Insert(0, new JObject { ["header"] = "Members' preview", ["isPublic"] = false });
+            });
+            Assert.True(session.Until(() => session.Find("[tap] New sneakers are in") > 0, 10), session.Screen());
+            Assert.NotEqual(0, session.Find("Free coffee for members"));
+            Assert.Equal(0, session.Find("Members' preview"));
+            Assert.Equal(0, session.Find("Members' week"));
+        }
+
+        [Fact]
+        public void Language_ReloadLaterRenamesTheMenuAndStaysOnThePage()
+        {
+            StoreJobsTests.OpenMenu<MenuLanguagePage>(session, "Language");
+            Assert.True(session.Until(() => session.Find("[row] ไทย") > 0, 10), session.Screen());
+            session.Do("tap " + session.Find("[row] ไทย"));
+            session.Do("tap " + session.Find("[button] Save"));
+            session.Do("tap " + session.Find("[button] ภายหลัง"));
+            Assert.IsType<MenuLanguagePage>(FormsHost.Phone.CurrentPage);
             session.Do("tap " + session.Find("Home_MenuButton"));
             Assert.True(session.Until(() => session.Find("[row] Language ไทย") > 0, 10), session.Screen());
         }

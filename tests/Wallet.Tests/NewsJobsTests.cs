@@ -119,5 +119,22 @@ namespace Wallet.Tests
             Assert.True(session.Until(() => session.Find("Free coffee") > 0, 10), session.Screen());
             Assert.NotEqual(0, session.Find("[button] LOGIN TO REDEEM"));
         }
+    
+
+        [Fact]
+        public void NewsArticle_MembersOnlyActionIsGreyedForGuestsAndDoesNothing()
+        {
+            StoreJobsTests.OpenMenu<NewsListingPage>(session, "Latest News", seed =>
+            {
+                var article = seed["newsListing"]["menu_newslisting_page1"][0];
+                article["isActionMemberAccessed"] = true;
+                article["actionAccessDeniedLabel"] = "Log in to get the voucher";
+            });
+            Assert.True(session.Until(() => session.Find("[row] 2026-12-01 Year-end sale") > 0, 10), session.Screen());
+            session.Do("tap " + session.Find("[row] 2026-12-01 Year-end sale"));
+            Assert.True(session.Until(() => session.Find("[button] LOG IN TO GET THE VOUCHER") > 0, 10), session.Screen());
+            session.Do("tap " + session.Find("[button] LOG IN TO GET THE VOUCHER"), 1500);
+            Assert.IsType<NewsDetailPage>(FormsHost.Phone.CurrentPage);
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using FormsHost;
+using Newtonsoft.Json.Linq;
 using Wallet.Scenes.Login;
 using Wallet.Views;
 using Xunit;
@@ -19,9 +20,12 @@ namespace Wallet.Tests
         /// </summary>
         T OpenMenu<T>(string entry) where T : Xamarin.Forms.Page => OpenMenu<T>(session, entry);
 
-        internal static T OpenMenu<T>(PhoneSession session, string entry) where T : Xamarin.Forms.Page
+        internal static T OpenMenu<T>(PhoneSession session, string entry, Action<JObject> seed = null) where T : Xamarin.Forms.Page
         {
-            session.ServerUp();
+            if (seed == null)
+                session.ServerUp();
+            else
+                session.ServerUp(seed);
             session.Start<BoardingLoginPage>();
             session.Do("tap " + session.Find("Continue as guest"));
             session.WaitFor<NewsAndPromotionsPage>();
