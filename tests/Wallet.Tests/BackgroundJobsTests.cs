@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -69,6 +70,22 @@ namespace Wallet.Tests
             Assert.True(session.Until(() => session.Find("Continue as guest") > 0, 10), session.Screen());
             Assert.True(session.Until(() => Reached(session.ServerState.ExceptionLogs).Any(r => ((string)r["ExceptionMessage"])?.Contains("parsing") == true), 10),
                 string.Join("\n", Reached(session.ServerState.ExceptionLogs)));
+        }
+    
+
+        [Fact]
+        public void ExceptionReport_OneKeptOnTheDeviceIsSentOnTheNextStart()
+        {
+            session.ServerUp();
+            string device = Path.Combine(Path.GetTempPath(), "wallet-test-" + Guid.NewGuid());
+            Environment.SetEnvironmentVariable("WALLET_PREFERENCES_FILE", device + ".json");
+            Environment.SetEnvironmentVariable("WALLET_FILES_DIR", device);
+            var kept = new JObject { ["ExceptionMessage"] = "Kept from the last run" };
+            File.WriteAllText(device + ".json", new JObject { ["ExceptionReport"] = kept.ToString() }.ToString());
+
+            session.StartApp(fresh: false);
+            Assert.True(session.Until(() => Reached(session.ServerState.ExceptionLogs).Any(r => (string)r["ExceptionMessage"] == "Kept from the last run"), 10));
+            Assert.DoesNotContain("Kept from the last run", File.ReadAllText(device + ".json"));
         }
     }
 }
