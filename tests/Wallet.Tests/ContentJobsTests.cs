@@ -3,6 +3,7 @@ using Wallet.Scenes.HomeWeb;
 using Wallet.Scenes.LanguageChooser;
 using Wallet.Scenes.Login;
 using Wallet.Views;
+using FormsHost;
 using Xunit;
 
 namespace Wallet.Tests
@@ -155,6 +156,22 @@ namespace Wallet.Tests
             Assert.IsType<MenuLanguagePage>(FormsHost.Phone.CurrentPage);
             session.Do("tap " + session.Find("Home_MenuButton"));
             Assert.True(session.Until(() => session.Find("[row] Language ไทย") > 0, 10), session.Screen());
+        }
+    
+
+        [Fact]
+        public void Language_AMemberReloadsToTheirCardWithItsVouchersInThai()
+        {
+            NewsJobsTests.LogIn(session);
+            session.Do("tap " + session.Find("Home_MenuButton"));
+            Assert.True(session.Until(() => session.Find("[row] Language") > 0, 10), session.Screen());
+            session.Do("tap " + session.Find("[row] Language"));
+            session.WaitFor<MenuLanguagePage>();
+            session.Do("tap " + session.Find("[row] ไทย"));
+            session.Do("tap " + session.Find("[button] Save"));
+            session.Do("tap " + session.Find("[button] โหลดใหม่ตอนนี้"));
+            // The vouchers' used and expired stamps take the theme's Thai pictures.
+            Assert.True(session.Until(() => Phone.CurrentPage is HomePage && session.Find("RM10 welcome voucher") > 0, 20), session.Screen());
         }
     }
 }
