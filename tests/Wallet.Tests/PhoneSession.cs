@@ -65,8 +65,14 @@ namespace Wallet.Tests
 
         public void ServerDown()
         {
-            if (server != null)
-                Task.Run(() => server.StopAsync()).Wait();
+            // Disposed too: each server watches its settings files, and the machine allows few watchers.
+            var stopping = server;
+            if (stopping != null)
+                Task.Run(async () =>
+                {
+                    await stopping.StopAsync();
+                    await stopping.DisposeAsync();
+                }).Wait();
             server = null;
         }
 
