@@ -22,6 +22,12 @@ namespace Wallet.Tests
             Assert.Contains("Running shoes", screen);
             Assert.Contains("[row] Sole Street Mid Valley [ 4 ]", screen);
             Assert.Contains("[row] Sole Street Penang [ 1 ]", screen);
+
+            // Another size lists the stores that hold that size.
+            session.Do("tap " + session.Find("[tap] 40"));
+            screen = session.Screen();
+            Assert.Contains("[row] Sole Street Penang [ 2 ]", screen);
+            Assert.DoesNotContain("Sole Street Mid Valley", screen);
         }
 
         [Fact]
