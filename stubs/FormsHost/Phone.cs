@@ -338,6 +338,13 @@ namespace FormsHost
         {
             if (element is VisualElement visual && !visual.IsVisible)
                 return;
+            if (element is Wallet.Views.CustomControl.CustomSpannableLabel span && span.SpannableOnClickedDelegate != null
+                && !string.IsNullOrEmpty(span.HighLightText) && (span.Text ?? "").Contains(span.HighLightText))
+            {
+                // The phone's label renderer makes the highlighted words a link.
+                Item(text, "  [link] " + span.Text, _ => span.SpannableOnClickedDelegate(span));
+                return;
+            }
             if (element is Button button)
             {
                 Item(text, "  [button] " + button.Text, _ =>

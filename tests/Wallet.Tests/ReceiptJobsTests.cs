@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Newtonsoft.Json.Linq;
 using Wallet.Views;
 using Wallet.Views.Pages;
 using Xunit;
@@ -90,6 +91,22 @@ namespace Wallet.Tests
                 File.Delete(blank);
                 File.Delete(photo);
             }
+        }
+
+        [Fact]
+        public void ReceiptList_ApprovedShowsItsAmount_RejectedTellsWhy()
+        {
+            session.ServerUp(seed => seed["members"][0]["Receipts"] = JArray.Parse(@"[
+                { ReceiptNo: 'R-3001', Amount: 45.5, ReceiptStatus: 'Approved', ReceiptCaptureDate: '2026-12-01T10:00:00' },
+                { ReceiptNo: 'R-3002', ReceiptStatus: 'Discarded', ReceiptCaptureDate: '2026-12-02T10:00:00',
+                  QualifiedStatus: 'Not qualified', Comment: 'The receipt cannot be read.' }]"));
+            Member.LogIn(session, newServer: false);
+            Member.Open<ReceiptListPage>(session, "My Receipts");
+            Assert.True(session.Until(() => session.Find("[link] Rejected") > 0, 10), session.Screen());
+            Assert.Contains("MYR 45.5", session.Screen());
+
+            session.Do("tap " + session.Find("[link] Rejected"));
+            Assert.Contains("Not qualified\n\nThe receipt cannot be read.", session.Screen());
         }
 
         [Fact]
