@@ -23,6 +23,7 @@ namespace FormsHost
         static Picker openPicker;
         static readonly HashSet<Picker> pickers = new HashSet<Picker>();
         static Page shownPage;
+        static Page underDrawer;
 
         /// <summary>
         /// Sets up the platform on a new main loop: services, device, screen metrics.
@@ -144,6 +145,20 @@ namespace FormsHost
                 return false;
             var old = shownPage;
             shownPage = page;
+            // A side menu slides over its page and back: neither leaves the screen, unless the menu
+            // put another page in its place.
+            if (old?.Parent is FlyoutPage drawer && page?.Parent == drawer)
+            {
+                if (page == drawer.Flyout)
+                {
+                    underDrawer = old;
+                    return true;
+                }
+                old = underDrawer;
+                underDrawer = null;
+                if (page == old)
+                    return true;
+            }
             old?.SendDisappearing();
             Application.Current?.MainPage?.SendAppearing();
             page?.SendAppearing();

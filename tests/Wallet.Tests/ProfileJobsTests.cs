@@ -77,6 +77,35 @@ namespace Wallet.Tests
         }
 
         [Fact]
+        public void Profile_LeavingWithUnsavedChangesAsksToSaveThem()
+        {
+            Member.LogIn(session);
+            var alice = session.ServerState.ByEmail("alice@example.com");
+            OpenProfile();
+            session.Do("type " + (session.Find("Address") + 1) + " 7 Jalan Baru");
+            LeaveForTheGame();
+            // CANCEL drops the change and goes on.
+            session.Do("tap " + session.Find("[button] CANCEL"), 1000);
+            session.WaitFor<LuckyWheelGamePage>();
+            Assert.Equal("12 Jalan Ampang", alice.Address1);
+
+            OpenProfile();
+            session.Do("type " + (session.Find("Address") + 1) + " 7 Jalan Baru");
+            LeaveForTheGame();
+            // OK saves the change, then goes on.
+            session.Do("tap " + session.Find("[button] OK"), 1500);
+            session.WaitFor<LuckyWheelGamePage>();
+            Assert.Equal("7 Jalan Baru", alice.Address1);
+        }
+
+        void LeaveForTheGame()
+        {
+            session.Do("tap " + session.Find("Home_MenuButton"));
+            session.Do("tap " + session.Find("[row] Lucky Wheel"), 1000);
+            Assert.Contains("Save the changes to your profile?", session.Screen());
+        }
+
+        [Fact]
         public void Profile_ChangedPasswordIsTheOneThatLogsIn()
         {
             Member.LogIn(session);
