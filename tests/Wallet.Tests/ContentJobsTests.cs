@@ -1,7 +1,9 @@
+using Newtonsoft.Json.Linq;
 using Wallet.Scenes.HomeWeb;
 using Wallet.Scenes.LanguageChooser;
 using Wallet.Scenes.Login;
 using Wallet.Views;
+using FormsHost;
 using Xunit;
 
 namespace Wallet.Tests
@@ -122,6 +124,54 @@ namespace Wallet.Tests
             Assert.True(session.Until(() => session.Find("เข้าสู่ระบบ") > 0, 10), session.Screen());
             session.Do("tap " + session.Find("Home_MenuButton"));
             Assert.True(session.Until(() => session.Find("[row] Language ไทย") > 0, 10), session.Screen());
+        }
+    
+
+        [Fact]
+        public void FeaturedHome_GuestsSeeOnlyPublicSectionsAndImages()
+        {
+            StoreJobsTests.OpenMenu<HomeWebContentPage>(session, "Featured", seed =>
+            {
+                var sections = (JArray)seed["mobileConfig"]["AppConfig"]["preLoadHomePageWebContentResources"];
+                var membersOnly = sections[0].DeepClone();
+                membersOnly["sectionName"] = "Members' week";
+                membersOnly["isPublic"] = false;
+                sections.Add(membersOnly);
+                ((JArray)sections[0]["images"]).Insert(0, new JObject { ["header"] = "Members' preview", ["isPublic"] = false });
+            });
+            Assert.True(session.Until(() => session.Find("[tap] New sneakers are in") > 0, 10), session.Screen());
+            Assert.NotEqual(0, session.Find("Free coffee for members"));
+            Assert.Equal(0, session.Find("Members' preview"));
+            Assert.Equal(0, session.Find("Members' week"));
+        }
+
+        [Fact]
+        public void Language_ReloadLaterRenamesTheMenuAndStaysOnThePage()
+        {
+            StoreJobsTests.OpenMenu<MenuLanguagePage>(session, "Language");
+            Assert.True(session.Until(() => session.Find("[row] ไทย") > 0, 10), session.Screen());
+            session.Do("tap " + session.Find("[row] ไทย"));
+            session.Do("tap " + session.Find("[button] Save"));
+            session.Do("tap " + session.Find("[button] ภายหลัง"));
+            Assert.IsType<MenuLanguagePage>(FormsHost.Phone.CurrentPage);
+            session.Do("tap " + session.Find("Home_MenuButton"));
+            Assert.True(session.Until(() => session.Find("[row] Language ไทย") > 0, 10), session.Screen());
+        }
+    
+
+        [Fact]
+        public void Language_AMemberReloadsToTheirCardWithItsVouchersInThai()
+        {
+            NewsJobsTests.LogIn(session);
+            session.Do("tap " + session.Find("Home_MenuButton"));
+            Assert.True(session.Until(() => session.Find("[row] Language") > 0, 10), session.Screen());
+            session.Do("tap " + session.Find("[row] Language"));
+            session.WaitFor<MenuLanguagePage>();
+            session.Do("tap " + session.Find("[row] ไทย"));
+            session.Do("tap " + session.Find("[button] Save"));
+            session.Do("tap " + session.Find("[button] โหลดใหม่ตอนนี้"));
+            // The vouchers' used and expired stamps take the theme's Thai pictures.
+            Assert.True(session.Until(() => Phone.CurrentPage is HomePage && session.Find("RM10 welcome voucher") > 0, 20), session.Screen());
         }
     }
 }
