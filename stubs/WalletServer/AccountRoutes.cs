@@ -311,7 +311,7 @@ namespace WalletServer
             {
                 if (!string.IsNullOrWhiteSpace(profile.Email) && profile.Email != member.Email && state.ByEmail(profile.Email) != null)
                 {
-                    return Fail(400, 3, "This e-mail address belongs to another account");
+                    return Fail(400, 1, "This e-mail address belongs to another account");
                 }
                 member.Title = json["title"] != null ? profile.Title : member.Title;
                 member.FirstName = json["firstName"] != null ? profile.FirstName : member.FirstName;

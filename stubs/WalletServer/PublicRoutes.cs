@@ -467,7 +467,7 @@ namespace WalletServer
                 var fields = await Body<List<SubmitFeedbackField>>(request);
                 if (fields == null || fields.Count == 0)
                 {
-                    return Fail(400, 3, "The feedback is empty");
+                    return Fail(400, 1, "The feedback is empty");
                 }
                 lock (state.Lock)
                 {
