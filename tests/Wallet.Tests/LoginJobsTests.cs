@@ -108,6 +108,13 @@ namespace Wallet.Tests
             session.WaitFor<ChangePasswordPage>();
             Assert.False(App.Instance.AppSettings.IsUserLoggedIn());
 
+            session.Do("type " + session.Find("[entry]") + " newpass", 100);
+            session.Do("type " + (session.Find("CONFIRM NEW PASSWORD") + 1) + " newpass", 100);
+            session.Do("tap " + session.Find("[button] SUBMIT"));
+            var weak = session.Screen();
+            Assert.Contains("At least 8 characters", weak);
+            Assert.Contains("At least 1 capital letter", weak);
+
             session.Do("type " + session.Find("[entry]") + " Newpass1!", 100);
             session.Do("type " + (session.Find("CONFIRM NEW PASSWORD") + 1) + " Newpass2!", 100);
             session.Do("tap " + session.Find("[button] SUBMIT"));
