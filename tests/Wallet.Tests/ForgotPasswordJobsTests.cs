@@ -92,7 +92,10 @@ namespace Wallet.Tests
             session.ServerUp();
             RequestByMobile("123456789");
             session.WaitFor<OtpPage>();
+            string first = session.ServerState.VerificationCodes["C000001"];
+            session.Do("tap " + session.Find("Send a new OTP"), 1000);
             string code = session.ServerState.VerificationCodes["C000001"];
+            Assert.NotEqual(first, code);
 
             // A wrong code keeps the code page.
             TypeOtp(code == "111111" ? "222222" : "111111");
