@@ -66,7 +66,11 @@ namespace Wallet.Tests
         public void ServerDown()
         {
             if (server != null)
+            {
                 Task.Run(() => server.StopAsync()).Wait();
+                // Disposing frees its file watchers, of which the machine allows few.
+                Task.Run(() => server.DisposeAsync().AsTask()).Wait();
+            }
             server = null;
         }
 
