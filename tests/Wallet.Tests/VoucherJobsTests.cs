@@ -112,6 +112,10 @@ namespace Wallet.Tests
             session.Do("tap " + SignedIn.Settled(session, "[tap] Tap again to confirm"), 1500);
             Assert.True(session.Until(() => !session.Screen().Contains("RM10 welcome voucher"), 10), session.Screen());
             Assert.Equal("Urban Threads KLCC", Used("V0001").UtilizeLocationName);
+
+            SignedIn.Tab<VoucherListPage>(session, "My Vouchers");
+            session.Do("tap " + SignedIn.Settled(session, "[tap] Used"), 1500);
+            Assert.True(session.Until(() => session.Screen().Contains("V0001 RM10 welcome voucher"), 10), session.Screen());
         }
 
         [Fact]
