@@ -68,9 +68,7 @@ namespace WalletServer
                         return Json(new ValidateMobileVerificationCodeResponse { isSuccess = false });
                     }
                     state.VerificationCodes.Remove(member.CustomerNumber);
-                    var ticket = Guid.NewGuid().ToString("N");
-                    state.ResetTickets[ticket] = member;
-                    return Json(new ValidateMobileVerificationCodeResponse { isSuccess = true, VerifyLink = BaseUrl(request) + "/reset-password?ticket=" + ticket });
+                    return Json(new ValidateMobileVerificationCodeResponse { isSuccess = true, VerifyLink = ResetLink(state, member, request) });
                 }
             });
 
@@ -446,9 +444,17 @@ namespace WalletServer
                         pie["ImageLink"] = BaseUrl(request) + (string)pie["ImageLink"];
                     }
                 }
+                // Sign in with Apple opens in a web view: the seed names the page by path.
+                if (((string)appConfig["externalLoginType"]?["appleUrl"])?.StartsWith("/") == true)
+                {
+                    appConfig["externalLoginType"]["appleUrl"] = BaseUrl(request) + (string)appConfig["externalLoginType"]["appleUrl"];
+                }
                 config["AppConfig"] = appConfig;
                 return Json(config);
             });
+
+            // The Apple sign-in stand-in: no Apple ID signs in here, so it never calls back with a token.
+            app.MapGet("/apple/signin", () => Results.Content("<html><body>Sign in with Apple is not available.</body></html>", "text/html"));
 
             app.MapGet("/getSignUpFormContent", () => Json(state.Seed["signUpContent"] ?? new JObject()));
 
@@ -461,7 +467,7 @@ namespace WalletServer
                 var fields = await Body<List<SubmitFeedbackField>>(request);
                 if (fields == null || fields.Count == 0)
                 {
-                    return Fail(400, 3, "The feedback is empty");
+                    return Fail(400, 1, "The feedback is empty");
                 }
                 lock (state.Lock)
                 {
@@ -563,6 +569,19 @@ namespace WalletServer
             }
         }
 
+        /// <summary>
+        /// A one-time link to the page that sets the member's password.
+        /// </summary>
+        static string ResetLink(State state, Member member, HttpRequest request)
+        {
+            var ticket = Guid.NewGuid().ToString("N");
+            lock (state.Lock)
+            {
+                state.ResetTickets[ticket] = member;
+            }
+            return BaseUrl(request) + "/reset-password?ticket=" + ticket;
+        }
+
         static bool IssueCode(State state, Member member, string channel)
         {
             var code = state.NewCode(6);
@@ -612,9 +631,12 @@ namespace WalletServer
         /// <summary>
         /// A guest gets the public entries; a member gets all but the login entry.
         /// </summary>
+        /// <summary>
+        /// A guest gets the public items and the tab bar's member-only tabs, which ask for a login.
+        /// </summary>
         static List<MenuItem> Menu(State state, bool member)
         {
-            return state.MenuItems.Where(m => member ? m.Id != MenuItem.LoginMenuId : m.IsPublic).ToList();
+            return state.MenuItems.Where(m => member ? m.Id != MenuItem.LoginMenuId : m.IsPublic || m.IsTabItem).ToList();
         }
 
         class StoreRecord

@@ -70,6 +70,19 @@ namespace Wallet.Tests
         }
 
         [Fact]
+        public void LoginByEmail_UnknownOrLockedAccount_ShowsTheirMessages()
+        {
+            session.ServerUp(seed => seed["members"][1]["Status"] = "LOCKED");
+            OpenLoginWithAccount();
+            LogIn("nobody@example.com", "Whatever1");
+            Assert.True(session.Until(() => session.Screen().Contains("No account was found with these details."), 10), session.Screen());
+
+            LogIn("ben@example.com", "Secret123");
+            Assert.True(session.Until(() => session.Screen().Contains("This account is locked. Please contact us."), 10), session.Screen());
+            Assert.False(App.Instance.AppSettings.IsUserLoggedIn());
+        }
+
+        [Fact]
         public void LoginByMobile_CodeAndNumber_OpensTheMemberHome()
         {
             session.ServerUp();
@@ -107,6 +120,40 @@ namespace Wallet.Tests
             session.WaitFor<HomePage>();
             // Signed in again with the new password, which the server no longer asks to change.
             Assert.True(App.Instance.AppSettings.IsUserLoggedIn());
+        }
+
+        [Fact]
+        public void SignInWithApple_TheSignInPageNeverCallsBack_StaysSignedOut()
+        {
+            session.ServerUp();
+            session.Start<BoardingLoginPage>();
+            session.Do("tap " + session.Find("[button] Sign in"));
+            session.WaitFor<LandingPage>();
+            session.Do("tap " + session.Find("SIGN IN WITH APPLE"), 1000);
+            Assert.Contains("[web] " + session.Url + "/apple/signin", session.Screen());
+
+            // The sheet's close icon.
+            session.Do("tap " + session.Find("(CachedImage)"), 1000);
+            Assert.DoesNotContain("/apple/signin", session.Screen());
+            Assert.IsType<LandingPage>(FormsHost.Phone.CurrentPage);
+            Assert.False(App.Instance.AppSettings.IsUserLoggedIn());
+        }
+
+        [Fact]
+        public void FacebookLogin_OnTheLoginPageOfALoginAction_NoTokenStaysSignedOut()
+        {
+            session.ServerUp();
+            session.Start<BoardingLoginPage>();
+            session.Do("tap " + session.Find("[button] Continue as guest"));
+            session.WaitFor<NewsAndPromotionsPage>();
+            // A notification's login action opens the login page that has the Facebook button.
+            session.Do("push Action=Login", 1000);
+            session.WaitFor<LoginPage>();
+            int facebook = session.Find("[button] Log in with Facebook");
+            Assert.NotEqual(0, facebook);
+            session.Do("tap " + facebook, 1000);
+            Assert.IsType<LoginPage>(FormsHost.Phone.CurrentPage);
+            Assert.False(App.Instance.AppSettings.IsUserLoggedIn());
         }
 
         [Fact]
@@ -160,6 +207,24 @@ namespace Wallet.Tests
 
             session.WaitFor<LandingPage>();
             Assert.False(App.Instance.AppSettings.IsUserLoggedIn());
+        }
+
+        [Fact]
+        public void Guest_MemberOnlyTab_AsksToLogIn_ThenOpensTheTab()
+        {
+            session.ServerUp();
+            session.Start<BoardingLoginPage>();
+            session.Do("tap " + session.Find("[button] Continue as guest"));
+            session.WaitFor<NewsAndPromotionsPage>();
+
+            // The tab bar takes taps 600 ms after it is built; the tab's label, then its touch overlay.
+            session.Do("show", 700);
+            session.Do("tap " + (session.Find("My Vouchers") + 1));
+            session.WaitFor<LandingPage>();
+            session.Do("tap " + session.Find("LOG IN WITH EXISTING ACCOUNT"));
+            session.WaitFor<LoginWithAccountPage>();
+            LogIn("alice@example.com", "Passw0rd!");
+            session.WaitFor<VoucherListPage>();
         }
 
         [Fact]
