@@ -56,12 +56,20 @@ namespace Wallet.Tests
             session.Screen();
             session.Do("tap " + session.Find("[button] [ ]"), 100);
             session.Screen();
+            // The marketing consent of the server's sign-up content, then one of its channels.
+            session.Do("tap " + (session.Find("I agree to receive news and offers.") - 1), 100);
+            session.Screen();
+            session.Do("tap " + (session.Find("[tap] email") - 1), 100);
+            session.Screen();
             session.Do("tap " + session.Find("[button] SIGN UP"));
             session.Do("tap " + session.Find("[button] CONFIRM"), 1000);
 
             session.WaitFor<HomePage>();
             Assert.True(App.Instance.AppSettings.IsUserLoggedIn());
             Assert.Equal("C000004", App.Instance.AppSettings.CustomerNumber);
+            var member = session.ServerState.ByEmail("carol@example.com");
+            Assert.Equal("true", member.ContactPreferences["email"]);
+            Assert.Equal("false", member.ContactPreferences["sms"]);
         }
 
         [Fact]

@@ -168,7 +168,7 @@ namespace Wallet.Views.CustomControl
             set;
         } = true;
         protected bool isProfileView;
-        protected int numberOfColumns;
+        protected int numberOfColumns = 2;
         protected CustomGridLayout optionsGrid;
 
         public ContactPreferencesView(string id, string pageId, bool isProfile = false) : base(id, pageId)
