@@ -243,7 +243,16 @@ namespace Wallet.Droid
 		{
 			// The id comes from GroupId, so all tickets in one group share a single notification
 			// and alarm slot. Showing or cancelling one affects the whole group.
-			return ticket.GroupId.GetHashCode();
+			return StableHash(ticket.GroupId);
+		}
+
+		// The phone's runtime hashes a string alike in every process, .NET does not: ids kept from one start to the next are hashed here.
+		private static int StableHash(string text)
+		{
+			int hash = 0;
+			foreach (char c in text)
+				hash = unchecked(hash * 31 + c);
+			return hash;
 		}
 
 		public static void HideNotificationForTicket(Ticket ticket)
@@ -489,7 +498,7 @@ namespace Wallet.Droid
 				
 				// The cached value is the string's hash code written as a decimal number, not the
 				// identifier itself, so every caller sees only that derived form.
-				_deviceGuid = _deviceGuid.GetHashCode ().ToString ();
+				_deviceGuid = StableHash (_deviceGuid).ToString ();
 			}
 			
 			return _deviceGuid;

@@ -1,7 +1,9 @@
 using System;
+using System.IO;
 using Android.App;
 using TinyIoC;
 using Wallet.Core.Interfaces;
+using Wallet.Core.Models;
 using Wallet.Droid;
 using Xunit;
 
@@ -54,6 +56,17 @@ namespace WalletDroid.Tests
 
             Assert.True(Users.CheckDeviceName());
             Assert.Equal("Sam's phone", Users.GetDeviceName());
+        }
+
+        [Fact]
+        public void J7_J31_TheDeviceIdAndATicketsNotificationIdAreTheSameAtEveryStart()
+        {
+            PhoneApp.Start();
+            File.WriteAllText(Path.Combine(PhoneApp.DataDir, "android_id"), "9774d56d682e549c");
+
+            // Worked out in an earlier run: a hash that changes from one process to the next fails here.
+            Assert.Equal("-1632659880", RalraRaWalletApplication.GetDeviceGuid());
+            Assert.Equal(1011261188, RalraRaWalletApplication.NotificationIdFromTicket(new Ticket { GroupId = "GRP2001" }));
         }
 
         [Fact]
