@@ -699,7 +699,7 @@ namespace Wallet
 
         public void ShowForgotPasswordFinalPage()
         {
-            ShowPage(new NewForgotPasswordFinalPage(), true);
+            ShowPage(new NewForgotPasswordFinalPage(), false);
         }
 
         public void ShowCustomWebViewPage(string url)
@@ -811,11 +811,16 @@ namespace Wallet
         }
 
         /// <summary>
-        /// With unsaved profile changes the profile view asks to save them first; next runs after.
+        /// With unsaved profile changes the profile view on screen asks to save them first; next
+        /// runs after. A profile view of a page no longer shown holds nothing back.
         /// </summary>
         public void ProcessSaveUnChangedProfile(Action next)
         {
-            if (Profile_HasChange && Profile_View is IProfileView profileView)
+            var stack = MainPage.Navigation.NavigationStack;
+            Element view = Profile_View, visible = stack.Count > 1 ? stack[stack.Count - 1] : MainContentPage?.Detail;
+            while (view != null && view != visible)
+                view = view.Parent;
+            if (Profile_HasChange && view != null && Profile_View is IProfileView profileView)
             {
                 profileView.ProcessSaveUnchanged(next);
                 return;

@@ -58,11 +58,13 @@ namespace Wallet.Tests
         }
 
         [Fact]
-        public void ForgotPasswordByEmail_KnownAddress_ShowsTheResultPage()
+        public void ForgotPasswordByEmail_KnownAddress_ShowsTheResultPage_ThenBackToLogin()
         {
             session.ServerUp();
             RequestByEmail("alice@example.com");
             session.WaitFor<NewForgotPasswordFinalPage>();
+            session.Do("tap " + session.Find("[button] BACK TO LOGIN"), 1000);
+            session.WaitFor<LoginWithAccountPage>();
         }
 
         [Fact]

@@ -17,6 +17,11 @@ namespace Wallet.Tests
                 session.ServerUp();
             session.Start<BoardingLoginPage>();
             session.Do("tap " + session.Find("[button] Sign in"));
+            LogInFromLanding(session, password);
+        }
+
+        public static void LogInFromLanding(PhoneSession session, string password = "Passw0rd!")
+        {
             session.WaitFor<LandingPage>();
             session.Do("tap " + session.Find("LOG IN WITH EXISTING ACCOUNT"));
             session.WaitFor<Scenes.LoginWithAccount.LoginWithAccountPage>();
@@ -96,6 +101,20 @@ namespace Wallet.Tests
             session.Do("tap " + session.Find("[button] OK"), 1500);
             session.WaitFor<LuckyWheelGamePage>();
             Assert.Equal("7 Jalan Baru", alice.Address1);
+        }
+
+        [Fact]
+        public void Profile_LeftOnce_HoldsNoLaterNavigationBack()
+        {
+            Member.LogIn(session);
+            OpenProfile();
+            Member.Open<HomePage>(session, "My Card");
+            session.Do("tap " + session.Find("Home_MenuButton"));
+            session.Do("tap " + session.Find("[row] Log Out"));
+            session.Do("tap " + session.Find("[button] Yes"), 1000);
+            // Typing into the login form marks a profile change; the profile is no longer shown.
+            Member.LogInFromLanding(session);
+            Member.Open<MyAccountPage>(session, "My Account");
         }
 
         void LeaveForTheGame()
