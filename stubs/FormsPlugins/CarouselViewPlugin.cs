@@ -71,11 +71,29 @@ namespace CarouselView.FormsPlugin.Abstractions
             ShowCurrent();
         }
 
-        void OnItemsChanged(object sender, NotifyCollectionChangedEventArgs e) => ShowCurrent();
+        bool keepingItem;
+
+        // Like the control, keeps showing the same item when items before it are removed or
+        // inserted: its Position moves with it, and no position is selected.
+        void OnItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            var position = Position;
+            var count = ((IEnumerable)sender).Cast<object>().Count();
+            if (e.Action == NotifyCollectionChangedAction.Remove && e.OldStartingIndex < position)
+                position -= e.OldItems.Count;
+            else if (e.Action == NotifyCollectionChangedAction.Add && e.NewStartingIndex <= position && position < count - e.NewItems.Count)
+                position += e.NewItems.Count;
+            keepingItem = true;
+            Position = position;
+            keepingItem = false;
+            ShowCurrent();
+        }
 
         void OnPositionChanged(int position)
         {
             ShowCurrent();
+            if (keepingItem)
+                return;
             Scrolled?.Invoke(this, new ScrolledEventArgs());
             PositionSelected?.Invoke(this, new PositionSelectedEventArgs { NewValue = position });
         }

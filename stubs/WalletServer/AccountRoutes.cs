@@ -228,14 +228,14 @@ namespace WalletServer
         {
             if (body == null || (string.IsNullOrWhiteSpace(body.Email) && string.IsNullOrWhiteSpace(body.Mobile)))
             {
-                return Fail(400, 3, "An e-mail address or mobile number is required");
+                return Fail(400, 1, "An e-mail address or mobile number is required");
             }
             Member member;
             lock (state.Lock)
             {
                 if (state.ByEmail(body.Email) != null || state.ByMobile(body.MobileCountryCode, body.Mobile) != null)
                 {
-                    return Fail(400, 3, "An account with this e-mail address or mobile number already exists");
+                    return Fail(400, 1, "An account with this e-mail address or mobile number already exists");
                 }
                 member = state.AddMember(body.Email?.Trim(), body.MobileCountryCode, body.Mobile, body.Password);
                 member.Title = body.Title;

@@ -38,14 +38,20 @@ namespace WalletServer
             {
                 var body = await Body<ForgotPasswordBody>(request);
                 var member = state.ByEmail(body?.EmailAddress) ?? state.ByMobile(body?.MobileNumberCountryCode, body?.MobileNumber);
-                return member == null ? Fail(400, 1000, "No account was found with these details") : Json(IssueCode(state, member, "email"));
+                return member == null ? Fail(400, 1000, "No account was found with these details") : Json(NewPassword(state, member));
             });
 
             app.MapPost("/customize/send-email-verification-code", async (HttpRequest request) =>
             {
                 var body = await Body<ForgotPasswordV2Body>(request);
                 var member = state.ByEmail(body?.Email);
-                return member == null ? Fail(400, 1000, "No account was found with this e-mail address") : Json(IssueCode(state, member, "email"));
+                if (member == null)
+                {
+                    return Fail(400, 1000, "No account was found with this e-mail address");
+                }
+                // The e-mail links to the page that sets the new password, as the code's link does.
+                state.Info("Password link for {0} by email: {1}", member.CustomerNumber, ResetLink(state, member, request));
+                return Json(true);
             });
 
             app.MapPost("/customize/send-mobile-verification-code", async (HttpRequest request) =>
@@ -65,7 +71,7 @@ namespace WalletServer
                     string code;
                     if (member == null || !state.VerificationCodes.TryGetValue(member.CustomerNumber, out code) || code != body.VerificationCode?.Trim())
                     {
-                        return Json(new ValidateMobileVerificationCodeResponse { isSuccess = false });
+                        return Fail(400, 1, "The verification code is incorrect");
                     }
                     state.VerificationCodes.Remove(member.CustomerNumber);
                     return Json(new ValidateMobileVerificationCodeResponse { isSuccess = true, VerifyLink = ResetLink(state, member, request) });
@@ -255,7 +261,8 @@ namespace WalletServer
             app.MapGet("/store-locator/{storeCode}", (string storeCode) =>
             {
                 var store = Stores(state).FirstOrDefault(s => string.Equals(s.Code, storeCode, StringComparison.OrdinalIgnoreCase));
-                return store == null ? Fail(404, 1000, "Store not found") : Json(store.Item);
+                // An unknown store is an empty answer: the app then leaves the store list shown.
+                return Json(store?.Item);
             });
 
             // Each surprise code counts once per member and adds its points.
@@ -270,9 +277,13 @@ namespace WalletServer
                 var surprise = state.Seed["surprises"]?.FirstOrDefault(s => (string)s["code"] == body.ScannedQRCode?.Trim());
                 lock (state.Lock)
                 {
-                    if (surprise == null || member.ScannedSurprises.Contains((string)surprise["code"]))
+                    if (surprise == null)
                     {
-                        return Json(new ScanForSurpriseResponse { Success = false });
+                        return Fail(400, 1, "This code is not recognised");
+                    }
+                    if (member.ScannedSurprises.Contains((string)surprise["code"]))
+                    {
+                        return Fail(400, 1, "This code has already been used");
                     }
                     member.ScannedSurprises.Add((string)surprise["code"]);
                     member.Points += (double?)surprise["points"] ?? 0;
@@ -392,7 +403,8 @@ namespace WalletServer
             app.MapPost("/embed-cms-content/{menuID}", (string menuID) =>
             {
                 var html = (string)state.Seed["htmlContent"]?[menuID];
-                return html == null ? Fail(404, 1000, "No content for this menu") : Json(new HtmlContentResponse { Content = html });
+                // No content is an empty answer, for which the page says it has no content.
+                return Json(html == null ? null : new HtmlContentResponse { Content = html });
             });
 
             // The page of a custom menu, as plain text, for the signed-in member when there is one.
@@ -402,7 +414,8 @@ namespace WalletServer
                 var url = (string)state.Seed["menuUrls"]?[menuID];
                 if (url == null)
                 {
-                    return Fail(404, 1000, "No page for this menu");
+                    // No page is an empty answer: the app opens the menu's own address.
+                    return Results.Text("");
                 }
                 var member = state.ByToken(body?.ProfileToken);
                 if (member != null)
@@ -580,6 +593,20 @@ namespace WalletServer
                 state.ResetTickets[ticket] = member;
             }
             return BaseUrl(request) + "/reset-password?ticket=" + ticket;
+        }
+
+        /// <summary>
+        /// The old flow's e-mail holds a new password, with which the member logs in.
+        /// </summary>
+        static bool NewPassword(State state, Member member)
+        {
+            var password = "Pw" + state.NewCode(6);
+            lock (state.Lock)
+            {
+                member.Password = password;
+            }
+            state.Info("New password for {0} by email: {1}", member.CustomerNumber, password);
+            return true;
         }
 
         static bool IssueCode(State state, Member member, string channel)

@@ -80,7 +80,8 @@ namespace WalletServer
                 }
             });
 
-            // Using a voucher spends one of its uses; the last one marks it USED.
+            // Using a voucher spends one of its uses; the last one marks it USED. The app takes any
+            // answer as used: a refusal is an error.
             app.MapPost("/utilize-voucher", async (HttpRequest request) =>
             {
                 var body = await Body<UseVoucherBody>(request);
@@ -94,13 +95,13 @@ namespace WalletServer
                     var voucher = member.Vouchers.FirstOrDefault(v => v.VoucherNumber == body.VoucherNumber);
                     if (voucher == null || voucher.Status != VoucherType.Active || Expired(voucher))
                     {
-                        return Json(new UseVoucherResponse { IsSuccessfull = false });
+                        return Fail(400, 1, "This voucher can no longer be used");
                     }
                     // The location is a store's code: the cashier's, the one the member types or the store QR's.
                     var store = (state.Seed["stores"] as JArray ?? new JArray()).FirstOrDefault(s => (string)s["code"] == body.LocationCode);
                     if (store == null)
                     {
-                        return Json(new UseVoucherResponse { IsSuccessfull = false });
+                        return Fail(400, 1, "No store has this code");
                     }
                     voucher.RemainingUtilizedQuantity = Math.Max(voucher.RemainingUtilizedQuantity - 1, 0);
                     voucher.UtilizeDate = DateTime.UtcNow;

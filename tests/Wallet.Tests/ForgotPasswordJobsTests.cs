@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Net.Http;
 using Wallet.CustomWebView;
 using Wallet.Scenes.Login;
 using Wallet.Scenes.LoginWithAccount;
@@ -58,11 +60,50 @@ namespace Wallet.Tests
         }
 
         [Fact]
-        public void ForgotPasswordByEmail_KnownAddress_ShowsTheResultPage()
+        public void ForgotPasswordByEmail_TheEmailedLinkSetsTheNewPassword_ThenLogin()
         {
             session.ServerUp();
             RequestByEmail("alice@example.com");
             session.WaitFor<NewForgotPasswordFinalPage>();
+
+            // The member opens the e-mail's link in a browser and sets a new password there.
+            var ticket = Assert.Single(session.ServerState.ResetTickets).Key;
+            var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["ticket"] = ticket, ["password"] = "Fresh123!" });
+            using (var browser = new HttpClient())
+                Assert.True(browser.PostAsync(session.Url + "/reset-password", form).Result.IsSuccessStatusCode);
+
+            session.Do("tap " + session.Find("[button] BACK TO LOGIN"), 1000);
+            session.WaitFor<LoginWithAccountPage>();
+            session.Do("type " + session.Find("[entry]") + " alice@example.com", 100);
+            session.Do("type " + (session.Find("PASSWORD") + 1) + " Fresh123!", 100);
+            session.Do("tap " + session.Find("[button] LOG IN"));
+            session.WaitFor<HomePage>();
+        }
+
+        [Fact]
+        public void OldForgotPasswordPage_TheEmailedPasswordLogsIn()
+        {
+            session.ServerUp();
+            session.Start<BoardingLoginPage>();
+            session.Do("tap " + session.Find("[button] Continue as guest"));
+            session.WaitFor<NewsAndPromotionsPage>();
+            session.Do("push Action=Login", 1000);
+            session.WaitFor<LoginPage>();
+            session.Do("tap " + session.Find("Forgot password?"));
+            session.WaitFor<ForgotPasswordPage>();
+            session.Do("type " + session.Find("[entry]") + " alice@example.com", 100);
+            session.Do("tap " + (session.Find("[entry]") + 1), 1000);
+            Assert.True(session.Until(() => session.Find("Password has been sent to your email.") > 0, 10), session.Screen());
+
+            // The password the e-mail holds.
+            string password = session.ServerState.ByEmail("alice@example.com").Password;
+            Assert.NotEqual("Passw0rd!", password);
+            session.Do("tap " + session.Find("[button] Back to login"), 1000);
+            session.WaitFor<LoginPage>();
+            session.Do("type " + session.Find("[entry]") + " alice@example.com", 100);
+            session.Do("type " + (session.Find("[entry]") + 1) + " " + password, 100);
+            session.Do("tap " + session.Find("[button] Log in"));
+            session.WaitFor<HomePage>();
         }
 
         [Fact]
@@ -97,9 +138,9 @@ namespace Wallet.Tests
             string code = session.ServerState.VerificationCodes["C000001"];
             Assert.NotEqual(first, code);
 
-            // A wrong code keeps the code page.
+            // A wrong code keeps the code page, with the server's message.
             TypeOtp(code == "111111" ? "222222" : "111111");
-            session.Do("show", 1000);
+            Assert.True(session.Until(() => session.Find("The verification code is incorrect") > 0, 10), session.Screen());
             Assert.IsType<OtpPage>(FormsHost.Phone.CurrentPage);
 
             TypeOtp(code);
@@ -117,9 +158,9 @@ namespace Wallet.Tests
             session.ServerUp();
             RequestByEmail("alice@example.com");
             session.WaitFor<NewForgotPasswordFinalPage>();
-            string first = session.ServerState.VerificationCodes["C000001"];
+            // Trying again sends another password link.
             session.Do("tap " + session.Find("[button] TRY AGAIN"), 1000);
-            Assert.NotEqual(first, session.ServerState.VerificationCodes["C000001"]);
+            Assert.Equal(2, session.ServerState.ResetTickets.Count);
             session.Do("tap " + session.Find("[tap] We sent an email"));
             session.WaitFor<FeedBackPage>();
             Assert.True(session.Until(() => session.Find("[entry] : alice@example.com") > 0, 10), session.Screen());

@@ -13,15 +13,20 @@ namespace Wallet.Tests
         public NewsJobsTests(PhoneSession session) => this.session = session;
 
         [Fact]
-        public void NewsCarousel_ShowsEveryBrandsHomeNews_NextGoesToTheFollowingOne()
+        public void NewsCarousel_ShowsEveryBrandsHomeNews_NextShowsEachInTurn()
         {
-            session.ServerUp();
+            // No auto-slide while the arrow is tapped.
+            session.ServerUp(seed => seed["mobileConfig"]["AppConfig"]["CarouselAutoSlideInterval"] = 600);
             session.Start<BoardingLoginPage>();
             session.Do("tap " + session.Find("Continue as guest"));
             session.WaitFor<NewsAndPromotionsPage>();
             Assert.True(session.Until(() => session.Find("Year-end sale") > 0, 10), session.Screen());
-            session.Do("tap " + session.Find("Carousel_Nav_Right"));
-            Assert.NotEqual(0, session.Find("New sneakers are in"));
+            // The page moves an end item to the other end; the carousel keeps the shown one.
+            foreach (var news in new[] { "New sneakers are in", "Back to school", "Year-end sale", "New sneakers are in", "Back to school" })
+            {
+                session.Do("tap " + session.Find("Carousel_Nav_Right"));
+                Assert.True(session.Until(() => session.Find(news) > 0, 2), news + " not shown: " + session.Screen());
+            }
             Assert.Equal(0, session.Find("App-only: free delivery"));
         }
 
@@ -77,6 +82,10 @@ namespace Wallet.Tests
         public void PushNotification_OpensTheScreenOfItsAction()
         {
             LogIn(session);
+            // A code that no store has leaves the store list shown, and nothing fails.
+            Assert.DoesNotContain("Exception", StoreJobsTests.Printed(session, "push Action=FindUs StoreCode=S999", "show"));
+            Assert.IsType<StoreLocatorPage>(FormsHost.Phone.CurrentPage);
+
             session.Do("push Action=FindUs StoreCode=S002");
             session.WaitFor<FindUsDetailPage>();
             Assert.True(session.Until(() => session.Find("Urban Threads Pavilion") > 0, 10), session.Screen());

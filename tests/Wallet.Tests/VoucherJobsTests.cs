@@ -27,6 +27,17 @@ namespace Wallet.Tests
             return task.Result;
         }
 
+        /// <summary>
+        /// The message of the server's refusal of a call made on the main loop.
+        /// </summary>
+        string Refusal(Func<Task> call)
+        {
+            Task task = null;
+            Phone.Loop.Invoke(() => task = call());
+            session.Until(() => task != null && task.IsCompleted, 10);
+            return WalletService.GetErrorCode((Refit.ApiException)task.Exception.InnerException).Message;
+        }
+
         [Fact]
         public void MyVouchers_EachStatusTabListsItsVouchers()
         {
@@ -71,6 +82,13 @@ namespace Wallet.Tests
             session.Do("tap " + session.Find("(Home_MenuButton)"), 1000);
             SignedIn.Tap<Wallet.Scenes.RewardUtilize.RewardUtilizePage>(session, "[row] Reward Code");
             Assert.True(session.Until(() => session.Screen().Contains("Show this code to the cashier"), 10), session.Screen());
+
+            // A code the server refuses shows its message, not the success.
+            session.Do("type " + session.Find("[entry]") + " NO-SUCH-CODE");
+            session.Do("tap " + session.Find("VERIFY YOUR CODE"), 1500);
+            Assert.True(session.Until(() => session.Screen().Contains("This code is not recognised"), 10), session.Screen());
+            Assert.DoesNotContain("successfully verified", session.Screen());
+            session.Do("tap " + session.Find("[button] OK"), 1000);
 
             session.Do("type " + session.Find("[entry]") + " SURPRISE-XMAS");
             session.Do("tap " + session.Find("VERIFY YOUR CODE"), 1500);
@@ -147,6 +165,23 @@ namespace Wallet.Tests
         }
 
         [Fact]
+        public void UseVoucher_ACodeNoStoreHas_IsRefused_AndTheVoucherStaysActive()
+        {
+            SignedIn.Start(session);
+            OpenActive("Birthday cake slice");
+            session.Do("tap " + SignedIn.Settled(session, "ENTER CODE TO USE"), 1000);
+            session.Do("tap " + SignedIn.Settled(session, "[button] [ ]"));
+            session.Do("tap " + SignedIn.Settled(session, "[button] [ ]"));
+            session.Do("tap " + (SignedIn.Settled(session, "CONTINUE") - 1), 1000);
+            session.Do("type " + SignedIn.Settled(session, "[entry]") + " S999");
+            session.Do("tap " + (SignedIn.Settled(session, "CONFIRM") - 1), 1500);
+            // A voucher with uses left answers any refusal with the app's own message.
+            Assert.True(session.Until(() => session.Screen().Contains("This voucher could not be used."), 10), session.Screen());
+            Assert.DoesNotContain("You have used this voucher.", session.Screen());
+            Assert.Contains(Call(() => WalletService.GetListVouchers("ACTIVE")), v => v.VoucherNumber == "V0005");
+        }
+
+        [Fact]
         public void UseVoucher_ByScanningTheStoresQrCode_AndAnotherCodeIsRefused()
         {
             SignedIn.Start(session);
@@ -205,7 +240,7 @@ namespace Wallet.Tests
             // The scanner runs again once the message is closed; the same code counts once only.
             session.Do("tap " + session.Find("[button] OK"), 1000);
             session.Do("type " + SignedIn.Settled(session, "[camera]") + " reward=SURPRISE-XMAS", 1500);
-            Assert.True(session.Until(() => session.Screen().Contains("This code is not recognised."), 10), session.Screen());
+            Assert.True(session.Until(() => session.Screen().Contains("This code has already been used"), 10), session.Screen());
             Assert.Equal(1225, Call(() => WalletService.GetMemberPoints()).MembershipSummary.AccountSummary.balance);
         }
 
@@ -223,10 +258,10 @@ namespace Wallet.Tests
 
             // The welcome voucher is used once in store (a code that names no store is refused),
             // then shows as used and is refused again.
-            Assert.False(Call(() => WalletService.UseVoucher("V0001", "S999")).IsSuccessfull);
+            Assert.Equal("No store has this code", Refusal(() => WalletService.UseVoucher("V0001", "S999")));
             Assert.True(Call(() => WalletService.UseVoucher("V0001", "S001")).IsSuccessfull);
             Assert.Contains(Call(() => WalletService.GetListVouchers("USED")), v => v.VoucherNumber == "V0001");
-            Assert.False(Call(() => WalletService.UseVoucher("V0001", "S001")).IsSuccessfull);
+            Assert.Equal("This voucher can no longer be used", Refusal(() => WalletService.UseVoucher("V0001", "S001")));
         }
     }
 }
