@@ -1,3 +1,4 @@
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Wallet.Scenes.HomeWeb;
 using Wallet.Scenes.LanguageChooser;
@@ -61,6 +62,13 @@ namespace Wallet.Tests
         }
 
         [Fact]
+        public void HtmlMenuPage_WithoutContent_SaysSo()
+        {
+            StoreJobsTests.OpenMenu<Xamarin.Forms.ContentPage>(session, "About Us", seed => seed["htmlContent"] = new JObject());
+            Assert.True(session.Until(() => session.Find("This page has no content yet.") > 0, 10), session.Screen());
+        }
+
+        [Fact]
         public void Membership_ShowsTheMembershipDetails()
         {
             StoreJobsTests.OpenMenu<Xamarin.Forms.ContentPage>(session, "Membership");
@@ -74,6 +82,17 @@ namespace Wallet.Tests
             StoreJobsTests.OpenMenu<Xamarin.Forms.ContentPage>(session, "Our Website");
             Assert.True(session.Until(() => FormsHost.Phone.CurrentPage.GetType().Name == "MyWebViewPage", 10), session.Screen());
             Assert.True(session.Until(() => session.Find("[web] https://example.com/") > 0, 10), session.Screen());
+        }
+
+        [Fact]
+        public void CustomWebMenu_WithoutAServerPage_LoadsTheMenusOwnUrl()
+        {
+            StoreJobsTests.OpenMenu<Xamarin.Forms.ContentPage>(session, "Our Website", seed =>
+            {
+                seed["menuUrls"] = new JObject();
+                seed["menuItems"].First(m => (string)m["Id"] == "menu_website")["CustomURL"] = "https://example.com/own";
+            });
+            Assert.True(session.Until(() => session.Find("[web] https://example.com/own") > 0, 10), session.Screen());
         }
 
         [Fact]

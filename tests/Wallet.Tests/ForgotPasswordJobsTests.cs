@@ -72,6 +72,9 @@ namespace Wallet.Tests
             using (var browser = new HttpClient())
                 Assert.True(browser.PostAsync(session.Url + "/reset-password", form).Result.IsSuccessStatusCode);
 
+            // Back from the result page, then from the forgot-password page.
+            session.Do("tap " + session.Find("[button] BACK TO LOGIN"), 1000);
+            session.WaitFor<NewForgotPasswordPage>();
             session.Do("tap " + session.Find("[button] BACK TO LOGIN"), 1000);
             session.WaitFor<LoginWithAccountPage>();
             session.Do("type " + session.Find("[entry]") + " alice@example.com", 100);

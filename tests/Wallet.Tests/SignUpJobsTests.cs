@@ -39,14 +39,14 @@ namespace Wallet.Tests
         }
 
         [Fact]
-        public void SignUpForm_Filled_CreatesTheMemberAndSignsIn()
+        public void SignUpForm_AnAddressInUseIsRefused_ThenFilled_CreatesTheMemberAndSignsIn()
         {
             session.ServerUp();
             OpenSignUpForm();
             session.Screen();
             Type("FIRST NAME", "Carol");
             Type("LAST NAME", "Lim");
-            Type("EMAIL", "carol@example.com");
+            Type("EMAIL", "alice@example.com");
             session.Do("type " + session.Find("[picker] Mobile code") + " 0", 100);
             session.Screen();
             session.Do("type " + session.Find("[entry] MOBILE NUMBER") + " 187654321", 100);
@@ -61,6 +61,13 @@ namespace Wallet.Tests
             session.Screen();
             session.Do("tap " + (session.Find("[tap] email") - 1), 100);
             session.Screen();
+            session.Do("tap " + session.Find("[button] SIGN UP"));
+            session.Do("tap " + session.Find("[button] CONFIRM"), 1000);
+            // An address in use is refused with the server's message, and the form stays.
+            Assert.True(session.Until(() => session.Screen().Contains("already exists"), 10), session.Screen());
+            session.Do("tap " + session.Find("[button] OK"), 1000);
+            Assert.IsType<DynamicDemoSignUpPage>(FormsHost.Phone.CurrentPage);
+            Type("EMAIL", "carol@example.com");
             session.Do("tap " + session.Find("[button] SIGN UP"));
             session.Do("tap " + session.Find("[button] CONFIRM"), 1000);
 
