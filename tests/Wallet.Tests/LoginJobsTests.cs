@@ -181,6 +181,24 @@ namespace Wallet.Tests
         }
 
         [Fact]
+        public void MemberAskedForABirthDate_PicksMonthAndYear_AndJoinsNow()
+        {
+            session.ServerUp(seed => seed["minAgeRestriction"] = 21);
+            OpenLoginWithAccount();
+            LogIn("ben@example.com", "Secret123");
+            session.WaitFor<ContactConsentAgreementPage>();
+            Assert.Contains("You must be at least 21 years old to join.", session.Screen());
+
+            session.Do("type " + session.Find("[picker] Month and year of birth-*") + " 3", 100);
+            session.Do("type " + session.Find("[picker] Month and year of birth:") + " 10", 100);
+            session.Do("tap " + session.Find("[button] JOIN NOW"), 1000);
+            session.WaitFor<HomePage>();
+            // April of the picker's 11th year, 31 years ago.
+            var dob = session.ServerState.Members[1].Dob.Value;
+            Assert.Equal((System.DateTime.Now.Year - 31, 4), (dob.Year, dob.Month));
+        }
+
+        [Fact]
         public void LogOut_FromTheMenu_ClearsTheSessionAndShowsLogin()
         {
             session.ServerUp();
