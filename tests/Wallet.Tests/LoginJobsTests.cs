@@ -33,9 +33,9 @@ namespace Wallet.Tests
         void LogIn(string email, string password)
         {
             session.Screen();
-            session.Do("type 5 " + email, 100);
+            session.Do("type " + session.Find("[entry]") + " " + email, 100);
             session.Screen();
-            session.Do("type 7 " + password, 100);
+            session.Do("type " + (session.Find("PASSWORD") + 1) + " " + password, 100);
             session.Do("tap " + session.Find("[button] LOG IN"), 1000);
         }
 
@@ -59,7 +59,7 @@ namespace Wallet.Tests
             session.Do("tap " + session.Find("[button] LOG IN"));
             Assert.Contains("Please input your email.", session.Screen());
 
-            session.Do("type 5 alice@example.com", 100);
+            session.Do("type " + session.Find("[entry]") + " alice@example.com", 100);
             session.Do("tap " + session.Find("[button] LOG IN"));
             Assert.Contains("Please input your password.", session.Screen());
 
@@ -75,7 +75,7 @@ namespace Wallet.Tests
             session.ServerUp(seed => seed["members"][1]["Status"] = "LOCKED");
             OpenLoginWithAccount();
             LogIn("nobody@example.com", "Whatever1");
-            Assert.True(session.Until(() => session.Screen().Contains("No account was found with these details."), 10), session.Screen());
+            Assert.True(session.Until(() => session.Screen().Contains("Please enter the e-mail and password of your account."), 10), session.Screen());
 
             LogIn("ben@example.com", "Secret123");
             Assert.True(session.Until(() => session.Screen().Contains("This account is locked. Please contact us."), 10), session.Screen());

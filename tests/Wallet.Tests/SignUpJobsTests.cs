@@ -138,9 +138,9 @@ namespace Wallet.Tests
             session.Do("tap " + session.Find("[button] LOGIN"));
             session.WaitFor<LoginWithAccountPage>();
             session.Screen();
-            session.Do("type 5 erin@example.com", 100);
+            session.Do("type " + session.Find("[entry]") + " erin@example.com", 100);
             session.Screen();
-            session.Do("type 7 Erin2026!", 100);
+            session.Do("type " + (session.Find("PASSWORD") + 1) + " Erin2026!", 100);
             session.Do("tap " + session.Find("[button] LOG IN"), 1000);
             session.WaitFor<HomePage>();
             Assert.Equal(member.CustomerNumber, App.Instance.AppSettings.CustomerNumber);

@@ -65,6 +65,21 @@ namespace Wallet.Tests
         }
 
         [Fact]
+        public void RedeemTab_RewardPages_ShowTheCostShortPointsAndRedeemMessages()
+        {
+            SignedIn.Start(session);
+            SignedIn.Tab<VoucherListPage>(session, "My Vouchers");
+            SignedIn.Tap<VoucherDetailPage>(session, "[row] 2000 points RM50 shopping voucher");
+            Assert.True(session.Until(() => session.Screen().Contains("Cost: 2000 points"), 10), session.Screen());
+            Assert.NotEqual(0, session.Find("[button] Not enough points"));
+
+            session.Do("back", 1000);
+            SignedIn.Tap<VoucherDetailPage>(session, "[row] 100 points Free coffee");
+            session.Do("tap " + SignedIn.Settled(session, "[button] Redeem"), 1500);
+            Assert.True(session.Until(() => session.Screen().Contains("The reward is now in your wallet."), 10), session.Screen());
+        }
+
+        [Fact]
         public void RewardCode_FromTheSideMenu_VerifiesAPromoCode()
         {
             SignedIn.Start(session);
@@ -170,7 +185,7 @@ namespace Wallet.Tests
             SignedIn.Start(session);
             SignedIn.Tab<RedemptionCataloguePage>(session, "Rewards");
             // Newest (highest item id) first by default.
-            Assert.True(session.Until(() => session.Screen().Contains("[row] Shopping RM50 shopping voucher 2,000  →\n"), 10), session.Screen());
+            Assert.True(session.Until(() => session.Screen().Contains("[row] Shopping RM50 shopping voucher 2,000 points →\n"), 10), session.Screen());
 
             session.Do("tap " + SignedIn.Settled(session, "[tap] Filter All"));
             session.Do("tap " + session.Find("[choice] Merchandise"), 1000);
