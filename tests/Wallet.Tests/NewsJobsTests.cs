@@ -59,7 +59,8 @@ namespace Wallet.Tests
             session.Do("tap " + session.Find("[row] Messages"));
             session.WaitFor<MessageInboxPage>();
             Assert.True(session.Until(() => session.Find("[row] Welcome to Urban Rewards") > 0 && session.Find("[row] Double points weekend") > 0, 10), session.Screen());
-            int badge = session.Find("[row] Double points weekend") - 1;
+            // The header's unread badge, above the page's title.
+            int badge = session.Find("[row] Double points weekend") - 2;
             Assert.EndsWith(". 2", session.Screen().Split('\n')[badge]);
 
             session.Do("tap " + session.Find("[row] Double points weekend"));
