@@ -102,7 +102,7 @@ namespace Wallet.Tests
             session.Do("tap " + session.Find("[button] Back to login"), 1000);
             session.WaitFor<LoginPage>();
             session.Do("type " + session.Find("[entry]") + " alice@example.com", 100);
-            session.Do("type " + (session.Find("[entry]") + 1) + " " + password, 100);
+            session.Do("type " + (session.Find("Password") + 1) + " " + password, 100);
             session.Do("tap " + session.Find("[button] Log in"));
             session.WaitFor<HomePage>();
         }
