@@ -163,8 +163,8 @@ namespace Wallet.Tests
             Assert.Equal("Urban Threads KLCC", Used("V0001").UtilizeLocationName);
         }
 
-        [Fact]
-        public void UseVoucher_WithTheCodeTheCashierEnters()
+        /// <summary>Birthday cake slice, ENTER CODE TO USE, the store code typed and confirmed.</summary>
+        void UseBirthdayCakeSliceWithStoreCode(string storeCode)
         {
             SignedIn.Start(session);
             OpenActive("Birthday cake slice");
@@ -173,8 +173,14 @@ namespace Wallet.Tests
             session.Do("tap " + SignedIn.Settled(session, "[button] [ ]"));
             session.Do("tap " + SignedIn.Settled(session, "[button] [ ]"));
             session.Do("tap " + (SignedIn.Settled(session, "CONTINUE") - 1), 1000);
-            session.Do("type " + SignedIn.Settled(session, "[entry]") + " S002");
+            session.Do("type " + SignedIn.Settled(session, "[entry]") + " " + storeCode);
             session.Do("tap " + (SignedIn.Settled(session, "CONFIRM") - 1), 1500);
+        }
+
+        [Fact]
+        public void UseVoucher_WithTheCodeTheCashierEnters()
+        {
+            UseBirthdayCakeSliceWithStoreCode("S002");
             Assert.True(session.Until(() => session.Screen().Contains("You have used this voucher."), 10), session.Screen());
             Assert.Equal("Urban Threads Pavilion", Used("V0005").UtilizeLocationName);
         }
@@ -182,14 +188,7 @@ namespace Wallet.Tests
         [Fact]
         public void UseVoucher_ACodeNoStoreHas_IsRefused_AndTheVoucherStaysActive()
         {
-            SignedIn.Start(session);
-            OpenActive("Birthday cake slice");
-            session.Do("tap " + SignedIn.Settled(session, "ENTER CODE TO USE"), 1000);
-            session.Do("tap " + SignedIn.Settled(session, "[button] [ ]"));
-            session.Do("tap " + SignedIn.Settled(session, "[button] [ ]"));
-            session.Do("tap " + (SignedIn.Settled(session, "CONTINUE") - 1), 1000);
-            session.Do("type " + SignedIn.Settled(session, "[entry]") + " S999");
-            session.Do("tap " + (SignedIn.Settled(session, "CONFIRM") - 1), 1500);
+            UseBirthdayCakeSliceWithStoreCode("S999");
             // A voucher with uses left answers any refusal with the app's own message.
             Assert.True(session.Until(() => session.Screen().Contains("This voucher could not be used."), 10), session.Screen());
             Assert.DoesNotContain("You have used this voucher.", session.Screen());
