@@ -202,6 +202,10 @@ namespace Wallet.Tests
             session.StartApp(fresh: false);
             session.WaitFor<HomePage>();
             Member.Open(session, "My Preferences", "MyPreferencesPage");
+            // The consent's words open its content.
+            session.Do("tap " + session.Find("[tap] I agree to receive news and offers"), 1000);
+            Assert.Contains("We use your e-mail address", session.Screen());
+            session.Do("back", 1000);
             // Rows: E-mail (on), SMS, Phone call, Post; each row's switch follows it.
             Assert.Equal("[switch] on", Line(session.Find("[row] E-mail") + 1));
             Assert.Equal("[switch] off", Line(session.Find("[row] SMS") + 1));
