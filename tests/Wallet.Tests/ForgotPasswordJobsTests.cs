@@ -85,9 +85,7 @@ namespace Wallet.Tests
         public void OldForgotPasswordPage_TheEmailedPasswordLogsIn()
         {
             session.ServerUp();
-            session.Start<BoardingLoginPage>();
-            session.Do("tap " + session.Find("[button] Continue as guest"));
-            session.WaitFor<NewsAndPromotionsPage>();
+            session.StartAsGuest();
             session.Do("push Action=Login", 1000);
             session.WaitFor<LoginPage>();
             session.Do("tap " + session.Find("Forgot password?"));

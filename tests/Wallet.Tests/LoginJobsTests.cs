@@ -150,9 +150,7 @@ namespace Wallet.Tests
         public void FacebookLogin_OnTheLoginPageOfALoginAction_NoTokenStaysSignedOut()
         {
             session.ServerUp();
-            session.Start<BoardingLoginPage>();
-            session.Do("tap " + session.Find("[button] Continue as guest"));
-            session.WaitFor<NewsAndPromotionsPage>();
+            session.StartAsGuest();
             // A notification's login action opens the login page that has the Facebook button.
             session.Do("push Action=Login", 1000);
             session.WaitFor<LoginPage>();
@@ -238,9 +236,7 @@ namespace Wallet.Tests
         public void Guest_MemberOnlyTab_AsksToLogIn_ThenOpensTheTab()
         {
             session.ServerUp();
-            session.Start<BoardingLoginPage>();
-            session.Do("tap " + session.Find("[button] Continue as guest"));
-            session.WaitFor<NewsAndPromotionsPage>();
+            session.StartAsGuest();
 
             // The tab bar takes taps 600 ms after it is built; the tab's label, then its touch overlay.
             session.Do("show", 700);
@@ -256,9 +252,7 @@ namespace Wallet.Tests
         public void Guest_HeaderLogin_OpensTheLoginOptions()
         {
             session.ServerUp();
-            session.Start<BoardingLoginPage>();
-            session.Do("tap " + session.Find("[button] Continue as guest"));
-            session.WaitFor<NewsAndPromotionsPage>();
+            session.StartAsGuest();
 
             // The header's login button: its label, under a touch overlay.
             Assert.Contains("Log in", session.Screen());

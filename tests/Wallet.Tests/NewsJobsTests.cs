@@ -17,9 +17,7 @@ namespace Wallet.Tests
         {
             // No auto-slide while the arrow is tapped.
             session.ServerUp(seed => seed["mobileConfig"]["AppConfig"]["CarouselAutoSlideInterval"] = 600);
-            session.Start<BoardingLoginPage>();
-            session.Do("tap " + session.Find("Continue as guest"));
-            session.WaitFor<NewsAndPromotionsPage>();
+            session.StartAsGuest();
             Assert.True(session.Until(() => session.Find("Year-end sale") > 0, 10), session.Screen());
             // The page moves an end item to the other end; the carousel keeps the shown one.
             foreach (var news in new[] { "New sneakers are in", "Back to school", "Year-end sale", "New sneakers are in", "Back to school" })

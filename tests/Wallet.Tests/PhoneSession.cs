@@ -86,6 +86,16 @@ namespace Wallet.Tests
         }
 
         /// <summary>
+        /// Starts the app on a fresh device and continues as a guest to the news page.
+        /// </summary>
+        public void StartAsGuest()
+        {
+            Start<Wallet.Scenes.Login.BoardingLoginPage>();
+            Do("tap " + Find("Continue as guest"));
+            WaitFor<Wallet.Views.NewsAndPromotionsPage>();
+        }
+
+        /// <summary>
         /// Creates and starts a new App on a new main loop (on a device with no stored session when
         /// fresh), and runs the loop until it has started.
         /// </summary>

@@ -26,9 +26,7 @@ namespace Wallet.Tests
                 session.ServerUp();
             else
                 session.ServerUp(seed);
-            session.Start<BoardingLoginPage>();
-            session.Do("tap " + session.Find("Continue as guest"));
-            session.WaitFor<NewsAndPromotionsPage>();
+            session.StartAsGuest();
             session.Do("tap " + session.Find("Home_MenuButton"));
             Assert.True(session.Until(() => session.Find("[row] " + entry) > 0, 10), session.Screen());
             session.Do("tap " + session.Find("[row] " + entry));
