@@ -31,6 +31,7 @@ namespace Wallet.Droid
     public class BaseActivity : MenuActivity
     {
         private WebtrendsDataCollector _webtrendsDataCollector;
+        private static int _startedScreenCount;
 
         protected override void OnCreate(Bundle bundle)
         {
@@ -62,6 +63,7 @@ namespace Wallet.Droid
         protected override void OnStart()
         {
             base.OnStart();
+            _startedScreenCount++;
             // The timer is stopped on every start; the PIN is asked for only when the app was
             // marked inactive and a PIN exists.
             RalraRaWalletApplication.Instance.StopInactivityTimer();
@@ -90,9 +92,14 @@ namespace Wallet.Droid
         protected override void OnStop()
         {
             base.OnStop();
-            // Stopping any screen starts the timer; the next screen's OnStart stops it again, so
-            // it only runs while no screen is visible.
-            RalraRaWalletApplication.Instance.StartInactivityTimer();
+            // The timer starts only when the last started screen stops, so it only runs while no
+            // screen is visible.
+            _startedScreenCount--;
+            if (_startedScreenCount <= 0)
+            {
+                _startedScreenCount = 0;
+                RalraRaWalletApplication.Instance.StartInactivityTimer();
+            }
             WebtrendsStop();
         }
 

@@ -62,6 +62,7 @@ namespace WalletDroid.Tests
             ClearStatic("Wallet.Droid.RalraRaWalletApplication", "_monitorEmailStarted", false);
             ClearStatic("Wallet.Droid.RalraRaWalletApplication", "_currentActivity", null);
             ClearStatic("Wallet.Droid.RalraRaWalletApplication", "_deviceGuid", null);
+            ClearStatic("Wallet.Droid.BaseActivity", "_startedScreenCount", 0);
             ((IList)StaticValue("Wallet.Droid.RalraRaWalletApplication", "_Within20MinsPending")).Clear();
             ((IList)StaticValue("Wallet.Droid.RalraRaWalletApplication", "_ValidButNotActivated")).Clear();
             ClearStatic("Wallet.Droid.Utilities.UserDefaults", "_prefs", null);
