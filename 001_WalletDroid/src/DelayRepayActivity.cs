@@ -89,7 +89,7 @@ namespace Wallet.Droid
         {
             base.OnActivityResult(requestCode, resultCode, data);
             // A cancelled picker leaves the ticket as it was and shows nothing further.
-            if (resultCode == Result.Ok)
+            if (resultCode == Result.Ok && _pendingTicket != null)
             {
                 if (requestCode == DelayRepayPickerActivity.REQUEST_ORIGIN)
                 {
