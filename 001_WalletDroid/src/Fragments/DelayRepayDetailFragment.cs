@@ -92,12 +92,19 @@ namespace Wallet.Droid.Fragments
 					BaseActivity.ShowAlertDialog (Activity, Resource.String.delayrepay_claim_success_title, Resource.String.delayrepay_claim_fail, Android.Resource.String.Ok );
 				}
 
-				// If Submit throws, the empty catch leaves the views disabled and the progress
-				// indicator visible.
+				// If Submit throws, the catch re-enables the views, hides the progress
+				// indicator and reports the failure.
 				Activity.SetProgressBarIndeterminate (false);
 				Activity.SetProgressBarIndeterminateVisibility (false);
 
 			} catch (System.Exception) {
+				// The screen may have been left while the claim was sent.
+				if (Activity == null)
+					return;
+				SetViewsEnabled (true);
+				Activity.SetProgressBarIndeterminate (false);
+				Activity.SetProgressBarIndeterminateVisibility (false);
+				BaseActivity.ShowAlertDialog (Activity, Resource.String.delayrepay_claim_success_title, Resource.String.delayrepay_claim_fail, Android.Resource.String.Ok );
 			}
 		}
 
