@@ -22,16 +22,29 @@ namespace Wallet.Droid.Fragments
 		private int _direction;
 
 		/// <summary>
-		/// Only this constructor exists, so the framework cannot re-create the fragment from saved
-		/// state without the direction.
+		/// Used by the framework when it re-creates the fragment; the direction is read back
+		/// from the arguments.
+		/// </summary>
+		public DelayRepayPickerFragment() : base()
+		{
+		}
+
+		/// <summary>
+		/// Stores the direction in the arguments so it survives re-creation from saved state.
 		/// </summary>
 		public DelayRepayPickerFragment(int aDirection) : base()
 		{
 			_direction = aDirection;
+			var args = new Bundle ();
+			args.PutInt ("direction", aDirection);
+			Arguments = args;
 		}
 
 		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
+			if (Arguments != null) {
+				_direction = Arguments.GetInt ("direction");
+			}
 			var view = inflater.Inflate (Resource.Layout.delay_repay_picker, container, false);
 			_mTitle = view.FindViewById <TextView> (Resource.Id.title);
 			_mEditText = view.FindViewById <AutoCompleteTextView> (Resource.Id.editText);
