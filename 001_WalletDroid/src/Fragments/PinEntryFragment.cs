@@ -74,11 +74,11 @@ namespace Wallet.Droid.Fragments
             AddNextFieldListener(_pinTwo, _pinThree);
             AddNextFieldListener(_pinThree, _pinFour);
 
-            // Either Done on the last field or typing into it finishes entry, so one PIN can reach
-            // OnPinEntered twice and raise its events twice.
+            // Either Done on the last field or typing into it finishes entry; Done only acts on
+            // digits that typing has not already submitted.
             _pinFour.EditorAction += (sender, args) =>
             {
-                if (Android.Views.InputMethods.ImeAction.Done == args.ActionId)
+                if (Android.Views.InputMethods.ImeAction.Done == args.ActionId && CurrentPinText() != _enteredPinText)
                 {
                     OnPinEntered();
                 }
@@ -161,6 +161,13 @@ namespace Wallet.Droid.Fragments
 
         private void OnPinEntered()
         {
+            if (String.IsNullOrEmpty(_pinOne.Text) || String.IsNullOrEmpty(_pinTwo.Text) || String.IsNullOrEmpty(_pinThree.Text) || String.IsNullOrEmpty(_pinFour.Text))
+            {
+                return;
+            }
+
+            _enteredPinText = CurrentPinText();
+
             switch (_type)
             {
                 case PinEntryFragmentType.Challenge:
@@ -178,8 +185,7 @@ namespace Wallet.Droid.Fragments
         }
 
         /// <summary>
-        /// Throws FormatException if any field is empty or not numeric, for example when Done is
-        /// pressed before all four digits are typed.
+        /// Throws FormatException if any field is empty or not numeric.
         /// </summary>
         private int[] GetPin()
         {
@@ -292,6 +298,13 @@ namespace Wallet.Droid.Fragments
         private EditText _pinTwo;
         private EditText _pinThree;
         private EditText _pinFour;
+
+        private string _enteredPinText;
+
+        private string CurrentPinText()
+        {
+            return _pinOne.Text + "|" + _pinTwo.Text + "|" + _pinThree.Text + "|" + _pinFour.Text;
+        }
 
         public enum PinEntryFragmentType
         {
