@@ -315,7 +315,7 @@ namespace Wallet.Droid.Fragments {
             HideLoading();
             if (success) {
                 RefreshListData();
-            } else {
+            } else if (Activity != null) {
                 Toast.MakeText(Activity, Activity.GetString(Resource.String.tickets_load_error), ToastLength.Long).Show();
             }
         }
