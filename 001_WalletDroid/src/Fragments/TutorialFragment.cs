@@ -11,7 +11,7 @@ namespace Wallet.Droid.Fragments
 	{
 		/// <summary>
 		/// The parameterless constructor leaves this at 0, so a fragment re-created by the
-		/// framework has no layout to inflate.
+		/// framework reads its layout from the arguments instead.
 		/// </summary>
 		private readonly int resID;
 
@@ -22,11 +22,15 @@ namespace Wallet.Droid.Fragments
 		public TutorialFragment(int resID)
 		{
 			this.resID = resID;
+			var args = new Bundle();
+			args.PutInt("resID", resID);
+			Arguments = args;
 		}
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			var view = inflater.Inflate(resID, container, false);
+			var layout = resID != 0 || Arguments == null ? resID : Arguments.GetInt("resID");
+			var view = inflater.Inflate(layout, container, false);
 			var btn = view.FindViewById(Resource.Id.introduction_screen_button);
 			// Only the layout that holds the button ends the introduction; the other pages just
 			// display.
