@@ -18,10 +18,12 @@ namespace Wallet.Droid {
     public class HelpActivity : BaseActivity {
         protected override void OnCreate(Bundle bundle) {
             base.OnCreate(bundle);
-            var list = new HelpListFragment();
-            // The list is added on every OnCreate, including recreation, where the fragment
-            // manager may already have restored the tagged "list" fragment.
-            SupportFragmentManager.BeginTransaction().Add(Resource.Id.help_fragment, list, "list").Commit();
+            // The list is added only on first creation; on recreation the fragment
+            // manager restores the tagged "list" fragment.
+            if (bundle == null) {
+                var list = new HelpListFragment();
+                SupportFragmentManager.BeginTransaction().Add(Resource.Id.help_fragment, list, "list").Commit();
+            }
         }
 
         private class HelpListFragment : Android.Support.V4.App.Fragment {
