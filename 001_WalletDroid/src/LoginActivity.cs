@@ -111,7 +111,7 @@ namespace Wallet.Droid
                     // The device name has been set. Continue to the wallet without repeating the
                     // authentication checks.
                     case Result.Ok:
-                        OnStartupComplete();
+                        InitLoggedInUser();
                         break;
                     case Result.Canceled:
                         // The default back button behaviour is used for back navigation. This may close the app.
