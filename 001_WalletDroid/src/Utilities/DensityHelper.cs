@@ -31,7 +31,7 @@ namespace Wallet.Droid.Utilities
 			        Density = EXTRA_HIGH;
 			        break;
 			    default:
-			        Density = MEDIUM;
+			        Density = dm.DensityDpi > DisplayMetricsDensity.Xhigh ? EXTRA_HIGH : MEDIUM;
 			        break;
 			}
 			ScalingFactor = dm.ScaledDensity; 
