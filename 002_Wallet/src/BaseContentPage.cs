@@ -244,8 +244,7 @@ namespace Wallet
 
         /// <summary>
         /// Children are stacked in the order added, so later ones draw on top: main content, QR
-        /// viewer, confirm sheet, loading overlay, message popup. BuildLoadingLayout must run
-        /// before BuildPopupLayout, because the popup is first added into loadingLayout.
+        /// viewer, confirm sheet, loading overlay, message popup.
         /// </summary>
         public virtual void BuildUI()
         {
@@ -1010,11 +1009,6 @@ namespace Wallet
                 BackgroundColor = Color.FromHex("b0000000")
             };
             popupLayout.Children.Add(contentView);
-            // Needs loadingLayout to exist already; BuildUI guarantees this by calling
-            // BuildLoadingLayout first.
-            loadingLayout.Children.Add(popupLayout,
-                                       new Rectangle(0, 0, 1, 1),
-                                       AbsoluteLayoutFlags.All);
         }
 
         /// <summary>
@@ -1403,7 +1397,7 @@ namespace Wallet
                         App.Instance.AppSettings.ClearSessionData();
                         await App.Instance.ShowHomeLoggedOutAsync();
                         App.Instance.ShowLogin(false);
-                    }, isOutsideTouchable: true);
+                    }, isOutsideTouchable: false);
                 }
                 else if (error.ErrorCode == 3)
                 {
@@ -1413,7 +1407,7 @@ namespace Wallet
                         App.Instance.AppSettings.ClearSessionData();
                         await App.Instance.ShowHomeLoggedOutAsync();
                         App.Instance.ShowLogin(false);
-                    }, isOutsideTouchable: true);
+                    }, isOutsideTouchable: false);
                 }
                 else
                 {
