@@ -39,7 +39,7 @@ namespace Wallet.Helpers
 
         public static bool IsExpired(this DateTime dateTime)
         {
-            if (dateTime.CompareTo(DateTime.Today) >= 0)
+            if (dateTime.CompareTo(DateTime.Today) < 0)
             {
                 return true;
             }
