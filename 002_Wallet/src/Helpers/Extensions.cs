@@ -174,7 +174,7 @@ namespace Wallet.Helpers
         }
 
         /// <summary>
-        /// Channels are written in ARGB order as #AARRGGBB. For example, (1, 0.5, 0, 0.5) gives
+        /// Channels are written in ARGB order as #AARRGGBB, or as #RRGGBB when outputAlpha is false. For example, (1, 0.5, 0, 0.5) gives
         /// "#7FFF7F00", where 0.5 × 255 = 127.5 truncates to 127 (7F).
         /// </summary>
         public static string ToHexString(this Color color, bool outputAlpha = true)
@@ -183,6 +183,8 @@ namespace Wallet.Helpers
             int g = (int) (color.G * 255);
             int b = (int) (color.B * 255);
             int a = (int) (color.A * 255);
+            if (!outputAlpha)
+                return String.Format("#{0:X2}{1:X2}{2:X2}", r, g, b);
             return String.Format("#{0:X2}{1:X2}{2:X2}{3:X2}", a, r, g, b);
         }
 
