@@ -155,7 +155,8 @@ namespace Wallet.Helpers
                 else if (element is ScrollView)
                 {
                     // Only ScrollView content that is a Layout<View> is walked into.
-                    ApplyVisibleRecursively((element as ScrollView).Content as Layout<View>);
+                    if ((element as ScrollView).Content is Layout<View> scrollContent)
+                        ApplyVisibleRecursively(scrollContent);
                 }
 
                 if (element is ICustomControl)
@@ -273,13 +274,13 @@ namespace Wallet.Helpers
 
             // The link is marked only when the underline text occurs in the content. Replace marks
             // every occurrence. With no match the label is plain and taps do nothing.
-            if (!string.IsNullOrEmpty(_underlineText) && _contentText.Contains(_underlineText))
+            if (!string.IsNullOrEmpty(_underlineText) && _contentText != null && _contentText.Contains(_underlineText))
             {
                 _contentText = _contentText.Replace(_underlineText, "^[l]" + _underlineText + "^");
             }
 
             bool isCanClick = false;
-            foreach (var str in _contentText?.Split('^'))
+            foreach (var str in (_contentText ?? "").Split('^'))
             {
                 var tex = str;
                 var underline = false;
@@ -1127,9 +1128,12 @@ namespace Wallet.Helpers
             if ("SignupPage".Equals(pageId) && element.APIFieldName.Equals("LanguagePreference"))
             {
                 var langPref = AppSettings.Instance.CurrentLanguageCode;
-                var stateDisplay = element.ListLookupData.Where(i => i.Value == langPref).FirstOrDefault().Display;
-                picker.SelectedItem = stateDisplay;
-                label.Text = stateDisplay;
+                var stateDisplay = element.ListLookupData?.FirstOrDefault(i => i.Value == langPref).Display;
+                if (stateDisplay != null)
+                {
+                    picker.SelectedItem = stateDisplay;
+                    label.Text = stateDisplay;
+                }
             }
 
             controls.Add(new ControlContainer(element, ctrl, new Dictionary<string, View>()
@@ -1214,9 +1218,12 @@ namespace Wallet.Helpers
             if ("SignupPage".Equals(pageId) && element.APIFieldName.Equals("LanguagePreference"))
             {
                 var langPref = AppSettings.Instance.CurrentLanguageCode;
-                var stateDisplay = element.ListLookupData.Where(i => i.Value == langPref).FirstOrDefault().Display;
-                picker.SelectedItem = stateDisplay;
-                label.Text = stateDisplay;
+                var stateDisplay = element.ListLookupData?.FirstOrDefault(i => i.Value == langPref).Display;
+                if (stateDisplay != null)
+                {
+                    picker.SelectedItem = stateDisplay;
+                    label.Text = stateDisplay;
+                }
             }
 
             controls.Add(new ControlContainer(element, ctrl, new Dictionary<string, View>()
@@ -1346,7 +1353,9 @@ namespace Wallet.Helpers
         {
             // The custom view id comes from the "customView1" entry, or is null when that entry is
             // missing.
-            dynamicForm.SubviewIds.TryGetValue("customView1", out KeyVal temp);
+            KeyVal temp = null;
+            if (dynamicForm.SubviewIds != null)
+                dynamicForm.SubviewIds.TryGetValue("customView1", out temp);
             var marketAdBox = new MarketAdBoxView(signUpFormData, dynamicForm.Field, showCheckBoxAd, linkTapAction, pageId, contactPrefsId: temp?.Value?.ToString(), isSignUpView);
             controls.Add(new ControlContainer(dynamicForm, marketAdBox));
             views.Add(marketAdBox);
