@@ -194,7 +194,7 @@ namespace Wallet.Helpers
                  {"United Arab Emirates" ,new List<string> { "AE", "971"} },
                  {"United Kingdom" ,new List<string> { "UK", "44"} },
                  {"Uruguay" ,new List<string> { "UY", "598"} },
-                 {"USA" ,new List<string> { "US", "01"} },
+                 {"USA" ,new List<string> { "US", "1"} },
                  {"Uzbekistan" ,new List<string> { "UZ", "998"} },
                  {"Vanuatu" ,new List<string> { "VU", "678"} },
                  {"Venezuela" ,new List<string> { "VE", "58"} },
