@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Wallet.Models;
@@ -46,7 +47,7 @@ namespace Wallet
             App.Instance.ExceptionReportModel.RequestApi = request + "";
             if (request.Content != null)
             {
-                App.Instance.ExceptionReportModel.BodyApi = await request.Content.ReadAsStringAsync();
+                App.Instance.ExceptionReportModel.BodyApi = MaskSecrets(await request.Content.ReadAsStringAsync());
             }
 
             HttpResponseMessage response;
@@ -81,6 +82,16 @@ namespace Wallet
                 throw ex;
             }
             return response;
+        }
+
+        private static string MaskSecrets(string body)
+        {
+            if (string.IsNullOrEmpty(body))
+            {
+                return body;
+            }
+            body = Regex.Replace(body, @"(""[^""]*pass[^""]*""\s*:\s*"")(?:\\.|[^""\\])*", "$1***", RegexOptions.IgnoreCase);
+            return Regex.Replace(body, @"(\b\w*pass\w*=)[^&]*", "$1***", RegexOptions.IgnoreCase);
         }
     }
 }
