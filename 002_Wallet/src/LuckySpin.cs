@@ -349,7 +349,7 @@ public class LuckySpin : CCLayerColor
 		{
 			var piece = _listPieces[i];
 			var index = (int)((_fFinishRotate - _deltaRotation) / _degreePie);
-			if (piece.PieceType == _eCurPieceType && index == piece.Index)
+			if (index == piece.Index)
 			{
 				piece.setShadow(false);
 				piece.setLight(true);
