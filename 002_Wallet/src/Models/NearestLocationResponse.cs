@@ -2,6 +2,7 @@ namespace Wallet.Models
 {
     using Newtonsoft.Json;
     using Plugin.Geolocator.Abstractions;
+    using System.Globalization;
 
     public class TextData
     {
@@ -21,8 +22,8 @@ namespace Wallet.Models
                 return new Plugin.Geolocator.Abstractions.Position(0, 0);
             }
 
-            var lat = double.Parse(parts[0].Trim());
-            var lon = double.Parse(parts[1].Trim());
+            var lat = double.Parse(parts[0].Trim(), CultureInfo.InvariantCulture);
+            var lon = double.Parse(parts[1].Trim(), CultureInfo.InvariantCulture);
             return new Plugin.Geolocator.Abstractions.Position(lat, lon);
         }
     }
