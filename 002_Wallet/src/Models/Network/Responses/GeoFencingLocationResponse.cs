@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Globalization;
 using Xamarin.Essentials;
 using Newtonsoft.Json;
 using Plugin.Geolocator.Abstractions;
@@ -45,7 +46,7 @@ namespace Wallet.Models.Network.Responses
             double value = 0;
             try
             {
-                value = Double.Parse(position[1]);
+                value = Double.Parse(position[1], CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
@@ -65,7 +66,7 @@ namespace Wallet.Models.Network.Responses
             double value = 0;
             try
             {
-                value = Double.Parse(position[0]);
+                value = Double.Parse(position[0], CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
@@ -111,15 +112,15 @@ namespace Wallet.Models.Network.Responses
             var result = "";
             if (format.Contains("{Name}") && !string.IsNullOrEmpty(Name))
             {
-                result = format.Replace("{Name}", Name);
+                result = (string.IsNullOrEmpty(result) ? format : result).Replace("{Name}", Name);
             }
             if (format.Contains("{Phone}") && !string.IsNullOrEmpty(Phone))
             {
-                result = format.Replace("{Phone}", Phone);
+                result = (string.IsNullOrEmpty(result) ? format : result).Replace("{Phone}", Phone);
             }
             if (format.Contains("{Address}") && !string.IsNullOrEmpty(Address))
             {
-                result = format.Replace("{Address}", Address);
+                result = (string.IsNullOrEmpty(result) ? format : result).Replace("{Address}", Address);
             }
             return result;
         }
