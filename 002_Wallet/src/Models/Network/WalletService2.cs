@@ -452,8 +452,8 @@ namespace Wallet.Models.Network
 				return null;
 			}
 			GetMembershipSummaryResponse memberInfo = await proxy.Execute<GetMembershipSummaryResponse>(nameof(GetMemberPoints), new object[] { body });
-			App.Instance.AppSettings.MemberNumber = memberInfo?.MembershipSummary.MemberNo;
-			App.Instance.AppSettings.MemberLocationCode = memberInfo?.MembershipSummary.JoinLocationCode;
+			App.Instance.AppSettings.MemberNumber = memberInfo?.MembershipSummary?.MemberNo;
+			App.Instance.AppSettings.MemberLocationCode = memberInfo?.MembershipSummary?.JoinLocationCode;
 			return memberInfo;
 		}
 
