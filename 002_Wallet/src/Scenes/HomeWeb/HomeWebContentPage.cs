@@ -56,6 +56,12 @@ namespace Wallet.Scenes.HomeWeb
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
+            HomeWebActionsHandler.getInstance().TopMenuAction -= OnTopMenuAction;
+        }
+
+        async void OnTopMenuAction()
+        {
+            await TopMenuActionAsync();
         }
 
         /// <summary>
@@ -399,10 +405,8 @@ namespace Wallet.Scenes.HomeWeb
                 });
             }
             var _handler = HomeWebActionsHandler.getInstance();
-            _handler.TopMenuAction += async () =>
-            {
-                await TopMenuActionAsync();
-            };
+            _handler.TopMenuAction -= OnTopMenuAction;
+            _handler.TopMenuAction += OnTopMenuAction;
         }
 
         public override IBrandsPageView GetMvvmView()
