@@ -101,6 +101,7 @@ namespace Wallet.Scenes.Introduction
 		CarouselView.FormsPlugin.Abstractions.CarouselViewControl carouselItems;
 		AbsoluteLayout carouselPanel;
 		private int autoSlideCountDown = 0;
+		private int autoSlideGeneration = 0;
 		bool IsRunning = false;
 
 		protected override string pageId { get {return "IntroductionPage"; }}
@@ -284,8 +285,11 @@ namespace Wallet.Scenes.Introduction
 			if ((viewModel.ItemsSource?.Count ?? 0) > 1 && App.Instance.CarouselAutoSlideInterval > 0)
 			{
 				IsRunning = true;
+				var generation = ++autoSlideGeneration;
 				Device.StartTimer(TimeSpan.FromSeconds(App.Instance.CarouselAutoSlideInterval), () =>
 				{
+					if (generation != autoSlideGeneration)
+						return false;
 					return this.dfm();
 				});
 			}
