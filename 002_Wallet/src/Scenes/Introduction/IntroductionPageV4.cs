@@ -210,7 +210,7 @@ namespace Wallet.Scenes.Introduction
             };
 
             var lblHeader = new CustomLabel(){
-                Text = data.PageSectionHeader.ToUpper (),
+                Text = data.PageSectionHeader?.ToUpper (),
                 CharacterSpacing = CommonUtils.Calculate_CharacterSpacing (kLetterSpacing: 1.63),
                 FontSize = 17,
                 FontFamily = WalletExtension.DeviceFontFamilyValue("FuturaPTDemi"),
