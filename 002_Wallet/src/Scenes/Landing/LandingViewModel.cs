@@ -115,6 +115,11 @@ namespace Wallet.Scenes.Landing
                     View.ShowLoadingScreen(false);
                     View.DisplayLoadError(Errors.CustomMsg(er.Message));
                 }
+                else
+                {
+                    View.ShowLoadingScreen(false);
+                    View.DisplayLoadError(Errors.SomethingWrong());
+                }
             }
             else
             {
@@ -187,8 +192,10 @@ namespace Wallet.Scenes.Landing
                 View.ShowLoadingScreen(false);
                 View.ShowPopupMessage(Message.Notice + "\n" +
                                       Message.ReloadAppConfirm1,
-                    () => {
-                        App.Instance.ShowLoggedInHomePage();
+                    async () => {
+                        await PreloadUserInfo();
+                        HideLoadingScreen();
+                        await App.Instance.CheckContactConsentAcceptationToPermitMemberAccess(gotoHomePage,true);
                     },
                     () => {
                         // Stored before the reload so that the new app instance picks up the
@@ -271,6 +278,7 @@ namespace Wallet.Scenes.Landing
             try
             {
                 var profile = await WalletService.GetEmailFromApple(ids_token);
+                View.ShowLoadingScreen(false);
             }
             catch (Exception exception)
             {
