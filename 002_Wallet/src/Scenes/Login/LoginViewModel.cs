@@ -334,8 +334,8 @@ namespace Wallet.Scenes.Login
         }
 
         /// <summary>
-        /// A null result or an empty Token counts as failure. If er is also null, no branch runs
-        /// and the loading screen is left as it is.
+        /// A null result or an empty Token counts as failure. If er is also null, the loading
+        /// screen is hidden and a generic error is shown.
         /// </summary>
         public async Task LoginFinishedAsync(LoginResponse result, Error er = null, bool isLoginWithOpenID = false)
         {
@@ -394,6 +394,11 @@ namespace Wallet.Scenes.Login
                     {
                         View.ShowLoginError(Message.LoginWrongCredentials);
                     }
+                }
+                else
+                {
+                    View.ShowLoadingScreen(false, null);
+                    View.DisplayLoadError(Errors.SomethingWrong());
                 }
             }
             else
@@ -546,7 +551,11 @@ namespace Wallet.Scenes.Login
                 // language, then reloads the app.
                 View.ShowPopupMessage(Message.Notice + "\n"
                                        + Message.ReloadAppConfirm1,
-                                       () => { App.Instance.ShowLoggedInHomePage(); },
+                                       async () =>
+                                       {
+                                           await PreloadUserInfo();
+                                           await App.Instance.CheckContactConsentAcceptationToPermitMemberAccess(gotoHomePage, true);
+                                       },
                                                 () =>
                                                 {
                                                     AppSettings.Instance.CurrentLanguageCode = profileInfo.LanguagePreference;
@@ -568,10 +577,8 @@ namespace Wallet.Scenes.Login
                 IsLoginFacebook = true;
                 // The handler is attached before the native request so the token callback is not
                 // missed.
-                App.Instance.FacebookLoginHandler += async (t) =>
-                {
-                    await HandleFbLoginAsync(t);
-                };
+                App.Instance.FacebookLoginHandler -= FacebookLoginReceived;
+                App.Instance.FacebookLoginHandler += FacebookLoginReceived;
                 Hardware.RequestLoginFacebook();
             }
             else
@@ -579,6 +586,11 @@ namespace Wallet.Scenes.Login
                 await OpenPageAsync(new LoginFacebookPage { IsLogin = true });
             }
 
+        }
+
+        private async void FacebookLoginReceived(string t)
+        {
+            await HandleFbLoginAsync(t);
         }
 
         public async Task AppleSignInButtonAsync_Clicked(object sender, EventArgs e)
@@ -606,10 +618,7 @@ namespace Wallet.Scenes.Login
             {
                 await LoginWithFacebookAsync(accessToken);
             }
-            App.Instance.FacebookLoginHandler -= async (t) =>
-            {
-                await HandleFbLoginAsync(t);
-            };
+            App.Instance.FacebookLoginHandler -= FacebookLoginReceived;
         }
 
         private bool IsUseFBSDK { get; set; } = true;
