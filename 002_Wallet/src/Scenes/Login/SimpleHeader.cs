@@ -67,7 +67,7 @@ namespace Wallet.Scenes.Login
             Children.Add(background, new Rectangle(15, 0.5, 40, 40), AbsoluteLayoutFlags.YProportional);
             // Header label
             var label = new CustomLabel(id + "_label", pageId);
-            Children.Add(label, new Rectangle(0.5, 0.5, .8, FixedHeight - topPadding - 10), AbsoluteLayoutFlags.All);
+            Children.Add(label, new Rectangle(0.5, 0.5, .8, FixedHeight - topPadding - 10), AbsoluteLayoutFlags.PositionProportional | AbsoluteLayoutFlags.WidthProportional);
         }
     }
 }
