@@ -80,6 +80,11 @@ namespace Wallet.Scenes.LoginWithAccount
                     View.ShowLoadingScreen(false);
                     View.DisplayLoadError(Errors.CustomMsg(er.Message));
                 }
+                else
+                {
+                    View.ShowLoadingScreen(false);
+                    View.DisplayLoadError(Errors.SomethingWrong());
+                }
             }
             else
             {
