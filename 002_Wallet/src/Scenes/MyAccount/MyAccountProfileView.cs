@@ -609,10 +609,14 @@ namespace Wallet.Scenes.MyAccount
             if (result.MemberProperties != null)
             {
                 // Yes is set from the server value first, then each No box is set to its opposite.
-                this.chkYesChildren.Checked = result.MemberProperties.ChildrenAgeUnder;
-                this.chkYesNRIC.Checked = result.MemberProperties.NricfinExists;
-                this.chkNoChildren.Checked = !chkYesChildren.Checked;
-                this.chkNoNRIC.Checked = !chkYesNRIC.Checked;
+                if (this.chkYesChildren != null)
+                    this.chkYesChildren.Checked = result.MemberProperties.ChildrenAgeUnder;
+                if (this.chkYesNRIC != null)
+                    this.chkYesNRIC.Checked = result.MemberProperties.NricfinExists;
+                if (this.chkNoChildren != null && this.chkYesChildren != null)
+                    this.chkNoChildren.Checked = !chkYesChildren.Checked;
+                if (this.chkNoNRIC != null && this.chkYesNRIC != null)
+                    this.chkNoNRIC.Checked = !chkYesNRIC.Checked;
             }
         }
 
@@ -693,8 +697,9 @@ namespace Wallet.Scenes.MyAccount
             };
 
             // If no date was ever set or loaded, selectedDoBTime is still default(DateTime), and
-            // that value is what gets sent.
-            result.ProfileInfo.Dob = selectedDoBTime;
+            // the loaded value is kept.
+            if (selectedDoBTime != default(DateTime))
+                result.ProfileInfo.Dob = selectedDoBTime;
             result.ProfileInfo.FirstName = entryFN.Text?.Trim() ?? "";
             result.ProfileInfo.LastName = entryLN.Text?.Trim() ?? "";
             result.ProfileInfo.MobileNumber = entryMobileNum.Text?.Trim() ?? "";
