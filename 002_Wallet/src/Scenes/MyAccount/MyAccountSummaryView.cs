@@ -619,7 +619,7 @@ namespace Wallet.Scenes.MyAccount
             // membership expiry date is shown.
             if (info.MembershipSummary.PointExpiries == null || info.MembershipSummary.PointExpiries?.Count == 0)
             {
-                expiry = ConvertExpiryText(info.MembershipSummary.ExpiryDate.Value);
+                expiry = info.MembershipSummary.ExpiryDate.HasValue ? ConvertExpiryText(info.MembershipSummary.ExpiryDate.Value) : "";
             }
             else
             {
@@ -1805,7 +1805,7 @@ namespace Wallet.Scenes.MyAccount
 
 
             var storedValueAccounts = response.MemberStoredValueAccounts;
-            var membershipVoucherSummary = response.MembershipSummary.MembershipVoucherSummary;
+            var membershipVoucherSummary = response.MembershipSummary?.MembershipVoucherSummary;
             if (MembershipInfo != null)
             {
                 headerBarLayout.UpdateUI();
@@ -1846,11 +1846,11 @@ namespace Wallet.Scenes.MyAccount
                         // The visibility flag picks the first entry of the expiry list; otherwise
                         // the last entry is used. A null list or a null expiry leaves the label
                         // empty.
-                        expDateValueLb.Text = MembershipInfo?.PointExpiries?.First().Expiry?.ToString(dateFormat) ?? "";
+                        expDateValueLb.Text = MembershipInfo?.PointExpiries?.FirstOrDefault()?.Expiry?.ToString(dateFormat) ?? "";
                     }
                     else
                     {
-                        expDateValueLb.Text = MembershipInfo?.PointExpiries?.Last().Expiry?.ToString(dateFormat) ?? "";
+                        expDateValueLb.Text = MembershipInfo?.PointExpiries?.LastOrDefault()?.Expiry?.ToString(dateFormat) ?? "";
                     }
                 }
 
