@@ -110,6 +110,7 @@ namespace Wallet.Scenes.MyAccount
 			transactionList = new ListView
 			{
 				IsPullToRefreshEnabled = true,
+				RefreshCommand = new Command(() => ReloadData()),
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				VerticalOptions = LayoutOptions.FillAndExpand,
 				RowHeight = isTwoLines ? 65 : 35,
@@ -186,6 +187,8 @@ namespace Wallet.Scenes.MyAccount
 					result[i].Index = i;
 				}
 				transactionList.ItemsSource = result;
+				emptyLabel.IsVisible = false;
+				transactionList.IsVisible = true;
 				if (result != null)
 				{
 					// Sized to show every row without inner scrolling, e.g. 12 rows at 65 gives
@@ -236,6 +239,7 @@ namespace Wallet.Scenes.MyAccount
 			{
 				parentPage.ShowLoadingScreen(false);
 				pullToRefreshLayout.IsRefreshing = false;
+				transactionList.IsRefreshing = false;
 			}
 			return null;
 		}
