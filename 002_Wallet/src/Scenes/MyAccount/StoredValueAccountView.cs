@@ -64,9 +64,8 @@ namespace Wallet.Scenes.MyAccount
         {
             var data = parentPage.getData();
             lbName.Text = data.Name ?? "EMPTY";
-            // Appends the number after the "Account Number: " caption set in CreateContainer
-            // rather than replacing the text.
-            lbAccNumber.Text += data.AccountNumber;
+            // Replaces the text with the "Account Number: " caption followed by the number.
+            lbAccNumber.Text = "Account Number: " + data.AccountNumber;
             // Invariant culture with "0.00" gives a fixed dot separator and two decimals on every
             // device, e.g. 12.5 becomes "12.50".
             lbMoney.Text = data.Currency + " " + data.Amount.ToString("0.00", CultureInfo.InvariantCulture);
