@@ -53,8 +53,7 @@ namespace Wallet.Scenes.MyBenifits
 			var base64Data = Url; //extract the base 64 data
 			var imageBytes = Convert.FromBase64String(base64Data); //convert base64 data to bytes..
 
-			var stream = new MemoryStream(imageBytes); //create a stream based on the byte[]
-			return ImageSource.FromStream(() => stream);
+			return ImageSource.FromStream(() => new MemoryStream(imageBytes)); //create a stream based on the byte[]
 		}
 
         public BenifitModel(string name, string description, DateTime? date, string address, string url)
