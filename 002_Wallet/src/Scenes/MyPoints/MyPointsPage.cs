@@ -450,6 +450,8 @@ namespace Wallet.Scenes.MyPoints
             if (!WalletService.CheckNetworkConnectivity())
             {
                 pullToRefreshLayout.IsRefreshing = false;
+                if (!isRefreshing)
+                    ShowLoadingScreen(false);
                 return;
             }
             // Results are cached under "PointsExpiry". The handler stops the spinner and hides the
@@ -478,6 +480,8 @@ namespace Wallet.Scenes.MyPoints
         /// </summary>
         public void UpdateLayoutAllPoint(IList<AdditionPoint> listPoints)
         {
+            if (LayoutAllPoints == null)
+                return;
             for (int i = 0; i < listPoints.Count; i++)
             {
                 StackLayout _stackLayout = new StackLayout()
