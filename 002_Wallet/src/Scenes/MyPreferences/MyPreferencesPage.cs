@@ -167,14 +167,14 @@ namespace Wallet.Scenes.MyPreferences
                 Margin = new Thickness(hPaddingValue, 0, hPaddingValue, vMarginValue)
             };
             // With linking on, each change re-derives the box from the switches. isDataValid
-            // records the value of this event.
+            // records the box's resulting state.
             checkBoxView.CheckBox.CheckedChanged += (object sender, XLabs.EventArgs <bool> e) =>
             {
                 if (HasLinkedChannelAndCheckboxContactConsent)
                 {
                     CheckboxLogicAction();
                 }
-                viewModel.isDataValid = e.Value;
+                viewModel.isDataValid = checkBoxView.CheckBox.Checked;
             };
             contentContainer.Children.Add(checkBoxView);
 
