@@ -6,6 +6,7 @@ using Wallet.Utils;
 using Wallet.Models;
 using Wallet.Views.Custom;
 using Wallet.Models.Network;
+using Wallet.Models.Network.Base;
 using Wallet.ViewModels;
 
 namespace Wallet.Scenes.NewForgotPassword
@@ -58,19 +59,19 @@ namespace Wallet.Scenes.NewForgotPassword
             }
             catch (InvalidOperationException ex)
             {
-
+                View.DisplayLoadError(Errors.InvalidOperation(ex.Message));
             }
             catch (HttpRequestException hrex)
             {
-                
+                View.DisplayLoadError(Errors.NetworkIssue());
             }
             catch (TaskCanceledException tex)
             {
-                
+                View.DisplayLoadError(Errors.RequestTimeOut());
             }
             catch (Exception ex)
             {
-                
+                View.DisplayLoadError(Errors.SomethingWrong());
             }
 
             //hide loading
@@ -161,19 +162,19 @@ namespace Wallet.Scenes.NewForgotPassword
             }
             catch (InvalidOperationException ex)
             {
-
+                View.DisplayLoadError(Errors.InvalidOperation(ex.Message));
             }
             catch (HttpRequestException hrex)
             {
-                
+                View.DisplayLoadError(Errors.NetworkIssue());
             }
             catch (TaskCanceledException tex)
             {
-                
+                View.DisplayLoadError(Errors.RequestTimeOut());
             }
             catch (Exception ex)
             {
-                
+                View.DisplayLoadError(Errors.SomethingWrong());
             }
 
             //hide loading
