@@ -49,6 +49,24 @@ namespace Wallet.Scenes.NewSignUp
                 // existing-member navigation below.
                 return;
             }
+            catch (HttpRequestException)
+            {
+                HideLoadingScreen();
+                View.DisplayLoadError(Errors.NetworkIssue());
+                return;
+            }
+            catch (TaskCanceledException)
+            {
+                HideLoadingScreen();
+                View.DisplayLoadError(Errors.RequestTimeOut());
+                return;
+            }
+            catch (Exception)
+            {
+                HideLoadingScreen();
+                View.DisplayLoadError(Errors.SomethingWrong());
+                return;
+            }
 
             App.Instance.ShowExistingMemberPage();
             HideLoadingScreen();
