@@ -82,7 +82,7 @@ namespace Wallet.Scenes.NewSignUp
             {
                 await TapManager.GetInstance().AllowOneAsync(async () =>
                 {
-                    foreach(var interest in interests){
+                    foreach(var interest in interests ?? new List<Interest>()){
                         interest.Checked = true;
                     }
                     await onNextBtnClicked();
