@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net.Http;
 using Wallet.Helpers;
 using Wallet.Models.Network;
@@ -75,13 +76,13 @@ namespace Wallet.Scenes.NewsListing
 
             var cusLbl = new CustomLabel("ImageDisplayWithRatioAspect", pageId);
             // The default width-to-height ratio is 1.5. If the themed text does not parse, this
-            // default is kept; parsing follows the current culture.
+            // default is kept; parsing uses the invariant culture.
             float ratio = 1.5f; 
             if (!string.IsNullOrEmpty(cusLbl.Text))
             {
                 try
                 {
-                    ratio = float.Parse(cusLbl.Text);
+                    ratio = float.Parse(cusLbl.Text, CultureInfo.InvariantCulture);
                 }
                 catch (Exception) { }
             }
