@@ -679,7 +679,7 @@ namespace Wallet.Scenes.RedemptionCatalogue
             filterPicker.SelectedIndex = pickedIndex;
             FilterAndSortAction();
 
-            foreach (var t in voucherListView.ItemsSource)
+            foreach (var t in voucherListView.ItemsSource ?? Enumerable.Empty<object>())
             {
                 var tmp = t as MemberVoucher;
                 tmp?.Reset();
