@@ -176,9 +176,9 @@ namespace Wallet
             // map.
             if (balanceDetail == null)
                 return;
-            // Coordinates are passed as "lat,lng", e.g. "51.5,-0.12", formatted with the current
+            // Coordinates are passed as "lat,lng", e.g. "51.5,-0.12", formatted with the invariant
             // culture; a missing value leaves its side empty.
-            OpenMapPage(balanceDetail.LocationDescription, $"{balanceDetail.Latitude},{balanceDetail.Longitude}", balanceDetail.BrandName);
+            OpenMapPage(balanceDetail.LocationDescription, FormattableString.Invariant($"{balanceDetail.Latitude},{balanceDetail.Longitude}"), balanceDetail.BrandName);
         }
 
         public async void OpenMapPage(string address, string positionString, string brandName)
