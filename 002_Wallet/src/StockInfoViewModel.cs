@@ -14,11 +14,19 @@ namespace Wallet
         /// </summary>
         public async void TakeAPictureAsync()
         {
-            MediaFile file = await Plugin.Media.CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
+            MediaFile file = null;
+            try
+            {
+            file = await Plugin.Media.CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
             {
                 MaxWidthHeight = 480,
                 
             });
+            }
+            catch (Exception)
+            {
+                file = null;
+            }
 
             if (file != null)
             {
