@@ -122,7 +122,6 @@ namespace Wallet.Utils
             foreach (var propertyInfo in args.GetType().GetRuntimeProperties())
             {
                 dic.Add(propertyInfo.Name, propertyInfo.GetValue(args, null).ToString());
-                break;
             }
 
             if (string.IsNullOrEmpty(eventName))
