@@ -100,7 +100,15 @@ namespace Wallet.Utils
         public void Excute(Action action)
         {
             Device.BeginInvokeOnMainThread( async () => {
-                await Perform();
+                try
+                {
+                    await Perform();
+                }
+                catch (Exception ex)
+                {
+                    System.Diagnostics.Debug.WriteLine(ex.Message);
+                    return;
+                }
                 if (action != null)
                 {
                     action.Invoke();
