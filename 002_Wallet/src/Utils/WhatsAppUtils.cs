@@ -67,7 +67,8 @@ namespace Wallet.Utils
                 }
                 catch (Exception ex)
                 {
-                    throw new Exception(ex.Message);
+                    _ = ex;
+                    await OpenWhatsAppStore();
                 }
             });
         }
