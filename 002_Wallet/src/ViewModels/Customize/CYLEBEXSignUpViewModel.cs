@@ -75,12 +75,13 @@ namespace Wallet.ViewModels.Customize
 					}
 					else
 					{
+						View.ShowLoading(false);
 						View.DisplayLoadError(Errors.SignUpNoData());
 					}
 				}
 				else
 				{
-					// In this method, only this branch hides the loading screen.
+					// In this method, only this branch and the failure paths hide the loading screen.
 					View.ShowLoading(false);
 				}
 			}
@@ -90,6 +91,7 @@ namespace Wallet.ViewModels.Customize
 				App.Instance.ExceptionReportModel.ExceptionMessage = apiException.Message;
 				App.Instance.SendExceptionReport();
 
+				View.ShowLoading(false);
 				View.DisplayLoadError(WalletService.GetErrorCode(apiException));
 			}
 			catch (Exception exception)
@@ -97,6 +99,7 @@ namespace Wallet.ViewModels.Customize
 				App.Instance.ExceptionReportModel.StackTrace = exception.StackTrace;
 				App.Instance.ExceptionReportModel.ExceptionMessage = exception.Message;
 				App.Instance.SendExceptionReport();
+				View.ShowLoading(false);
 				View.DisplayLoadError(Errors.SomethingWrong());
 			}
 		}
