@@ -136,7 +136,7 @@ namespace Wallet.ViewModels
 
 		public void HandleCallNearestButton()
 		{
-			View.MakeCall(NearestStore.Phone?.Text);
+			View.MakeCall(NearestStore?.Phone?.Text);
 		}
 
 		#region ViewCell gestures
