@@ -40,8 +40,8 @@ namespace Wallet.Views
             }
         }
         /// <summary>
-        /// This stays at DateTime's default (year 1) until a date is picked, and validation checks
-        /// only the two name entries.
+        /// This stays at DateTime's default (year 1) until a date is picked, and validation
+        /// rejects that default.
         /// </summary>
         DateTime selectedDoBTime = new DateTime();
 
@@ -161,7 +161,7 @@ namespace Wallet.Views
                 {
                     FirstName = entryFN.Text,
                     LastName = entryLN.Text,
-                    DOB = selectedDoBTime.ToUniversalTime()
+                    DOB = DateTime.SpecifyKind(selectedDoBTime.Date, DateTimeKind.Utc)
                 });
                 //Dismiss this page
                 viewModel.BackButtonClickedHandler(null, null);
@@ -187,6 +187,12 @@ namespace Wallet.Views
             isValid = ValidateHelper.ValidateControl_DataEmpty(isValid, entryLN, (msg) =>
             { register.ShowError(entryLN, msg, null); });
 
+            if (isValid && selectedDoBTime == default(DateTime))
+            {
+                isValid = false;
+                datePickerDoB.Focus();
+            }
+
             return isValid;
         }
 
@@ -198,8 +204,7 @@ namespace Wallet.Views
 
         void SetDateOfBirth(DateTime time)
         {
-            // ToUniversalTime on submit treats this Unspecified value as local. For example,
-            // midnight in UTC+8 is sent as 16:00 UTC on the previous day.
+            // On submit the date part is sent as UTC midnight, so the calendar day is kept.
             selectedDoBTime = time;
             // A dark text colour marks that a real date replaced the placeholder.
             lblBirthDate.TextColor = Color.FromHex("#383838");
