@@ -26,14 +26,14 @@ namespace Wallet.Views.Custom
 			};
 
 			var _formattedText = new FormattedString();
-			// The span copies the label's resolved text, font and size, overriding only the
-			// colour. Setting FormattedText makes this span what the label shows.
+			// The span uses the given text (null or "": the label's resolved text) and copies the
+			// label's font and size, overriding the colour. Setting FormattedText makes this span what the label shows.
 			var customSpanLabelItem = new Span()
 			{
 				FontFamily = clbText.FontFamily,
 				FontSize = clbText.FontSize,
 				TextColor = Xamarin.Forms.Color.FromHex(ThemeManager.ConvertBlackToGreenColor("#000000")),
-				Text = clbText.Text
+				Text = string.IsNullOrEmpty(text) ? clbText.Text : text
 			};
 
 			_formattedText.Spans.Add(customSpanLabelItem);
