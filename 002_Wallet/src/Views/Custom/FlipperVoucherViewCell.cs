@@ -1217,6 +1217,10 @@ namespace Wallet.Views.Custom
 							? string.Format("{0} ...", MemberVoucherItem.TermsAndConditions.Substring(0, tncDetailStringLength))
 							: MemberVoucherItem.TermsAndConditions;
 					}
+					else
+					{
+						tncDetail.Text = null;
+					}
 					// Only CRLF pairs become spaces. A lone "\n" stays.
 					tncDetail.Text = tncDetail.Text?.Replace("\r\n", " ");
 
@@ -1289,7 +1293,11 @@ namespace Wallet.Views.Custom
                         }
                         this.voucherNumber.Text = MemberVoucherItem.VoucherNumber;
                     }
-                    qrcodeImage.IsVisible = (!confirmFrame.IsVisible);
+                    else
+                    {
+                        this.voucherNumber.Text = string.Empty;
+                    }
+                    qrcodeImage.IsVisible = (!confirmFrame.IsVisible && !string.IsNullOrEmpty(MemberVoucherItem.VoucherNumber));
 
                     if (viewModel.IsHideStampUsed())
                     {
