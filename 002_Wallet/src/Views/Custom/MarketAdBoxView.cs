@@ -228,7 +228,7 @@ namespace Wallet.Views.Custom
             // Paragraphs and underline texts are '|'-separated and paired by index, and a missing
             // underline piece becomes "". For example, "A|B" with "x" gives (A, "x") and (B, "").
             var prefText = signUpContent?.ContactConsent?.Text ?? Message.ContactConsent;
-            var agreeMarketText =  signUpContent?.ContactConsent.LinkText ?? Message.ContactConsent1;
+            var agreeMarketText =  signUpContent?.ContactConsent?.LinkText ?? Message.ContactConsent1;
             // Passed to actTap as viewId, or "" when id is null.
             var marketAdStringUnderline = id ?? "";
 
@@ -241,7 +241,7 @@ namespace Wallet.Views.Custom
 
             var listUnderLineString = agreeMarketText?.Split('|');
 
-            var linkText = signUpContent.ContactConsent.LinkContent;
+            var linkText = signUpContent?.ContactConsent?.LinkContent;
 
             for (int i=0 ; i<listString.Length ; i++)
             {
