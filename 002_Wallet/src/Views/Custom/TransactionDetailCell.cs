@@ -113,6 +113,7 @@ namespace Wallet.Views.Custom
 
             String strItemName = "";
             String strKey = "";
+            String format = TableRowGroupFieldNamesFormat;
 
             Type typeObject = item.GetType();
             IEnumerable<PropertyInfo> listFieldName = typeObject.GetProperties();
@@ -125,14 +126,14 @@ namespace Wallet.Views.Custom
                     strKey = field.Name;
                     // Turns the property name into a format index. With a property named SkuName,
                     // "Item {SkuName}" becomes "Item {0}" and then formats to "Item Shirt".
-                    TableRowGroupFieldNamesFormat = TableRowGroupFieldNamesFormat.Replace(field.Name, "0");
+                    format = format.Replace(field.Name, "0");
                     break;
                 }
             }
             if (!string.IsNullOrEmpty(strKey ))
             {
                 var value = typeObject.GetProperty(strKey)?.GetValue(item) as string ?? "";
-                strItemName = string.Format(TableRowGroupFieldNamesFormat , value);
+                strItemName = string.Format(format , value);
             }
             // When no property matches, or the formatted result is empty, the format string itself
             // is shown.
