@@ -280,7 +280,7 @@ namespace Wallet.Views.Custom
                 else if (key.Contains("{point}"))
                 {
                     // A null point data format throws here. OnBindingContextChanged catches it,
-                    // and any labels not yet set keep their previous text.
+                    // and the labels not yet set stay hidden.
                     var point = mTransactionPointDataFormat.Replace("{point}", CommonUtils.ConvertNumber((double)itemValue.Point) ?? "");
                     key = key.Replace("{point}", point);
                 }
@@ -336,10 +336,6 @@ namespace Wallet.Views.Custom
                 {
                     var itemValue = (MemberTransactionResponse)BindingContext;
                     data = itemValue;
-                    SetLabelValue(lbRight_L1, mTransactionItemRightContentL1Format, itemValue);
-                    SetLabelValue(lbRight_L2, mTransactionItemRightContentL2Format, itemValue);
-                    SetLabelValue(lbLeft_L1, mTransactionItemLeftContentL1Format, itemValue);
-                    SetLabelValue(lbLeft_L2, mTransactionItemLeftContentL2Format, itemValue);
 
                     //focus and unfocus---------------------
                     if ((itemValue.Index) % 2 == 0)
@@ -347,6 +343,17 @@ namespace Wallet.Views.Custom
                     else
                         mainContent.BackgroundColor = unfocusBg;
                     //---------------------                                     
+
+                    // Hidden first: SetLabelValue shows each label it fills, so none keeps an
+                    // earlier item's text.
+                    lbLeft_L1.IsVisible = false;
+                    lbRight_L1.IsVisible = false;
+                    lbLeft_L2.IsVisible = false;
+                    lbRight_L2.IsVisible = false;
+                    SetLabelValue(lbRight_L1, mTransactionItemRightContentL1Format, itemValue);
+                    SetLabelValue(lbRight_L2, mTransactionItemRightContentL2Format, itemValue);
+                    SetLabelValue(lbLeft_L1, mTransactionItemLeftContentL1Format, itemValue);
+                    SetLabelValue(lbLeft_L2, mTransactionItemLeftContentL2Format, itemValue);
                 }
                 catch (Exception)
                 {
