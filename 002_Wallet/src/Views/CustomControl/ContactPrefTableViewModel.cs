@@ -101,6 +101,8 @@ namespace Wallet.Views.CustomControl
         {
             var allItems = profileData?.ContactPreferences;
             var listOption = new List<Interest>();
+            if (allItems == null)
+                return listOption;
             foreach (var group in groups)
             {
                 foreach (ContactPrefItem item in group.Items)
