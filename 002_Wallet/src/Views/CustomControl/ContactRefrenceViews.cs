@@ -53,8 +53,7 @@ namespace Wallet.Views.CustomControl
         {
             chkAgreeMarket = UserEntryCell.CreateCheckBox("", LayoutOptions.Start);
             chkAgreeMarket.WidthRequest = 30;
-            if (ActCheckBoxTap != null)
-                chkAgreeMarket.CheckedChanged += (s, e) => { ActCheckBoxTap(e.Value); };
+            chkAgreeMarket.CheckedChanged += (s, e) => { ActCheckBoxTap?.Invoke(e.Value); };
 
             var lbl = new CustomSpannableLabel()
             {
