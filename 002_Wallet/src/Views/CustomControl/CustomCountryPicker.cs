@@ -73,7 +73,7 @@ namespace Wallet.Views.CustomControl
                 if (index >= 0)
                     SelectedIndex = index;
             }
-            return Items[SelectedIndex];
+            return SelectedIndex >= 0 ? Items[SelectedIndex] : "";
         }
 
         public string getKey(string value)
