@@ -52,12 +52,12 @@ namespace Wallet.Views.CustomControl
             set {
                 
                 // Throws KeyNotFoundException for a key that is not present. Otherwise it selects
-                // the item formatted as "{value} +{second element}".
+                // the item equal to that key.
                 var selected = sourceCountryNCode[value];
                 if (selected != null && selected.Count() > 1)
                 {
                     
-                    var index = Items.IndexOf(String.Format("{0} +{1}", value, selected[1]));
+                    var index = Items.IndexOf(value);
                     if (index >= 0)
                         SelectedIndex = index;
                 }
@@ -146,7 +146,7 @@ namespace Wallet.Views.CustomControl
             }
 
             int defaultIndex = 0;
-            var currentIndex = -1;
+            var currentIndex = Items.Count - 1;
 
             //itemResult = "UAE +971"
             foreach (var itemResult in sourceCountryNCode)
