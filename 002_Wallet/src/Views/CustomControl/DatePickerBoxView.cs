@@ -39,7 +39,7 @@ namespace Wallet.Views.CustomControl
 			var maxMonth = DateTime.Now.Month;
 			var maxDay = DateTime.Now.Day;
 
-			var minimumDay = new DateTime(maxYear, maxMonth, maxDay);
+			var minimumDay = DateTime.Now.Date.AddYears(-App.Instance.AgeRequired);
 
 			Picker = new DatePicker
 			{
@@ -138,7 +138,6 @@ namespace Wallet.Views.CustomControl
 
 			if (showCaption)
 			{
-				Children.Add(lblCaption);
 				var labelStackLayout = new StackLayout
 				{
 					Orientation = StackOrientation.Horizontal,
