@@ -54,8 +54,8 @@ namespace Wallet.Views.CustomControl
                     return;
                 }
 
-                // The value must equal the Code of an existing box. With duplicate codes, the last
-                // match wins.
+                // A value matching no box's Code leaves the selection as it is. With duplicate
+                // codes, the last match wins.
                 CustomCheckBox checkbox = null;
                 foreach (var item in CheckBoxes)
                 {
@@ -64,7 +64,7 @@ namespace Wallet.Views.CustomControl
                         checkbox = item.Value;
                     }
                 }
-                if (checkbox.Id == SelectedCheckboxId)
+                if (checkbox == null || checkbox.Id == SelectedCheckboxId)
                 {
                     return;
                 }
