@@ -98,6 +98,8 @@ namespace Wallet.Views.CustomLayout
 			// The panel is thrown away and rebuilt on every call, so at most one panel is ever a
 			// child and earlier positions never leak into the new one.
 			this.Children.Remove(panelError);
+			if (lbTermError != null)
+				this.Children.Remove(lbTermError);
 
 			//rebuild ui
 			panelError = null;
@@ -300,6 +302,8 @@ namespace Wallet.Views.CustomLayout
 			panelError.Children.Remove(iconArrow);
 			panelError.Children.Remove(labelError);
 			this.Children.Remove(panelError);
+			if (lbTermError != null)
+				this.Children.Remove(lbTermError);
 
 			//rebuild ui
 			panelError = null;
