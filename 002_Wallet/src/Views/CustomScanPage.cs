@@ -18,6 +18,7 @@ namespace Wallet.Views
         private ZXingScannerView zxing;
         private Grid grid;
         private ZXingDefaultOverlay overlay;
+        private bool resultHandled;
 
         public string VoucherNumber
         {
@@ -96,6 +97,11 @@ namespace Wallet.Views
             // later frames do not store or pop again.
             Device.BeginInvokeOnMainThread(async () =>
             {
+                if (resultHandled)
+                {
+                    return;
+                }
+                resultHandled = true;
                 zxing.IsAnalyzing = false;
                 App.Instance.QrCodeData = result.Text;
                 if (Navigation.NavigationStack.Count > 0)
