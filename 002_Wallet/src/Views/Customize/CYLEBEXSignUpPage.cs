@@ -239,14 +239,14 @@ namespace Wallet.Views.Customize
             };
             // Every platform other than Android is sent as "LIPHONE".
             createSignUpBody.LocationCode = Device.RuntimePlatform == Device.Android ? "LANDROID" : "LIPHONE";
-            createSignUpBody.Interests = InterestBox.ItemsSource as IList<Interest>;
+            createSignUpBody.Interests = (InterestBox.ItemsSource as IList<Interest>)?.ToList();
 
             createSignUpBody.Properties = new List<Property>();
             createSignUpBody.Title = titlePicker.Value;
             createSignUpBody.PostalCode = PostalCodeEntry.Text;
             createSignUpBody.AgeGroups = childrenAgeBox.ItemsSource as IList<Interest>;
 
-            // Interests is the InterestBox ItemsSource list itself, not a copy, so this entry is
+            // Interests is a copy of the InterestBox ItemsSource list, so this entry is not
             // appended to the box's list. When TermCode is null, the code falls back to "INTE038".
             createSignUpBody.Interests.Add(new Interest()
             {
