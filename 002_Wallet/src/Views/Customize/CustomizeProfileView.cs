@@ -446,7 +446,10 @@ namespace Wallet.Views.Customize
 
             // Rows are cleared before they are rebuilt, so that loading again does not add each
             // child twice.
-            childList.Children.Clear();
+            while (childList.Children.Count > 1)
+            {
+                childList.Children.RemoveAt(0);
+            }
             LoadChildList();
         }
 
@@ -508,7 +511,10 @@ namespace Wallet.Views.Customize
             };
             body.ProfileToken = App.Instance.AppSettings.Token;
             // The date sent is whatever SetDateOfBirth last stored, not the picker's current date.
-            body.ProfileInfo.Dob = selectedDoBTime;
+            if (selectedDoBTime != default(DateTime))
+            {
+                body.ProfileInfo.Dob = selectedDoBTime;
+            }
             body.ProfileInfo.FirstName = entryFN.Text?.Trim() ?? "";
             body.ProfileInfo.LastName = entryLN.Text?.Trim() ?? "";
             body.ProfileInfo.MobileNumber = entryMobileNum.Text?.Trim() ?? "";
@@ -668,7 +674,7 @@ namespace Wallet.Views.Customize
                 boxChildren, boxStatus, boxIncomeLevel,
 
                 entryMailAddress1, entryMailAddress2, entryUnitNumber, entryPostalCode,
-                brandPreferencesBox, entryMailAddress1, boxMarketAgree, boxMarketOptions,
+                brandPreferencesBox, boxMarketAgree, boxMarketOptions,
                 communicationTypeBox
             });
             if (afterElements != null)
