@@ -823,6 +823,10 @@ namespace Wallet.Views.Customize
             {
                 signupBody.Interests = new List<Interest>();
             }
+            else
+            {
+                signupBody.Interests = new List<Interest>(signupBody.Interests);
+            }
             // Null when no Facebook profile is linked.
             signupBody.FacebookToken = facebookProfile?.Token;
             // The terms entry is always appended after any interests taken from the form. It uses
@@ -991,6 +995,10 @@ namespace Wallet.Views.Customize
             if (signupBody.Interests == null)
             {
                 signupBody.Interests = new List<Interest>();
+            }
+            else
+            {
+                signupBody.Interests = new List<Interest>(signupBody.Interests);
             }
             signupBody.FacebookToken = facebookProfile?.Token;
             signupBody.Interests.Add(new Interest { Code = App.Instance.AppSettings.MobileSettings.TermCode ?? "INTE038", DisplayText = string.Empty, Value = "Y", Checked = true });
