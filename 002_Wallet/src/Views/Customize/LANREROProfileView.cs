@@ -368,8 +368,8 @@ namespace Wallet.Views.Customize
 
         /// <summary>
         /// The profile must already be loaded. ProfileInfo is the same object the load produced, so
-        /// these assignments change it directly, and ContactPreferences is dereferenced without a
-        /// null check.
+        /// these assignments change it directly, and ContactPreferences is created when the loaded
+        /// profile has none.
         /// </summary>
         public UpdateCustomizeProfileBody GetUpdateCustomizeProfileBody()
         {
@@ -387,6 +387,10 @@ namespace Wallet.Views.Customize
             body.ProfileInfo.Email = entryEmail.Text?.Trim() ?? "";
             body.ProfileInfo.GenderCode = fldGenderValue;
 
+            if (body.ProfileInfo.ContactPreferences == null)
+            {
+                body.ProfileInfo.ContactPreferences = new ContactPreference();
+            }
             body.ProfileInfo.ContactPreferences.call = chkMarketCall.Checked;
             body.ProfileInfo.ContactPreferences.email = chkMarketEmail.Checked;
             body.ProfileInfo.ContactPreferences.mail = chkMarketMail.Checked;
