@@ -235,7 +235,7 @@ namespace Wallet.Views
                 searchLayoutHeight = 40;
             }
 
-            storeListView.HeightRequest = 50;
+            CalculateListViewHeight();
             ShowLoadingScreen(false, null);
         }
 
