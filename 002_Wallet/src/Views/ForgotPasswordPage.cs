@@ -177,7 +177,6 @@ namespace Wallet.Views
                 });
             };
             
-            contentContainerLayout.Children.Add(forgotPasswordButton);
             forgotPassButtonLayout.Children.Add(
                 forgotPasswordButton,
                 new Rectangle(0.5, 0.5, 1, 46),
