@@ -512,6 +512,7 @@ namespace Wallet.Views
 			ListMemberVouchers = ListMemberVouchers.Concat(recently).ToList();
 			ListMemberVouchers = ListMemberVouchers.Concat(active).ToList();
 			ListMemberVouchers = ListMemberVouchers.Concat(redeem).ToList();
+			focus_index = -1;
 			if (ListMemberVouchers.Count>0)
 			{
 				voucherListView.IsVisible = true;
@@ -564,6 +565,9 @@ namespace Wallet.Views
 
 		public virtual void DisplayEmpty()
 		{
+			ListMemberVouchers = new List<MemberVoucher>();
+			focus_index = -1;
+			voucherListView.ItemsSource = ListMemberVouchers;
 			viewModel.HideLoadingScreen();
 		}
 
