@@ -53,14 +53,15 @@ namespace Wallet.Views
                 // against it to ignore repeat taps.
                 App.Instance.SelectedMenuId = loggedInHomeMenuItem.Id;
 
-                // Task.Run(...).Wait() blocks the constructor until the home page is built, so
-                // Detail is set before construction returns. A failure inside surfaces here as an
-                // AggregateException thrown from the constructor.
-                Task.Run(async () =>
+                // Detail holds a blank page until the home page is built and assigned on the main
+                // thread, so the constructor does not block. A failure inside surfaces on the main
+                // thread rather than from the constructor.
+                Detail = new ContentPage();
+                Device.BeginInvokeOnMainThread(async () =>
                 {
                     var loggedInHomePage = await GetPageFromMenuTargetType(loggedInHomeMenuItem);
                     Detail = loggedInHomePage;
-                }).Wait();
+                });
             }
             else if (App.Instance.AppSettings.IsPushNotificationData())
             {
