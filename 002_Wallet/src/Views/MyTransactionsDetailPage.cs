@@ -331,6 +331,7 @@ namespace Wallet.Views
             if (!WalletService.CheckNetworkConnectivity())
             {
                 pullToRefreshLayout.IsRefreshing = false;
+                ShowLoadingScreen(false);
                 return;
             }
 
