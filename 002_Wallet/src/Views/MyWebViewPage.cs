@@ -303,7 +303,7 @@ namespace Wallet.Views
             {
                 // With sub-entries, the focused entry's TargetPageName is loaded. Otherwise the
                 // menu item's own URL is used.
-                if (subMenuItem.Count != 0)
+                if (subMenuItem != null && subMenuItem.Count != 0)
                 {
                     url = subMenuItem[focusIdx].TargetPageName;
                     webView.Source = subMenuItem[focusIdx].TargetPageName;
