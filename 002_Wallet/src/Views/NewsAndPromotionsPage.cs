@@ -77,6 +77,7 @@ namespace Wallet.Views
             ShowLoadingScreen(true, Message.LoadingHome);
 
             viewModel.IsMobileExclusive = false;
+            this.IsTouchCountdownRunning = true;
 
             // Covers a brand code set after BuildSignupIcon ran. This can only hide the icon: it
             // must be visible for the check to run, so once hidden it stays hidden.
@@ -326,8 +327,8 @@ namespace Wallet.Views
                 });
             };
             this.btnNext.GestureRecognizers.Add(btnNextTapGestureRecognizer);
-            // The size spans the whole panel, while x and y stay absolute.
-            this.carouselPanel.Children.Add(this.btnNext, new Rectangle(-10, viewHeight / 2, 1, 1), AbsoluteLayoutFlags.SizeProportional);
+            // Placed at the right edge; y and width stay absolute, and the height spans the whole panel.
+            this.carouselPanel.Children.Add(this.btnNext, new Rectangle(1, viewHeight / 2, 50, 1), AbsoluteLayoutFlags.XProportional | AbsoluteLayoutFlags.HeightProportional);
         }
 
         private void BuildEmptyMessagePage()
