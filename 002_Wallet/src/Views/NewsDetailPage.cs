@@ -379,6 +379,7 @@ namespace Wallet.Views
             string voucherCode = cImage.ActionID;
             if (string.IsNullOrEmpty(voucherCode))
             {
+                ShowLoadingScreen(false);
                 return;
             }
 
