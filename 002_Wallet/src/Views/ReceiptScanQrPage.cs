@@ -251,16 +251,18 @@ namespace Wallet.Views
         {
             base.OnDisappearing();
             IsAnalyzing = false;
+            zxing.IsScanning = false;
         }
 
         protected override void OnAppearing()
         {
             base.OnAppearing();
 
-            // Scanning does not restart under an open popup; that popup's close action resumes it.
+            zxing.IsScanning = true;
+
+            // Analysis does not restart under an open popup; that popup's close action resumes it.
             if (!IsShowingPopup)
             {
-                zxing.IsScanning = true;
                 IsAnalyzing = true;
             }
             
