@@ -380,6 +380,10 @@ namespace Wallet.Views
                 {
                     await viewModel.ScanForSizeAsync(code);
                 }
+                else
+                {
+                    IsAnalyzing = true;
+                }
             })) 
             {
                 await viewModel.ScanForSizeAsync(code);
