@@ -140,6 +140,7 @@ namespace Wallet.Views
 		{
 			base.OnDisappearing();
 			IsAnalyzing = false;
+			zxing.IsScanning = false;
 		}
 
 		public override IScanForSurpriseView GetMvvmView() => this;
