@@ -253,6 +253,11 @@ namespace Wallet.Views.ViewCells
                 voucherNumberLabel.Text = voucherNoLabel.Text + " " +
 					(string.IsNullOrWhiteSpace(MemberVoucherItem.VoucherNumber) ? "N/A" : MemberVoucherItem.VoucherNumber);
             }
+            else
+            {
+                CustomLabel voucherNoLabel = new CustomLabel("VoucherNoText", PageId);
+                voucherNumberLabel.Text = voucherNoLabel.Text + " N/A";
+            }
 
 			string dateFormat = Message.UsedFormat;
             string dateText = "N/A";
@@ -356,6 +361,11 @@ namespace Wallet.Views.ViewCells
 				voucherNumberLabel.Text = voucherNoLabel.Text + " " +
 					(string.IsNullOrWhiteSpace(MemberVoucherItem.VoucherNumber) ? "N/A" : MemberVoucherItem.VoucherNumber);
             }
+            else
+            {
+                CustomLabel voucherNoLabel = new CustomLabel("VoucherNoText", PageId);
+                voucherNumberLabel.Text = voucherNoLabel.Text + " N/A";
+            }
 
             dateLabel.Text = DateTimeExtension.caculateDayLeft(MemberVoucherItem.ExpiryDate, true, " dd/MM/yyyy");
         }
@@ -387,6 +397,12 @@ namespace Wallet.Views.ViewCells
                         voucherImage.Source = MemberVoucherItem.Image;
                     }
 
+                });
+            }
+            else
+            {
+                Device.BeginInvokeOnMainThread(() => {
+                    voucherImage.Source = null;
                 });
             }
 
