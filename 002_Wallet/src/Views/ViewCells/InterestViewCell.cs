@@ -45,7 +45,9 @@ namespace Wallet.Views.ViewCells
                 // An interest with no value is shown unchecked.
                 if (!interest.Checked.HasValue)
                 {
+                    checkBox.CheckedChanged -= CheckBox_CheckedChanged;
                     checkBox.Checked = false;
+                    checkBox.CheckedChanged += CheckBox_CheckedChanged;
                     return;
                 }
                 checkBox.Checked = interest.Checked.Value;
