@@ -282,6 +282,7 @@ namespace Wallet.Views.ViewCells
                 }
 
             };
+            contentBody.GestureRecognizers.Clear();
             contentBody.GestureRecognizers.Add(tapGesture1);
         }
 
