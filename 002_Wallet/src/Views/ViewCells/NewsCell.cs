@@ -143,8 +143,8 @@ namespace Wallet.Views.ViewCells
 
 
         /// <summary>
-        /// The date is set first, so a null DateTime throws before the name, description and image
-        /// are updated. The catch then leaves those fields unchanged.
+        /// The date is set first; a null DateTime clears the date label, and the name, description
+        /// and image are still updated.
         /// </summary>
         protected override void OnBindingContextChanged()
         {
@@ -155,7 +155,7 @@ namespace Wallet.Views.ViewCells
                 {
                     item = (CarouselImage)BindingContext;
                     
-                    lbNoExipry.Text = item.DateTime.ToUpper();
+                    lbNoExipry.Text = item.DateTime?.ToUpper();
                     shortDescLb.Text = item.ShortDesc;
                     lbName.Text = item.Header;
 
