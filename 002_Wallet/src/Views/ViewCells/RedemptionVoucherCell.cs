@@ -425,6 +425,12 @@ namespace Wallet.Views.ViewCells
                     {
                         UpdateForRedeemableVoucher();
                     }
+                    else
+                    {
+                        lbNoExipry.IsVisible = true;
+                        lbNoExipry.Text = "NO EXPIRY";
+                        UpdateVoucherType(null);
+                    }
 
 
                 }
