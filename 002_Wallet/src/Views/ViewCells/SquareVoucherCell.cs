@@ -344,6 +344,7 @@ namespace Wallet.Views.ViewCells
             {
                 lbVoucherNo.IsVisible = false;
                 lbLocationName.IsVisible = false;
+                remainingLabel.IsVisible = false;
             }
 
             UpdateVoucherType(MemberVoucherItem.VoucherCategory, false);
