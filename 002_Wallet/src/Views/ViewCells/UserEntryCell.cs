@@ -1770,6 +1770,7 @@ namespace Wallet.Views.ViewCells
             }))
             {
                 CreateZXingScannerView(cameraBox, out scannerView, actScan);
+                scanner = scannerView;
             }
             // The description always ends up after the scanner, or on its own when no scanner was
             // built.
@@ -1881,7 +1882,7 @@ namespace Wallet.Views.ViewCells
             // Falls back to the built-in consent text when the response has no contact-consent
             // section.
             var marketAdText = result?.ContactConsent?.Text ?? Message.ContactConsent;
-            var marketAdSpanText = result?.ContactConsent.LinkText ?? Message.ContactConsent1;
+            var marketAdSpanText = result?.ContactConsent?.LinkText ?? Message.ContactConsent1;
             var marketingDesc = new CustomSpannableLabel()
             {
                 VerticalOptions = LayoutOptions.CenterAndExpand,
@@ -1893,7 +1894,7 @@ namespace Wallet.Views.ViewCells
             };
             marketingDesc.SpannableOnClickedDelegate = view =>
             {
-                actTap?.Invoke(result?.ContactConsent.LinkContent);
+                actTap?.Invoke(result?.ContactConsent?.LinkContent);
             };
             chkEmail = CreateCheckBox("Email", LayoutOptions.FillAndExpand);
             chkSMS = CreateCheckBox("SMS", LayoutOptions.FillAndExpand);
@@ -1960,7 +1961,7 @@ namespace Wallet.Views.ViewCells
             }
 
             var marketAdText = result?.ContactConsent?.Text ?? Message.ContactConsent;
-            var marketAdSpanText = result?.ContactConsent.LinkText ?? Message.ContactConsent1;
+            var marketAdSpanText = result?.ContactConsent?.LinkText ?? Message.ContactConsent1;
             var marketingDesc = new CustomSpannableLabel()
             {
                 VerticalOptions = LayoutOptions.CenterAndExpand,
@@ -1971,7 +1972,7 @@ namespace Wallet.Views.ViewCells
                 HighLightText = showCheckBoxAd ? marketAdSpanText : "",
                 SpannableOnClickedDelegate = view =>
                 {
-                    actTap?.Invoke(result?.ContactConsent.LinkContent);
+                    actTap?.Invoke(result?.ContactConsent?.LinkContent);
                 }
             };
 
@@ -1983,7 +1984,7 @@ namespace Wallet.Views.ViewCells
             {
                 // On iOS, tapping anywhere on the label also runs the link action, in addition to
                 // the span click.
-                marketingDesc.GestureRecognizers.Add(new TapGestureRecognizer() { Command = new Command(obj => actTap?.Invoke(result?.ContactConsent.LinkContent)) });
+                marketingDesc.GestureRecognizers.Add(new TapGestureRecognizer() { Command = new Command(obj => actTap?.Invoke(result?.ContactConsent?.LinkContent)) });
             }
 
             boxAgree = new CustomStackLayout(id, pageId)
