@@ -14,9 +14,11 @@ namespace Wallet.Views.ViewCells
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // The value must be an absolute address; null throws, and a relative or malformed one
-            // throws UriFormatException.
-            return ImageSource.FromUri(new Uri(value.ToString()));
+            // The value must be an absolute address; null, or a relative or malformed one,
+            // gives no image.
+            if (value == null || !Uri.TryCreate(value.ToString(), UriKind.Absolute, out var uri))
+                return null;
+            return ImageSource.FromUri(uri);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
