@@ -50,7 +50,7 @@ namespace Wallet
             }
             catch (Refit.ApiException ex)
             {               
-                if (voucher.RemainingUtilizedQuantity > 0)
+                if (voucher.RemainingUtilizedQuantity == 0)
                 {
                     View.DisplayNoMoreAvailableQuanlity();
                 }
@@ -196,7 +196,7 @@ namespace Wallet
                     // voucher.
                     UseVoucherResponse resultUsed = await WalletService.UseVoucher(result.VoucherInfo.VoucherNumber, locationCode);
 
-                    if (result != null)
+                    if (resultUsed != null)
                     {
                         View.UseVoucherFinished(resultUsed.IsSuccessfull);
                         voucher.Status = "USED";
@@ -208,6 +208,7 @@ namespace Wallet
                     }
 
                     View.UseVoucherFinished(false);
+                    HideLoadingScreen();
 
                 }
 
