@@ -36,8 +36,12 @@ namespace Wallet.Droid
                 // fails at once.
                 throw new Java.Lang.Exception("Direction parameter required");
             }
-            DelayRepayPickerFragment frag = new DelayRepayPickerFragment(direction);
-            this.SupportFragmentManager.BeginTransaction().Add(Resource.Id.main_content, frag, "delayList").Commit();
+            // On recreation the fragment manager restores the picker with its direction.
+            if (bundle == null)
+            {
+                DelayRepayPickerFragment frag = new DelayRepayPickerFragment(direction);
+                this.SupportFragmentManager.BeginTransaction().Add(Resource.Id.main_content, frag, "delayList").Commit();
+            }
         }
     }
 }
