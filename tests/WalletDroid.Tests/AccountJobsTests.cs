@@ -264,6 +264,28 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
+        public void DeviceName_NamedAtALaterStartStillLoadsTheStations()
+        {
+            PhoneApp.Start();
+            PhoneApp.Tap("introduction_screen_button");
+            PhoneApp.Type("email", CoreFixture.Email);
+            PhoneApp.Type("password", CoreFixture.Password);
+            PhoneApp.Tap("login");
+            Phone.Back();
+            PhoneApp.Idle();
+
+            PhoneApp.Start(samePhone: true);
+            PhoneApp.Type("edit_device_name", "Sam's phone");
+            PhoneApp.Tap("menu_save");
+            PhoneApp.DismissPrompts();
+            PhoneApp.Tap("menu_item_delay_repay");
+            PhoneApp.Tap(PhoneApp.Row("Cambridge"));
+            PhoneApp.Type("editText", "Cambridge");
+
+            Assert.Contains("title: Choose the station you travelled to", PhoneApp.Screen);
+        }
+
+        [Fact]
         public void DeviceName_CancelledAtFirstLoginClosesTheApp()
         {
             PhoneApp.Start();
