@@ -175,6 +175,28 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
+        public void J22_DoneOnTheLastPinFieldEntersThePinOnce()
+        {
+            PhoneApp.LogIn();
+            PhoneApp.Tap("menu_item_setup");
+            PhoneApp.Tap("SettingsManagePinButton");
+            var last = PhoneApp.Current.FindViewById<Android.Widget.EditText>(Resource.Id.FourthDigitEditText);
+
+            new Android.OS.Handler().Post(() => last.OnEditorAction(Android.Views.InputMethods.ImeAction.Done));
+            PhoneApp.Idle();
+            Assert.Empty(Android.OS.Looper.MainLooper.Errors);
+            PhoneApp.Type("FirstDigitEditText", "1");
+            PhoneApp.Type("SecondDigitEditText", "2");
+            PhoneApp.Type("ThirdDigitEditText", "3");
+            new Android.OS.Handler().Post(() => { last.Text = "4"; last.OnEditorAction(Android.Views.InputMethods.ImeAction.Done); });
+            PhoneApp.Idle();
+            PhoneApp.EnterPin("1234");
+
+            Assert.True(Users.HasPin());
+            Assert.DoesNotContain("Enter the new PIN again", PhoneApp.Screen);
+        }
+
+        [Fact]
         public void J23_ChangePinAfterTheOldOne()
         {
             PhoneApp.LogIn();
