@@ -199,7 +199,7 @@ namespace WalletDroid.Tests
             Assert.Contains(Reminders(), r => r == "Your journey from York to Edinburgh is in 20 mins. Activate ticket now.");
             lock (Phone.Alarms)
             {
-                foreach (var id in Phone.Notifications.Where(n => !n.Value.BigText.Contains("York")).Select(n => n.Key).ToList()) Phone.Notifications.Remove(id);
+                foreach (var id in Phone.Notifications.Where(n => !n.Value.BigText.Contains("York to Edinburgh")).Select(n => n.Key).ToList()) Phone.Notifications.Remove(id);
             }
             Assert.True(Phone.OpenNotification());
             PhoneApp.Idle();
