@@ -299,7 +299,7 @@ namespace Wallet
             }
             catch (Refit.ApiException ex)
             {
-                if (voucher.RemainingUtilizedQuantity > 0)
+                if (voucher.RemainingUtilizedQuantity == 0)
                 {
                     View.DisplayNoMoreAvailableQuanlity();
                 }
