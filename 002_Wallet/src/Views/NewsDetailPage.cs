@@ -170,14 +170,14 @@ namespace Wallet.Views
             StackLayout topLayout = new StackLayout() { Spacing = 0 };
             layout.Children.Add(topLayout);
 
-            // data.DateTime must not be null, because ToUpper is called on it.
+            // A null data.DateTime leaves the label empty, so it is removed below.
             expireLb = new CustomLabel("DateTime_Text", pageId)
             {
                 CharacterSpacing = CommonUtils.Calculate_CharacterSpacing(1.0f),
                 FontSize = 11,
                 TextColor = Color.FromHex(ThemeManager.ConvertBlackToGreenColor("#000000")),
                 Opacity = 0.8,
-                Text = data.DateTime.ToUpper(),
+                Text = data.DateTime?.ToUpper(),
 
             };
             topLayout.Children.Add(expireLb);
