@@ -189,8 +189,8 @@ namespace Wallet.Tests
         public void UseVoucher_ACodeNoStoreHas_IsRefused_AndTheVoucherStaysActive()
         {
             UseBirthdayCakeSliceWithStoreCode("S999");
-            // A voucher with uses left answers any refusal with the app's own message.
-            Assert.True(session.Until(() => session.Screen().Contains("This voucher could not be used."), 10), session.Screen());
+            // A voucher with uses left shows the server's reason, not the no-quantity-left message.
+            Assert.True(session.Until(() => session.Screen().Contains("No store has this code"), 10), session.Screen());
             Assert.DoesNotContain("You have used this voucher.", session.Screen());
             Assert.Contains(Call(() => WalletService.GetListVouchers("ACTIVE")), v => v.VoucherNumber == "V0005");
         }
