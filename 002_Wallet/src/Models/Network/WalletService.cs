@@ -561,8 +561,8 @@ namespace Wallet.Models.Network
 
             var res = await proxy.Execute<GetMembershipSummaryResponse>(nameof(GetMemberPoints), body);
 
-            App.Instance.AppSettings.MemberNumber = res?.MembershipSummary.MemberNo;
-            App.Instance.AppSettings.MemberLocationCode = res?.MembershipSummary.JoinLocationCode;
+            App.Instance.AppSettings.MemberNumber = res?.MembershipSummary?.MemberNo;
+            App.Instance.AppSettings.MemberLocationCode = res?.MembershipSummary?.JoinLocationCode;
 
             return res;
         }
