@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using Newtonsoft.Json.Linq;
 using Wallet.Scenes.Login;
 using Wallet.Scenes.LoginWithAccount;
 using Wallet.Scenes.NewForgotPassword;
@@ -77,6 +78,14 @@ namespace Wallet.Tests
             var member = session.ServerState.ByEmail("carol@example.com");
             Assert.Equal("true", member.ContactPreferences["email"]);
             Assert.Equal("false", member.ContactPreferences["sms"]);
+        }
+
+        [Fact]
+        public void SignUpForm_MarketingElementWithoutSubviewIds_ShowsTheForm()
+        {
+            session.ServerUp(seed => ((JObject)seed["mobileConfig"]["AppConfig"]["SignUps"].Single(f => (string)f["Field"] == "MarketAdBoxView")).Remove("SubviewIds"));
+            OpenSignUpForm();
+            Assert.Contains("I agree to receive news and offers.", session.Screen());
         }
 
         [Fact]
