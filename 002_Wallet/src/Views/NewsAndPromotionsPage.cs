@@ -30,6 +30,7 @@ namespace Wallet.Views
         private CarouselViewControl carouselItems;
 
         private int autoSlideCountDown;
+        private int autoSlideGeneration;
 
         private CustomImage signupIcon;
 
@@ -424,10 +425,11 @@ namespace Wallet.Views
             {
                 this.btnPrevious.IsVisible = this.btnNext.IsVisible = true;
                 this.IsRunning = true;
+                var generation = ++this.autoSlideGeneration;
 
                 Xamarin.Forms.Device.StartTimer(TimeSpan.FromSeconds(App.Instance.CarouselAutoSlideInterval), () =>
                 {
-                    if (!IsRunning)
+                    if (!IsRunning || generation != this.autoSlideGeneration)
                     {
                         return false;
                     }
