@@ -151,8 +151,10 @@ namespace Wallet.Scenes.LoginWithAccount
                 View.ShowLoadingScreen(false);
                 View.ShowPopupMessage(Message.Notice + "\n" +
                                       Message.ReloadAppConfirm1,
-                    () => {
-                        App.Instance.ShowLoggedInHomePage();
+                    async () => {
+                        await PreloadUserInfo();
+                        HideLoadingScreen();
+                        await App.Instance.CheckContactConsentAcceptationToPermitMemberAccess(gotoHomePage, true);
                     },
                     () => {
                         // The code is saved before ReloadApp, so the reloaded app starts in the
