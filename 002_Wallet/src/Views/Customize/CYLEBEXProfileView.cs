@@ -274,7 +274,8 @@ namespace Wallet.Views.Customize
             // change the cached response.
             var body = new UpdateCustomizeProfileBody { ProfileInfo = (CustomizeProfileResponse)profileInfoResponse, ProfileToken = App.Instance.AppSettings.Token};
 
-            body.ProfileInfo.Dob = selectedDoBTime;
+            if (selectedDoBTime != default(DateTime))
+                body.ProfileInfo.Dob = selectedDoBTime;
             // Text is trimmed, and a null entry becomes an empty string.
             body.ProfileInfo.FirstName = FirstNameEntry.Text?.Trim() ?? string.Empty;
             body.ProfileInfo.LastName = LastNameEntry.Text?.Trim() ?? string.Empty;
