@@ -146,6 +146,7 @@ namespace Wallet.Views
             lvMessages = new ListView()
             {
                 IsPullToRefreshEnabled = true,
+                RefreshCommand = new Command(() => LoadData(true)),
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand,
 				SeparatorVisibility = SeparatorVisibility.None,
@@ -180,6 +181,8 @@ namespace Wallet.Views
                 // Runs when data arrives. It stops the refresh spinner and hides the loading
                 // screen before handing the data to the view model.
                 pullToRefreshLayout.IsRefreshing = false;
+                if (lvMessages != null)
+                    lvMessages.IsRefreshing = false;
                 ShowLoadingScreen(false);
                 viewModel.FinishLoadData(data);
             }, forceLoad);
