@@ -143,7 +143,7 @@ namespace Wallet.Views
             {
                 try
                 {
-                    ratioValue = float.Parse(imgRatioLb.Text);
+                    ratioValue = float.Parse(imgRatioLb.Text, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 catch (Exception) { }
             }
