@@ -148,9 +148,8 @@ namespace Wallet.Scenes.InviteFriend
             {
                 try
                 {
-                    // float.Parse uses the current culture, so the text's decimal separator must
-                    // match it.
-                    ratioSizeImage = float.Parse(k.Text);
+                    // The themed text is read with the invariant culture (a dot separator).
+                    ratioSizeImage = float.Parse(k.Text, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 catch (Exception)
                 {
