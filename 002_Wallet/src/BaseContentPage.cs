@@ -826,7 +826,7 @@ namespace Wallet
                     {
                         HorizontalOptions = LayoutOptions.FillAndExpand,
                         VerticalOptions = LayoutOptions.FillAndExpand,
-                        Opacity = String.IsNullOrEmpty(bgImageOpacity.Text) ? 0.8 : float.Parse(bgImageOpacity.Text),
+                        Opacity = String.IsNullOrEmpty(bgImageOpacity.Text) ? 0.8 : float.Parse(bgImageOpacity.Text, System.Globalization.CultureInfo.InvariantCulture),
                         Source = bgImage.Text,
                         Aspect = Aspect.AspectFill,
                     };
@@ -840,7 +840,7 @@ namespace Wallet
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     VerticalOptions = LayoutOptions.FillAndExpand,
                     BackgroundColor = Color.FromHex(String.IsNullOrEmpty(loadingLayoutBgColor.Text) ? "#000000" : loadingLayoutBgColor.Text),
-                    Opacity = String.IsNullOrEmpty(loadingLayoutBgOpacity.Text) ? 0.8 : float.Parse(loadingLayoutBgOpacity.Text),
+                    Opacity = String.IsNullOrEmpty(loadingLayoutBgOpacity.Text) ? 0.8 : float.Parse(loadingLayoutBgOpacity.Text, System.Globalization.CultureInfo.InvariantCulture),
                 };
                 confirmLayout.Children.Add(fadeLoading,
                                               new Rectangle(0.5, 0.5, 1, 1),
@@ -875,7 +875,7 @@ namespace Wallet
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     VerticalOptions = LayoutOptions.FillAndExpand,
-                    Opacity = String.IsNullOrEmpty(bgImageOpacity.Text) ? 0.8 : float.Parse(bgImageOpacity.Text),
+                    Opacity = String.IsNullOrEmpty(bgImageOpacity.Text) ? 0.8 : float.Parse(bgImageOpacity.Text, System.Globalization.CultureInfo.InvariantCulture),
                     Source = bgImage.Text,
                     Aspect = Aspect.AspectFill,
                 };
@@ -888,7 +888,7 @@ namespace Wallet
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 BackgroundColor = Color.FromHex(String.IsNullOrEmpty(loadingLayoutBgColor.Text) ? "#000000" : loadingLayoutBgColor.Text),
-                Opacity = String.IsNullOrEmpty(loadingLayoutBgOpacity.Text) ? 0.8 : float.Parse(loadingLayoutBgOpacity.Text),
+                Opacity = String.IsNullOrEmpty(loadingLayoutBgOpacity.Text) ? 0.8 : float.Parse(loadingLayoutBgOpacity.Text, System.Globalization.CultureInfo.InvariantCulture),
             };
             loadingLayout.Children.Add(fadeLoading,
                                           new Rectangle(0.5, 0.5, 1, 1),
