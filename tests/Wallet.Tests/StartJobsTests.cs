@@ -54,6 +54,19 @@ namespace Wallet.Tests
         }
 
         [Fact]
+        public void IntroV4_SlideWithoutHeading_ShowsItsDescription()
+        {
+            session.ServerUp(seed =>
+            {
+                AppConfig(seed)["AllowShowingInstructionPage"] = true;
+                AppConfig(seed)["preLoadInstructionPages"] = JArray.Parse(
+                    "[{'IsPageSection': true, 'PageSectionDescription': 'Collect points as you shop', 'PageSectionSkipButton': true}]");
+            });
+            session.Start<IntroductionPageV4>();
+            Assert.True(session.Until(() => session.Screen().Contains("Collect points as you shop"), 10), session.Screen());
+        }
+
+        [Fact]
         public void IntroV2_Skip_OpensBoarding_AndFirstTimeIntroShowsOnce()
         {
             session.ServerUp(seed =>
