@@ -19,9 +19,12 @@ namespace Wallet.Tests
     /// </summary>
     static class SignedIn
     {
-        public static HomePage Start(PhoneSession session)
+        public static HomePage Start(PhoneSession session, Action<Newtonsoft.Json.Linq.JObject> seed = null)
         {
-            session.ServerUp();
+            if (seed == null)
+                session.ServerUp();
+            else
+                session.ServerUp(seed);
             session.Start<BoardingLoginPage>();
             Task<LoginResponse> login = null;
             Phone.Loop.Invoke(() => login = WalletService.LoginTask("alice@example.com", "Passw0rd!", ""));
@@ -121,6 +124,21 @@ namespace Wallet.Tests
             SignedIn.Tab<MyAccountPage>(session, "My Account");
             SignedIn.Tap<MyBenifitsPage>(session, "My Benefits");
             Assert.True(session.Until(() => session.Screen().Contains("Free alteration One free alteration each month"), 10), session.Screen());
+        }
+
+        [Fact]
+        public void MyAccount_MemberWithoutAnyExpiry_ShowsTheSummary()
+        {
+            SignedIn.Start(session, seed =>
+            {
+                seed["members"][0]["PointExpiries"] = new Newtonsoft.Json.Linq.JArray();
+                seed["members"][0]["ExpiryDate"] = null;
+                seed["mobileConfig"]["AppConfig"]["myAccountMenuTab"]["memberPointVoucherSection"] =
+                    Newtonsoft.Json.Linq.JObject.Parse("{'ShowSection': true, 'OrderSection': 5}");
+            });
+            SignedIn.Tab<MyAccountPage>(session, "My Account");
+            Assert.True(session.Until(() => session.Screen().Contains("Vouchers:"), 10), session.Screen());
+            Assert.Contains("1,200 Points", session.Screen());
         }
 
         [Fact]
