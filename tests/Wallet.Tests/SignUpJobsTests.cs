@@ -163,6 +163,18 @@ namespace Wallet.Tests
         }
 
         [Fact]
+        public void MultiStepSignUp_DoItLater_CreatesTheMember()
+        {
+            session.ServerUp();
+            MultiStepDetails("erin@example.com", "165432109", marketing: true);
+            session.WaitFor<SignUpPageStep3>();
+            session.Do("tap " + session.Find("Do it later"));
+            session.Do("tap " + session.Find("[button] CONFIRM"), 1000);
+            session.WaitFor<SuccessfullySignUpPage>();
+            Assert.NotNull(session.ServerState.ByEmail("erin@example.com"));
+        }
+
+        [Fact]
         public void MultiStepSignUp_Step2WithoutTheRequiredFields_StaysOnTheStep()
         {
             session.ServerUp();
