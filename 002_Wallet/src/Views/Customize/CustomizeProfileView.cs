@@ -497,9 +497,9 @@ namespace Wallet.Views.Customize
         {
             // This writes the edits back into the same profileInfoResponse object that is sent.
             // The held response then shows the submitted values whether or not the update
-            // succeeds. GetProfileFinished must have run first, and the response's
-            // ContactPreferences and Address must be non-null, because they are assigned into
-            // directly.
+            // succeeds. GetProfileFinished must have run first, and the response's Address must
+            // be non-null, because it is assigned into directly. A missing ContactPreferences is
+            // created.
             profileInfoResponse.Interests = listBoxInterest.ItemsSource as IList<Interest>;
             profileInfoResponse.BrandReferences = brandPreferencesList.ItemsSource as IList<Interest>;
             profileInfoResponse.CommunicationTypes = communicationTypeList.ItemsSource as IList<Interest>;
@@ -520,6 +520,10 @@ namespace Wallet.Views.Customize
             body.ProfileInfo.MobileNumber = entryMobileNum.Text?.Trim() ?? "";
             body.ProfileInfo.Email = entryEmail.Text?.Trim() ?? "";
             body.ProfileInfo.GenderCode = fldGenderValue;
+            if (body.ProfileInfo.ContactPreferences == null)
+            {
+                body.ProfileInfo.ContactPreferences = new ContactPreference();
+            }
             body.ProfileInfo.ContactPreferences.call = chkMarketCall.Checked;
             body.ProfileInfo.ContactPreferences.email = chkMarketEmail.Checked;
             body.ProfileInfo.ContactPreferences.mail = chkMarketMail.Checked;
