@@ -96,6 +96,17 @@ namespace Wallet.Tests
         }
 
         [Fact]
+        public void CustomWebMenu_WithoutAServerPageOrCustomUrl_LoadsTheMenusUrl()
+        {
+            StoreJobsTests.OpenMenu<Xamarin.Forms.ContentPage>(session, "Our Website", seed =>
+            {
+                seed["menuUrls"] = new JObject();
+                seed["menuItems"].First(m => (string)m["Id"] == "menu_website")["URL"] = "https://example.com/menu";
+            });
+            Assert.True(session.Until(() => session.Find("[web] https://example.com/menu") > 0, 10), session.Screen());
+        }
+
+        [Fact]
         public void InviteFriend_TappingTheReferralCodeCopiesIt()
         {
             NewsJobsTests.LogIn(session);
