@@ -152,6 +152,23 @@ namespace Wallet.Tests
         }
 
         [Fact]
+        public void UseVoucher_TheLastOneOnTheHomePage_LeavesNoCard()
+        {
+            SignedIn.Start(session);
+            int card = SignedIn.Settled(session, "[tap] 1 left RM10 welcome voucher");
+            lock (session.ServerState.Lock)
+            {
+                session.ServerState.ByEmail("alice@example.com").Vouchers.RemoveAll(v => v.VoucherNumber != "V0001");
+                session.ServerState.Rewards.Clear();
+            }
+            session.Do("tap " + card, 1500);
+            session.Do("tap " + SignedIn.Settled(session, "[tap] Tap to use voucher"), 1000);
+            session.Do("tap " + SignedIn.Settled(session, "[tap] Tap again to confirm"), 1500);
+            Assert.True(session.Until(() => Used("V0001") != null, 10));
+            Assert.True(session.Until(() => !session.Screen().Contains("RM10 welcome voucher"), 10), session.Screen());
+        }
+
+        [Fact]
         public void UseVoucher_InFrontOfTheCashier_FromItsDetailPage()
         {
             SignedIn.Start(session);
