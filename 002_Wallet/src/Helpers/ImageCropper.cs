@@ -22,8 +22,15 @@ namespace Wallet.Helpers
         {
             if (string.IsNullOrEmpty(imageFile))
             {
-                MediaFile photo = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions());
-                imageFile = photo?.Path;
+                try
+                {
+                    MediaFile photo = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions());
+                    imageFile = photo?.Path;
+                }
+                catch (Exception)
+                {
+                    return;
+                }
             }
             if (string.IsNullOrEmpty(imageFile) || !File.Exists(imageFile))
             {
