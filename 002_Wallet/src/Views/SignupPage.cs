@@ -1020,7 +1020,7 @@ namespace Wallet.Views
             },
                     "MarketAgreeBox", true, async (value) =>
             {
-                await viewModel.OpenPageAsync(new WebViewPage(signUpFormContent.ContactConsent.LinkContent, null));
+                await viewModel.OpenPageAsync(new WebViewPage(signUpFormContent?.ContactConsent?.LinkContent, null));
             }, 1023, pageId); 
 
             return boxMarketAgree;
