@@ -324,7 +324,7 @@ namespace Wallet.Views.Customize
         {
             boxMarketAgree = UserEntryCell.BuildBoxMarketAd(signUpFormContent, out chkAgreeMarket, out chkMarketEmail, out chkMarketSMS, out chkMarketMail, out chkMarketCall, out boxMarketOptions,
                 isMarketOptionVisible => boxMarketOptions.IsVisible = isMarketOptionVisible,
-                "MarketAgreeBox", true, async (value) => { await viewModel.OpenPageAsync(new WebViewPage(signUpFormContent.ContactConsent.LinkContent)); },
+                "MarketAgreeBox", true, async (value) => { await viewModel.OpenPageAsync(new WebViewPage(signUpFormContent?.ContactConsent?.LinkContent)); },
                 ContactOption.Call | ContactOption.SMS | ContactOption.Email, pageId);
             return boxMarketAgree;
         }
