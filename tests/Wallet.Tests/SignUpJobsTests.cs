@@ -98,6 +98,15 @@ namespace Wallet.Tests
             Assert.False(App.Instance.AppSettings.IsUserLoggedIn());
         }
 
+        [Fact]
+        public void SignUpForm_ContentWithoutConsentSection_StillBuildsTheForm()
+        {
+            session.ServerUp(seed => seed["signUpContent"] = new Newtonsoft.Json.Linq.JObject());
+            OpenSignUpForm();
+            // The consent box falls back to the app's own texts, and the form is built to its end.
+            Assert.Contains("[button] SIGN UP", session.Screen());
+        }
+
         /// <summary>
         /// Landing, Sign up, the country on step 1, then step 2's details with the terms agreed.
         /// </summary>
