@@ -1,3 +1,4 @@
+using System.Globalization;
 using Wallet.Views;
 using Xunit;
 
@@ -28,6 +29,34 @@ namespace Wallet.Tests
             screen = session.Screen();
             Assert.Contains("[row] Sole Street Penang [ 2 ]", screen);
             Assert.DoesNotContain("Sole Street Mid Valley", screen);
+        }
+
+        [Fact]
+        public void ScanForSizes_StoreRowOpensItsMap_OnAPhoneWithDecimalCommas()
+        {
+            Member.LogIn(session);
+            // Find Us asks for the location permission that maps need.
+            Member.Open<FindUsPage>(session, "Find Us");
+            Member.Open<ScanForSizePage>(session, "Scan for Sizes");
+            session.Do("type " + session.Find("[camera]") + " 8880001", 1500);
+            session.WaitFor<StockInfoPage>();
+            Assert.True(session.Until(() => session.Find("[row] Sole Street Penang") > 0, 10), session.Screen());
+            var culture = CultureInfo.CurrentCulture;
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            CultureInfo.CurrentCulture = comma;
+            try
+            {
+                session.Do("tap " + session.Find("[row] Sole Street Penang"));
+                session.WaitFor<MapPage>();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            // The store's own position (5.4371, 100.3097), not "5" and "4371".
+            Assert.True(session.Find("[pin] Sole Street | ") > 0, session.Screen());
+            Assert.Contains("(5.437", session.Screen());
         }
 
         [Fact]
