@@ -11,7 +11,7 @@ using Xunit;
 namespace Wallet.Tests
 {
     /// <summary>
-    /// Jobs 21-23b of shared/gaps/002-jobs.md: forgot password by e-mail or by mobile with a
+    /// Forgot password by e-mail or by mobile with a
     /// one-time code, and the result pages.
     /// </summary>
     [Collection("Phone")]

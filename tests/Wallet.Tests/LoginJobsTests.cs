@@ -8,7 +8,7 @@ using Xunit;
 namespace Wallet.Tests
 {
     /// <summary>
-    /// Jobs 8-12 and 14-16 of shared/gaps/002-jobs.md: log in, Apple and Facebook sign-in, contact
+    /// Log in, Apple and Facebook sign-in, contact
     /// consent, log out, session expiry, a guest sent to log in.
     /// </summary>
     [Collection("Phone")]

@@ -13,7 +13,7 @@ using Xunit;
 namespace Wallet.Tests
 {
     /// <summary>
-    /// Jobs 17 and 20 of shared/gaps/002-jobs.md: sign-up in the form that App.ProfileFormType
+    /// Sign-up in the form that App.ProfileFormType
     /// picks (Demo in the server's config), and the multi-step sign-up.
     /// </summary>
     [Collection("Phone")]

@@ -9,7 +9,7 @@ using Xunit;
 namespace Wallet.Tests
 {
     /// <summary>
-    /// Jobs 1-5 and 7 of shared/gaps/002-jobs.md: splash and load, intro slides, boarding and
+    /// Splash and load, intro slides, boarding and
     /// landing, browsing as a guest, the update prompt.
     /// </summary>
     [Collection("Phone")]

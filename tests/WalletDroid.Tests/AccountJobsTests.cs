@@ -9,7 +9,7 @@ using Xunit;
 
 namespace WalletDroid.Tests
 {
-    /// <summary>Issue 15's jobs on the phone stand-in: session, PIN, device name, settings, side menu, logout.</summary>
+    /// <summary>On the phone stand-in: session, PIN, device name, settings, side menu, logout.</summary>
     [Collection("Core")]
     public class AccountJobsTests : PhoneTest
     {
@@ -19,7 +19,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J5_StoredSessionWithAPinAsksForItAtLaunch()
+        public void StoredSessionWithAPinAsksForItAtLaunch()
         {
             PhoneApp.LogIn();
             PhoneApp.AddPin("2468");
@@ -34,7 +34,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J6_ForgottenPinGoesBackToThePasswordWhichRemovesThePin()
+        public void ForgottenPinGoesBackToThePasswordWhichRemovesThePin()
         {
             PhoneApp.LogIn();
             PhoneApp.AddPin("2468");
@@ -50,7 +50,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J7_FirstLoginNamesTheDevice()
+        public void FirstLoginNamesTheDevice()
         {
             PhoneApp.LogIn();
 
@@ -59,7 +59,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J7_J31_TheDeviceIdAndATicketsNotificationIdAreTheSameAtEveryStart()
+        public void TheDeviceIdAndATicketsNotificationIdAreTheSameAtEveryStart()
         {
             PhoneApp.Start();
             File.WriteAllText(Path.Combine(PhoneApp.DataDir, "android_id"), "9774d56d682e549c");
@@ -70,7 +70,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J8_StoredSessionWithoutPinLoadsTheTicketsAndOpensTheList()
+        public void StoredSessionWithoutPinLoadsTheTicketsAndOpensTheList()
         {
             PhoneApp.LogIn();
 
@@ -83,7 +83,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J18_SideMenuOpensEachScreen()
+        public void SideMenuOpensEachScreen()
         {
             PhoneApp.LogIn();
 
@@ -104,7 +104,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J19_LogoutShowsTheLoginFormAndForgetsTheSession()
+        public void LogoutShowsTheLoginFormAndForgetsTheSession()
         {
             PhoneApp.LogIn();
             PhoneApp.Tap("menu_item_setup");
@@ -119,7 +119,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J20_AwayForMoreThan15SecondsAsksForThePin()
+        public void AwayForMoreThan15SecondsAsksForThePin()
         {
             PhoneApp.LogIn();
             PhoneApp.AddPin("2468");
@@ -141,7 +141,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J21_J25_SettingsShowTheDeviceNameWhichCanBeChanged()
+        public void SettingsShowTheDeviceNameWhichCanBeChanged()
         {
             PhoneApp.LogIn();
             PhoneApp.Tap("menu_item_setup");
@@ -158,7 +158,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J22_AddPinSaysWhenTheConfirmationDoesNotMatch()
+        public void AddPinSaysWhenTheConfirmationDoesNotMatch()
         {
             PhoneApp.LogIn();
             PhoneApp.Tap("menu_item_setup");
@@ -175,7 +175,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J22_DoneOnTheLastPinFieldEntersThePinOnce()
+        public void DoneOnTheLastPinFieldEntersThePinOnce()
         {
             PhoneApp.LogIn();
             PhoneApp.Tap("menu_item_setup");
@@ -197,7 +197,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J23_ChangePinAfterTheOldOne()
+        public void ChangePinAfterTheOldOne()
         {
             PhoneApp.LogIn();
             PhoneApp.AddPin("1234");
@@ -214,7 +214,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J24_RemovePinAfterEnteringIt()
+        public void RemovePinAfterEnteringIt()
         {
             PhoneApp.LogIn();
             PhoneApp.AddPin("1234");

@@ -9,12 +9,12 @@ using Xunit;
 
 namespace WalletDroid.Tests
 {
-    /// <summary>Issue 17's jobs on the phone stand-in: delay repay, help, feedback, analytics.</summary>
+    /// <summary>On the phone stand-in: delay repay, help, feedback, analytics.</summary>
     [Collection("Core")]
     public class DelayRepayHelpFeedbackTests : PhoneTest
     {
         [Fact]
-        public void J26_DelayRepayListsRecentPastJourneysWithTheirPrice()
+        public void DelayRepayListsRecentPastJourneysWithTheirPrice()
         {
             PhoneApp.LogIn();
 
@@ -28,7 +28,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J27_MissingStationsArePickedFromTheServersList()
+        public void MissingStationsArePickedFromTheServersList()
         {
             PhoneApp.LogIn();
             PhoneApp.Tap("menu_item_delay_repay");
@@ -50,7 +50,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J28_ClaimNeedsHalfAnHourAndGetsTheServersReference()
+        public void ClaimNeedsHalfAnHourAndGetsTheServersReference()
         {
             PhoneApp.LogIn();
             PhoneApp.Tap("menu_item_delay_repay");
@@ -86,7 +86,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J29_HelpArticleShowsItsPage()
+        public void HelpArticleShowsItsPage()
         {
             PhoneApp.LogIn();
             PhoneApp.Tap("menu_item_help");
@@ -98,7 +98,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J30_FeedbackNeedsBothFieldsThenIsSent()
+        public void FeedbackNeedsBothFieldsThenIsSent()
         {
             PhoneApp.LogIn();
             PhoneApp.Tap("menu_item_feedback");
@@ -115,7 +115,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J39_ScreensReportToAnalytics()
+        public void ScreensReportToAnalytics()
         {
             WebtrendsDataCollector.Instance.Calls.Clear();
 

@@ -16,7 +16,7 @@ using Resource = Wallet.Droid.Resource;
 
 namespace WalletDroid.Tests
 {
-    /// <summary>Issue 16's jobs on the phone stand-in: ticket list, detail, activation, barcode, colours, reminders.</summary>
+    /// <summary>On the phone stand-in: ticket list, detail, activation, barcode, colours, reminders.</summary>
     [Collection("Core")]
     public class TicketJobsTests : PhoneTest
     {
@@ -41,7 +41,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J9_CurrentTicketsShowAsColouredCards()
+        public void CurrentTicketsShowAsColouredCards()
         {
             PhoneApp.LogIn();
 
@@ -55,7 +55,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J10_PullDownReloadsOrSaysItCannot()
+        public void PullDownReloadsOrSaysItCannot()
         {
             PhoneApp.LogIn();
 
@@ -79,7 +79,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J11_InfoIconShowsTheTermsAndConditions()
+        public void InfoIconShowsTheTermsAndConditions()
         {
             PhoneApp.LogIn();
 
@@ -89,7 +89,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J12_GroupCardOpensTheTicketsOfTheGroup()
+        public void GroupCardOpensTheTicketsOfTheGroup()
         {
             PhoneApp.LogIn();
 
@@ -101,7 +101,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J13_ExpiredTicketsListsOnlyPastOnesGreyedOut()
+        public void ExpiredTicketsListsOnlyPastOnesGreyedOut()
         {
             PhoneApp.LogIn();
 
@@ -115,7 +115,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J14_J15_J16_TicketDetailActivatesAfterConfirmingThenShowsTheBarcode()
+        public void TicketDetailActivatesAfterConfirmingThenShowsTheBarcode()
         {
             PhoneApp.LogIn();
             PhoneApp.Tap(PhoneApp.Row("Newcastle"));
@@ -137,7 +137,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J17_ColourCheckShowsTheColoursOfTheDaysSeed()
+        public void ColourCheckShowsTheColoursOfTheDaysSeed()
         {
             PhoneApp.LogIn();
             PhoneApp.Tap(PhoneApp.Row("Newcastle"));
@@ -170,7 +170,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J31_RemindersAreSetTwentyMinutesBeforeAReservedTrainOncePerGroup()
+        public void RemindersAreSetTwentyMinutesBeforeAReservedTrainOncePerGroup()
         {
             PhoneApp.LogIn();
 
@@ -188,7 +188,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J32_J33_AlarmShowsTheReminderWhichOpensTheTicket()
+        public void AlarmShowsTheReminderWhichOpensTheTicket()
         {
             PhoneApp.LogIn();
             lock (Phone.Alarms) Phone.Notifications.Clear();
@@ -223,7 +223,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J34_NowValidPromptOpensTheTicket()
+        public void NowValidPromptOpensTheTicket()
         {
             PhoneApp.LogIn(dismissPrompts: false);
             Assert.Contains("[dialog] Ticket | Ticket for journey from Doncaster to London Kings Cross is now valid to be activated.", PhoneApp.Screen);
@@ -239,7 +239,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J35_ActivationClearsTheReminder()
+        public void ActivationClearsTheReminder()
         {
             PhoneApp.LogIn();
             Assert.Contains(Reminders(), r => r.Contains("from Doncaster"));
@@ -252,7 +252,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J36_RefreshAfterWrongPasswordsElsewhereShowsTheRecaptchaDialog()
+        public void RefreshAfterWrongPasswordsElsewhereShowsTheRecaptchaDialog()
         {
             PhoneApp.LogIn();
             var url = Environment.GetEnvironmentVariable(Wallet.Core.LiveConfiguration.ApiUrlSetting);
@@ -278,7 +278,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J37_ListIsBuiltAgainWhenTicketsHaveLoaded()
+        public void ListIsBuiltAgainWhenTicketsHaveLoaded()
         {
             PhoneApp.LogIn();
             var card = PhoneApp.Current.FindViewById<View>(Resource.Id.station_bar);
@@ -291,7 +291,7 @@ namespace WalletDroid.Tests
         }
 
         [Fact]
-        public void J38_DaysSeedIsLoadedOnceTheAppIsActive()
+        public void DaysSeedIsLoadedOnceTheAppIsActive()
         {
             PhoneApp.LogIn();
 
