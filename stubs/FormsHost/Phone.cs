@@ -139,7 +139,7 @@ namespace FormsHost
                 if (page.Bounds.Width > 0)
                     page.ForceLayout();
                 else
-                    page.Layout(new Rectangle(0, 0, 360, 640));
+                    page.Layout(new Rectangle(0, 0, Width, Height));
             }
             if (page == shownPage)
                 return false;

@@ -40,7 +40,7 @@ namespace Wallet.Core.Services
 				}
 				using (var response = await _httpClientFactory.Create().SendAsync(request).ConfigureAwait(false))
 				{
-					if (response.StatusCode == (HttpStatusCode)429)
+					if (response.StatusCode == HttpStatusCode.TooManyRequests)
 					{
 						// The server takes no more requests for this member until a reCAPTCHA is passed.
 						MessagingCenter.Send(new ErrorNotification { Error = ErrorNotification.ErrorType.Recaptcha }, "ErrorNotification");
