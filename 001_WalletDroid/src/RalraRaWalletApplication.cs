@@ -273,7 +273,7 @@ namespace Wallet.Droid
 			
 			var ticketDetail = new Intent(context, typeof(TicketDetailActivity));
             ticketDetail.PutExtra("ticketIssuerRef", ticket.IssuerRef);
-            ticketDetail.PutExtra("ticketValid", (int)1);
+            ticketDetail.PutExtra("ticketValid", (int)Ticket.TicketType.Current);
             ticketDetail.PutExtra("ticketDirection", ticket.Direction);
             ticketDetail.PutExtra("ticketOrigin", ticket.OrigDesc);
 						
@@ -299,14 +299,13 @@ namespace Wallet.Droid
 		{
 			// If an alarm with this ticket's id is already pending, no second alarm is set. The
 			// first fire time is kept even when the ticket's time has changed.
-			bool alarmUp = IsAlarmSet(aTicket);
-			if(alarmUp == false)
+			if(!IsAlarmSet(aTicket))
 			{
 				var context = Android.App.Application.Context;
 				
 				Intent AlarmIntent = new Intent(context, typeof(Wallet.Droid.Receivers.AlarmReceiver));
 	            AlarmIntent.PutExtra("ticketIssuerRef", aTicket.IssuerRef);
-	            AlarmIntent.PutExtra("ticketValid", 1);
+	            AlarmIntent.PutExtra("ticketValid", (int)Ticket.TicketType.Current);
 	            AlarmIntent.PutExtra("ticketDirection", aTicket.Direction);
 	            AlarmIntent.PutExtra("ticketOrigin", aTicket.OrigDesc);
 				AlarmIntent.AddCategory("EC_NOTIFIC_ALARM");
@@ -325,7 +324,7 @@ namespace Wallet.Droid
 		{
 			Intent AlarmIntent = new Intent(Android.App.Application.Context, typeof(Wallet.Droid.Receivers.AlarmReceiver));
             AlarmIntent.PutExtra("ticketIssuerRef", aTicket.IssuerRef);
-            AlarmIntent.PutExtra("ticketValid", 1);
+            AlarmIntent.PutExtra("ticketValid", (int)Ticket.TicketType.Current);
             AlarmIntent.PutExtra("ticketDirection", aTicket.Direction);
             AlarmIntent.PutExtra("ticketOrigin", aTicket.OrigDesc);
 			AlarmIntent.AddCategory("EC_NOTIFIC_ALARM");
@@ -333,9 +332,7 @@ namespace Wallet.Droid
 			// NoCreate returns null when no matching PendingIntent exists. Android matches on
 			// request code, component and category but not on extras, so this intent must keep the
 			// same class, category and request code as the one built in ScheduleTicketAlarm.
-			var status = (PendingIntent.GetBroadcast(Android.App.Application.Context, NotificationIdFromTicket(aTicket).GetHashCode(), AlarmIntent, PendingIntentFlags.NoCreate) != null);
-			
-			return status;
+			return PendingIntent.GetBroadcast(Android.App.Application.Context, NotificationIdFromTicket(aTicket).GetHashCode(), AlarmIntent, PendingIntentFlags.NoCreate) != null;
 		}
 
 		public void StartInactivityTimer()
@@ -385,7 +382,7 @@ namespace Wallet.Droid
 							.SetPositiveButton("Show Ticket", (s, a) => {
 								var ticketDetail = new Intent(Android.App.Application.Context, typeof(TicketDetailActivity));
 								ticketDetail.PutExtra("ticketIssuerRef", ticket.IssuerRef);
-								ticketDetail.PutExtra("ticketValid", 1);
+								ticketDetail.PutExtra("ticketValid", (int)Ticket.TicketType.Current);
 								ticketDetail.PutExtra("ticketDirection", ticket.Direction);
 								ticketDetail.PutExtra("ticketOrigin", ticket.OrigDesc);
 								CurrentActivity().StartActivity(ticketDetail);
@@ -417,7 +414,7 @@ namespace Wallet.Droid
 							.SetPositiveButton("Show Ticket", (s, a) => {
 								var ticketDetail = new Intent(Android.App.Application.Context, typeof(TicketDetailActivity));
 								ticketDetail.PutExtra("ticketIssuerRef", ticket.IssuerRef);
-								ticketDetail.PutExtra("ticketValid", 1);
+								ticketDetail.PutExtra("ticketValid", (int)Ticket.TicketType.Current);
 								ticketDetail.PutExtra("ticketDirection", ticket.Direction);
 								ticketDetail.PutExtra("ticketOrigin", ticket.OrigDesc);
 								CurrentActivity().StartActivity (ticketDetail);
