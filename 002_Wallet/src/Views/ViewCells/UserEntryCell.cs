@@ -1721,8 +1721,7 @@ namespace Wallet.Views.ViewCells
             });
             radioBoxContainer.Children.Add(chkYes);
             radioBoxContainer.Children.Add(chkNo);
-            var container = radioBoxContainer;
-            return container;
+            return radioBoxContainer;
         }
 
         public static CustomStackLayout BuildReceiptScanBox(SignUpContentResponse signupContent, out ZXing.Net.Mobile.Forms.ZXingScannerView scanner, Action<ZXing.Result> actScan)
@@ -1939,8 +1938,7 @@ namespace Wallet.Views.ViewCells
                 BackgroundColor = Color.Transparent
             };
             container5.Children.Add(marketingPrefLabel);
-            var contain5 = container5;
-            return contain5;
+            return container5;
         }
 
         public static CustomStackLayout BuildBoxMarketAd(SignUpContentResponse result, out CheckBox chkAgreeMarket, out CheckBox chkEmail, out CheckBox chkSMS, out CheckBox chkMail, out CheckBox chkCall, out CustomStackLayout boxAgree, Action<bool> actCheckBoxTap = null, string id = null, bool showCheckBoxAd = true, Action<string> actTap = null, int contactOption = 1023, string pageId = null)
@@ -2122,13 +2120,12 @@ namespace Wallet.Views.ViewCells
             };
             container5.Children.Add(chkAcknowledge);
             container5.Children.Add(desc);
-            var contain5 = container5;
 
             if (Device.RuntimePlatform == "iOS")
             {
-                contain5.ExtraHeight = 24;
+                container5.ExtraHeight = 24;
             }
-            return contain5;
+            return container5;
         }
         #endregion
 
