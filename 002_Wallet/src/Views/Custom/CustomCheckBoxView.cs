@@ -205,7 +205,7 @@ namespace Wallet.Views.Custom
 				CheckBox.WidthRequest = 0;
 				Spacing = 0;
 			}
-			#region CR26102018
+			#region Extra top padding by package name
 			var packageName = Hardware.GetPackageName();
 
 			// The extra top padding applies only to these two package names.
