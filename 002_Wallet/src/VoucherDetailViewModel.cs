@@ -236,7 +236,7 @@ namespace Wallet
             {
                 View.ShowPopupMessage(msg, null, null, "", "", null);
             }
-            catch (Exception exx)
+            catch (Exception ex)
             {
             }
         }

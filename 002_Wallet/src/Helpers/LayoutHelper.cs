@@ -2113,12 +2113,12 @@ namespace Wallet.Helpers
                 var view = item.listLayout[item.errIdx];
                 // The error is placed at the failing row. Example: rows 40 high with errIdx 2 give
                 // y 80. On iOS it is centred on the row instead: 2*40 + 20 - 7.5 = 92.5.
-                double yerro = view.Height * item.errIdx;
+                double errorY = view.Height * item.errIdx;
                 if (Xamarin.Forms.Device.RuntimePlatform == "iOS")
                 {
-                    yerro = item.errIdx * view.Height + view.Height / 2 - 7.5;
+                    errorY = item.errIdx * view.Height + view.Height / 2 - 7.5;
                 }
-                errorLayout.ShowError(new Rectangle(marketAdBoxView.ContactPreferencesView.X, yerro, marketAdBoxView.ContactPreferencesView.Width, marketAdBoxView.ContactPreferencesView.Height), msg, marketAdBoxView, true, false);
+                errorLayout.ShowError(new Rectangle(marketAdBoxView.ContactPreferencesView.X, errorY, marketAdBoxView.ContactPreferencesView.Width, marketAdBoxView.ContactPreferencesView.Height), msg, marketAdBoxView, true, false);
             });
 
             if (tempReValue)
@@ -2148,14 +2148,14 @@ namespace Wallet.Helpers
             {
                 var item = (Wallet.Views.CustomControl.ContactPreferencesRadioBtnView)marketAdBoxView.ContactPreferencesView;
                 var view = item.listLayout[item.errIdx];
-                double yerro = view.Height * item.errIdx;
+                double errorY = view.Height * item.errIdx;
                 if (Xamarin.Forms.Device.RuntimePlatform == "iOS")
                 {
-                    yerro = item.errIdx * view.Height + view.Height / 2 - 7.5;
+                    errorY = item.errIdx * view.Height + view.Height / 2 - 7.5;
                 }
                 // The box height is the ad label height plus 5/4 of the preferences height.
                 // Example: label 20 and preferences 100 give 20 + 125 = 145.
-                errorLayout.ShowError(new Rectangle(marketAdBoxView.ContactPreferencesView.X, yerro, marketAdBoxView.ContactPreferencesView.Width, marketAdBoxView.layoutAdLb.Height + marketAdBoxView.ContactPreferencesView.Height / 4 * 5), msg, marketAdBoxView, true, false);
+                errorLayout.ShowError(new Rectangle(marketAdBoxView.ContactPreferencesView.X, errorY, marketAdBoxView.ContactPreferencesView.Width, marketAdBoxView.layoutAdLb.Height + marketAdBoxView.ContactPreferencesView.Height / 4 * 5), msg, marketAdBoxView, true, false);
             });
 
             if (tempReValue)

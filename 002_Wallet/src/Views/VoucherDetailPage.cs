@@ -233,11 +233,11 @@ namespace Wallet.Views
             var width = (int)App.Instance.ViewWidth - 2 * marginVal;
             var height = App.Instance.appConfig.UsedVoucherDisplayVoucherNumberCodeHeight;
 
-            var zwbi = new ZXing.Net.Mobile.Forms.ZXingBarcodeImageView
+            var barcodeView = new ZXing.Net.Mobile.Forms.ZXingBarcodeImageView
             {
                 BarcodeFormat = App.Instance.appConfig.UsedVoucherDisplayVoucherNumberCodeType == BarCodeFormat.BAR_CODE ? ZXing.BarcodeFormat.CODE_128 : ZXing.BarcodeFormat.QR_CODE
             };
-            zwbi.BarcodeOptions = new ZXing.QrCode.QrCodeEncodingOptions
+            barcodeView.BarcodeOptions = new ZXing.QrCode.QrCodeEncodingOptions
             {
                 Width = width,
                 Height = height,
@@ -246,14 +246,14 @@ namespace Wallet.Views
                 DisableECI = false
             };
 
-            zwbi.VerticalOptions = LayoutOptions.Center;
-            zwbi.HorizontalOptions = LayoutOptions.Center;
+            barcodeView.VerticalOptions = LayoutOptions.Center;
+            barcodeView.HorizontalOptions = LayoutOptions.Center;
             // Fill stretches the image to exactly the requested width and configured height.
-            zwbi.Aspect = Aspect.Fill;
-            zwbi.BarcodeValue = memberVoucher.VoucherNumber;
-            zwbi.WidthRequest = width;
-            zwbi.HeightRequest = height;
-            layout.Children.Add(zwbi);
+            barcodeView.Aspect = Aspect.Fill;
+            barcodeView.BarcodeValue = memberVoucher.VoucherNumber;
+            barcodeView.WidthRequest = width;
+            barcodeView.HeightRequest = height;
+            layout.Children.Add(barcodeView);
         }
 
         private void createUI_ShowPopup_Bottom()
@@ -1340,21 +1340,21 @@ namespace Wallet.Views
             };
             container.Children.Add(lbl);
 
-            var zwbi = new ZXing.Net.Mobile.Forms.ZXingBarcodeImageView();
-            zwbi.WidthRequest = 200;
-            zwbi.HeightRequest = 200;
-            zwbi.HorizontalOptions = LayoutOptions.Center;
-            zwbi.VerticalOptions = LayoutOptions.Center;
-            zwbi.BarcodeValue = memberVoucher.VoucherNumber;
-            zwbi.BarcodeFormat = ZXing.BarcodeFormat.QR_CODE;
-            zwbi.BarcodeOptions = new ZXing.QrCode.QrCodeEncodingOptions
+            var barcodeView = new ZXing.Net.Mobile.Forms.ZXingBarcodeImageView();
+            barcodeView.WidthRequest = 200;
+            barcodeView.HeightRequest = 200;
+            barcodeView.HorizontalOptions = LayoutOptions.Center;
+            barcodeView.VerticalOptions = LayoutOptions.Center;
+            barcodeView.BarcodeValue = memberVoucher.VoucherNumber;
+            barcodeView.BarcodeFormat = ZXing.BarcodeFormat.QR_CODE;
+            barcodeView.BarcodeOptions = new ZXing.QrCode.QrCodeEncodingOptions
             {
                 Height = 200,
                 Width = 200,
                 Margin = 1
             };
-            zwbi.Aspect = Aspect.AspectFill;
-            container.Children.Add(zwbi);
+            barcodeView.Aspect = Aspect.AspectFill;
+            container.Children.Add(barcodeView);
         }
 
         public override IVoucherDetailView GetMvvmView()

@@ -1227,9 +1227,9 @@ namespace Wallet.Views
             // over the camera preview.
             grid.Children.Add(zxing);
             
-            Grid lbm = createLayoutOverlay();
+            Grid overlayGrid = createLayoutOverlay();
 
-            grid.Children.Add(lbm);
+            grid.Children.Add(overlayGrid);
             bodyLayout.Children.Add(grid);
 
             // Scanning is switched on only after the scanner view is in the layout.

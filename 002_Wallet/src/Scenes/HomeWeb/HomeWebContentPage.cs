@@ -316,8 +316,8 @@ namespace Wallet.Scenes.HomeWeb
             Wallet.Views.Custom.CustomLabel label = new Wallet.Views.Custom.CustomLabel("SubmenuLabel", pageId);
             listBtn[focusIdx].TextColor = label.DeselectedTextColor;
             btn.TextColor = label.TextColor;
-            String klId = btn.ClassId;
-            focusIdx = int.Parse(klId);
+            String classId = btn.ClassId;
+            focusIdx = int.Parse(classId);
 
             MyAnalyticsManager.TrackingTopMenuInHomeWebContentPage(btn.Text);
         }
@@ -510,12 +510,12 @@ namespace Wallet.Scenes.HomeWeb
             var _origColor = Color.FromHex(_data.SectionOverlayHeaderBGColor);
             // The opacity is a percentage turned into an alpha value, e.g. 60 gives 0.6, applied
             // over the RGB of SectionOverlayHeaderBGColor.
-            var _opc = (double)r / 100;
+            var opacity = (double)r / 100;
 
             headerLayout = new StackLayout()
             {
                 Orientation = StackOrientation.Vertical,
-                BackgroundColor = new Color(_origColor.R, _origColor.G, _origColor.B, _opc),
+                BackgroundColor = new Color(_origColor.R, _origColor.G, _origColor.B, opacity),
                 Padding = new Thickness(5, 5),
                 IsVisible = _data.SectionShowHeaderOverlayImage
             };
@@ -628,12 +628,12 @@ namespace Wallet.Scenes.HomeWeb
             var r = data.SectionOverlayHeaderBGOpacity;
             var _origColor = Color.FromHex(data.SectionOverlayHeaderBGColor);
             // A percentage becomes an alpha value, e.g. 60 gives 0.6.
-            var _opc = (double)r / 100;
+            var opacity = (double)r / 100;
 
             headerLayout = new StackLayout()
             {
                 Orientation = StackOrientation.Vertical,
-                BackgroundColor = new Color(_origColor.R, _origColor.G, _origColor.B, _opc),
+                BackgroundColor = new Color(_origColor.R, _origColor.G, _origColor.B, opacity),
                 Padding = new Thickness(5, 5),
                 IsVisible = data.SectionShowHeaderOverlayImage
             };

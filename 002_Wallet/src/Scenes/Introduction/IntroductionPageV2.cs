@@ -277,7 +277,7 @@ namespace Wallet.Scenes.Introduction
 		}
 
 		/// <summary>
-		/// Starts only with more than one page and a positive interval. Each tick calls dfm, and
+		/// Starts only with more than one page and a positive interval. Each tick calls ShowNextSlide, and
 		/// its return value decides whether the timer repeats.
 		/// </summary>
 		private void StartAutoSlideTimer()
@@ -290,7 +290,7 @@ namespace Wallet.Scenes.Introduction
 				{
 					if (generation != autoSlideGeneration)
 						return false;
-					return this.dfm();
+					return this.ShowNextSlide();
 				});
 			}
 			else
@@ -306,7 +306,7 @@ namespace Wallet.Scenes.Introduction
 		/// Moves to the next page and wraps after the last one. With 3 pages the order is 0, 1, 2,
 		/// 0. Returning false stops the timer.
 		/// </summary>
-		bool dfm()
+		bool ShowNextSlide()
 		{
 			if (!IsRunning)
 				return false;

@@ -647,11 +647,11 @@ namespace Wallet.Scenes.RedemptionCatalogue
             }
             else
             {
-                var vls = categories.Keys.ToList();
+                var filterItems = categories.Keys.ToList();
                 // The caption goes first so that index 0 always means no filter, which
                 // FilterAction relies on.
-                vls.Insert(0, filterCaptionLabel.Text);
-                filterPicker.ItemsSource = vls;
+                filterItems.Insert(0, filterCaptionLabel.Text);
+                filterPicker.ItemsSource = filterItems;
             }
         }
 

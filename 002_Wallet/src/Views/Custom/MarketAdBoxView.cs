@@ -155,9 +155,9 @@ namespace Wallet.Views.Custom
 
             newCheckboxLabel.FormattedText = formatText;
 
-            var ttt = new TapGestureRecognizer();
+            var linkTap = new TapGestureRecognizer();
 
-            ttt.Command = new Command((obj) =>
+            linkTap.Command = new Command((obj) =>
             {
                 if (isCanClick)
                 {
@@ -166,7 +166,7 @@ namespace Wallet.Views.Custom
                 }
             });
 
-            newCheckboxLabel.GestureRecognizers.Add(ttt);
+            newCheckboxLabel.GestureRecognizers.Add(linkTap);
             layoutAdLb.Children.Add(newCheckboxLabel);
         }
 

@@ -50,8 +50,8 @@ namespace Wallet.Views.CustomControl
 
         void AddTab(bool isSelected, string text, int index, Action<int, string> action)
         {
-            string rusc = isSelected ? "sc_myPrefSegmentSelectedText" : "sc_myPrefSegmentText";
-            CustomLabel label = new CustomLabel("TopTabLabel", pageId, runtimeStyleClass: rusc)
+            string styleClass = isSelected ? "sc_myPrefSegmentSelectedText" : "sc_myPrefSegmentText";
+            CustomLabel label = new CustomLabel("TopTabLabel", pageId, runtimeStyleClass: styleClass)
             {
                 Text = text,
                 VerticalOptions = LayoutOptions.Fill,
