@@ -65,23 +65,11 @@ namespace WalletDroid.Tests
             PhoneApp.Tap("positive");
 
             Assert.IsType<MainActivity>(PhoneApp.Current);
-        }
-
-        [Fact]
-        public void DelayRepay_ASecondClaimForTheSameJourneyFails()
-        {
-            PhoneApp.LogIn();
+            // A second claim for the same journey is refused.
             PhoneApp.Tap("menu_item_delay_repay");
             PhoneApp.Tap(PhoneApp.Row("York | Leeds"));
             PhoneApp.Type("delay_period", "1:00");
             PhoneApp.Tap("submit_button");
-            PhoneApp.Tap("positive");
-            PhoneApp.Tap("menu_item_delay_repay");
-            PhoneApp.Tap(PhoneApp.Row("York | Leeds"));
-
-            PhoneApp.Type("delay_period", "1:00");
-            PhoneApp.Tap("submit_button");
-
             Assert.Contains("Your claim could not be sent.", PhoneApp.Screen);
         }
 
