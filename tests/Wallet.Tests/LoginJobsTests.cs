@@ -226,24 +226,6 @@ namespace Wallet.Tests
             session.StartApp(fresh: false);
             Assert.True(session.Until(() => session.Screen().Contains("Your session has expired. Please log in again."), 15), session.Screen());
             session.Do("show", 500);
-            session.Do("tap " + session.Find("[button] OK"), 1000);
-
-            session.WaitFor<LandingPage>();
-            Assert.False(App.Instance.AppSettings.IsUserLoggedIn());
-        }
-
-        [Fact]
-        public void ExpiredSession_TapOutsideTheSheet_StillAsksToLogInAgain()
-        {
-            session.ServerUp();
-            OpenLoginWithAccount();
-            LogIn("alice@example.com", "Passw0rd!");
-            session.WaitFor<HomePage>();
-
-            session.ServerUp();
-            session.StartApp(fresh: false);
-            Assert.True(session.Until(() => session.Screen().Contains("Your session has expired. Please log in again."), 15), session.Screen());
-            session.Do("show", 500);
             // A tap outside the sheet (when the backdrop takes one) must not close it unanswered.
             int outside = session.Find("[tap] (StackLayout)");
             if (outside > 0)
