@@ -7,7 +7,7 @@ namespace Wallet.Tests
     public class StaticDataSourceHelperTests
     {
         [Fact]
-        public void BringCountryToTop_MovesSingaporeFirstWithItsPrefix()
+        public void BringCountryToTop_MovesTheNamedCountryFirstWithItsPrefix()
         {
             var countries = StaticDataSourceHelper.GetCountryAndCode();
             var picker = new Dictionary<string, string>();
@@ -15,10 +15,10 @@ namespace Wallet.Tests
 
             StaticDataSourceHelper.BringCountryToTop("Malaysia", countries, picker, display, "{0} (+{1})");
 
-            Assert.Equal(new[] { "Singapore (+65)" }, display);
-            Assert.Equal("65", picker["Singapore (+65)"]);
-            Assert.False(countries.ContainsKey("Singapore"));
-            Assert.True(countries.ContainsKey("Malaysia"));
+            Assert.Equal(new[] { "Malaysia (+60)" }, display);
+            Assert.Equal("60", picker["Malaysia (+60)"]);
+            Assert.False(countries.ContainsKey("Malaysia"));
+            Assert.True(countries.ContainsKey("Singapore"));
         }
     }
 }

@@ -217,14 +217,11 @@ namespace Wallet.Helpers
                                                IList<string> displayList,
                                                string displayFormat)
         {
-           // The country argument is ignored. Whatever value is passed in, the lookup always uses
-           // Singapore.
-           countryName = "Singapore";
             // This stays null when the name is missing. That lets the check below skip the whole
             // move.
             IList<string> country = null;
 
-            // TryGetValue leaves country null if Singapore is absent. For example, a second call
+            // TryGetValue leaves country null if the name is absent. For example, a second call
             // on the same dictionary finds nothing, because the first call already removed it.
             countriesDictionary.TryGetValue(countryName, out country);
 
