@@ -117,10 +117,10 @@ namespace Wallet.Models.Network
 		Task<ScanForSizeResponse> ScanForSize([Body] ScanForSizeBody body);
 
 		/// <summary>
-		/// The body is the only argument. The assignedPage query value is fixed in the route.
+		/// langCode fills the route's last segment. The assignedPage query value is fixed in the route.
 		/// </summary>
 		[Post("/wdsite/brands/distinct/{langCode}?assignedPage=mobile_signup")]
-		Task<IList<BrandInfo>> GetBrands([Body] GetBrandsBody body);
+		Task<IList<BrandInfo>> GetBrands(string langCode, [Body] GetBrandsBody body);
 
 		[Post("/mobile/storelocator/storedetail")]
 		Task<GetStoreDetailResponse> GetStoreDetail([Body] GetStoreDetailBody body);
@@ -502,9 +502,9 @@ namespace Wallet.Models.Network
 			return (Task<ScanForSizeResponse>)this.methodImpls["ScanForSize"](this.Client, new object[]{body});
 		}
 
-		public virtual Task<IList<BrandInfo>> GetBrands(GetBrandsBody body)
+		public virtual Task<IList<BrandInfo>> GetBrands(string langCode, GetBrandsBody body)
 		{
-			return (Task<IList<BrandInfo>>)this.methodImpls["GetBrands"](this.Client, new object[]{body});
+			return (Task<IList<BrandInfo>>)this.methodImpls["GetBrands"](this.Client, new object[]{langCode, body});
 		}
 
 		public virtual Task<GetStoreDetailResponse> GetStoreDetail(GetStoreDetailBody body)
