@@ -108,6 +108,14 @@ namespace Wallet.Tests
             session.Do("type " + session.Find("[entry]") + " SURPRISE-XMAS");
             session.Do("tap " + session.Find("VERIFY YOUR CODE"), 1500);
             Assert.True(session.Until(() => session.Screen().Contains("successfully verified"), 10), session.Screen());
+
+            // With the server gone the page shows the error and the app keeps running.
+            session.Do("tap " + session.Find("[button] OK"), 1000);
+            session.ServerDown();
+            session.Do("type " + session.Find("[entry]") + " SURPRISE-XMAS");
+            var printed = StoreJobsTests.Printed(session, "tap " + session.Find("VERIFY YOUR CODE"));
+            Assert.DoesNotContain("Exception", printed);
+            Assert.Contains("Something went wrong", session.Screen());
         }
 
         /// <summary>

@@ -53,6 +53,10 @@ namespace Wallet.Scenes.RewardUtilize
 			{
 				View.OnFailed(WalletService.GetErrorCode(apiException));
 			}
+			catch (Exception)
+			{
+				// WalletService has already reported the failure and shown its error.
+			}
 			View.ShowLoading(false);
 		}
 	}
