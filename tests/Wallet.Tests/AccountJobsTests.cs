@@ -103,6 +103,13 @@ namespace Wallet.Tests
 
             session.Do("tap " + session.Find("ALICE TAN"), 1500);
             Assert.True(session.Until(() => session.Screen().Contains("M00000001-"), 10), session.Screen());
+
+            // With the server gone, the next turn to the code shows the error and the app keeps running.
+            session.Do("tap " + session.Find("M00000001-"), 1500);
+            session.ServerDown();
+            var printed = StoreJobsTests.Printed(session, "tap " + session.Find("ALICE TAN"));
+            Assert.DoesNotContain("Exception", printed);
+            Assert.Contains("Something went wrong", session.Screen());
         }
 
         [Fact]

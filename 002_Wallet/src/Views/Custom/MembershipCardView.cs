@@ -55,7 +55,7 @@ namespace Wallet.Views.Custom
                 if(NameLabel != null)
                 {
                     // value must not be null when IsCapital is set, since ToUpper is called on it.
-                    if(App.Instance.MemberNameTextSetting.IsCapital)
+                    if(App.Instance.MemberNameTextSetting?.IsCapital == true)
 
                     {
                         NameLabel.Text = value.ToUpper();
@@ -150,7 +150,7 @@ namespace Wallet.Views.Custom
                     isFlipViewAdded = true;
                     Children.Add(FlipView, new Rectangle(0, 0, 1, height), AbsoluteLayoutFlags.WidthProportional);
 
-                    if (qrCodeImage != null)
+                    if (qrCodeImage != null && qrCodeImage.Parent == null)
                     {
                         // The code side is 65% of the card height. For example, width 300 and
                         // heightRatio 0.6 give a card 180 high and a side of 117.
@@ -181,20 +181,27 @@ namespace Wallet.Views.Custom
         {
             Utils.TrackingManager.GetInstance().Access_My_MembershipCard("tap front");
             // The indicator starts and the member number is hidden before the request. A null
-            // response leaves the indicator running and the barcode unchanged, and nothing here
-            // shows the label again.
+            // response or a failed request leaves the barcode unchanged, and nothing here shows
+            // the label again.
             if (App.Instance.appConfig.MembershipBackCardMemberIdentifyType == MemberIdentifyType.OTC_IDENTIFIER)
             {
                 indicator.IsRunning = true;
                 memberNoLabel.IsVisible = false;
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    var responseItem = await WalletService.GetMemberOTCIdentifier();
-                    if (responseItem != null)
+                    try
                     {
-                        qrCodeImage.BarcodeValue = responseItem.Code;
-                        indicator.IsRunning = false;
+                        var responseItem = await WalletService.GetMemberOTCIdentifier();
+                        if (responseItem != null)
+                        {
+                            qrCodeImage.BarcodeValue = responseItem.Code;
+                        }
                     }
+                    catch (Exception)
+                    {
+                        // WalletService has already reported the failure and shown its error.
+                    }
+                    indicator.IsRunning = false;
                 });
             }
         }
@@ -313,32 +320,27 @@ namespace Wallet.Views.Custom
                 MemberTierLabel.TextColor = color;
                 MemberTierLabel.FontSize = tierFontSize;
 
-                //Do not apply more change.
-                if (string.IsNullOrEmpty(tierCaptClr))
+                // An empty caption colour leaves the caption and the value label's alignment as
+                // they were. lbMembershipCaption is null when addTierLayout did not build it.
+                if (!string.IsNullOrEmpty(tierCaptClr) && lbMembershipCaption != null)
                 {
-                    return;
-                }
+                    var ColorCaption = Color.FromHex(tierCaptClr);
+                    var paddingBottom = getPaddingBottom("MembershipTypeCaptionPaddingBottom");
+                    var horAligement = getHorAligement("MembershipTypeCaptionHorAligement");
 
-                // lbMembershipCaption is used without a null check, so this branch relies on
-                // addTierLayout having built it.
-                var ColorCaption = Color.FromHex(tierCaptClr);
-                var paddingBottom = getPaddingBottom("MembershipTypeCaptionPaddingBottom");
-                var horAligement = getHorAligement("MembershipTypeCaptionHorAligement");
-
-                lbMembershipCaption.HorizontalTextAlignment = horAligement;
-                lbMembershipCaption.TextColor = ColorCaption;
-                lbMembershipCaption.FontSize = tierCaptFontSize;
-                lbMembershipCaption.Padding = new Thickness(0, 0, 0, paddingBottom);
-                this.lbMembershipCaption.IsVisible = isVisible_Label(lbMembershipCaption.Text);
-                // Only a centred caption alignment is copied to the value label. Start and End
-                // leave the value label's alignment as it was.
-                if (horAligement == TextAlignment.Center)
-                {
-                    MemberTierLabel.HorizontalTextAlignment = horAligement;
+                    lbMembershipCaption.HorizontalTextAlignment = horAligement;
+                    lbMembershipCaption.TextColor = ColorCaption;
+                    lbMembershipCaption.FontSize = tierCaptFontSize;
+                    lbMembershipCaption.Padding = new Thickness(0, 0, 0, paddingBottom);
+                    this.lbMembershipCaption.IsVisible = isVisible_Label(lbMembershipCaption.Text);
+                    // Only a centred caption alignment is copied to the value label. Start and End
+                    // leave the value label's alignment as it was.
+                    if (horAligement == TextAlignment.Center)
+                    {
+                        MemberTierLabel.HorizontalTextAlignment = horAligement;
+                    }
                 }
-                // The tier text is written only when a caption colour is given, because an empty
-                // caption colour returns earlier and leaves the text unchanged. With IsCapital
-                // set, type must not be null.
+                // With IsCapital set, type must not be null.
                 if (App.Instance.MemberTierTextSetting.IsCapital)
                 {
                     MemberTierLabel.Text = type.ToUpper();
