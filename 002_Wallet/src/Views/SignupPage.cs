@@ -224,7 +224,7 @@ namespace Wallet.Views
             }
         }
 
-        public string SelectedLanguageCode => AppSettings.Instance.CustomerNumber;
+        public string SelectedLanguageCode => AppSettings.Instance.CurrentLanguageCode;
 
         #endregion
 
