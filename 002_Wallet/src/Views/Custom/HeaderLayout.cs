@@ -635,7 +635,7 @@ namespace Wallet.Views.Custom
         }
 
         FormattedString PointExpiryFormattedString(){
-            expiryLabel = new CustomLabel ("Home_HeaderExpiry",PageId) {
+            var expiryLabel = new CustomLabel ("Home_HeaderExpiry",PageId) {
                 HorizontalTextAlignment = TextAlignment.Center
             };
             var fs = new FormattedString (); 
