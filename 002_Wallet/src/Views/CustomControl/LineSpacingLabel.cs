@@ -14,7 +14,7 @@ namespace Wallet.Views.CustomControl
 
         public LineSpacingLabel(string id = null, string pageId = null,
             Theme theme = null,
-            string runtimeStyleClass = null) : base(id, pageId, theme: theme)
+            string runtimeStyleClass = null) : base(id, pageId, theme, runtimeStyleClass)
         {
         }
 
