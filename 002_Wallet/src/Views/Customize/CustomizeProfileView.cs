@@ -497,9 +497,8 @@ namespace Wallet.Views.Customize
         {
             // This writes the edits back into the same profileInfoResponse object that is sent.
             // The held response then shows the submitted values whether or not the update
-            // succeeds. GetProfileFinished must have run first, and the response's Address must
-            // be non-null, because it is assigned into directly. A missing ContactPreferences is
-            // created.
+            // succeeds. GetProfileFinished must have run first. A missing Address or
+            // ContactPreferences is created.
             profileInfoResponse.Interests = listBoxInterest.ItemsSource as IList<Interest>;
             profileInfoResponse.BrandReferences = brandPreferencesList.ItemsSource as IList<Interest>;
             profileInfoResponse.CommunicationTypes = communicationTypeList.ItemsSource as IList<Interest>;
@@ -539,6 +538,10 @@ namespace Wallet.Views.Customize
                 ChildrenAgeUnder = chkYesChildren.Checked,
                 NricfinExists = chkYesNRIC.Checked
             };
+            if (body.ProfileInfo.Address == null)
+            {
+                body.ProfileInfo.Address = new Address();
+            }
             body.ProfileInfo.Address.Address1 = entryMailAddress1.Text?.Trim() ?? "";
             body.ProfileInfo.Address.Address2 = entryMailAddress2.Text?.Trim() ?? "";
             body.ProfileInfo.Address.UnitNumber = entryUnitNumber.Text?.Trim() ?? "";
